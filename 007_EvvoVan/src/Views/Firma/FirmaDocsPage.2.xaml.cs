@@ -1,0 +1,8 @@
+using Microsoft.Maui.Controls;
+
+namespace EvvoVan.Views.Firma;
+
+public partial class FirmaDocsPage : ContentPage
+{
+    
+}
