@@ -1,0 +1,31 @@
+// Part of the phone stand-in: data kept in a JSON file, written again on every change (the phone's storage).
+using System.Text.Json;
+
+namespace Stubs.Device;
+
+sealed class JsonFile<T> where T : new()
+{
+    readonly string path;
+    readonly T data;
+
+    public JsonFile(string path)
+    {
+        this.path = path;
+        data = File.Exists(path) ? JsonSerializer.Deserialize<T>(File.ReadAllText(path))! : new T();
+    }
+
+    public TResult Read<TResult>(Func<T, TResult> read)
+    {
+        lock (this)
+            return read(data);
+    }
+
+    public void Change(Action<T> change)
+    {
+        lock (this)
+        {
+            change(data);
+            File.WriteAllText(path, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
+        }
+    }
+}
