@@ -10,10 +10,13 @@ public static class Api
 	public static CultureInfo Es => Store.Es;
 
 	/// <summary>A Newtonsoft JSON reply; a string becomes a JSON string literal.</summary>
-	public static IResult Json(object valor) => Results.Content(JsonConvert.SerializeObject(valor), "application/json; charset=utf-8");
+	public static IResult Json(object valor) => Results.Content(JsonConvert.SerializeObject(valor, Ajustes), "application/json; charset=utf-8");
+
+	// Dates travel as local wall-clock times without an offset, as the app writes them.
+	static readonly JsonSerializerSettings Ajustes = new() { DateTimeZoneHandling = DateTimeZoneHandling.Unspecified };
 
 	/// <summary>A JSON string whose content is JSON (the double-encoded replies).</summary>
-	public static IResult Json2(object valor) => Json(JsonConvert.SerializeObject(valor));
+	public static IResult Json2(object valor) => Json(JsonConvert.SerializeObject(valor, Ajustes));
 
 	public static string Q(this HttpContext c, string clave) => c.Request.Query.TryGetValue(clave, out var v) ? v.ToString() : "";
 

@@ -24,7 +24,7 @@ public partial class Endpoints
 		Get(app, "api/datos/GetTipoIdenti", c => Lista("TipoIdenti").Where(t => !c.B("soloNifNie") || t.Codigo == 1 || t.Codigo == 2).ToList());
 		Get(app, "api/datos/GetCentros", c => S.Conf(c.I("BBDD"), c.I("Empresa")).Centros);
 
-		Get(app, "api/datos/GetContratosActivos", c => Contratos(c.I("Empresa"), c.I("Trabajador")).Select(x => (ContratoActivo)x).ToList());
+		Get(app, "api/datos/GetContratosActivos", c => Contratos(c.I("Empresa"), c.I("Trabajador")).Select(VistaContrato).ToList());
 
 		Post<ImagenPerfil>(app, "api/datos/PostActualizarImagen", (c, i) => GuardarImagen(i));
 		Post<ImagenPerfil>(app, "api/MisDatos/PostActualizarImagen", (c, i) => GuardarImagen(i));
