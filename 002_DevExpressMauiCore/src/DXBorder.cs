@@ -9,19 +9,19 @@ namespace DevExpress.Maui.Core {
     [ContentProperty("Content")]
     public class DXBorder : DXViewBase {
         public static readonly BindableProperty ContentProperty = new BPRegistrar<DXBorder>()
-        .Create<object>("Content", null, (x, ov, nv) => x.UpdateContentBundleConnector(), defaultBindingMode: BindingMode.OneWay);
+        .Create<object>("Content", null, (x, ov, nv) => x.UpdateContentBundleConnector(), mode: BindingMode.OneWay);
         public object Content {
             get { return GetValue(ContentProperty); }
             set { SetValue(ContentProperty, value); }
         }
         public static readonly BindableProperty ContentTemplateProperty = new BPRegistrar<DXBorder>()
-            .Create<DataTemplate>("ContentTemplate", null, (x, ov, nv) => x.UpdateContentBundleConnector(), defaultBindingMode: BindingMode.OneWay);
+            .Create<DataTemplate>("ContentTemplate", null, (x, ov, nv) => x.UpdateContentBundleConnector(), mode: BindingMode.OneWay);
         public DataTemplate ContentTemplate {
             get { return (DataTemplate)GetValue(ContentTemplateProperty); }
             set { SetValue(ContentTemplateProperty, value); }
         }
         public static readonly BindableProperty ContentTemplateSelectorProperty = new BPRegistrar<DXBorder>()
-            .Create<DataTemplateSelector>("ContentTemplateSelector", null, (x, ov, nv) => x.UpdateContentBundleConnector(), defaultBindingMode: BindingMode.OneWay);
+            .Create<DataTemplateSelector>("ContentTemplateSelector", null, (x, ov, nv) => x.UpdateContentBundleConnector(), mode: BindingMode.OneWay);
         public DataTemplateSelector ContentTemplateSelector {
             get { return (DataTemplateSelector)GetValue(ContentTemplateSelectorProperty); }
             set { SetValue(ContentTemplateSelectorProperty, value); }
