@@ -2,7 +2,6 @@ using EvvoVan.Helpers;
 using EvvoVan.Models;
 using EvvoVan.Services.Data;
 using EvvoVan.Services.Interfaces;
-using EvvoVan.Services.Login;
 using EvvoVan.ViewModels.Base;
 using EvvoVan.ViewModels.Login;
 using CommunityToolkit.Mvvm.ComponentModel;

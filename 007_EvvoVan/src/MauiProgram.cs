@@ -50,6 +50,8 @@ namespace EvvoVan
 
             #if ANDROID
             using (var stream = assembly.GetManifestResourceStream("EvvoVan.Resources.Raw.appsettings_android.json"))
+            #else
+            using (var stream = assembly.GetManifestResourceStream("EvvoVan.Resources.Raw.appsettings_android.json"))
             #endif
             {
                 config = new ConfigurationBuilder()
@@ -92,6 +94,7 @@ namespace EvvoVan
 
         public static void AllowMultiLineTruncation()
         {
+#if ANDROID
             Microsoft.Maui.Handlers.LabelHandler.Mapper.AppendToMapping("LineBreakMode", (handler, label) =>
             {
                 var control = handler.PlatformView;
@@ -109,6 +112,7 @@ namespace EvvoVan
                     control.SetMaxLines(view.MaxLines);
                 }
             });
+#endif
         }
 
         public static void AllowNoBorder()

@@ -1,4 +1,3 @@
-using EvvoVan.Logica;
 using EvvoVan.ViewModels.Base;
 using CommunityToolkit.Mvvm.ComponentModel;
 

@@ -224,6 +224,7 @@ namespace EvvoVan.Helpers
             mauiAppBuilder.Services.AddTransient<ViewModels.RegistroHoras.PresValidacionPresenciasViewModel>();
 
             /// Services
+            mauiAppBuilder.Services.AddSingleton<Services.Settings.ISettingsService, Services.Settings.SettingsService>();
             mauiAppBuilder.Services.AddSingleton<Services.Navigation.INavigationService, Services.Navigation.MauiNavigationService>();
 
             mauiAppBuilder.Services.AddSingleton<Services.Interfaces.IDataCalendario, Services.Data.DataCalendario>();

@@ -1,8 +1,6 @@
 using System.Windows.Input;
-using EvvoVan.Views.TiempoTrabajado;
 using CommunityToolkit.Maui.Alerts;
 using EvvoVan.ViewModels.Base;
-using EvvoVan.ViewModels.TiempoTrabajado;
 using DevExpress.Maui.Core;
 using EvvoVan.Helpers;
 
@@ -29,14 +27,6 @@ namespace EvvoVan.ViewModels
         }
         public virtual void RestoreState()
         {
-        }
-
-        /// <summary>
-        /// Returns a new view model on every call; nothing is cached.
-        /// </summary>
-        public ActExpTecViewModel ActExpTecVM(int? ficha, int centro, string bbdd, string empresa)
-        {
-            return new ActExpTecViewModel(ficha, centro, bbdd, empresa);
         }
     }
 }

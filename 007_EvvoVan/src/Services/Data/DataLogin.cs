@@ -1,6 +1,5 @@
 using EvvoVan.Helpers;
 using EvvoVan.Models;
-using EvvoVan.Resources.Strings;
 using EvvoVan.Services.Interfaces;
 using EvvoVan.Services.Settings;
 using DevExpress.Maui.Core.Internal;

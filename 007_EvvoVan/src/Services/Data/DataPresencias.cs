@@ -1,5 +1,4 @@
 using System;
-using CommunityToolkit.Maui.Core.Primitives;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -7,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using EvvoVan.Models;
 using Newtonsoft.Json;
-using Shiny.Stores;
 using EvvoVan.Services.Interfaces;
 using static EvvoVan.MauiProgram;
 using EvvoVan.Services.Settings;

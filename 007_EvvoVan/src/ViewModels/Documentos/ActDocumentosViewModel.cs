@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DevExpress.Maui.Core.Internal;
+using CommunityToolkit.Maui.Core.Extensions;
 using DevExpress.Maui.Editors;
 
 using Microsoft.Maui.ApplicationModel;

@@ -1,11 +1,9 @@
 using EvvoVan.Helpers;
-using EvvoVan.Infraestructure.StoreUtilities;
 using EvvoVan.Models;
 using EvvoVan.Services.Data;
 using EvvoVan.Services.Interfaces;
 using EvvoVan.Validations;
 using EvvoVan.ViewModels.Base;
-using EvvoVan.Views.Carpeta;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Storage;
 using CommunityToolkit.Mvvm.ComponentModel;

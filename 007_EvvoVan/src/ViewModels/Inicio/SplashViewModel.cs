@@ -7,7 +7,6 @@ using EvvoVan.Validations;
 using EvvoVan.ViewModels.Base;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Java.Lang;
 using Microsoft.Maui.Controls;
 using System.Collections;
 using System.Collections.ObjectModel;

@@ -1,15 +1,10 @@
-using EvvoVan.Modelos;
 using EvvoVan.Models;
 using EvvoVan.ViewModels.Base;
-using EvvoVan.Views.DatosPrepararSolicitud;
 using EvvoVan.Validations;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 
 using System.Collections.ObjectModel;
-using EvvoVan.Tools;
-using static EvvoVan.Modelos.DatosDesplegables;
-using static EvvoVan.Tools.Enums;
 
 namespace EvvoVan.ViewModels.MisDatos
 {

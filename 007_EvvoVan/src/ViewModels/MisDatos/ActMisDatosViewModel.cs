@@ -9,7 +9,7 @@ using EvvoVan.Models;
 using EvvoVan.Services.Interfaces;
 using EvvoVan.Validations;
 using EvvoVan.ViewModels.Base;
-using EvvoVan.Views.MisDatos;
+using EvvoVan.Views.Datos;
 using System.Net.NetworkInformation;
 
 namespace EvvoVan.ViewModels.MisDatos

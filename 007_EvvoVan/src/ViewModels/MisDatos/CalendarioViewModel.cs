@@ -9,13 +9,12 @@ using EvvoVan.Services.Data;
 using EvvoVan.Services.Interfaces;
 using EvvoVan.Services.Navigation;
 using EvvoVan.ViewModels.Base;
-using EvvoVan.Views.MisDatos;
+using EvvoVan.Views.Datos;
 using CommunityToolkit.Mvvm.ComponentModel;
 using DevExpress.Maui.Core;
 using DevExpress.Maui.CollectionView;
 using DevExpress.Maui.Editors;
 using Microsoft.Maui.Animations;
-using EvvoVan.Util;
 namespace EvvoVan.ViewModels.MisDatos
 {
     // VIEW MODEL DE VISTA CALENDARIO

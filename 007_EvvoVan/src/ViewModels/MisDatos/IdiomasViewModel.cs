@@ -90,7 +90,7 @@ public partial class IdiomasViewModel : ViewModelBase
             // The destination page reads the chosen language under the key "SELECCIONADO", so both
             // sides must use the same key.
             parametros.Add("SELECCIONADO", idiomaSeleccionado);
-            await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageActIdiomas.PageRoute, parametros, useModalNavigation: true, tieneTapBar: false);
+            await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageActIdiomas.PageRoute, parametros, true, false);
         }
         catch (Exception ex)
         {

@@ -15,16 +15,16 @@ public partial class NotificacionesViewModel : Base.ViewModelBase, IQueryAttribu
     [ObservableProperty] public bool isRefreshing;
     [ObservableProperty] public string estadoNotificaciones = "--";
     [ObservableProperty] public bool estaPendiente;
-    [ObservableProperty] public SMS selectedChat;
+    [ObservableProperty] public Models.CustomModels.SMS selectedChat;
     [ObservableProperty] public string tipo;
     [ObservableProperty] public DateTime fechaDesde;
     [ObservableProperty] public DateTime fechaHasta;
     [ObservableProperty] public string textoNoData;
     [ObservableProperty] public ObservableCollection<string> ambitosDataCollection = [];
     public CancellationTokenSource TokenSource;
-    SMS chatNotificacion;
+    Models.CustomModels.SMS chatNotificacion;
 
-    [ObservableProperty] public ObservableCollection<SMS> sMSCollection;
+    [ObservableProperty] public ObservableCollection<Models.CustomModels.SMS> sMSCollection;
     public NotificacionesViewModel()
     {
         try
@@ -71,7 +71,7 @@ public partial class NotificacionesViewModel : Base.ViewModelBase, IQueryAttribu
             }
             SMSCollection = null;
             EstadoNotificaciones = App.miMainPage.SettingsService.RecibeNotificaciones ? "¡Notificaciones activadas!" : "¡Notificaciones desactivadas!";
-            ObservableCollection<SMS> pCollection = await _dataSMS.GetMisChats(sTipo, FechaDesde.ToString("dd/MM/yyyy"), FechaHasta.ToString("dd/MM/yyyy"), TokenSource);
+            ObservableCollection<Models.CustomModels.SMS> pCollection = await _dataSMS.GetMisChats(sTipo, FechaDesde.ToString("dd/MM/yyyy"), FechaHasta.ToString("dd/MM/yyyy"), TokenSource);
             SMSCollection = pCollection;
             if (SMSCollection.Count <= 0)
             {
@@ -145,7 +145,7 @@ public partial class NotificacionesViewModel : Base.ViewModelBase, IQueryAttribu
     }
 
     [RelayCommand]
-    public async Task AbrirChatPorEmpresa(SMS chat)
+    public async Task AbrirChatPorEmpresa(Models.CustomModels.SMS chat)
     {
 
         var parameters = new Dictionary<string, object>();
@@ -159,7 +159,7 @@ public partial class NotificacionesViewModel : Base.ViewModelBase, IQueryAttribu
 
                 parameters.Add("CHAT", chat);
                 parameters.Add("MENSAJESCHAT", SMSCollection);
-                App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageChatNotificaciones.PageRoute, parameters, animate: true, menu: false);                
+                App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageChatNotificaciones.PageRoute, parameters, true, false);                
                 chatNotificacion = null;
             }            
         }
@@ -184,7 +184,7 @@ public partial class NotificacionesViewModel : Base.ViewModelBase, IQueryAttribu
                
                 if (bool.Parse(query["NOTIFICACION"].ToString()) && App.miMainPage.SettingsService.AbrirPorNotificacion)
                 {
-                    chatNotificacion = new SMS
+                    chatNotificacion = new Models.CustomModels.SMS
                     {
                         BBDD = App.miMainPage.SettingsService.BaseDatosNotificacion,
                         Empresa = int.Parse(App.miMainPage.SettingsService.EmpresaNotificacion),

@@ -1,5 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using EvvoVan.Services.SettingServices;
+using EvvoVan.Services.Settings;
 using EvvoVan.ViewModels.Base;
 
 

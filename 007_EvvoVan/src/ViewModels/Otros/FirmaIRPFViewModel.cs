@@ -7,12 +7,10 @@ using EvvoVan.Validations;
 using EvvoVan.ViewModels.Base;
 using Microsoft.Maui.Controls;
 using EvvoVan.Services.Navigation;
-using EvvoVan.Services.Web;
 using EvvoVan.Services.Settings;
 using EvvoVan.Services.Dialog;
 using EvvoVan.Helpers;
 using CommunityToolkit.Maui.Views;
-using EvvoVan.Views.Modals;
 using EvvoVan.Services.Interfaces;
 using System.Threading.Tasks;
 

@@ -1,13 +1,10 @@
 using EvvoVan.Helpers;
 using EvvoVan.Models;
-using EvvoVan.Resources.Languages;
 using EvvoVan.Services.Data;
 using EvvoVan.Services.Interfaces;
 using EvvoVan.Views.Inicio;
-using EvvoVan.Views.Navegacion;
 using EvvoVan.Views.Ofertas;
 using EvvoVan.Views.Otros;
-using EvvoVan.Views.PortalCandidato;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Maui.Core.Extensions;
@@ -17,7 +14,6 @@ using EvvoVan.ViewModels.Base;
 using CommunityToolkit.Maui.Core;
 using EvvoVan.ViewModels.Inicio;
 
-using EvvoVan.Views.Busquedas;
 
 namespace EvvoVan.ViewModels.Otros;
 public partial class FirmaViewModel : ViewModelBase, IQueryAttributable

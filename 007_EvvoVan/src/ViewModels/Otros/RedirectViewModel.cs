@@ -5,6 +5,7 @@ using EvvoVan.ViewModels.Base;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Storage;
+using DevExpress.Maui.Core.Internal;
 
 namespace EvvoVan.ViewModels.Otros
 {

@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using EvvoVan.Models.Responses;
-using EvvoVan.Popups;
-using EvvoVan.Rules;
 using EvvoVan.Services.Data;
 using EvvoVan.Services.Interfaces;
 using EvvoVan.ViewModels.Base;
 using CommunityToolkit.Mvvm.ComponentModel;
 using DevExpress.Maui.Core.Internal;
-using DevExpress.Maui.DataForm;
 using Microsoft.Maui.Controls;
 
 namespace EvvoVan.ViewModels.Register

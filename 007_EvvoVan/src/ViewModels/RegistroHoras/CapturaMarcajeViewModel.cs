@@ -17,7 +17,7 @@ using DevExpress.Maui.Core.Internal;
 
 namespace EvvoVan.ViewModels.RegistroHoras
 {
-    public class CapturaMarcajeViewModel : ViewModelBase, IQueryAttributable
+    public partial class CapturaMarcajeViewModel : ViewModelBase, IQueryAttributable
     {
         private IDataPresencias _dataPresencias;
 

@@ -96,7 +96,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
                 // after the first dash is shown.
                 if (bResult.Contains("KO"))
                 {
-                    await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "Se ha producido un imprevisto: " + bResult.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "Se ha producido un imprevisto: " + bResult.Split('-')[1], "Ok");
                     return;
                 }
 
@@ -194,7 +194,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "Se ha producido un imprevisto al obtener el parte: " + ex.Message, "Ok");
+            await App.miMainPage.DisplayAlert("¡Atención!", "Se ha producido un imprevisto al obtener el parte: " + ex.Message, "Ok");
         }
         finally
         {
@@ -224,7 +224,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
             {
                 if (conceptos[0].Mensaje != null && conceptos[0].Mensaje.Contains("KO"))
                 {
-                    await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido obtener los conceptos: " + conceptos[0].Mensaje.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido obtener los conceptos: " + conceptos[0].Mensaje.Split('-')[1], "Ok");
 
                     if (conceptos != null)
                         conceptos.Clear();
@@ -240,7 +240,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
             {
                 if (otrosconceptos[0].Mensaje != null && otrosconceptos[0].Mensaje.Contains("KO"))
                 {
-                    await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido obtener otros conceptos: " + otrosconceptos[0].Mensaje.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido obtener otros conceptos: " + otrosconceptos[0].Mensaje.Split('-')[1], "Ok");
 
                     if (otrosconceptos != null)
                         otrosconceptos.Clear();
@@ -277,7 +277,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
             {
                 if (conceptos[0].Mensaje != null && conceptos[0].Mensaje.Contains("KO"))
                 {
-                    await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido obtener los conceptos: " + conceptos[0].Mensaje.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido obtener los conceptos: " + conceptos[0].Mensaje.Split('-')[1], "Ok");
 
                     if (conceptos != null)
                         conceptos.Clear();
@@ -293,7 +293,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
             {
                 if (otrosconceptos[0].Mensaje != null && otrosconceptos[0].Mensaje.Contains("KO"))
                 {
-                    await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido obtener otros conceptos: " + otrosconceptos[0].Mensaje.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido obtener otros conceptos: " + otrosconceptos[0].Mensaje.Split('-')[1], "Ok");
 
                     if (otrosconceptos != null)
                         otrosconceptos.Clear();
@@ -329,7 +329,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
 
                 if (bResult.Mensaje != null && bResult.Mensaje.Contains("KO"))
                 {
-                    await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "Se ha producido un impreviso al cargar las discrepancias: " + bResult.Mensaje.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "Se ha producido un impreviso al cargar las discrepancias: " + bResult.Mensaje.Split('-')[1], "Ok");
 
                     bResult = null;
                 }
@@ -1024,7 +1024,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
 
             if (!bResult)
             {
-                await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
                 // entradas incorrectas 
             }
             else
@@ -1085,12 +1085,12 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
 
                     if (resultAdd != "OK")
                     {
-                        await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "¡No se ha podido guardar el parte! " + resultAdd.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "¡No se ha podido guardar el parte! " + resultAdd.Split('-')[1], "Ok");
                         bResult = false;
                     }
                     else
                     {
-                        bool respuesta = await ((MainPage)App.miMainPage).DisplayAlert("Información", "¡Parte guardado correctamente! ¿Quieres introducir un nuevo parte?", "Sí", "No");
+                        bool respuesta = await App.miMainPage.DisplayAlert("Información", "¡Parte guardado correctamente! ¿Quieres introducir un nuevo parte?", "Sí", "No");
                         if (respuesta)
                         {
                             // The busy flag is released before CargaDatos() so the form can reload
@@ -1161,7 +1161,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
 
                     if (resultAdd != "OK")
                     {
-                        await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "¡No se ha podido modificar el parte! " + resultAdd.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "¡No se ha podido modificar el parte! " + resultAdd.Split('-')[1], "Ok");
                         bResult = false;
                     }
                     else
@@ -1174,7 +1174,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "¡No se ha podido guardar el parte! " + ex.Message, "Ok");
+            await App.miMainPage.DisplayAlert("¡Atención!", "¡No se ha podido guardar el parte! " + ex.Message, "Ok");
             bResult = false;
         }
         finally
@@ -1208,7 +1208,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
         {
             // The busy flag is set only after the user confirms, so cancelling leaves nothing to
             // reset.
-            if (await ((MainPage)App.miMainPage).DisplayAlert("¡Atención! Eliminar parte", "¿Seguro que quieres borrar este parte?", "Sí", "No"))
+            if (await App.miMainPage.DisplayAlert("¡Atención! Eliminar parte", "¿Seguro que quieres borrar este parte?", "Sí", "No"))
             {
 
                 IsBusy = true;
@@ -1221,7 +1221,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
 
                 if (Respuesta != "OK")
                 {
-                    await ((MainPage)App.miMainPage).DisplayAlert("Atención", Respuesta.Split('-')[1], "Aceptar");
+                    await App.miMainPage.DisplayAlert("Atención", Respuesta.Split('-')[1], "Aceptar");
                 }
                 else
                 {
@@ -1232,7 +1232,7 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            await ((MainPage)App.miMainPage).DisplayAlert("¡Atención!", "¡No se ha podido eliminar el parte! " + ex.Message, "Ok");
+            await App.miMainPage.DisplayAlert("¡Atención!", "¡No se ha podido eliminar el parte! " + ex.Message, "Ok");
         }
         finally
         {

@@ -9,8 +9,6 @@ using DevExpress.Maui.Core.Internal;
 using EvvoVan.ViewModels.Base;
 using Application = Microsoft.Maui.Controls.Application;
 using EvvoVan.Helpers;
-using EvvoVan.Services.API;
-using static EvvoVan.Controls.AlertView;
 
 #pragma warning disable IDE0060 // Eliminar parámetro no utilizado
 

@@ -1,5 +1,4 @@
 using EvvoVan.Helpers;
-using EvvoVan.Helpers.RoutesHelper;
 using EvvoVan.Models;
 using EvvoVan.Services.Interfaces;
 using EvvoVan.ViewModels.Base;
@@ -492,7 +491,7 @@ public partial class PresConsultaPartesViewModel : ViewModelBase
             }
             else
             {
-                contratos = await _dataPresencias.GetSeleccionContrato(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.Trabajador, (int)EnumTiposPresencias.PARTES);
+                contratos = await _dataPresencias.GetSeleccionContrato(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.Trabajador, 3);
                 // A single "KO" item means the contract request failed, not that there is one
                 // contract.
                 if ((contratos.Count == 1) && (contratos[0].Mensaje != null) && (contratos[0].Mensaje.Contains("KO")))

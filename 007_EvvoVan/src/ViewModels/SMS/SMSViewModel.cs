@@ -13,7 +13,7 @@ namespace EvvoVan.ViewModels.SMS
     public partial class SMSViewModel : ViewModelBase, IQueryAttributable
     {
         #region variables
-        private Login login;
+        private Models.Login login;
         private Models.CustomModels.SMS chat;
         private IDataSMS _dataSMS;
         #endregion
