@@ -64,9 +64,13 @@ namespace EvvoVan
 
             AgregarItems();
 
-            // Con una sesión guardada, la página principal vuelve a iniciar sesión al abrirse.
+            // Con una sesión guardada se empieza en la página principal, que vuelve a iniciar la
+            // sesión al abrirse; sin ella, en la de bienvenida (item 0).
             if (!string.IsNullOrEmpty(SettingsService.TokenAcceso))
+            {
                 EnProcesoLogin = true;
+                CurrentItem = Items[2];
+            }
         }
 
         #region ITEMS
@@ -120,9 +124,9 @@ namespace EvvoVan
             });
 
             if (sPropiedadVisible == null)
-                Shell.SetFlyoutItemIsVisible(item, false);
+                item.FlyoutItemIsVisible = false;
             else
-                item.SetBinding(Shell.FlyoutItemIsVisibleProperty, new Binding(sPropiedadVisible, source: ViewModel));
+                item.SetBinding(BaseShellItem.FlyoutItemIsVisibleProperty, new Binding(sPropiedadVisible, source: ViewModel));
 
             if (sPropiedadTitulo != null)
                 item.SetBinding(BaseShellItem.TitleProperty, new Binding(sPropiedadTitulo, source: ViewModel));
@@ -133,14 +137,14 @@ namespace EvvoVan
         private void AgregarMenu(MenuItem menu, string sPropiedadVisible)
         {
             ShellItem item = menu;
-            item.SetBinding(Shell.FlyoutItemIsVisibleProperty, new Binding(sPropiedadVisible, source: ViewModel));
+            item.SetBinding(BaseShellItem.FlyoutItemIsVisibleProperty, new Binding(sPropiedadVisible, source: ViewModel));
             Items.Add(item);
         }
         #endregion
 
         /// <summary>
-        /// La primera vez que se muestra decide la página de entrada: la principal con una sesión
-        /// guardada, la de bienvenida sin ella.
+        /// La primera vez que se muestra arranca la navegación (NavigationService.InitializeAsync:
+        /// la página principal con una sesión guardada, la de bienvenida sin ella).
         /// </summary>
         protected override async void OnAppearing()
         {

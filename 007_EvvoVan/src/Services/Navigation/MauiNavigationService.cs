@@ -41,11 +41,10 @@ namespace EvvoVan.Services.Navigation
                 // name of the top page, e.g. "Page_MainPage" gives "mainpage".
                 string sRoutComparar = route[(route.LastIndexOf('_') + 1)..].ToLower();
 
-                // Navigating to the page already on top returns null, not a task, so callers that
-                // await the result must handle null.
+                // Navigating to the page already on top does nothing.
                 if (oUltPagina != null && sRoutComparar.Equals(oUltPagina.GetType().Name.ToLower()))
                 {
-                    return null;
+                    return Task.CompletedTask;
                 }
 
                 //Compruebo si no es secundario para establecerlo como principal.
@@ -62,9 +61,9 @@ namespace EvvoVan.Services.Navigation
             }
             catch (Exception)
             {
-                // Any failure, including an empty route or no current Shell, returns null instead
-                // of throwing.
-                return null;
+                // Any failure, including an empty route or no current Shell, navigates nowhere
+                // instead of throwing.
+                return Task.CompletedTask;
             }
 
         }
