@@ -144,7 +144,7 @@ namespace DevExpress.Maui.HtmlEditor {
             lineHeights.Add(2.5);
             lineHeights.Add(3);
             foreach (var lineHeight in lineHeights) {
-                var item = new ToolbarToggleButton { Command = this.Owner.Commands.SetLineHeight, CommandParameter = new HtmlLineHeight(lineHeight), Content = lineHeight.ToString() };
+                var item = new ToolbarToggleButton { Command = this.Owner.Commands.SetLineHeight, CommandParameter = new HtmlLineHeight(lineHeight, null), Content = lineHeight.ToString() };
                 // The initial checked state is read at creation time, which requires Owner to be
                 // set already. Pages are only built from OnHtmlEditChanged with a non-null editor.
                 UpdateBarItemState(item);

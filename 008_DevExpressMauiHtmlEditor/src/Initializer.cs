@@ -1,6 +1,5 @@
 using DevExpress.Maui.Core;
 using DevExpress.Maui.Editors;
-using DevExpress.Maui.HtmlEditor.NativeControl;
 
 namespace DevExpress.Maui.HtmlEditor {
     public static class Initializer {

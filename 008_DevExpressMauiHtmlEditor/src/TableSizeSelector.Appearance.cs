@@ -1,0 +1,9 @@
+namespace DevExpress.Maui.HtmlEditor {
+	public partial class TableSizeSelector {
+		protected partial class Appearance {
+			public Appearance(TableSizeSelector owner) : base(owner) {
+				vb = owner;
+			}
+		}
+	}
+}
