@@ -5,13 +5,3 @@ namespace DevExpress.Maui.Core {
     public static class FilteringController {
     }
 }
-
-namespace DevExpress.Maui.Core.Native {
-    // The app imports this namespace without using a type from it.
-    static class NamespaceAnchor { }
-}
-
-namespace DevExpress.Maui.Core.Widget.Themes {
-    // The app imports this namespace without using a type from it.
-    static class NamespaceAnchor { }
-}
