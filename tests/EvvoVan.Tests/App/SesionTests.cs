@@ -1,9 +1,9 @@
-using System.Reflection;
 using EvvoVan.Models;
 using EvvoVan.Services.Navigation;
 using EvvoVan.Services.Settings;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Stubs.Device;
 
 namespace EvvoVan.Tests.App;
 
@@ -12,18 +12,6 @@ namespace EvvoVan.Tests.App;
 /// </summary>
 public class SesionTests
 {
-    /// <summary>
-    /// Secure storage of the test process, in memory.
-    /// </summary>
-    private class AlmacenEnMemoria : ISecureStorage
-    {
-        private readonly Dictionary<string, string> valores = new();
-        public Task<string> GetAsync(string key) => Task.FromResult(valores.TryGetValue(key, out var v) ? v : null);
-        public Task SetAsync(string key, string value) { valores[key] = value; return Task.CompletedTask; }
-        public bool Remove(string key) => valores.Remove(key);
-        public void RemoveAll() => valores.Clear();
-    }
-
     private class DespachadorInmediato : IDispatcher, IDispatcherProvider
     {
         public bool IsDispatchRequired => false;
@@ -38,7 +26,7 @@ public class SesionTests
 
     private static SettingsService NuevaSesion(string sParticularidades)
     {
-        typeof(SecureStorage).GetMethod("SetDefault", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { new AlmacenEnMemoria() });
+        PhoneDevice.Install(Path.Combine(Path.GetTempPath(), "evvovan-sesion-" + Guid.NewGuid().ToString("N")));
         IConfiguration config = new ConfigurationBuilder()
             .AddInMemoryCollection(new Dictionary<string, string> { ["Settings:Particularidades"] = sParticularidades })
             .Build();
