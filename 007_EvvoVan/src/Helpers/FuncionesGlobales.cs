@@ -89,15 +89,16 @@ namespace EvvoVan.Helpers
 
         #region PARÁMETROS Y NOTIFICACIONES
         /// <summary>
-        /// Lee un parámetro de la configuración web de la empresa, nombrado "SECCION.CLAVE".
-        /// Devuelve "" cuando el servidor no lo tiene o falla.
+        /// Lee un parámetro de la configuración web de la empresa por su clave (la sección solo
+        /// dice a qué grupo pertenece: "TEXTOS", "APPSETTINGS"). Devuelve "" cuando el servidor no
+        /// lo tiene o falla.
         /// </summary>
         public async Task<string> GetParamWebConfig(string BBDD, int Empresa, string sSeccion, string sClave)
         {
             try
             {
                 IDataParamWeb dataParamWeb = MauiProgram.Services.GetService<IDataParamWeb>();
-                string sValor = await dataParamWeb.GetParamWeb(BBDD, sSeccion + "." + sClave, Empresa);
+                string sValor = await dataParamWeb.GetParamWeb(BBDD, sClave, Empresa);
 
                 if (string.IsNullOrWhiteSpace(sValor) || sValor.StartsWith("KO"))
                     return "";
