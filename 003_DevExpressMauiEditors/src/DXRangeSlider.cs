@@ -29,18 +29,18 @@ namespace DevExpress.Maui.Editors {
             // Both values bind two-way by default, so the clamping done in the change handlers is
             // written back to bound sources.
             StartValueProperty = registrator.Create(nameof(StartValue), 0d,
-                (x, ov, _) => x.OnStartValueChanged(ov), coerce: null, validate: null, defaultMode: BindingMode.TwoWay);
+                (x, ov, _) => x.OnStartValueChanged(ov), coerce: null, validate: null, mode: BindingMode.TwoWay);
 
             EndValueProperty = registrator.Create(nameof(EndValue), 100d,
-                (x, ov, _) => x.OnEndValueChanged(ov), coerce: null, validate: null, defaultMode: BindingMode.TwoWay);
+                (x, ov, _) => x.OnEndValueChanged(ov), coerce: null, validate: null, mode: BindingMode.TwoWay);
 
             // Both appearance properties share one change handler, which re-subscribes and
             // refreshes both thumbs whichever one changed.
             StartThumbAppearanceProperty = registrator.Create(nameof(StartThumbAppearance), defaultValue: (DXSliderThumbAppearance)null,
-                (x, ov, nv) => x.OnThumbAppearanceChanged(ov, nv), coerce: null, validate: null, defaultMode: BindingMode.OneWay);
+                (x, ov, nv) => x.OnThumbAppearanceChanged(ov, nv), coerce: null, validate: null, mode: BindingMode.OneWay);
 
             EndThumbAppearanceProperty = registrator.Create(nameof(EndThumbAppearance), defaultValue: (DXSliderThumbAppearance)null,
-                (x, ov, nv) => x.OnThumbAppearanceChanged(ov, nv), coerce: null, validate: null, defaultMode: BindingMode.OneWay);
+                (x, ov, nv) => x.OnThumbAppearanceChanged(ov, nv), coerce: null, validate: null, mode: BindingMode.OneWay);
         }
 
         DXSliderTrack startTrack;
