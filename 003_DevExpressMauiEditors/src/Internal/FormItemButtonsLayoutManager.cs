@@ -10,7 +10,7 @@ namespace DevExpress.Maui.Editors.Internal {
     /// Spacing between them only when both are visible.
     /// </summary>
     internal class FormItemButtonsLayoutManager : LayoutManager {
-        public FormItemButtonsLayoutManager(ILayout layout) : base(layout) {
+        public FormItemButtonsLayoutManager(Microsoft.Maui.ILayout layout) : base(layout) {
         }
 
         FormItemButtonsLayout ItemLayout { get { return (FormItemButtonsLayout)Layout; } }
