@@ -23,4 +23,8 @@ namespace DevExpress.Maui.CollectionView {
         GroupIntervalYearDisplayFormat,
         GroupCaptionDisplayFormat
     }
+
+    public enum CollectionViewScrollLocation {
+        Start
+    }
 }

@@ -19,10 +19,10 @@ namespace DevExpress.Maui.CollectionView.Internal {
     using System.Reflection;
 
     /// <summary>
-    /// Android handler that copies ZenbeDorBase settings to DXListViewNative and routes
+    /// Android handler that copies ZenbeDor settings to DXListViewNative and routes
     /// native callbacks back to the virtual view.
     /// </summary>
-    public class ZenbeDorHandler : DXViewHandler<ZenbeDorBase, DXListViewNative>, INativeCollectionView {
+    public class ZenbeDorHandler : DXViewHandler<ZenbeDor, DXListViewNative>, INativeCollectionView {
         internal ViewProvider viewProvider;
 
         protected override DXListViewNative CreateNativeView() {
@@ -39,12 +39,12 @@ namespace DevExpress.Maui.CollectionView.Internal {
             viewProvider = new ViewProvider(Context, VirtualView);
             nativeView.ItemsViewProvider = viewProvider;
             nativeView.SwipeItemsViewProvider = viewProvider;
-            ((ZenbeDorBase)VirtualView).SetNativeView(this);
+            ((ZenbeDor)VirtualView).SetNativeView(this);
             nativeView.NativeListener = new ListViewDelegate(Context, VirtualView);
             nativeView.SwipeViewListener = new SwipeViewDelegate(VirtualView, viewProvider);
         }
         protected override void DisconnectHandler(DXListViewNative nativeView) {
-            ((ZenbeDorBase)VirtualView).SetNativeView(null);
+            ((ZenbeDor)VirtualView).SetNativeView(null);
             nativeView.NativeListener = null;
             nativeView.SwipeViewListener = null;
             viewProvider.Dispose();

@@ -1,0 +1,226 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Windows.Input;
+using DevExpress.Maui.CollectionView.Internal;
+using DevExpress.Maui.Core.Internal;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+
+namespace DevExpress.Maui.CollectionView {
+    public class CollectionViewGestureEventArgs : EventArgs {
+        public CollectionViewGestureEventArgs(object item) {
+            Item = item;
+        }
+        public object Item { get; }
+    }
+
+    public class CollectionViewSelectionChangedEventArgs : EventArgs {
+        public CollectionViewSelectionChangedEventArgs(IReadOnlyList<object> addedItems, IReadOnlyList<object> removedItems) {
+            AddedItems = addedItems;
+            RemovedItems = removedItems;
+        }
+        public IReadOnlyList<object> AddedItems { get; }
+        public IReadOnlyList<object> RemovedItems { get; }
+    }
+
+    /// <summary>
+    /// List of the items of ItemsSource, one view a row, each made from ItemTemplate (or from
+    /// SelectedItemTemplate while the item is selected) with the item as its BindingContext. The
+    /// rows are logical and visual children, in list order, and follow the changes of a source
+    /// that reports them. A row's view is kept while its item and template stay the same.
+    /// </summary>
+    public class ZenbeDor : View, IVisualTreeElement {
+        static readonly BPRegistrar<ZenbeDor> BP = new BPRegistrar<ZenbeDor>();
+
+        public static readonly BindableProperty ItemsSourceProperty = BP.Create<IEnumerable>(nameof(ItemsSource), changed: (x, ov, nv) => x.OnItemsSourceChanged(ov, nv));
+        public static readonly BindableProperty ItemTemplateProperty = BP.Create<DataTemplate>(nameof(ItemTemplate), changed: (x, ov, nv) => x.UpdateRows());
+        public static readonly BindableProperty SelectedItemTemplateProperty = BP.Create<DataTemplate>(nameof(SelectedItemTemplate), changed: (x, ov, nv) => x.UpdateRows());
+        public static readonly BindableProperty SelectionModeProperty = BP.Create(nameof(SelectionMode), SelectionMode.None, changed: (x, ov, nv) => x.OnSelectionModeChanged(nv));
+        public static readonly BindableProperty SelectedItemProperty = BP.Create<object>(nameof(SelectedItem), changed: (x, ov, nv) => x.OnSelectedItemChanged(nv), mode: BindingMode.TwoWay);
+        public static readonly BindableProperty SelectionChangedCommandProperty = BP.Create<ICommand>(nameof(SelectionChangedCommand));
+        public static readonly BindableProperty TapCommandProperty = BP.Create<ICommand>(nameof(TapCommand));
+        public static readonly BindableProperty LongPressCommandProperty = BP.Create<ICommand>(nameof(LongPressCommand));
+        public static readonly BindableProperty IsPullToRefreshEnabledProperty = BP.Create<bool>(nameof(IsPullToRefreshEnabled));
+        public static readonly BindableProperty IsRefreshingProperty = BP.Create<bool>(nameof(IsRefreshing), mode: BindingMode.TwoWay);
+        public static readonly BindableProperty PullToRefreshCommandProperty = BP.Create<ICommand>(nameof(PullToRefreshCommand));
+        public static readonly BindableProperty IsLoadMoreEnabledProperty = BP.Create<bool>(nameof(IsLoadMoreEnabled));
+        public static readonly BindableProperty LoadMoreCommandProperty = BP.Create<ICommand>(nameof(LoadMoreCommand));
+        public static readonly BindableProperty IsScrollBarVisibleProperty = BP.Create(nameof(IsScrollBarVisible), true);
+
+        public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
+        public DataTemplate SelectedItemTemplate { get => (DataTemplate)GetValue(SelectedItemTemplateProperty); set => SetValue(SelectedItemTemplateProperty, value); }
+        /// <summary>
+        /// None: a tap selects nothing. Single: a tap selects the item alone. Multiple: a tap adds
+        /// the item to the selection or takes it out.
+        /// </summary>
+        public SelectionMode SelectionMode { get => (SelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
+        /// <summary>
+        /// Setting it from code selects that item alone; with several items selected it is the one
+        /// selected last.
+        /// </summary>
+        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
+        /// <summary>
+        /// Runs with the same arguments as SelectionChanged.
+        /// </summary>
+        public ICommand SelectionChangedCommand { get => (ICommand)GetValue(SelectionChangedCommandProperty); set => SetValue(SelectionChangedCommandProperty, value); }
+        /// <summary>
+        /// Tap and long-press commands run with the item.
+        /// </summary>
+        public ICommand TapCommand { get => (ICommand)GetValue(TapCommandProperty); set => SetValue(TapCommandProperty, value); }
+        public ICommand LongPressCommand { get => (ICommand)GetValue(LongPressCommandProperty); set => SetValue(LongPressCommandProperty, value); }
+        public bool IsPullToRefreshEnabled { get => (bool)GetValue(IsPullToRefreshEnabledProperty); set => SetValue(IsPullToRefreshEnabledProperty, value); }
+        /// <summary>
+        /// Set by a pull; the owner of PullToRefreshCommand sets it back to false when done.
+        /// </summary>
+        public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
+        public ICommand PullToRefreshCommand { get => (ICommand)GetValue(PullToRefreshCommandProperty); set => SetValue(PullToRefreshCommandProperty, value); }
+        public bool IsLoadMoreEnabled { get => (bool)GetValue(IsLoadMoreEnabledProperty); set => SetValue(IsLoadMoreEnabledProperty, value); }
+        public ICommand LoadMoreCommand { get => (ICommand)GetValue(LoadMoreCommandProperty); set => SetValue(LoadMoreCommandProperty, value); }
+        public bool IsScrollBarVisible { get => (bool)GetValue(IsScrollBarVisibleProperty); set => SetValue(IsScrollBarVisibleProperty, value); }
+
+        public IReadOnlyList<object> SelectedItems => selectedItems;
+
+        public event EventHandler<CollectionViewGestureEventArgs> Tap;
+        public event EventHandler<CollectionViewGestureEventArgs> LongPress;
+        public event EventHandler<CollectionViewSelectionChangedEventArgs> SelectionChanged;
+
+        class Row {
+            public object Item;
+            public DataTemplate Template;
+            public View View;
+        }
+
+        List<Row> rows = new List<Row>();
+        List<object> selectedItems = new List<object>();
+        readonly Locker selectionLocker = new Locker();
+
+        /// <summary>
+        /// visibleIndex counts the rows as GetVisualChildren lists them. A tap on a disabled list
+        /// does nothing.
+        /// </summary>
+        public void ItemTap(int visibleIndex) {
+            if(!IsEnabled) return;
+            object item = rows[visibleIndex].Item;
+            Tap?.Invoke(this, new CollectionViewGestureEventArgs(item));
+            ExecuteCommand(TapCommand, item);
+            if(SelectionMode == SelectionMode.Single)
+                SetSelection(new List<object> { item });
+            else if(SelectionMode == SelectionMode.Multiple) {
+                var selection = selectedItems.ToList();
+                if(!selection.Remove(item))
+                    selection.Add(item);
+                SetSelection(selection);
+            }
+        }
+        public void ItemLongPress(int visibleIndex) {
+            if(!IsEnabled) return;
+            object item = rows[visibleIndex].Item;
+            LongPress?.Invoke(this, new CollectionViewGestureEventArgs(item));
+            ExecuteCommand(LongPressCommand, item);
+        }
+        /// <summary>
+        /// A pull is refused while disabled or already refreshing.
+        /// </summary>
+        public void StartPullToRefresh() {
+            if(!IsPullToRefreshEnabled || IsRefreshing) return;
+            IsRefreshing = true;
+            ExecuteCommand(PullToRefreshCommand, null);
+        }
+        public void StartLoadMore() {
+            if(!IsLoadMoreEnabled) return;
+            ExecuteCommand(LoadMoreCommand, null);
+        }
+        /// <summary>
+        /// Every row is realised and shown, so there is no viewport to move: the item is already
+        /// on screen if it is in the list.
+        /// </summary>
+        public void ScrollToItem(object item, CollectionViewScrollLocation scrollLocation, bool animated) {
+        }
+
+        static void ExecuteCommand(ICommand command, object parameter) {
+            if(command != null && command.CanExecute(parameter))
+                command.Execute(parameter);
+        }
+
+        void SetSelection(List<object> selection) {
+            var removed = selectedItems.Where(x => !selection.Contains(x)).ToList();
+            var added = selection.Where(x => !selectedItems.Contains(x)).ToList();
+            if(removed.Count == 0 && added.Count == 0) return;
+            selectedItems = selection;
+            selectionLocker.DoLockedAction(() => SelectedItem = selection.LastOrDefault());
+            UpdateRows();
+            var args = new CollectionViewSelectionChangedEventArgs(added, removed);
+            SelectionChanged?.Invoke(this, args);
+            ExecuteCommand(SelectionChangedCommand, args);
+        }
+        void OnSelectedItemChanged(object item) {
+            if(selectionLocker.IsLocked) return;
+            SetSelection(item == null ? new List<object>() : new List<object> { item });
+        }
+        void OnSelectionModeChanged(SelectionMode mode) {
+            if(mode == SelectionMode.None)
+                SetSelection(new List<object>());
+            else if(mode == SelectionMode.Single && selectedItems.Count > 1)
+                SetSelection(new List<object> { SelectedItem });
+        }
+
+        void OnItemsSourceChanged(IEnumerable oldSource, IEnumerable newSource) {
+            if(oldSource is INotifyCollectionChanged oldNotify)
+                oldNotify.CollectionChanged -= OnSourceCollectionChanged;
+            if(newSource is INotifyCollectionChanged newNotify)
+                newNotify.CollectionChanged += OnSourceCollectionChanged;
+            UpdateRows();
+        }
+        void OnSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
+            UpdateRows();
+        }
+
+        DataTemplate GetTemplate(object item) {
+            DataTemplate template = selectedItems.Contains(item) && SelectedItemTemplate != null ? SelectedItemTemplate : ItemTemplate;
+            return template is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : template;
+        }
+        /// <summary>
+        /// Rebuilds the row list from the source, reusing the view of an old row with the same item
+        /// and template, and making the others. A view from the normal template gets the Normal
+        /// and Selected visual states and shows whether its item is selected.
+        /// </summary>
+        void UpdateRows() {
+            var oldRows = rows;
+            var newRows = new List<Row>();
+            if(ItemsSource != null) {
+                foreach(object item in ItemsSource) {
+                    DataTemplate template = GetTemplate(item);
+                    Row row = oldRows.FirstOrDefault(x => Equals(x.Item, item) && x.Template == template);
+                    if(row != null)
+                        oldRows.Remove(row);
+                    else
+                        row = CreateRow(item, template);
+                    newRows.Add(row);
+                }
+            }
+            foreach(Row row in oldRows)
+                RemoveLogicalChild(row.View);
+            rows = newRows;
+            foreach(Row row in rows) {
+                if(row.Template != SelectedItemTemplate || SelectedItemTemplate == null)
+                    VisualStateManager.GoToState(row.View, selectedItems.Contains(row.Item) ? VisualStatesHelper.SelectedStateName : VisualStatesHelper.NormalStateName);
+            }
+        }
+        Row CreateRow(object item, DataTemplate template) {
+            View view = template != null ? (View)template.CreateContent() : new Label { Text = item?.ToString() };
+            view.BindingContext = item;
+            if(template != SelectedItemTemplate || SelectedItemTemplate == null)
+                VisualStatesHelper.UpdateState(view);
+            AddLogicalChild(view);
+            return new Row { Item = item, Template = template, View = view };
+        }
+
+        IReadOnlyList<IVisualTreeElement> IVisualTreeElement.GetVisualChildren() {
+            return rows.Select(x => x.View).ToList<IVisualTreeElement>();
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System.Collections.ObjectModel;
+using DevExpress.Maui.CollectionView;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+
+namespace EvvoVan.Tests.CollectionView;
+
+public class ZenbeDorTests {
+	static IReadOnlyList<IVisualTreeElement> Rows(ZenbeDor view) => ((IVisualTreeElement)view).GetVisualChildren();
+
+	[Fact]
+	public void RowsFollowTheSourceWithTheItemAsBindingContext() {
+		var items = new ObservableCollection<string> { "a", "b" };
+		var view = new ZenbeDor { ItemTemplate = new DataTemplate(() => new Label()), ItemsSource = items };
+		items.Insert(0, "z");
+		items.Remove("b");
+		Assert.Equal(new[] { "z", "a" }, Rows(view).Select(x => ((Label)x).BindingContext));
+		Assert.All(Rows(view), x => Assert.Same(view, ((Element)x).Parent));
+	}
+
+	[Fact]
+	public void TapSelectsByTheSelectionMode() {
+		var view = new ZenbeDor { ItemsSource = new[] { "a", "b", "c" } };
+		var changes = new List<string>();
+		view.SelectionChanged += (s, e) => changes.Add(string.Join(",", e.AddedItems) + "/" + string.Join(",", e.RemovedItems));
+		view.ItemTap(0);
+		Assert.Null(view.SelectedItem);
+
+		view.SelectionMode = SelectionMode.Single;
+		view.ItemTap(0);
+		view.ItemTap(1);
+		Assert.Equal("b", view.SelectedItem);
+		Assert.Equal(new[] { "a/", "b/a" }, changes);
+
+		view.SelectionMode = SelectionMode.Multiple;
+		view.ItemTap(2);
+		view.ItemTap(1);
+		Assert.Equal(new[] { "c" }, view.SelectedItems);
+		Assert.Equal("c", view.SelectedItem);
+	}
+
+	[Fact]
+	public void ASelectedItemUsesTheSelectedItemTemplate() {
+		var view = new ZenbeDor {
+			ItemsSource = new[] { "a", "b" },
+			ItemTemplate = new DataTemplate(() => new Label()),
+			SelectedItemTemplate = new DataTemplate(() => new Button())
+		};
+		view.SelectedItem = "b";
+		Assert.IsType<Label>(Rows(view)[0]);
+		Assert.IsType<Button>(Rows(view)[1]);
+	}
+}
