@@ -30,7 +30,10 @@ namespace DevExpress.Maui.CollectionView {
     /// List of the items of ItemsSource, one view a row, each made from ItemTemplate (or from
     /// SelectedItemTemplate while the item is selected) with the item as its BindingContext. The
     /// rows are logical and visual children, in list order, and follow the changes of a source
-    /// that reports them. A row's view is kept while its item and template stay the same.
+    /// (and of its groups) that reports them. A row's view is kept while its item and template
+    /// stay the same. With IsItemsSourceGrouped, each entry of the source is a group of items: a
+    /// header row (a GroupItemView) comes before the group's items, and tapping it collapses or
+    /// expands the group.
     /// </summary>
     public class ZenbeDor : View, IVisualTreeElement {
         static readonly BPRegistrar<ZenbeDor> BP = new BPRegistrar<ZenbeDor>();
@@ -49,6 +52,7 @@ namespace DevExpress.Maui.CollectionView {
         public static readonly BindableProperty IsLoadMoreEnabledProperty = BP.Create<bool>(nameof(IsLoadMoreEnabled));
         public static readonly BindableProperty LoadMoreCommandProperty = BP.Create<ICommand>(nameof(LoadMoreCommand));
         public static readonly BindableProperty IsScrollBarVisibleProperty = BP.Create(nameof(IsScrollBarVisible), true);
+        public static readonly BindableProperty IsItemsSourceGroupedProperty = BP.Create<bool>(nameof(IsItemsSourceGrouped), changed: (x, ov, nv) => x.UpdateRows());
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
@@ -81,6 +85,7 @@ namespace DevExpress.Maui.CollectionView {
         public bool IsLoadMoreEnabled { get => (bool)GetValue(IsLoadMoreEnabledProperty); set => SetValue(IsLoadMoreEnabledProperty, value); }
         public ICommand LoadMoreCommand { get => (ICommand)GetValue(LoadMoreCommandProperty); set => SetValue(LoadMoreCommandProperty, value); }
         public bool IsScrollBarVisible { get => (bool)GetValue(IsScrollBarVisibleProperty); set => SetValue(IsScrollBarVisibleProperty, value); }
+        public bool IsItemsSourceGrouped { get => (bool)GetValue(IsItemsSourceGroupedProperty); set => SetValue(IsItemsSourceGroupedProperty, value); }
 
         public IReadOnlyList<object> SelectedItems => selectedItems;
 
@@ -92,19 +97,29 @@ namespace DevExpress.Maui.CollectionView {
             public object Item;
             public DataTemplate Template;
             public View View;
+            public bool IsGroup;
         }
 
         List<Row> rows = new List<Row>();
+        readonly HashSet<object> collapsedGroups = new HashSet<object>();
+        readonly List<INotifyCollectionChanged> watchedGroups = new List<INotifyCollectionChanged>();
         List<object> selectedItems = new List<object>();
         readonly Locker selectionLocker = new Locker();
 
         /// <summary>
-        /// visibleIndex counts the rows as GetVisualChildren lists them. A tap on a disabled list
-        /// does nothing.
+        /// visibleIndex counts the rows, group headers included, as GetVisualChildren lists them.
+        /// A tap on a disabled list does nothing; a tap on a group header only collapses or
+        /// expands the group.
         /// </summary>
         public void ItemTap(int visibleIndex) {
             if(!IsEnabled) return;
             object item = rows[visibleIndex].Item;
+            if(rows[visibleIndex].IsGroup) {
+                if(!collapsedGroups.Remove(item))
+                    collapsedGroups.Add(item);
+                UpdateRows();
+                return;
+            }
             Tap?.Invoke(this, new CollectionViewGestureEventArgs(item));
             ExecuteCommand(TapCommand, item);
             if(SelectionMode == SelectionMode.Single)
@@ -117,7 +132,7 @@ namespace DevExpress.Maui.CollectionView {
             }
         }
         public void ItemLongPress(int visibleIndex) {
-            if(!IsEnabled) return;
+            if(!IsEnabled || rows[visibleIndex].IsGroup) return;
             object item = rows[visibleIndex].Item;
             LongPress?.Invoke(this, new CollectionViewGestureEventArgs(item));
             ExecuteCommand(LongPressCommand, item);
@@ -191,24 +206,53 @@ namespace DevExpress.Maui.CollectionView {
         void UpdateRows() {
             var oldRows = rows;
             var newRows = new List<Row>();
+            foreach(INotifyCollectionChanged group in watchedGroups)
+                group.CollectionChanged -= OnSourceCollectionChanged;
+            watchedGroups.Clear();
             if(ItemsSource != null) {
-                foreach(object item in ItemsSource) {
-                    DataTemplate template = GetTemplate(item);
-                    Row row = oldRows.FirstOrDefault(x => Equals(x.Item, item) && x.Template == template);
-                    if(row != null)
-                        oldRows.Remove(row);
-                    else
-                        row = CreateRow(item, template);
-                    newRows.Add(row);
+                foreach(object entry in ItemsSource) {
+                    if(IsItemsSourceGrouped && entry is IEnumerable group) {
+                        newRows.Add(GetGroupRow(oldRows, group));
+                        if(group is INotifyCollectionChanged notify) {
+                            notify.CollectionChanged += OnSourceCollectionChanged;
+                            watchedGroups.Add(notify);
+                        }
+                        if(!collapsedGroups.Contains(group)) {
+                            foreach(object item in group)
+                                newRows.Add(GetItemRow(oldRows, item));
+                        }
+                    } else
+                        newRows.Add(GetItemRow(oldRows, entry));
                 }
             }
             foreach(Row row in oldRows)
                 RemoveLogicalChild(row.View);
             rows = newRows;
             foreach(Row row in rows) {
-                if(row.Template != SelectedItemTemplate || SelectedItemTemplate == null)
+                if(!row.IsGroup && (row.Template != SelectedItemTemplate || SelectedItemTemplate == null))
                     VisualStateManager.GoToState(row.View, selectedItems.Contains(row.Item) ? VisualStatesHelper.SelectedStateName : VisualStatesHelper.NormalStateName);
             }
+        }
+        Row GetItemRow(List<Row> oldRows, object item) {
+            DataTemplate template = GetTemplate(item);
+            Row row = oldRows.FirstOrDefault(x => !x.IsGroup && Equals(x.Item, item) && x.Template == template);
+            if(row == null)
+                return CreateRow(item, template);
+            oldRows.Remove(row);
+            return row;
+        }
+        Row GetGroupRow(List<Row> oldRows, object group) {
+            Row row = oldRows.FirstOrDefault(x => x.IsGroup && Equals(x.Item, group));
+            if(row != null)
+                oldRows.Remove(row);
+            else {
+                row = new Row { Item = group, View = new GroupItemView(), IsGroup = true };
+                AddLogicalChild(row.View);
+            }
+            var info = new GroupItemViewInfo(group, collapsedGroups.Contains(group));
+            row.View.BindingContext = info;
+            ((GroupItemView)row.View).UpdateBindings(info);
+            return row;
         }
         Row CreateRow(object item, DataTemplate template) {
             View view = template != null ? (View)template.CreateContent() : new Label { Text = item?.ToString() };

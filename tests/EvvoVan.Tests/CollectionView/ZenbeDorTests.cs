@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using DevExpress.Maui.CollectionView;
+using DevExpress.Maui.CollectionView.Internal;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 
@@ -49,5 +50,20 @@ public class ZenbeDorTests {
 		view.SelectedItem = "b";
 		Assert.IsType<Label>(Rows(view)[0]);
 		Assert.IsType<Button>(Rows(view)[1]);
+	}
+
+	[Fact]
+	public void AGroupedSourceShowsAHeaderBeforeEachGroupAndATapOnItCollapsesIt() {
+		var view = new ZenbeDor { SelectionMode = SelectionMode.Single, IsItemsSourceGrouped = true, ItemsSource = new[] { "ab", "ac", "bd" }.GroupBy(x => x[0]).ToList() };
+		string Shown() => string.Join(" ", Rows(view).Select(x => x is GroupItemView header ? "[" + header.Content + "]" : ((Label)x).Text));
+		Assert.Equal("[a] ab ac [b] bd", Shown());
+
+		view.ItemTap(0);
+		Assert.Equal("[a] [b] bd", Shown());
+		Assert.True(((GroupItemViewInfo)((GroupItemView)Rows(view)[0]).BindingContext).IsCollapsed);
+		Assert.Null(view.SelectedItem);
+
+		view.ItemTap(0);
+		Assert.Equal("[a] ab ac [b] bd", Shown());
 	}
 }
