@@ -54,6 +54,8 @@ public class ZenbeDorTests {
 
 	[Fact]
 	public void AGroupedSourceShowsAHeaderBeforeEachGroupAndATapOnItCollapsesIt() {
+		// The header's arrow takes its colour from the theme, which needs an application.
+		_ = Application.Current ?? new Application();
 		var view = new ZenbeDor { SelectionMode = SelectionMode.Single, IsItemsSourceGrouped = true, ItemsSource = new[] { "ab", "ac", "bd" }.GroupBy(x => x[0]).ToList() };
 		string Shown() => string.Join(" ", Rows(view).Select(x => x is GroupItemView header ? "[" + header.Content + "]" : ((Label)x).Text));
 		Assert.Equal("[a] ab ac [b] bd", Shown());
