@@ -1,0 +1,208 @@
+// The phone: starts the app as Android would (device, dispatcher, MauiProgram, the App's window and its lifecycle) and is its screen and its user's hands.
+using System.Linq.Expressions;
+using System.Reflection;
+using EvvoVan;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Handlers;
+using Stubs.Device;
+
+namespace PhoneHost;
+
+public sealed class Phone
+{
+    const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+
+    static readonly UiThread Ui = UiThread.Instance;
+
+    readonly Window window;
+    readonly Queue<(string Text, string[]? Choices, TaskCompletionSource<string?> Answer)> dialogs = new();
+    Screen screen = new();
+
+    /// <summary>
+    /// Starts the app. backendUrl, when given, replaces the app's Settings:APIBackendUrl; dataFolder
+    /// keeps the phone's preferences and secure storage, so a later start with it finds the session;
+    /// location is where the phone is (else PHONE_LOCATION, else nowhere).
+    /// </summary>
+    public static Phone Start(string? backendUrl, string dataFolder, Location? location = null)
+    {
+        PhoneDevice.Install(dataFolder, location);
+        DispatcherProvider.SetCurrent(Ui);
+        return Ui.Invoke(() => new Phone(backendUrl));
+    }
+
+    Phone(string? backendUrl)
+    {
+        MauiApp mauiApp = MauiProgram.CreateMauiApp();
+        if (backendUrl != null)
+            mauiApp.Services.GetRequiredService<IConfiguration>()["Settings:APIBackendUrl"] = backendUrl;
+
+        var app = (IApplication)mauiApp.Services.GetRequiredService<IApplication>();
+        window = (Window)app.CreateWindow(null);
+
+        // A window handler gives the pages a MauiContext: the app's services for Shell routes and
+        // MAUI's animation manager for FadeTo and its kin.
+        var handler = new WindowStandIn();
+        handler.SetMauiContext(new MauiContext(mauiApp.Services));
+        window.Handler = handler;
+        SubscribeDialogs();
+        window.DescendantAdded += (_, e) => Enable(e.Element as Page);
+        Enable(window.Page);
+
+        ((IWindow)window).Created();
+        ((IWindow)window).Activated();
+        if (window.Page is Shell shell)
+        {
+            shell.Navigated += (_, _) => Ui.Dispatch(() => Realize(shell));
+            Realize(shell);
+        }
+    }
+
+    /// <summary>The screen as text: "== route | title", then one numbered line per element.</summary>
+    public string Read() => Ui.Invoke(() =>
+    {
+        if (window.Page is Shell shell)
+            Realize(shell);
+        Enable(window.Page);
+        foreach (Page modal in window.Page.Navigation.ModalStack)
+            Enable(modal);
+        screen = Screen.Read(window);
+        return screen.Text;
+    });
+
+    /// <summary>The number of the first element of the last screen read whose line holds text, or 0.</summary>
+    public int Find(string text) => screen.Elements.FindIndex(x => x.Text.Contains(text, StringComparison.OrdinalIgnoreCase)) + 1;
+
+    public void Tap(int n) => Act(n, x => x.Tap, (e, tap) => tap());
+
+    public void Type(int n, string text) => Act(n, x => x.Type, (e, type) => type(text));
+
+    public void Pick(int n, int index) => Act(n, x => x.Pick, (e, pick) => pick(index));
+
+    /// <summary>The back button.</summary>
+    public void Back() => Ui.Invoke(() => ((IWindow)window).BackButtonClicked());
+
+    /// <summary>The alert, action sheet or prompt waiting for its answer, or null.</summary>
+    public string? Dialog
+    {
+        get
+        {
+            lock (dialogs)
+                return dialogs.Count > 0 ? dialogs.Peek().Text : null;
+        }
+    }
+
+    /// <summary>
+    /// Answers the waiting dialog: a choice by its number or its text (an alert takes anything else as
+    /// its cancel), a prompt the text itself (empty: cancelled).
+    /// </summary>
+    public void Answer(string line)
+    {
+        (string Text, string[]? Choices, TaskCompletionSource<string?> Answer) dialog;
+        lock (dialogs)
+            dialog = dialogs.Dequeue();
+        string? answer = line.Trim();
+        if (dialog.Choices != null)
+            answer = int.TryParse(answer, out int i) && i >= 1 && i <= dialog.Choices.Length ? dialog.Choices[i - 1]
+                : dialog.Choices.FirstOrDefault(x => string.Equals(x, answer, StringComparison.OrdinalIgnoreCase)) ?? dialog.Choices[^1];
+        dialog.Answer.SetResult(answer == "" ? null : answer);
+    }
+
+    /// <summary>Waits until the screen has not changed for quiet, a dialog waits or max has passed; returns the screen.</summary>
+    public string Settle(int quietMs = 600, int maxMs = 15000)
+    {
+        string last = Read();
+        var changed = DateTime.UtcNow;
+        for (var start = DateTime.UtcNow; DateTime.UtcNow - start < TimeSpan.FromMilliseconds(maxMs) && Dialog == null;)
+        {
+            Thread.Sleep(100);
+            string now = Read();
+            if (now != last)
+                (last, changed) = (now, DateTime.UtcNow);
+            else if (DateTime.UtcNow - changed >= TimeSpan.FromMilliseconds(quietMs))
+                break;
+        }
+        return last;
+    }
+
+    /// <summary>Waits until the screen or the waiting dialog holds text; returns the screen (throws after seconds).</summary>
+    public async Task<string> WaitForAsync(string text, int seconds = 20)
+    {
+        for (var start = DateTime.UtcNow; DateTime.UtcNow - start < TimeSpan.FromSeconds(seconds); await Task.Delay(100))
+        {
+            string now = Read();
+            if (now.Contains(text) || Dialog?.Contains(text) == true)
+                return now;
+        }
+        throw new TimeoutException($"\"{text}\" not shown; the screen is:{Environment.NewLine}{Read()}{Environment.NewLine}dialog: {Dialog}");
+    }
+
+    /// <summary>The app leaves the screen and ends, as when the user closes it.</summary>
+    public void Quit() => Ui.Invoke(() =>
+    {
+        ((IWindow)window).Deactivated();
+        ((IWindow)window).Stopped();
+        ((IWindow)window).Destroying();
+    });
+
+    void Act<T>(int n, Func<Screen.Line, T?> action, Action<Screen.Line, T> run) where T : Delegate
+    {
+        if (n < 1 || n > screen.Elements.Count)
+            throw new ArgumentException($"no element {n}");
+        Screen.Line element = screen.Elements[n - 1];
+        T? what = action(element) ?? throw new ArgumentException($"element {n} can't do that: {element.Text}");
+        Ui.Invoke(() => run(element, what));
+    }
+
+    Task<string?> Ask(string text, string[]? choices)
+    {
+        var answer = new TaskCompletionSource<string?>(TaskCreationOptions.RunContinuationsAsynchronously);
+        if (choices != null)
+            text += "  " + string.Join("  ", choices.Select((x, i) => $"{i + 1}) {x}"));
+        lock (dialogs)
+            dialogs.Enqueue((text, choices, answer));
+        Console.Out.WriteLine(text);
+        return answer.Task;
+    }
+
+    /// <summary>
+    /// Pages raise alerts through their window's alert manager, whose subscription would be the
+    /// platform's: here it is MAUI's delegate subscription over Ask (both internal).
+    /// </summary>
+    void SubscribeDialogs()
+    {
+        Func<Page, AlertArguments, Task<bool>> alert = async (_, a) =>
+        {
+            string?[] choices = { a.Accept, a.Cancel };
+            string? answer = await Ask($"[alert] {a.Title}: {a.Message}", choices.Where(x => x != null).ToArray()!);
+            return a.Accept != null && answer == a.Accept;
+        };
+        Func<Page, ActionSheetArguments, Task<string>> sheet = async (_, a) =>
+            (await Ask($"[action sheet] {a.Title}", a.Buttons.Append(a.Destruction).Append(a.Cancel).Where(x => x != null).ToArray()))!;
+        Func<Page, PromptArguments, Task<string>> prompt = async (_, a) =>
+            (await Ask($"[prompt] {a.Title}: {a.Message}", null))!;
+
+        Assembly maui = typeof(Window).Assembly;
+        Type subscription = maui.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription")!;
+        Delegate none = Expression.Lambda(typeof(Func<>).MakeGenericType(subscription), Expression.Constant(null, subscription)).Compile();
+        object delegates = Activator.CreateInstance(maui.GetType("Microsoft.Maui.Controls.Platform.DelegateAlertSubscription")!, Hidden | BindingFlags.Public, null,
+            new object[] { alert, sheet, prompt, none }, null)!;
+        object manager = typeof(Window).GetProperty("AlertManager", Hidden)!.GetValue(window)!;
+        manager.GetType().GetField("_subscription", Hidden)!.SetValue(manager, delegates);
+    }
+
+    /// <summary>The platform builds the page of the shell's current item when it shows it.</summary>
+    static void Realize(Shell shell) => (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.GetOrCreateContent();
+
+    /// <summary>Pages show their alerts only once the platform has them; here every page the window gets has.</summary>
+    static void Enable(Page? page)
+    {
+        if (page != null && !page.IsPlatformEnabled)
+            typeof(VisualElement).GetProperty(nameof(VisualElement.IsPlatformEnabled))!.SetValue(page, true);
+    }
+
+    sealed class WindowStandIn() : ElementHandler<IWindow, object>(new PropertyMapper<IWindow, WindowStandIn>(), null)
+    {
+        protected override object CreatePlatformElement() => new();
+    }
+}

@@ -1,0 +1,108 @@
+// The phone's UI thread: one thread that runs the app's dispatched work and async continuations in order.
+using System.Collections.Concurrent;
+
+namespace PhoneHost;
+
+sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
+{
+    public static readonly UiThread Instance = new();
+
+    readonly BlockingCollection<Action> queue = new();
+    readonly Thread thread;
+
+    UiThread()
+    {
+        thread = new Thread(Run) { IsBackground = true, Name = "UI" };
+        thread.Start();
+    }
+
+    void Run()
+    {
+        SetSynchronizationContext(this);
+        foreach (Action action in queue.GetConsumingEnumerable())
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                // What would crash the app on a phone is shown and the phone goes on.
+                Console.Error.WriteLine("[app error] " + ex);
+            }
+        }
+    }
+
+    /// <summary>Runs func on the UI thread and waits for its result.</summary>
+    public T Invoke<T>(Func<T> func)
+    {
+        if (!IsDispatchRequired)
+            return func();
+        var done = new TaskCompletionSource<T>();
+        queue.Add(() =>
+        {
+            try
+            {
+                done.SetResult(func());
+            }
+            catch (Exception ex)
+            {
+                done.SetException(ex);
+            }
+        });
+        return done.Task.GetAwaiter().GetResult();
+    }
+
+    public void Invoke(Action action) => Invoke(() => { action(); return 0; });
+
+    public override void Post(SendOrPostCallback d, object? state) => queue.Add(() => d(state));
+
+    public override void Send(SendOrPostCallback d, object? state) => Invoke(() => d(state));
+
+    public override SynchronizationContext CreateCopy() => this;
+
+    public bool IsDispatchRequired => Thread.CurrentThread != thread;
+
+    public bool Dispatch(Action action)
+    {
+        queue.Add(action);
+        return true;
+    }
+
+    public bool DispatchDelayed(TimeSpan delay, Action action)
+    {
+        Task.Delay(delay).ContinueWith(_ => queue.Add(action));
+        return true;
+    }
+
+    public IDispatcherTimer CreateTimer() => new Timer(this);
+
+    public IDispatcher GetForCurrentThread() => this;
+
+    sealed class Timer(UiThread ui) : IDispatcherTimer
+    {
+        System.Threading.Timer? timer;
+
+        public TimeSpan Interval { get; set; }
+        public bool IsRepeating { get; set; } = true;
+        public bool IsRunning => timer != null;
+        public event EventHandler? Tick;
+
+        public void Start()
+        {
+            Stop();
+            timer = new System.Threading.Timer(_ => ui.Dispatch(() =>
+            {
+                if (!IsRepeating)
+                    Stop();
+                Tick?.Invoke(this, EventArgs.Empty);
+            }), null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
+        }
+
+        public void Stop()
+        {
+            timer?.Dispose();
+            timer = null;
+        }
+    }
+}
