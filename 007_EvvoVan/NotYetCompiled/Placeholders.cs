@@ -4,21 +4,8 @@
 namespace EvvoVan.Views.Configuracion { public partial class CerrarSesionPage : ContentPage {} }
 namespace EvvoVan.Views.Configuracion { public partial class ConfiguracionPage : ContentPage {} }
 namespace EvvoVan.Views.Configuracion { public partial class ContactarPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class ActAscendiente : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class ActClasificacionPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class ActCurriculumPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class ActDescendiente : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class ActEstudiosPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class ActExperienciaPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class ActIdiomasPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class ActMisDatosPage : ContentPage {} }
 namespace EvvoVan.Views.Datos { public partial class CalendarioPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class DatosIRPFPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class EstudiosPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class ExperienciaPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class IdiomasPage : ContentPage {} }
 namespace EvvoVan.Views.Datos { public partial class MisDatosPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class VestuarioPage : ContentPage {} }
 namespace EvvoVan.Views.Documentos { public partial class ActDocumentosPage : ContentPage {} }
 namespace EvvoVan.Views.Documentos { public partial class ActSubDocumentosPage : ContentPage {} }
 namespace EvvoVan.Views.Documentos { public partial class DocumentosPage : ContentPage {} }
@@ -38,9 +25,7 @@ namespace EvvoVan.Views.Otros { public partial class ConfirmaPINPage : ContentPa
 namespace EvvoVan.Views.Otros { public partial class EmbeddedPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class FirmaCambioIRPFPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class FirmaIBANPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class FirmaIRPF : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class FirmaPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class NuevoCertificadoPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class RedirectPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class SeleccionaContratoPage : ContentPage {} }
 namespace EvvoVan.Views.Produccion { public partial class PartesProduccionPage : ContentPage {} }
@@ -71,11 +56,8 @@ namespace EvvoVan.Controls.Documentos { public partial class DocEmpresaContentVi
 namespace EvvoVan.Controls.Documentos { public partial class DocPersonalContentView : ContentView {} }
 namespace EvvoVan.Controls.Documentos { public partial class NominasContentView : ContentView {} }
 namespace EvvoVan.ViewModels.Login { public class LoginViewModel : EvvoVan.ViewModels.Base.ViewModelBase { public LoginViewModel(EvvoVan.Services.Data.DataLogin d){} public Task ExecuteSubmitCommand(string u, string p) => Task.CompletedTask; } }
-namespace EvvoVan.ViewModels.MisDatos { public class ActAscendienteViewModel {} }
-namespace EvvoVan.ViewModels.MisDatos { public class DatosIRPFViewModel {} }
 namespace EvvoVan.ViewModels.Otros { public class FirmaCambioIRPFViewModel {} }
 namespace EvvoVan.ViewModels.Otros { public class FirmaIBANViewModel {} }
-namespace EvvoVan.ViewModels.Otros { public class NuevoCertificadoViewModel {} }
 namespace EvvoVan.ViewModels.Register { public class RegisterViewModel {} }
 namespace EvvoVan.ViewModels.Register { public class RegisterViewModel2 {} }
 namespace EvvoVan.ViewModels.Solicitudes { public class ActAutorizarSolicitudesVacacionesViewModel {} }

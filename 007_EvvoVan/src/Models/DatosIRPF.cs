@@ -26,6 +26,10 @@ namespace EvvoVan.Models
         public decimal Anualidades { get; set; }
         public bool Vivienda { get; set; }
         public Documento CertificadoDiscapacidad { get; set; }
+        /// <summary>
+        /// True when the data can only be consulted (the page then hides its edit controls).
+        /// </summary>
+        public bool MostrarSoloLectura { get; set; }
 
         public string Mensaje { get; set; }
 

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using EvvoVan.Helpers;
-using EvvoVan.Utils;
 using EvvoVan.ViewModels.MisDatos;
 using CommunityToolkit.Maui.Views;
 using Controls.UserDialogs.Maui;

@@ -1,4 +1,3 @@
-using EvvoVan.ViewModels.Datos;
 using CommunityToolkit.Maui.Converters;
 using DevExpress.Maui.Controls;
 using SkiaSharp.Extended.UI.Controls;
@@ -12,16 +11,6 @@ public partial class ActCurriculumPage : ContentPage
     private Label lblError;
     private SKLottieView lottieEnviada;
     private SimpleButton btnVolver;
-
-    /// <summary>
-    /// The view model is injected and becomes the BindingContext after the tree is built, so every
-    /// string binding below resolves against it.
-    /// </summary>
-    public ActCurriculumPage(ActCurriculumViewModel viewModel)
-    {
-        InitializeComponent();
-        BindingContext = viewModel;
-    }
 
     private void InitializeComponent()
     {
@@ -235,8 +224,7 @@ public partial class ActCurriculumPage : ContentPage
         };
         botonGuardar.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsBusyInicial", converter: new InvertedBoolConverter()));
         botonGuardar.SetBinding(SimpleButton.CommandProperty, "GuardarCommand");
-        // The click handler is attached on Loaded rather than here, so it is added only once the
-        // button is part of a live visual tree.
+        // Loaded starts loading the current CV (btnGuardar_Loaded).
         botonGuardar.Loaded += btnGuardar_Loaded;
         formulario.Children.Add(botonGuardar);
 
@@ -402,7 +390,7 @@ public partial class ActCurriculumPage : ContentPage
             BackgroundColor = ColorRecurso("White"),
             Content = fila
         };
-        marco.SetAppThemeColor(Frame.BorderColorProperty, ColorRecurso("Blue200Accent"), ColorRecurso("Gray400"));
+        marco.SetAppThemeColor(Microsoft.Maui.Controls.Frame.BorderColorProperty, ColorRecurso("Blue200Accent"), ColorRecurso("Gray400"));
         return marco;
     }
 
@@ -510,51 +498,5 @@ public partial class ActCurriculumPage : ContentPage
         // A resource that exists but is not a Color also gives null here, instead of throwing an
         // exception.
         return Recurso(clave) as Color;
-    }
-
-    /// <summary>
-    /// The loading popup refuses every close request, whether from the popup itself or from code
-    /// setting IsOpen to false, so it stays on screen until IsBusy goes false through the binding.
-    /// </summary>
-    private void popUpCargando_Closing(object sender, System.ComponentModel.CancelEventArgs e)
-    {
-        e.Cancel = true;
-    }
-
-    /// <summary>
-    /// async void is the event handler signature. Any exception from the navigation ends here and
-    /// never reaches the caller.
-    /// </summary>
-    private async void btnVolver_Clicked(object sender, EventArgs e)
-    {
-        try
-        {
-            // ".." pops one level off the Shell stack, back to the page that pushed this one.
-            await Shell.Current.GoToAsync("..");
-        }
-        catch (Exception ex)
-        {
-
-        }
-    }
-
-    /// <summary>
-    /// Setting IsOpen by hand bypasses the HayError binding. The popup closes, but the view model
-    /// flag is left unchanged by this code.
-    /// </summary>
-    private void Button_Clicked(object sender, EventArgs e)
-    {
-        popUpError.IsOpen = false;
-    }
-
-    /// <summary>
-    /// A handler is added each time the button raises Loaded, and every click then disables the
-    /// button. Nothing on this page turns it back on, so after the first tap the save can only be
-    /// repeated by reopening the page.
-    /// </summary>
-    private void btnGuardar_Loaded(object sender, EventArgs e)
-    {
-        var btnGuardar = (SimpleButton)sender;
-        btnGuardar.Clicked += (s, args) => btnGuardar.IsEnabled = false;
     }
 }

@@ -1,4 +1,3 @@
-using EvvoVan.ViewModels.Datos;
 using System.Threading.Tasks;
 using Microsoft.Maui.Controls;
 using System;

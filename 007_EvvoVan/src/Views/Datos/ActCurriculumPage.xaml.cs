@@ -28,7 +28,7 @@ public partial class ActCurriculumPage : ContentPage
             // Waits half a second before loading, once the button has loaded, so the page is shown
             // before the data is fetched.
             await Task.Delay(500);
-            await ViewModel.CargarDatosDeBD();
+            await ViewModel.CargaDatos();
             popUpCargando.IsOpen = false;
         }
         catch (Exception ex)

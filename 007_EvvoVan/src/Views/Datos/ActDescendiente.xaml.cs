@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using EvvoVan.Models;
 using CommunityToolkit.Mvvm.Messaging;
-using EvvoVan.Models.Messages;
 using DevExpress.Maui.Core.Internal;
 
 public partial class ActDescendiente : ContentPage, IQueryAttributable

@@ -1,34 +1,22 @@
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using EvvoVan.Behaviors;
-using EvvoVan.ViewModels.Datos;
-using EvvoVan.Data.Datos;
 using CommunityToolkit.Maui.Converters;
 using DevExpress.Maui.Controls;
 using DevExpress.Maui.Core;
 using DevExpress.Maui.Editors;
 using SkiaSharp;
 using SkiaSharp.Extended.UI.Controls;
-using Plugin.LocalNotification;
 namespace EvvoVan.Views.Datos;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ActIdiomasPage : ContentPage, IQueryAttributable
 {
-private ActIdiomasViewModel _viewModel;
 private DXPopup popUpCargando;
 private DXPopup popUpError;
 private Label lblError;
 private SimpleButton btnEliminar;
 private SKLottieView lottieEnviada;
 private SimpleButton btnVolver;
-public ActIdiomasPage()
-{
-InitializeComponent();
-// The view model is created after the layout. The bindings set up in InitializeComponent resolve
-// once BindingContext is assigned.
-_viewModel = new ActIdiomasViewModel();
-BindingContext = _viewModel;
-}
 #region Diseño
 /// <summary>
 /// Construye el contenido visual de la página
@@ -419,70 +407,6 @@ private static T ObtenerRecurso<T>(string clave)
 // This throws if no application is running, if the key is missing, or if the resource is not of
 // type T.
 return (T)Application.Current!.Resources[clave];
-}
-#endregion
-#region Implementation
-/// <summary>
-/// Método al hacer Clic en el botón Aceptar del Popup de Error
-/// </summary>
-/// <param name="sender"></param>
-/// <param name="e"></param>
-private void Button_Clicked(object? sender, EventArgs e)
-{
-popUpError.IsOpen = false;
-}
-/// <summary>
-/// Método al cerrar el popUp de carga
-/// </summary>
-/// <param name="sender"></param>
-/// <param name="e"></param>
-private void popUpCargando_Closing(object? sender, CancelEventArgs e)
-{
-popUpCargando.IsOpen = false;
-}
-private void btnVolver_Clicked(object? sender, EventArgs e)
-{
-// ".." pops back to the page that opened this one.
-Shell.Current.GoToAsync("..");
-}
-private void btnVolver_Loaded(object? sender, EventArgs e)
-{
-// The shadow is applied once the button is loaded rather than in its initializer.
-btnVolver.ShadowRadius = 10; 
-btnVolver.ShadowOpacity = 0.4f; 
-btnVolver.ShadowColor = Colors.Gray; 
-btnVolver.ShadowOffsetX = 0;
-btnVolver.ShadowOffsetY = 2;
-}
-/// <summary>
-/// Método para validar el error de los deplegables
-/// </summary>
-/// <param name="sender"></param>
-/// <param name="e"></param>
-private void ErrorIconClicked(object? sender, EventArgs e)
-{
-// Opening is queued on the dispatcher. The text is assigned in the same handler, so the popup
-// shows the fixed message whichever combo was tapped.
-Microsoft.Maui.Dispatching.Dispatcher.GetForCurrentThread().Dispatch(() =>
-{
-popUpError.IsOpen = true;
-});
-lblError.Text = $"Estos campos son obligatorios";
-}
-#endregion
-#region ViewModel
-/// <summary>
-/// Alcenar un Entity cuando el otro ViewModel manda mensaje
-/// </summary>
-/// <param name="query"></param>
-public void ApplyQueryAttributes(IDictionary<string, object> query)
-{
-// Only the OTEntity key is read. If its value is not an OTEntity, the cast yields null and the
-// view model receives null.
-if (query.TryGetValue(nameof(OTEntity), out var entity))
-{
-_viewModel.OTEntity = entity as OTEntity;
-}
 }
 #endregion
 }

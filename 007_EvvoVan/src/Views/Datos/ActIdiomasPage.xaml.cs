@@ -1,6 +1,5 @@
 using DevExpress.Maui.Core.Internal;
 using DevExpress.Maui.Editors;
-using EvvoVan.Resources;
 using EvvoVan.ViewModels.MisDatos;
 using SkiaSharp.Extended.UI.Controls;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Web;
-using EvvoVan.ViewModels.Datos;
 using CommunityToolkit.Maui.Views;
 
 namespace EvvoVan.Views.Datos

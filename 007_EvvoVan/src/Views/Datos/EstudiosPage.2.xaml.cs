@@ -9,6 +9,8 @@ namespace EvvoVan.Views.Datos
     {
         private sealed partial class jf
         {
+            internal EstudiosPage root;
+
             internal object LoadDataTemplate()
             {
                 var layout = new VerticalStackLayout

@@ -1,9 +1,6 @@
-using EvvoVan.Utils;
-using EvvoVan.ViewModels.Archivos;
-using EvvoVan.ViewModels.Estudios;
-using EvvoVan.Views.Archivos;
-using EvvoVan.Views.Perfil;
-using EvvoVan.Views.Productos;
+using EvvoVan.Helpers;
+using EvvoVan.Models;
+using EvvoVan.ViewModels.MisDatos;
 using CommunityToolkit.Maui.Converters;
 using SkiaSharp.Views.Maui;
 
@@ -12,7 +9,6 @@ namespace EvvoVan.Views.Datos;
 public partial class EstudiosPage : ContentPage
 {
     EstudiosViewModel viewModel;
-    ArchivosViewModel archivosViewModel;
 
     EstudiosPage myContent;
     CollectionView listEstudiosiOS;
@@ -20,25 +16,24 @@ public partial class EstudiosPage : ContentPage
     DevExpress.Maui.Controls.SimpleButton btnFlotante;
     Label btnNuevoEstudio;
 
-    public EstudiosPage()
+    public EstudiosPage(EstudiosViewModel viewModel)
     {
         InitializeComponent();
-        this.viewModel = new EstudiosViewModel();
-        this.archivosViewModel = new ArchivosViewModel();
+        this.viewModel = viewModel;
         CargarEstudios();
 
     }
     protected override void OnAppearing()
     {
         base.OnAppearing();
-        // The handler is attached only while the page is visible and detached in OnDisappearing,
-        // so changes made while the page is hidden do not trigger a reload.
-        viewModel.ReloadingEvent += viewModel_ReloadingEvent;
-    }
-    protected override void OnDisappearing()
-    {
-        base.OnDisappearing();
-        viewModel.ReloadingEvent -= viewModel_ReloadingEvent;
+        // Reloads on every return, so a study saved or deleted on ActEstudiosPage shows here, and
+        // closes the loading popup the profile page left open.
+        CargarEstudios();
+        if (App.miMainPage.popup != null)
+        {
+            _ = App.miMainPage.popup.CloseAsync();
+            App.miMainPage.popup = null;
+        }
     }
     private void viewModel_ReloadingEvent(object sender, EventArgs e)
     {
@@ -50,9 +45,8 @@ public partial class EstudiosPage : ContentPage
         });
     }
     /// <summary>
-    /// Runs from the constructor and again on every ReloadingEvent. It rebinds the context, hides
-    /// the list control meant for the other platform and refetches. Because it is async void, any
-    /// exception from ObtenerEstudios is not returned to a caller.
+    /// Runs from the constructor and again on every appearance. It rebinds the context, hides the
+    /// list control meant for the other platform and refetches.
     /// </summary>
     public async void CargarEstudios()
     {
@@ -65,18 +59,20 @@ public partial class EstudiosPage : ContentPage
         {
             listEstudiosAndroid.IsVisible = false;
         }
-        await viewModel.ObtenerEstudios();
-    }
-    public async void btnUpdateStudie_Clicked(int estudiosID)
-    {
-        // The record id goes to the detail page as a query parameter named EstudiosParam.
-        await Shell.Current.GoToAsync($"{nameof(EstudiosDetailPage)}?{nameof(EstudiosDetailPage.EstudiosParam)}={estudiosID}");
+        viewModel.CargaDatos();
     }
     private void btnNuevoEstudio_Clicked(object sender, EventArgs e)
     {
-        // The floating button goes to DatosPage rather than EstudiosDetailPage, and the navigation
-        // task is not awaited.
-        Shell.Current.GoToAsync(nameof(DatosPage));
+        // The navigation task is not awaited.
+        App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageActEstudios.PageRoute, new Dictionary<string, object> { { "NUEVO", "S" } }, true, false);
+    }
+
+    /// <summary>
+    /// Every card shares this handler; the card's item is the study to edit.
+    /// </summary>
+    private void btnModificarEstudio_Clicked(object sender, EventArgs e)
+    {
+        viewModel.AbrirEstudioCommand.Execute(((BindableObject)sender).BindingContext as Estudio);
     }
 
     private void btnNuevoEstudio_Loaded(object sender, EventArgs e)
@@ -169,7 +165,7 @@ public partial class EstudiosPage : ContentPage
             Margin = new Thickness(10, -40, 10, 20),
             HorizontalOptions = LayoutOptions.FillAndExpand,
             VerticalOptions = LayoutOptions.Fill,
-            ItemTemplate = new DataTemplate(CargarPlantillaEstudioiOS)
+            ItemTemplate = new DataTemplate(new jf { root = this }.LoadDataTemplate)
         };
         listEstudiosiOS.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
         listEstudiosiOS.SetBinding(ItemsView.ItemsSourceProperty, new Binding("EstudiosDataCollection"));
@@ -186,7 +182,7 @@ public partial class EstudiosPage : ContentPage
         listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.IsScrollBarVisibleProperty, false);
         listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.IsPullToRefreshEnabledProperty, false);
         listEstudiosAndroid.SetBinding(DevExpress.Maui.CollectionView.ZenbeDor.ItemsSourceProperty, new Binding("EstudiosDataCollection"));
-        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, new DataTemplate(CargarPlantillaEstudioAndroid));
+        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, new DataTemplate(new jf { root = this }.LoadDataTemplate));
         contenido.Children.Add(listEstudiosAndroid);
 
         scroll.Content = contenido;

@@ -5,18 +5,14 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using System.Text.Json;
 using Microsoft.Maui.Layouts;
-using EvvoVan.Controles;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Converters;
-using EvvoVan.Models.WsAcceso;
-using EvvoVan.Models.WsComun;
 
 namespace EvvoVan.Views.Datos;
 
 using System.Net.Http;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ExperienciaPage : ContentPage
 {
     private DataTemplate CrearPlantillaExperiencia()

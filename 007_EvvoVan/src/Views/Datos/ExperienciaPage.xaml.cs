@@ -1,7 +1,6 @@
-using TalneVex.Models;
-using TalneVex.Service;
-using TalneVex.Utilerias;
-using DevExpress.Data;
+using EvvoVan.Helpers;
+using EvvoVan.Models;
+using EvvoVan.ViewModels.MisDatos;
 using DevExpress.Maui.Controls;
 using DevExpress.Maui.CollectionView;
 using CommunityToolkit.Maui.Converters;
@@ -13,13 +12,10 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Storage;
-using TalneVex.Datos.Utilerias;
 
 #if ANDROID
 using Microsoft.Maui.Platform;
 #endif
-using TalneVex.Datos.Service;
-using TalneVex.Datos.Models;
 
 #if ANDROID
 using Android.App;
@@ -43,33 +39,52 @@ public partial class ExperienciaPage : ContentPage
     private ZenbeDor listExperienciasAndroid;
     private SimpleButton btnFlotante;
     private Label lblNuevaExperiencia;
+    private ExperienciaViewModel viewModel;
 
-    public ExperienciaPage()
+    public ExperienciaPage(ExperienciaViewModel viewModel)
     {
         InitializeComponent();
+        BindingContext = this.viewModel = viewModel;
     }
-    protected override async void OnAppearing()
+
+    /// <summary>
+    /// Reloads on every appearance, so an experience saved or deleted on ActExperienciaPage shows
+    /// on return, and closes the loading popup the profile page left open.
+    /// </summary>
+    protected override void OnAppearing()
     {
         base.OnAppearing();
-        this.Lancar_Solicitudes();
         try
         {
-            var customer_id = await SecureStorage.GetAsync("customer_id");
-
-            if (string.IsNullOrEmpty(customer_id))
+            viewModel.CargaDatos();
+            if (App.miMainPage.popup != null)
             {
-                return;
-            }
-
-            if (!Services.IsBusy)
-            {
-                this.ConsultaExperiencias();
+                _ = App.miMainPage.popup.CloseAsync();
+                App.miMainPage.popup = null;
             }
         }
-        catch(Exception ex)
+        catch (Exception)
         {
-            APIErrorBoard.showToast(ex.Message);
         }
+    }
+
+    private async void btnNuevaExperiencia_Clicked(object sender, EventArgs e)
+    {
+        try
+        {
+            await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageActExperiencia.PageRoute, new Dictionary<string, object> { { "NUEVO", "S" } }, true, false);
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Every card shares this handler; the card's item is the experience to edit.
+    /// </summary>
+    private void btnModificarExperiencia_Clicked(object sender, EventArgs e)
+    {
+        viewModel.AbrirExperienciaCommand.Execute(((BindableObject)sender).BindingContext as Experiencia);
     }
 
     private void InitializeComponent()
@@ -159,7 +174,7 @@ public partial class ExperienciaPage : ContentPage
             HorizontalOptions = LayoutOptions.FillAndExpand,
             VerticalOptions = LayoutOptions.Fill,
             Margin = new Thickness(5, 5, 5, 20),
-            ItemTemplate = new DataTemplate(LoadExperienciaiOSItem)
+            ItemTemplate = CrearPlantillaExperiencia()
         };
         listExperienciasiOS.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
         listExperienciasiOS.SetBinding(ItemsView.ItemsSourceProperty, new Binding("ExperienciaDataCollection"));
@@ -175,7 +190,7 @@ public partial class ExperienciaPage : ContentPage
             Margin = new Thickness(5, 5, 5, 20),
             HorizontalOptions = LayoutOptions.StartAndExpand,
             VerticalOptions = LayoutOptions.Fill,
-            ItemTemplate = new DataTemplate(LoadExperienciaAndroidItem)
+            ItemTemplate = CrearPlantillaExperiencia()
         };
         listExperienciasAndroid.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
         listExperienciasAndroid.SetBinding(ZenbeDor.ItemsSourceProperty, new Binding("ExperienciaDataCollection"));
@@ -196,7 +211,6 @@ public partial class ExperienciaPage : ContentPage
             Margin = new Thickness(3)
         };
         lblNuevaExperiencia.SetValue(Label.TextColorProperty, FindResource("White"));
-        lblNuevaExperiencia.Loaded += lblNuevaExperiencia_Loaded;
 
         var buttonContent = new HorizontalStackLayout
         {
@@ -234,7 +248,7 @@ public partial class ExperienciaPage : ContentPage
             Content = btnFlotante
         };
         buttonFrame.SetValue(VisualElement.StyleProperty, FindResource("cardButtonStyle"));
-        buttonFrame.SetValue(Frame.BorderColorProperty, FindResource("Primary"));
+        buttonFrame.SetValue(Microsoft.Maui.Controls.Frame.BorderColorProperty, FindResource("Primary"));
         buttonFrame.SetValue(VisualElement.BackgroundColorProperty, FindResource("Primary"));
         Grid.SetRow(buttonFrame, 1);
         grid.Children.Add(buttonFrame);

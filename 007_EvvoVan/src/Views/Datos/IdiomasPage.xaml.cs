@@ -1,5 +1,6 @@
 using EvvoVan.Models;
-using EvvoVan.ViewModels.DatosViewModels;
+using EvvoVan.Helpers;
+using EvvoVan.ViewModels.MisDatos;
 using DevExpress.Maui.Controls;
 #if IOS
 using Microsoft.Maui.Controls.PlatformConfiguration;
@@ -11,12 +12,58 @@ namespace EvvoVan.Views.Datos;
 [XamlFilePath("Views\\Datos\\IdiomasPage.xaml")]
 public partial class IdiomasPage : ContentPage
 {
-    public IdiomasPage(){
+    IdiomasViewModel viewModel;
+    CollectionView listIdiomasiOS;
+    DevExpress.Maui.CollectionView.ZenbeDor listIdiomasAndroid;
+    SimpleButton btnNuevoIdioma;
+
+    public IdiomasPage(IdiomasViewModel viewModel){
         InitializeComponent();
         this.Title = "Idiomas";
+        BindingContext = this.viewModel = viewModel;
         #if IOS
 			On<iOS>().SetUseSafeArea(true);
 		#endif
+    }
+
+    /// <summary>
+    /// Reloads the list on every appearance, so a language saved or deleted on ActIdiomasPage
+    /// shows on return, and closes the loading popup the profile page left open.
+    /// </summary>
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        try
+        {
+            viewModel.CargaDatos();
+            if (App.miMainPage.popup != null)
+            {
+                _ = App.miMainPage.popup.CloseAsync();
+                App.miMainPage.popup = null;
+            }
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    private async void btnNuevoIdioma_Clicked(object sender, EventArgs e)
+    {
+        try
+        {
+            await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageActIdiomas.PageRoute, new Dictionary<string, object> { { "NUEVO", "S" } }, true, false);
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Every card shares this handler; the card's item is the language to edit.
+    /// </summary>
+    private void btnModificarIdioma_Clicked(object sender, EventArgs e)
+    {
+        viewModel.AbrirIdiomaCommand.Execute(((BindableObject)sender).BindingContext as Idioma);
     }
 
     private DataTemplate CrearPlantillaIdioma()

@@ -105,7 +105,7 @@ public partial class IdiomasPage : ContentPage
         nameScope.RegisterName("listIdiomasiOS", listIdiomasiOS);
         listIdiomasiOS.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new global::CommunityToolkit.Maui.Converters.InvertedBoolConverter()));
         listIdiomasiOS.SetBinding(ItemsView.ItemsSourceProperty, new Binding("IdiomasDataCollection"));
-        listIdiomasiOS.SetValue(ItemsView.ItemTemplateProperty, new DataTemplate(new IdiomasiOSItemTemplate { root = this }.LoadDataTemplate));
+        listIdiomasiOS.SetValue(ItemsView.ItemTemplateProperty, CrearPlantillaIdioma());
         listLayout.Children.Add(listIdiomasiOS);
 
         listIdiomasAndroid = new global::DevExpress.Maui.CollectionView.ZenbeDor
@@ -121,7 +121,7 @@ public partial class IdiomasPage : ContentPage
         listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.IsScrollBarVisibleProperty, false);
         listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.IsPullToRefreshEnabledProperty, false);
         listIdiomasAndroid.SetBinding(global::DevExpress.Maui.CollectionView.ZenbeDor.ItemsSourceProperty, new Binding("IdiomasDataCollection"));
-        listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, new DataTemplate(new IdiomasAndroidItemTemplate { root = this }.LoadDataTemplate));
+        listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, CrearPlantillaIdioma());
         listLayout.Children.Add(listIdiomasAndroid);
 
         pageContent.Children.Add(listLayout);
@@ -141,8 +141,7 @@ public partial class IdiomasPage : ContentPage
             HeightRequest = 50,
         };
         nuevoIdiomaFrame.SetValue(VisualElement.StyleProperty, Resource("cardButtonStyle"));
-        nuevoIdiomaFrame.Loaded += btnNuevoIdioma_Loaded;
-        nuevoIdiomaFrame.SetValue(Frame.BorderColorProperty, Resource("Primary"));
+        nuevoIdiomaFrame.SetValue(Microsoft.Maui.Controls.Frame.BorderColorProperty, Resource("Primary"));
         nuevoIdiomaFrame.SetValue(VisualElement.BackgroundColorProperty, Resource("Primary"));
         Grid.SetRow(nuevoIdiomaFrame, 1);
 
@@ -193,7 +192,7 @@ public partial class IdiomasPage : ContentPage
         };
         totalFrame.SetValue(VisualElement.StyleProperty, Resource("cardButtonStyle"));
         Grid.SetRow(totalFrame, 1);
-        totalFrame.SetValue(Frame.BorderColorProperty, Resource("Secondary"));
+        totalFrame.SetValue(Microsoft.Maui.Controls.Frame.BorderColorProperty, Resource("Secondary"));
         totalFrame.SetValue(VisualElement.BackgroundColorProperty, Resource("Secondary"));
 
         var hideWhenEmpty = new DataTrigger(typeof(Frame))

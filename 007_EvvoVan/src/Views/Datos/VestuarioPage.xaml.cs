@@ -17,10 +17,77 @@ namespace EvvoVan.Views.Datos
         private SKLottieView lottieEnviada;
         private SimpleButton btnVolver;
         private SimpleButton btnGuardar;
+        private VestuarioViewModel viewModel;
 
-        public VestuarioPage()
+        public VestuarioPage(VestuarioViewModel viewModel)
         {
             InitializeComponent();
+            BindingContext = this.viewModel = viewModel;
+        }
+
+        /// <summary>
+        /// Loads the garments and their sizes, and closes the loading popup the profile page left
+        /// open.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            try
+            {
+                viewModel.CargaDatos();
+                if (App.miMainPage.popup != null)
+                {
+                    _ = App.miMainPage.popup.CloseAsync();
+                    App.miMainPage.popup = null;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// One card per garment: its name and a picker of its sizes, whose position is the
+        /// garment's Index (the chosen size).
+        /// </summary>
+        private object LoadDataTemplate()
+        {
+            var nombre = new Label
+            {
+                TextColor = GetRecurso("Blue100Accent") as Color,
+                HorizontalOptions = LayoutOptions.StartAndExpand,
+                VerticalOptions = LayoutOptions.Start,
+                FontSize = 13,
+                LineBreakMode = LineBreakMode.TailTruncation,
+                MaxLines = 1,
+                Margin = new Thickness(0, 0, 0, 10)
+            };
+            nombre.SetBinding(Label.TextProperty, new Binding("NombrePrenda"));
+
+            var talla = new DevExpress.Maui.Editors.ComboBoxEdit
+            {
+                Style = GetRecurso("ComboBoxEditStyle") as Style,
+                LabelText = "Talla",
+                DisplayMember = "NombreTalla",
+                ValueMember = "IdTalla",
+                IsFilterEnabled = true,
+                FilterCondition = DevExpress.Maui.Core.DataFilterCondition.Contains,
+                PickerShowMode = DevExpress.Maui.Editors.DropDownShowMode.Dialog,
+                ReserveBottomTextLine = true
+            };
+            talla.SetBinding(DevExpress.Maui.Editors.ItemsEditBase.ItemsSourceProperty, new Binding("Tallas"));
+            talla.SetBinding(DevExpress.Maui.Editors.ComboBoxEdit.SelectedIndexProperty, new Binding("Index", BindingMode.TwoWay));
+
+            var tarjeta = new Frame
+            {
+                Style = GetRecurso("cardButtonStyle") as Style,
+                Padding = new Thickness(15, 15, 15, 5),
+                Margin = new Thickness(5),
+                HorizontalOptions = LayoutOptions.Fill,
+                VerticalOptions = LayoutOptions.Start,
+                Content = new StackLayout { Children = { nombre, talla } }
+            };
+            return new VerticalStackLayout { Padding = new Thickness(5), Margin = new Thickness(5, 5, 5, 0), Children = { tarjeta } };
         }
 
         private void InitializeComponent()
@@ -269,8 +336,7 @@ namespace EvvoVan.Views.Datos
                 HeightRequest = 50
             };
             btnGuardar.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
-            btnGuardar.Loaded += btnGuardar_Loaded;
-            btnGuardar.Clicked += btnGuardar_Clicked;
+            btnGuardar.SetBinding(SimpleButton.CommandProperty, new Binding("GuardarCommand"));
 
             var contenidoGuardar = new HorizontalStackLayout { HorizontalOptions = LayoutOptions.Center };
             contenidoGuardar.Children.Add(new Image
@@ -369,54 +435,6 @@ namespace EvvoVan.Views.Datos
             // it closes only when IsBusy goes false through its binding or when the error path
             // sets IsOpen directly.
             e.Cancel = true;
-        }
-
-        private async void btnGuardar_Loaded(object sender, EventArgs e)
-        {
-            // The packaged settings file is read again every time the button's Loaded event is
-            // raised.
-            var appsettingsJson = await FileSystem.OpenAppPackageFileAsync("appsettings.json");
-            var serializator = new Newtonsoft.Json.JsonSerializer();
-            MemoryStream memoryStream = new MemoryStream();
-            await appsettingsJson.CopyToAsync(memoryStream);
-            var appsettingsString = Encoding.UTF8.GetString(memoryStream.ToArray());
-            var appSettings = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<String, string>>(appsettingsString);
-            // BindingContext must be a VestuarioViewModel; any other type makes this cast throw.
-            VestuarioViewModel vm = (VestuarioViewModel)BindingContext;
-            // The dictionary indexer throws KeyNotFoundException if the file lacks "Entorno" or
-            // "GrupoRiesgo".
-            if (appSettings["Entorno"] != "DESARROLLO")
-            {
-                vm.dataService.SaveEvent("Opened Vestuario Datos", "", "", "", appSettings["GrupoRiesgo"]);
-            }
-        }
-
-        private async void btnGuardar_Clicked(object sender, EventArgs e)
-        {
-            VestuarioViewModel vm = (VestuarioViewModel)BindingContext;
-            bool respuesta;
-            bool camposValidos = vm.ValidarCampos();
-
-            // The confirmation is shown only when validation passes, because a confirmed request
-            // cannot be modified later.
-            if (camposValidos)
-            {
-                respuesta = await DisplayAlert("PortalApp", "Tu solicitud se tramitará y esta acción NO permitirá modificar más adelante. ¿Deseas continuar con la solicitud?", "Ok", "Cancelar");
-                if (respuesta == false)
-                {
-                    return;
-                }
-            }
-
-            dynamic resultado = await vm.GuardarVestuario();
-            // A null result and any status other than 200 are both treated as failure. The int
-            // cast lets an enum status compare against 200.
-            if (resultado == null || (int)resultado.StatusCode != 200)
-            {
-                // The loading popup is closed explicitly so the error alert is not left behind it.
-                popUpCargando.IsOpen = false;
-                await DisplayAlert("PortalApp", "Ha ocurrido un error con tu solicitud. Vuelve a intentarlo y si el error persiste, ponte en contacto con nosotros", "Ok");
-            }
         }
 
         private async void btnVolver_Clicked(object sender, EventArgs e)
