@@ -1,8 +1,6 @@
 // Not yet compiled: placeholders for the page, view and view-model types whose files are still in the
 // "Not yet compiled" list of EvvoVan.csproj, so that the rest of the app builds meanwhile. Each line goes
 // when its type's own file comes into the build; this file is deleted when the list is empty.
-namespace EvvoVan.Views.Configuracion { public partial class CerrarSesionPage : ContentPage {} }
-namespace EvvoVan.Views.Configuracion { public partial class ConfiguracionPage : ContentPage {} }
 namespace EvvoVan.Views.Configuracion { public partial class ContactarPage : ContentPage {} }
 namespace EvvoVan.Views.Datos { public partial class ActAscendiente : ContentPage {} }
 namespace EvvoVan.Views.Datos { public partial class ActClasificacionPage : ContentPage {} }
@@ -27,7 +25,6 @@ namespace EvvoVan.Views.Firma { public partial class ActSubFirmaDocsPage : Conte
 namespace EvvoVan.Views.Firma { public partial class FirmaDocsPage : ContentPage {} }
 namespace EvvoVan.Views.Firma { public partial class RecMedicoPage : ContentPage {} }
 namespace EvvoVan.Views.Inicio { public partial class SplashPage : ContentPage {} }
-namespace EvvoVan.Views.Login { public partial class CambiaContraPage : ContentPage {} }
 namespace EvvoVan.Views.Login { public partial class LoginPage : ContentPage {} }
 namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesChatPage : ContentPage {} }
 namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesPage : ContentPage {} }
@@ -39,16 +36,10 @@ namespace EvvoVan.Views.Otros { public partial class EmbeddedPage : ContentPage 
 namespace EvvoVan.Views.Otros { public partial class FirmaCambioIRPFPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class FirmaIBANPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class FirmaIRPF : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class FirmaPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class NuevoCertificadoPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class RedirectPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class SeleccionaContratoPage : ContentPage {} }
 namespace EvvoVan.Views.Produccion { public partial class PartesProduccionPage : ContentPage {} }
 namespace EvvoVan.Views.Produccion { public partial class ProduccionPage : ContentPage {} }
 namespace EvvoVan.Views.Produccion { public partial class SeleccionaCentroPage : ContentPage {} }
-namespace EvvoVan.Views.Register { public partial class RegisterPage : ContentPage {} }
-namespace EvvoVan.Views.Register { public partial class RegisterPage2 : ContentPage {} }
-namespace EvvoVan.Views.Register { public partial class RegisterPage3 : ContentPage {} }
 namespace EvvoVan.Views.RegistroHoras { public partial class CapturaMarcajePage : ContentPage {} }
 namespace EvvoVan.Views.RegistroHoras { public partial class CapturaPartePage : ContentPage {} }
 namespace EvvoVan.Views.RegistroHoras { public partial class CapturaPresenciaPage : ContentPage {} }
@@ -65,7 +56,6 @@ namespace EvvoVan.Views.Solicitudes { public partial class SolicitudesPage : Con
 namespace EvvoVan.Views.Videos { public partial class VideosPage : ContentPage {} }
 namespace EvvoVan { public partial class MainPage : ContentPage {} }
 namespace EvvoVan.Controls { public partial class PopupContentView : CommunityToolkit.Maui.Views.Popup { public PopupContentView(string s, bool a=false, bool b=false, bool c=false){} } }
-namespace EvvoVan.Controls { public partial class PopupCambioBDEmpresa : CommunityToolkit.Maui.Views.Popup {} }
 namespace EvvoVan.Controls.Documentos { public partial class CertificadoIRPFContentView : ContentView {} }
 namespace EvvoVan.Controls.Documentos { public partial class DocEmpresaContentView : ContentView {} }
 namespace EvvoVan.Controls.Documentos { public partial class DocPersonalContentView : ContentView {} }
@@ -76,7 +66,5 @@ namespace EvvoVan.ViewModels.MisDatos { public class DatosIRPFViewModel {} }
 namespace EvvoVan.ViewModels.Otros { public class FirmaCambioIRPFViewModel {} }
 namespace EvvoVan.ViewModels.Otros { public class FirmaIBANViewModel {} }
 namespace EvvoVan.ViewModels.Otros { public class NuevoCertificadoViewModel {} }
-namespace EvvoVan.ViewModels.Register { public class RegisterViewModel {} }
-namespace EvvoVan.ViewModels.Register { public class RegisterViewModel2 {} }
 namespace EvvoVan.ViewModels.Solicitudes { public class ActAutorizarSolicitudesVacacionesViewModel {} }
 namespace EvvoVan.ViewModels.Solicitudes { public class ActSolicitudesVacacionesViewModel {} }

@@ -139,7 +139,7 @@ namespace EvvoVan.Views.Otros
             };
             collectionViewiOS.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
             collectionViewiOS.SetBinding(ItemsView.ItemsSourceProperty, "ContratosCollection");
-            collectionViewiOS.ItemTemplate = new DataTemplate(new PlantillaContratoiOS { root = this }.LoadDataTemplate);
+            collectionViewiOS.ItemTemplate = CreateContratoTemplate();
             cuerpo.Children.Add(collectionViewiOS);
 
             collectionViewAndroid = new ZenbeDor
@@ -152,7 +152,7 @@ namespace EvvoVan.Views.Otros
             };
             collectionViewAndroid.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
             collectionViewAndroid.SetBinding(ZenbeDor.ItemsSourceProperty, "ContratosCollection");
-            collectionViewAndroid.ItemTemplate = new DataTemplate(new PlantillaContratoAndroid { root = this }.LoadDataTemplate);
+            collectionViewAndroid.ItemTemplate = CreateContratoTemplate();
             cuerpo.Children.Add(collectionViewAndroid);
 
             // Sin datos

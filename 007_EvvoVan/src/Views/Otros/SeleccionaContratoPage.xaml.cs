@@ -26,9 +26,6 @@ public partial class SeleccionaContratoPage : ContentPage, IQueryAttributable
 		{
 		}
 	}
-	async void IQueryAttributable.ApplyQueryAttributes(IDictionary<string, object> query)
-	{
-	}
 	private void popUpCargando_Closing(object sender, CancelEventArgs e)
 	{
 		try

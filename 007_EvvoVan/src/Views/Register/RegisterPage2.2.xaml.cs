@@ -11,6 +11,9 @@ namespace EvvoVan.Views.Register
 {
     public partial class RegisterPage2 : global::Microsoft.Maui.Controls.ContentPage
     {
+        private global::DevExpress.Maui.Editors.TextEdit txtTlfMovil;
+        private global::DevExpress.Maui.Controls.DXPopup popUpCargando;
+
         [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
         private void InitializeComponent()
         {
