@@ -138,7 +138,7 @@ public partial class ActDocumentosPage : ContentPage
             // The "_1" suffix selects the folder route variant of this page. The four folder
             // handlers are identical apart from the button that raises them.
             await App.miMainPage.NavigationService.NavigateToAsync($"{RoutesHelper.PageActDocumentos.PageRoute}_1",
-                                                parms: routeParameters, animate: true,  needsNewMainPage: false);
+                                                routeParameters, true, false);
         }
         catch (Exception)
         {
@@ -160,7 +160,7 @@ public partial class ActDocumentosPage : ContentPage
             routeParameters.Add("ORDENCHIP", _viewModel.SelectedOrderChip);
             routeParameters.Add("ORDENCHIPASCDES", filterChipGroupOrden.SelectedChip.Text);
             await App.miMainPage.NavigationService.NavigateToAsync($"{RoutesHelper.PageActDocumentos.PageRoute}_1",
-                                                parms: routeParameters, animate: true,  needsNewMainPage: false);
+                                                routeParameters, true, false);
         }
         catch (Exception)
         {
@@ -182,7 +182,7 @@ public partial class ActDocumentosPage : ContentPage
             routeParameters.Add("ORDENCHIP", _viewModel.SelectedOrderChip);
             routeParameters.Add("ORDENCHIPASCDES", filterChipGroupOrden.SelectedChip.Text);
             await App.miMainPage.NavigationService.NavigateToAsync($"{RoutesHelper.PageActDocumentos.PageRoute}_1",
-                                                parms: routeParameters, animate: true,  needsNewMainPage: false);
+                                                routeParameters, true, false);
         }
         catch (Exception)
         {
@@ -204,7 +204,7 @@ public partial class ActDocumentosPage : ContentPage
             routeParameters.Add("ORDENCHIP", _viewModel.SelectedOrderChip);
             routeParameters.Add("ORDENCHIPASCDES", filterChipGroupOrden.SelectedChip.Text);
             await App.miMainPage.NavigationService.NavigateToAsync($"{RoutesHelper.PageActDocumentos.PageRoute}_1",
-                                                parms: routeParameters, animate: true,  needsNewMainPage: false);
+                                                routeParameters, true, false);
         }
         catch (Exception)
         {
@@ -268,7 +268,7 @@ public partial class ActDocumentosPage : ContentPage
                 // Only the selected document type is passed on to the new-document page.
                 routeParameters.Add("SELECCIONADO", _viewModel.SelectedTipoDocumento);
                 await App.miMainPage.NavigationService.NavigateToAsync($"{RoutesHelper.PageActSubDocumentos.PageRoute}",
-                                        parms: routeParameters, animate: true,  needsNewMainPage: false);
+                                        routeParameters, true, false);
             }
         }
         catch (Exception ex)
@@ -280,7 +280,9 @@ public partial class ActDocumentosPage : ContentPage
     {
         try
         {
+#if ANDROID
             (dpFechaDesde.Handler as IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaDesde.Focus();
         }
         catch (Exception ex)
@@ -292,7 +294,9 @@ public partial class ActDocumentosPage : ContentPage
     {
         try
         {
+#if ANDROID
             (dpFechaHasta.Handler as IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaHasta.Focus();
         }
         catch (Exception ex)
@@ -304,7 +308,9 @@ public partial class ActDocumentosPage : ContentPage
     {
         try
         {
+#if ANDROID
             (dpFecha.Handler as IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFecha.Focus();
         }
         catch (Exception ex)

@@ -188,7 +188,9 @@ public partial class FirmaDocsPage : ContentPage
             }
 
             dpFechaDesde.Date = dtFechaDesde;
+#if ANDROID
             (dpFechaDesde.Handler as Microsoft.Maui.Handlers.IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaDesde.Focus();
         }
 		catch (Exception ex)
@@ -208,7 +210,9 @@ public partial class FirmaDocsPage : ContentPage
             }
 
             dpFechaHasta.Date = dtFechaHasta;
+#if ANDROID
             (dpFechaHasta.Handler as Microsoft.Maui.Handlers.IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaHasta.Focus();
         }
         catch (Exception ex)
@@ -316,7 +320,7 @@ public partial class FirmaDocsPage : ContentPage
             if (viewModel != null)
             {
                 // Stored in the same "dd/MM/yyyy" form that btnFechaDesde_Clicked parses back.
-                viewModel.SelectedFechaDesde = dpFechaDesde.Date.ToString("dd/MM/yyyy");
+                viewModel.SelectedFechaDesde = dpFechaDesde.Date?.ToString("dd/MM/yyyy");
                 lblFechaDesde.Text = viewModel.SelectedFechaDesde;
             }
         }
@@ -331,7 +335,7 @@ public partial class FirmaDocsPage : ContentPage
         {
             if (viewModel != null)
             {
-                viewModel.SelectedFechaHasta = dpFechaHasta.Date.ToString("dd/MM/yyyy");
+                viewModel.SelectedFechaHasta = dpFechaHasta.Date?.ToString("dd/MM/yyyy");
                 lblFechaHasta.Text = viewModel.SelectedFechaHasta;
             }
         }

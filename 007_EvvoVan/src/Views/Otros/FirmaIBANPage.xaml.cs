@@ -1,6 +1,7 @@
 using EvvoVan.Helpers;
 using EvvoVan.Models;
 using EvvoVan.ViewModels.Otros;
+using DevExpress.Maui.Core.Internal;
 
 namespace EvvoVan.Views.Otros;
 
