@@ -4,13 +4,8 @@
 namespace EvvoVan.Views.Configuracion { public partial class ContactarPage : ContentPage {} }
 namespace EvvoVan.Views.Datos { public partial class CalendarioPage : ContentPage {} }
 namespace EvvoVan.Views.Datos { public partial class MisDatosPage : ContentPage {} }
-namespace EvvoVan.Views.Documentos { public partial class ActDocumentosPage : ContentPage {} }
-namespace EvvoVan.Views.Documentos { public partial class ActSubDocumentosPage : ContentPage {} }
 namespace EvvoVan.Views.Documentos { public partial class DocumentosPage : ContentPage {} }
-namespace EvvoVan.Views.Firma { public partial class ActFirmaDocsPage : ContentPage {} }
-namespace EvvoVan.Views.Firma { public partial class ActSubFirmaDocsPage : ContentPage {} }
 namespace EvvoVan.Views.Firma { public partial class FirmaDocsPage : ContentPage {} }
-namespace EvvoVan.Views.Firma { public partial class RecMedicoPage : ContentPage {} }
 namespace EvvoVan.Views.Inicio { public partial class SplashPage : ContentPage {} }
 namespace EvvoVan.Views.Login { public partial class LoginPage : ContentPage {} }
 namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesChatPage : ContentPage {} }
@@ -18,10 +13,7 @@ namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesPage
 namespace EvvoVan.Views.Ofertas { public partial class OfertasEmpleoPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class ActEmbeddedPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class ConexionPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class ConfirmaPINPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class EmbeddedPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class FirmaCambioIRPFPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class FirmaIBANPage : ContentPage {} }
 namespace EvvoVan.Views.Produccion { public partial class PartesProduccionPage : ContentPage {} }
 namespace EvvoVan.Views.Produccion { public partial class ProduccionPage : ContentPage {} }
 namespace EvvoVan.Views.Produccion { public partial class SeleccionaCentroPage : ContentPage {} }
@@ -41,12 +33,6 @@ namespace EvvoVan.Views.Solicitudes { public partial class SolicitudesPage : Con
 namespace EvvoVan.Views.Videos { public partial class VideosPage : ContentPage {} }
 namespace EvvoVan { public partial class MainPage : ContentPage {} }
 namespace EvvoVan.Controls { public partial class PopupContentView : CommunityToolkit.Maui.Views.Popup { public PopupContentView(string s, bool a=false, bool b=false, bool c=false){} } }
-namespace EvvoVan.Controls.Documentos { public partial class CertificadoIRPFContentView : ContentView {} }
-namespace EvvoVan.Controls.Documentos { public partial class DocEmpresaContentView : ContentView {} }
-namespace EvvoVan.Controls.Documentos { public partial class DocPersonalContentView : ContentView {} }
-namespace EvvoVan.Controls.Documentos { public partial class NominasContentView : ContentView {} }
 namespace EvvoVan.ViewModels.Login { public class LoginViewModel : EvvoVan.ViewModels.Base.ViewModelBase { public LoginViewModel(EvvoVan.Services.Data.DataLogin d){} public Task ExecuteSubmitCommand(string u, string p) => Task.CompletedTask; } }
-namespace EvvoVan.ViewModels.Otros { public class FirmaCambioIRPFViewModel {} }
-namespace EvvoVan.ViewModels.Otros { public class FirmaIBANViewModel {} }
 namespace EvvoVan.ViewModels.Solicitudes { public class ActAutorizarSolicitudesVacacionesViewModel {} }
 namespace EvvoVan.ViewModels.Solicitudes { public class ActSolicitudesVacacionesViewModel {} }
