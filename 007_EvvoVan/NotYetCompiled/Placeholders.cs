@@ -43,20 +43,9 @@ namespace EvvoVan.Views.Otros { public partial class FirmaPage : ContentPage {} 
 namespace EvvoVan.Views.Otros { public partial class NuevoCertificadoPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class RedirectPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class SeleccionaContratoPage : ContentPage {} }
-namespace EvvoVan.Views.Produccion { public partial class PartesProduccionPage : ContentPage {} }
-namespace EvvoVan.Views.Produccion { public partial class ProduccionPage : ContentPage {} }
-namespace EvvoVan.Views.Produccion { public partial class SeleccionaCentroPage : ContentPage {} }
 namespace EvvoVan.Views.Register { public partial class RegisterPage : ContentPage {} }
 namespace EvvoVan.Views.Register { public partial class RegisterPage2 : ContentPage {} }
 namespace EvvoVan.Views.Register { public partial class RegisterPage3 : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class CapturaMarcajePage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class CapturaPartePage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class CapturaPresenciaPage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class CapturaSeleccionePage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class PresConsultaMarcajesPage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class PresConsultaPartesPage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class PresValidacionPresenciasPage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class RegistroHorasPage : ContentPage {} }
 namespace EvvoVan.Views.Solicitudes { public partial class ActAutorizarSolicitudesPage : ContentPage {} }
 namespace EvvoVan.Views.Solicitudes { public partial class ActSolicitudesPage : ContentPage {} }
 namespace EvvoVan.Views.Solicitudes { public partial class AutorizarSolicitudesPage : ContentPage {} }
@@ -80,3 +69,4 @@ namespace EvvoVan.ViewModels.Register { public class RegisterViewModel {} }
 namespace EvvoVan.ViewModels.Register { public class RegisterViewModel2 {} }
 namespace EvvoVan.ViewModels.Solicitudes { public class ActAutorizarSolicitudesVacacionesViewModel {} }
 namespace EvvoVan.ViewModels.Solicitudes { public class ActSolicitudesVacacionesViewModel {} }
+namespace EvvoVan.Controls { public partial class MenuInferiorContentView : ContentView { public void Personalizar(bool a, int b){} } }

@@ -1064,7 +1064,12 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
                     // Location is attempted only when permission is already granted and the GPS
                     // reports available. No permission prompt is raised here, and the save goes
                     // ahead either way.
+#if ANDROID
                     var status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
+#else
+                    // net10.0 has no permission prompt: location access counts as granted.
+                    var status = PermissionStatus.Granted;
+#endif
 
                     if (status == PermissionStatus.Granted)
                     {
@@ -1143,7 +1148,12 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
 
                     Parte.OtrosConceptos = OtrosConceptos;
 
+#if ANDROID
                     var status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
+#else
+                    // net10.0 has no permission prompt: location access counts as granted.
+                    var status = PermissionStatus.Granted;
+#endif
 
                     if (status == PermissionStatus.Granted)
                     {

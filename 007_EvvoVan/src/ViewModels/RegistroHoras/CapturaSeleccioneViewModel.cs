@@ -43,6 +43,11 @@ public partial class CapturaSeleccioneViewModel : ViewModelBase, IQueryAttributa
     [ObservableProperty]
     ObservableCollection<ContratoActivo> contratoCollection;
 
+    /// <summary>
+    /// The contract the list scrolls to once it has loaded; none until one is set.
+    /// </summary>
+    public ContratoActivo CurrentItem { get; set; }
+
     // ============ Constructor
     // ============ Constructor
     // ============ Constructor

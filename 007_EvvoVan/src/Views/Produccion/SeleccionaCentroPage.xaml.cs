@@ -1,6 +1,5 @@
 using EvvoVan.Helpers;
 using EvvoVan.ViewModels.Produccion;
-using CommunityToolkit.Maui.Extensions;
 
 namespace EvvoVan.Views.Produccion;
 
@@ -30,7 +29,7 @@ public partial class SeleccionaCentroPage : ContentPage
 		try
 		{
 			if (viewModel != null)
-				await viewModel.CargaDatos(showPopupCargando: false, btnAnterior: true);
+				await viewModel.CargaDatos(false, true);
 			// The popup here is a separate one held on the main page, so it is closed only after
 			// CargaDatos completes and then cleared so it is never closed twice.
 			if (App.miMainPage.popup != null)

@@ -13,7 +13,6 @@ using Microsoft.Maui.Layouts;
 using Newtonsoft.Json;
 using SkiaSharp.Extended.UI.Controls;
 using Color = Microsoft.Maui.Graphics.Color;
-using Setting = EvvoVan.Helpers.Setting;
 using EvvoVan.ViewModels.RegistroHoras;
 using EvvoVan.Models;
 using EvvoVan.ViewModels;

@@ -114,7 +114,7 @@ public partial class CapturaSeleccionePage : ContentPage, IQueryAttributable
         collectionViewiOS.HorizontalOptions = LayoutOptions.FillAndExpand;
         collectionViewiOS.VerticalOptions = LayoutOptions.FillAndExpand;
         collectionViewiOS.SetBinding(ItemsView.ItemsSourceProperty, "ContratoCollection");
-        collectionViewiOS.ItemTemplate = new DataTemplate(CrearPlantillaContratoiOS);
+        collectionViewiOS.ItemTemplate = new DataTemplate(CrearPlantillaContrato);
 
         collectionViewAndroid = new ZenbeDor();
         collectionViewAndroid.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
@@ -125,7 +125,7 @@ public partial class CapturaSeleccionePage : ContentPage, IQueryAttributable
         collectionViewAndroid.HorizontalOptions = LayoutOptions.StartAndExpand;
         collectionViewAndroid.VerticalOptions = LayoutOptions.Fill;
         collectionViewAndroid.SetBinding(ZenbeDor.ItemsSourceProperty, "ContratoCollection");
-        collectionViewAndroid.ItemTemplate = new DataTemplate(CrearPlantillaContratoAndroid);
+        collectionViewAndroid.ItemTemplate = new DataTemplate(CrearPlantillaContrato);
 
         var frameSinDatos = new Frame();
         frameSinDatos.SetBinding(VisualElement.IsVisibleProperty, "NoHayDatos");
@@ -186,21 +186,8 @@ public partial class CapturaSeleccionePage : ContentPage, IQueryAttributable
 
     public void ApplyQueryAttributes(IDictionary<string, object> query)
     {
-        // Both keys must be present in the query; a missing TituloPantalla or TipoRegistro throws
-        // KeyNotFoundException. Values arrive URL-encoded, so they are decoded before use.
-        var tituloPantalla = HttpUtility.UrlDecode(query["TituloPantalla"].ToString());
-        var tipoRegistro = HttpUtility.UrlDecode(query["TipoRegistro"].ToString());
-
-        // Proyectos is optional; without it the view model receives null instead of a list.
-        if (query.Keys.Contains("Proyectos"))
-        {
-            List<Proyecto> proyectos = (List<Proyecto>)query["Proyectos"];
-            BindingContext = new CapturaSeleccioneViewModel(Navigation, tituloPantalla, tipoRegistro, proyectos, collectionViewiOS, collectionViewAndroid, this);
-        }
-        else
-        {
-            BindingContext = new CapturaSeleccioneViewModel(Navigation, tituloPantalla, tipoRegistro, null, collectionViewiOS, collectionViewAndroid, this);
-        }
+        // The contracts and the kind of capture (CONTRATOS, TIPO) are the view model's to read.
+        ((CapturaSeleccioneViewModel)BindingContext).ApplyQueryAttributes(query);
     }
 
     public void ZenbeDor_Loaded(object sender, EventArgs e)

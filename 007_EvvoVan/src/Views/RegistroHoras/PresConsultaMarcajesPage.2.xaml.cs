@@ -1,7 +1,3 @@
-using EvvoVan.Resources.Clases.Variables;
-using EvvoVan.Resources.Logicas.Desconexion;
-using EvvoVan.Resources.Logicas.Marcajes;
-using EvvoVan.Resources.Modelos.Permisos;
 
 namespace EvvoVan.Views.RegistroHoras;
 

@@ -1,8 +1,5 @@
 using DevExpress.Maui.Editors;
 using EvvoVan.Models;
-using EvvoVan.Service.Api;
-using EvvoVan.Utils;
-using EvvoVan.ViewModel.PlanVisitaRegistro;
 using EvvoVan.Helpers;
 using System.Text.Json.Serialization;
 using EvvoVan.Services;

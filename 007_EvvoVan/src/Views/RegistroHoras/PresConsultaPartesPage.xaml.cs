@@ -175,7 +175,9 @@ public partial class PresConsultaPartesPage : ContentPage,IQueryAttributable
     {
         try
         {
+#if ANDROID
             (dpFechaDesde.Handler as IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaDesde.Focus();
         }
         catch (Exception ex)
@@ -188,7 +190,9 @@ public partial class PresConsultaPartesPage : ContentPage,IQueryAttributable
     {
         try
         {
+#if ANDROID
             (dpFechaHasta.Handler as IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaHasta.Focus();
         }
         catch (Exception ex)

@@ -53,7 +53,9 @@ public partial class PresValidacionPresenciasPage : ContentPage
     {
         try
         {
+#if ANDROID
             (dpFechaDesde.Handler as IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaDesde.Focus();
         }
         catch (Exception) { }
@@ -62,7 +64,9 @@ public partial class PresValidacionPresenciasPage : ContentPage
     {
         try
         {
+#if ANDROID
             (dpFechaHasta.Handler as IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaHasta.Focus();
         }
         catch (Exception) { }
@@ -127,12 +131,9 @@ public partial class PresValidacionPresenciasPage : ContentPage
             this.collectionViewiOS.IsVisible = true;
             this.collectionViewAndroid.IsVisible = false;
 #endif
-            viewModel.String = string.Empty;
         }
         catch (Exception ex)
         {
-            var logger = ServiceProvider.ILogger;
-            logger.LogError(ex.ToString());
         }
     }
 

@@ -20,7 +20,7 @@ public partial class RegistroHorasPage : ContentPage, IQueryAttributable
 	private FuncionesGlobales fg = new FuncionesGlobales();
 	private ILocSettings locationSettings;
 	private IDataPresencias dataPresencias;
-	private Login login;
+	private Models.Login login;
 	private AppShell MainPage;
 
     private Boolean bMostrarError = false;
@@ -72,7 +72,12 @@ public partial class RegistroHorasPage : ContentPage, IQueryAttributable
 			popUpCargando.CloseOnScrimTap = false;
 
             //Se verifica si hay GPS habilitado
+#if ANDROID
 			if (await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
+#else
+			// net10.0 has no permission prompt: location access counts as granted.
+			if (true)
+#endif
 			{
 				if (!locationSettings.isGpsAvailable())
 				{
