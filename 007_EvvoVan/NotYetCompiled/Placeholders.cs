@@ -14,17 +14,6 @@ namespace EvvoVan.Views.Ofertas { public partial class OfertasEmpleoPage : Conte
 namespace EvvoVan.Views.Otros { public partial class ActEmbeddedPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class ConexionPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class EmbeddedPage : ContentPage {} }
-namespace EvvoVan.Views.Produccion { public partial class PartesProduccionPage : ContentPage {} }
-namespace EvvoVan.Views.Produccion { public partial class ProduccionPage : ContentPage {} }
-namespace EvvoVan.Views.Produccion { public partial class SeleccionaCentroPage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class CapturaMarcajePage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class CapturaPartePage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class CapturaPresenciaPage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class CapturaSeleccionePage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class PresConsultaMarcajesPage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class PresConsultaPartesPage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class PresValidacionPresenciasPage : ContentPage {} }
-namespace EvvoVan.Views.RegistroHoras { public partial class RegistroHorasPage : ContentPage {} }
 namespace EvvoVan.Views.Solicitudes { public partial class ActAutorizarSolicitudesPage : ContentPage {} }
 namespace EvvoVan.Views.Solicitudes { public partial class ActSolicitudesPage : ContentPage {} }
 namespace EvvoVan.Views.Solicitudes { public partial class AutorizarSolicitudesPage : ContentPage {} }
@@ -36,3 +25,4 @@ namespace EvvoVan.Controls { public partial class PopupContentView : CommunityTo
 namespace EvvoVan.ViewModels.Login { public class LoginViewModel : EvvoVan.ViewModels.Base.ViewModelBase { public LoginViewModel(EvvoVan.Services.Data.DataLogin d){} public Task ExecuteSubmitCommand(string u, string p) => Task.CompletedTask; } }
 namespace EvvoVan.ViewModels.Solicitudes { public class ActAutorizarSolicitudesVacacionesViewModel {} }
 namespace EvvoVan.ViewModels.Solicitudes { public class ActSolicitudesVacacionesViewModel {} }
+namespace EvvoVan.Controls { public partial class MenuInferiorContentView : ContentView { public void Personalizar(bool a, int b){} } }
