@@ -57,11 +57,6 @@ namespace EvvoVan.Views.RegistroHoras { public partial class PresConsultaMarcaje
 namespace EvvoVan.Views.RegistroHoras { public partial class PresConsultaPartesPage : ContentPage {} }
 namespace EvvoVan.Views.RegistroHoras { public partial class PresValidacionPresenciasPage : ContentPage {} }
 namespace EvvoVan.Views.RegistroHoras { public partial class RegistroHorasPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class ActAutorizarSolicitudesPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class ActSolicitudesPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class AutorizarSolicitudesPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class SolicitudesGlobalPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class SolicitudesPage : ContentPage {} }
 namespace EvvoVan.Views.Videos { public partial class VideosPage : ContentPage {} }
 namespace EvvoVan { public partial class MainPage : ContentPage {} }
 namespace EvvoVan.Controls { public partial class PopupContentView : CommunityToolkit.Maui.Views.Popup { public PopupContentView(string s, bool a=false, bool b=false, bool c=false){} } }
@@ -78,5 +73,4 @@ namespace EvvoVan.ViewModels.Otros { public class FirmaIBANViewModel {} }
 namespace EvvoVan.ViewModels.Otros { public class NuevoCertificadoViewModel {} }
 namespace EvvoVan.ViewModels.Register { public class RegisterViewModel {} }
 namespace EvvoVan.ViewModels.Register { public class RegisterViewModel2 {} }
-namespace EvvoVan.ViewModels.Solicitudes { public class ActAutorizarSolicitudesVacacionesViewModel {} }
-namespace EvvoVan.ViewModels.Solicitudes { public class ActSolicitudesVacacionesViewModel {} }
+namespace EvvoVan.Controls { public partial class MenuInferiorContentView : ContentView { public void Personalizar(bool activarOpcionesCandidato = false, int opcionActivada = -1){} } }

@@ -38,6 +38,7 @@ public partial class ActAutorizarSolicitudesPage : ContentPage, IQueryAttributab
 
     private async void Label_Loaded(object sender, EventArgs e)
     {
+        Page_Request(sender);
     }
 
     void IQueryAttributable.ApplyQueryAttributes(IDictionary<string, object> query)
@@ -157,9 +158,8 @@ public partial class ActAutorizarSolicitudesPage : ContentPage, IQueryAttributab
     {
         try
             {
-                // The confirmation is shown on App.miMainPage rather than on this page, so the
-                // cast assumes the main page is a ContentPage.
-                if (await ((ContentPage)App.miMainPage).DisplayAlert("¡Atención!", "¿Se eliminará el justificante, estás seguro?", "Sí", "No"))
+                // The confirmation is shown on App.miMainPage rather than on this page.
+                if (await App.miMainPage.DisplayAlert("¡Atención!", "¿Se eliminará el justificante, estás seguro?", "Sí", "No"))
                 {
                     // The button's BindingContext is the Documento of its row in the document
                     // list.

@@ -13,12 +13,10 @@ using DevExpress.Maui.Controls;
 using DevExpress.Maui.Core.Internal;
 using DevExpress.Maui.Editors;
 using DevExpress.Maui.Core.Internal;
-using DevExpress.Maui.Controls.Internal;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Controls.Xaml;
 using SkiaSharp.Extended.UI.Controls;
-using EvvoVan.Helpers.Rules;
 using EvvoVan.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using SkiaSharp.Views.Maui.Controls;
@@ -28,45 +26,12 @@ using System.Runtime.CompilerServices;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core.Primitives;
-using CommunityToolkit.Maui.ApplicationModel;
-using DevExpress.Maui.Core.Widget.Themes;
 using System.Threading.Tasks;
 using System.CodeDom.Compiler;
 namespace EvvoVan.Views.Solicitudes;
-[XamlFilePath("Views\\Solicitudes\\ActSolicitudesPage.xaml")]
 public partial class ActSolicitudesPage : ContentPage, IQueryAttributable
 {
 	private ActSolicitudesVacacionesViewModel viewModel;
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private DXPopup popUpError;
-
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private Label lblError;
-
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private ComboBoxEdit cboTipos;
-
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private ComboBoxEdit cboTipoPermiso;
-
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private CheckEdit chkJornadaCompleta;
-
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private ZenbeDor docCollectionView;
-
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private VerticalStackLayout pnlImagen1;
-
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private VerticalStackLayout pnlImagen2;
-
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private NumericEdit txtIrpfActual;
-
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-	private Frame frameObservaciones;
 	public ActSolicitudesPage(ActSolicitudesVacacionesViewModel viewModel)
 	{
 		try

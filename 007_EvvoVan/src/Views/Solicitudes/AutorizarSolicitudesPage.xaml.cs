@@ -2,13 +2,90 @@ using System;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
+using EvvoVan.Helpers;
+using EvvoVan.Models;
+using EvvoVan.ViewModels.Solicitudes;
 
 namespace EvvoVan.Views.Solicitudes;
 
+/// <summary>
+/// The requests the user authorises, filtered by company, centre and state; a card opens the
+/// request for its decision.
+/// </summary>
 public partial class AutorizarSolicitudesPage : ContentPage
 {
+    private SolicitudesVacacionesViewModel viewModel;
+    private bool bYaHePasado = false;
+    private bool bRecargar = false;
+
+    public AutorizarSolicitudesPage()
+    {
+        try
+        {
+            InitializeComponent();
+            // Each card is built by the loader below, with this page handling its taps.
+            collectionView.ItemTemplate = new DataTemplate(() => new dw { root = this }.LoadDataTemplate());
+            Title = RoutesHelper.PageAutorizarSolicitudes.PageTitle;
+            BindingContext = viewModel = new SolicitudesVacacionesViewModel();
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The first appearance leaves the load to ComboBoxEdit_Loaded; coming back from a request
+    /// reloads the list, so a decided request leaves the pending ones.
+    /// </summary>
+    protected override void OnAppearing()
+    {
+        if (bRecargar)
+            _ = Task.Run(() => viewModel.CargaDatosAutorizar());
+        else
+            bRecargar = true;
+        base.OnAppearing();
+    }
+
+    private void ComboBoxEdit_Loaded(object sender, EventArgs e)
+    {
+        try
+        {
+            if (!bYaHePasado)
+                _ = Task.Run(() => viewModel.CargaDatosAutorizar());
+            bYaHePasado = true;
+            if (App.miMainPage.popup != null)
+            {
+                App.miMainPage.popup.CloseAsync();
+                App.miMainPage.popup = null;
+            }
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    private void btnBuscar_Clicked(object sender, EventArgs e)
+    {
+        _ = Task.Run(() => viewModel.CargaDatosAutorizar());
+    }
+
+    private async void btnModificar_Clicked(object sender, EventArgs e)
+    {
+        try
+        {
+            SolicitudVacaciones solicitud = (SolicitudVacaciones)((DevExpress.Maui.Controls.SimpleButton)sender).BindingContext;
+            await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageActAutorizarSolicitudes.PageRoute,
+                new Dictionary<string, object> { { "SOLICITUD", solicitud } }, true, false);
+        }
+        catch (Exception)
+        {
+        }
+    }
+
     private sealed partial class dw
     {
+        internal AutorizarSolicitudesPage root;
+
         /// <summary>
         /// Builds a new view tree on every call, so each item gets its own controls and triggers.
         /// Views must not be shared between cards.

@@ -1,14 +1,9 @@
 using EvvoVan.Controls;
 using EvvoVan.Helpers;
 using EvvoVan.Models;
-using EvvoVan.Services.Implementations;
 using EvvoVan.Services.Interfaces;
-using EvvoVan.ViewModels.Calendario;
-using EvvoVan.ViewModels.MenuPrincipal;
 using EvvoVan.ViewModels.Solicitudes;
-using EvvoVan.Views.MenuPrincipal;
 using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
 using DevExpress.Maui.Core;
 using DevExpress.Maui.Core.Internal;
@@ -28,7 +23,7 @@ namespace EvvoVan.Views.Solicitudes
         FuncionesGlobales fg = new();
         ILocSettings? locationSettings;
         IDataSolicitudesVacaciones dataSolicitudes;
-        Login? login;
+        Models.Login? login;
         AppShell? MainPage;
         bool bMostrarError;
         string sError = "Inténtalo de nuevo más tarde";

@@ -3,11 +3,6 @@ namespace EvvoVan.Views.Solicitudes;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class SolicitudesPage : ContentPage
 {
-	public SolicitudesPage()
-	{
-		InitializeComponent();
-	}
-
 	/// <summary>
 	/// Every read of this property builds a new DataTemplate, and the template calls
 	/// CreateSolicitudItem once for each item it realizes, so each card gets its own view tree.

@@ -38,6 +38,7 @@ public partial class SolicitudesPage : ContentPage
         try
         {
             this.InitializeComponent();
+            collectionView.ItemTemplate = SolicitudItemTemplate;
             Title = RoutesHelper.PageSolicitudes.PageTitle;
             dataMisDatos = DependencyService.Get<IDataMisDatos>() ?? new DataMisDatos();
             BindingContext = viewModel = new SolicitudesVacacionesViewModel();
@@ -110,7 +111,9 @@ public partial class SolicitudesPage : ContentPage
     {
         try
         {
+#if ANDROID
             (((DatePicker)dpFechaDesde).Handler as IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaDesde.Focus();
         }
         catch (Exception)
@@ -125,7 +128,9 @@ public partial class SolicitudesPage : ContentPage
     {
         try
         {
+#if ANDROID
             (((DatePicker)dpFechaHasta).Handler as IDatePickerHandler).PlatformView.PerformClick();
+#endif
             dpFechaHasta.Focus();
         }
         catch (Exception)
@@ -158,7 +163,7 @@ public partial class SolicitudesPage : ContentPage
             // the result.
             _ = Task.Run(() =>
             {
-                viewModel.FiltrarSolicitudesVacaciones();
+                viewModel.CargaDatos();
             });
 
             popUpFiltros.IsOpen = false;
