@@ -36,7 +36,7 @@ public partial class Endpoints
 	{
 		const string R = "api/solicitudesvacaciones/";
 		Get(app, R + "GetNumITContraPeriodo", c => S.Solicitudes.Count(s => s.Empresa == c.I("Empresa") && s.Centro == c.I("Sucursal") && s.Contrato == c.I("Contrato") && s.TipoSolicitud == "IT"
-			&& s.Estado != "N" && s.FechaInicio <= (c.F("fechaHasta") ?? DateTime.MaxValue) && (s.FechaFin ?? DateTime.MaxValue) >= (c.F("fechaDesde") ?? DateTime.MinValue)));
+			&& s.Estado != "X" && s.FechaInicio <= (c.F("fechaHasta") ?? DateTime.MaxValue) && (s.FechaFin ?? DateTime.MaxValue) >= (c.F("fechaDesde") ?? DateTime.MinValue)));
 		Get(app, R + "GetSolicitudesVacaciones", c => S.Solicitudes.Where(s => s.Empresa == c.I("empresa") && s.Trabajador == c.I("trabajador") && Filtro(s, c))
 			.OrderByDescending(s => s.FechaApertura).Select(VistaSolicitud).ToList());
 		Get(app, R + "GetSolicitudesVacacionesAutorizar", c => S.Solicitudes.Where(s => s.Autorizadores.Any(a => a.Usuario == c.Q("usuario") || a.Usuario == c.Yo().Usuario)
@@ -109,8 +109,8 @@ public partial class Endpoints
 				return "KO-No existe la solicitud.";
 			if (o.Estado != "P")
 				return "KO-Solo se pueden anular solicitudes pendientes.";
-			o.Estado = "N";
-			o.EstadoSol = S.Listas.GetValueOrDefault("TiposEstado")?.FirstOrDefault(e => e.Valor == "N")?.Descripcion ?? "Anulada";
+			o.Estado = "X";
+			o.EstadoSol = S.Listas.GetValueOrDefault("TiposEstado")?.FirstOrDefault(e => e.Valor == "X")?.Descripcion ?? "Anulada";
 			return "OK";
 		});
 		Post<SolicitudSeed>(app, R + "PostInsertAutorizadores", (c, s) =>
@@ -132,9 +132,11 @@ public partial class Endpoints
 			var a = o?.Autorizadores.FirstOrDefault(a => string.Equals(a.Usuario, c.Q("usuario"), StringComparison.OrdinalIgnoreCase));
 			if (a == null)
 				return "KO-No eres autorizador de esta solicitud.";
-			if (c.Q("estado") != "A" && c.Q("estado") != "R" && c.Q("estado") != "P")
+			// The app sends a pending decision as "p".
+			var estado = c.Q("estado").ToUpperInvariant();
+			if (estado != "A" && estado != "R" && estado != "P")
 				return "KO-Estado desconocido.";
-			(a.Estado, a.Notas, a.Compartir, a.FechaAutorizacion) = (c.Q("estado"), c.Q("observaciones"), c.B("compartir"), Api.Fecha(DateTime.Today));
+			(a.Estado, a.Notas, a.Compartir, a.FechaAutorizacion) = (estado, c.Q("observaciones"), c.B("compartir"), Api.Fecha(DateTime.Today));
 			Estado(o);
 			return "OK";
 		});

@@ -119,6 +119,11 @@ namespace EvvoVan.Views.Solicitudes
                     App.miMainPage.popup.CloseAsync();
                     App.miMainPage.popup = null;
                 }
+                // Nothing else sets EsUsuarioAutorizador: the user authorises requests when the
+                // backend knows an authoriser user for the user's candidate code.
+                string sUsuarioNET4 = await dataSolicitudes.GetUsuarioAutorizadorNET4(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.CodigoCandidato.ToString());
+                App.miMainPage.SettingsService.EsUsuarioAutorizador = !string.IsNullOrEmpty(sUsuarioNET4) && !sUsuarioNET4.StartsWith("KO");
+                fraAutorizarSolicitudes.IsVisible = App.miMainPage.SettingsService.EsUsuarioAutorizador;
             }
             catch (Exception)
             {
