@@ -14,15 +14,9 @@ namespace EvvoVan.Views.Ofertas { public partial class OfertasEmpleoPage : Conte
 namespace EvvoVan.Views.Otros { public partial class ActEmbeddedPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class ConexionPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class EmbeddedPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class ActAutorizarSolicitudesPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class ActSolicitudesPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class AutorizarSolicitudesPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class SolicitudesGlobalPage : ContentPage {} }
-namespace EvvoVan.Views.Solicitudes { public partial class SolicitudesPage : ContentPage {} }
 namespace EvvoVan.Views.Videos { public partial class VideosPage : ContentPage {} }
 namespace EvvoVan { public partial class MainPage : ContentPage {} }
 namespace EvvoVan.Controls { public partial class PopupContentView : CommunityToolkit.Maui.Views.Popup { public PopupContentView(string s, bool a=false, bool b=false, bool c=false){} } }
 namespace EvvoVan.ViewModels.Login { public class LoginViewModel : EvvoVan.ViewModels.Base.ViewModelBase { public LoginViewModel(EvvoVan.Services.Data.DataLogin d){} public Task ExecuteSubmitCommand(string u, string p) => Task.CompletedTask; } }
-namespace EvvoVan.ViewModels.Solicitudes { public class ActAutorizarSolicitudesVacacionesViewModel {} }
-namespace EvvoVan.ViewModels.Solicitudes { public class ActSolicitudesVacacionesViewModel {} }
 namespace EvvoVan.Controls { public partial class MenuInferiorContentView : ContentView { public void Personalizar(bool a, int b){} } }
+namespace EvvoVan.Controls { public partial class MenuInferiorContentView : ContentView { public void Personalizar(bool activarOpcionesCandidato = false, int opcionActivada = -1){} } }

@@ -1,14 +1,9 @@
 using EvvoVan.Controls;
 using EvvoVan.Helpers;
 using EvvoVan.Models;
-using EvvoVan.Services.Implementations;
 using EvvoVan.Services.Interfaces;
-using EvvoVan.ViewModels.Calendario;
-using EvvoVan.ViewModels.MenuPrincipal;
 using EvvoVan.ViewModels.Solicitudes;
-using EvvoVan.Views.MenuPrincipal;
 using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
 using DevExpress.Maui.Core;
 using DevExpress.Maui.Core.Internal;
@@ -28,7 +23,7 @@ namespace EvvoVan.Views.Solicitudes
         FuncionesGlobales fg = new();
         ILocSettings? locationSettings;
         IDataSolicitudesVacaciones dataSolicitudes;
-        Login? login;
+        Models.Login? login;
         AppShell? MainPage;
         bool bMostrarError;
         string sError = "Inténtalo de nuevo más tarde";
@@ -124,6 +119,11 @@ namespace EvvoVan.Views.Solicitudes
                     App.miMainPage.popup.CloseAsync();
                     App.miMainPage.popup = null;
                 }
+                // Nothing else sets EsUsuarioAutorizador: the user authorises requests when the
+                // backend knows an authoriser user for the user's candidate code.
+                string sUsuarioNET4 = await dataSolicitudes.GetUsuarioAutorizadorNET4(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.CodigoCandidato.ToString());
+                App.miMainPage.SettingsService.EsUsuarioAutorizador = !string.IsNullOrEmpty(sUsuarioNET4) && !sUsuarioNET4.StartsWith("KO");
+                fraAutorizarSolicitudes.IsVisible = App.miMainPage.SettingsService.EsUsuarioAutorizador;
             }
             catch (Exception)
             {
