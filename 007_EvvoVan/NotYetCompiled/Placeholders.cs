@@ -29,10 +29,7 @@ namespace EvvoVan.Views.Firma { public partial class RecMedicoPage : ContentPage
 namespace EvvoVan.Views.Inicio { public partial class SplashPage : ContentPage {} }
 namespace EvvoVan.Views.Login { public partial class CambiaContraPage : ContentPage {} }
 namespace EvvoVan.Views.Login { public partial class LoginPage : ContentPage {} }
-namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesChatPage : ContentPage {} }
 namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesPage : ContentPage {} }
-namespace EvvoVan.Views.Ofertas { public partial class OfertasEmpleoPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class ActEmbeddedPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class ConexionPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class ConfirmaPINPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class EmbeddedPage : ContentPage {} }

@@ -464,7 +464,12 @@ public partial class CardDataViewModel : ViewModelBase
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
                 // Comprobamos permisos de localización
+#if ANDROID
                 status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
+#else
+                // Outside Android there is no runtime permission to ask for.
+                status = PermissionStatus.Granted;
+#endif
                 if (status == PermissionStatus.Granted)
                 {
                     if (!locationSettings.isGpsAvailable())

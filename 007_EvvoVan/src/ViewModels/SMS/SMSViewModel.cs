@@ -40,6 +40,7 @@ namespace EvvoVan.ViewModels.SMS
 
         public Action DisplayInvalidSMSPrompt;
         public Action DisplayFinalizado;
+        public event EventHandler GenerarSearchMessageEvent;
 
         public CancellationTokenSource? TokenSource;
         #endregion

@@ -1,22 +1,14 @@
-using CommunityToolkit.Maui.Extensions;
 using Microsoft.Maui.Controls.Xaml.Diagnostics;
 using Microsoft.Maui.Controls.Shapes;
 using CommunityToolkit.Maui.Converters;
-using Android.App;
-using Android.Views;
-using Android.Content;
-using Android.Runtime;
-using Android.Views.InputMethods;
-using Android.OS;
 using EvvoVan.Controls.SMS;
-using EvvoVan.Shared.Modelos.ModeloNET;
-using TalneVex.ViewModels.Notificaciones;
+using EvvoVan.ViewModels.SMS;
 
 namespace EvvoVan.Views.Notificaciones;
 
 public partial class NotificacionesChatPage : ContentPage
 {
-    private NotificacionChatViewModel _viewModel;
+    private SMSViewModel _viewModel;
     private CollectionView collectionViewChats;
     private VerticalStackLayout layout;
 
@@ -24,9 +16,10 @@ public partial class NotificacionesChatPage : ContentPage
     {
         InitializeComponent();
 
-        _viewModel = new NotificacionChatViewModel();
+        _viewModel = new SMSViewModel(new Services.Data.DataSMS());
 
-        _viewModel.DatosListos += TerminoCargaDatos;
+        _viewModel.DisplayFinalizado += TerminoCargaDatos;
+        _viewModel.DisplayInvalidSMSPrompt += () => Dispatcher.Dispatch(async () => await DisplayAlert("¡Atención!", _viewModel.ErrorSMS, "Ok"));
 
         BindingContext = _viewModel;
     }
@@ -71,12 +64,12 @@ public partial class NotificacionesChatPage : ContentPage
             Ajuste(Image.MarginProperty, new Thickness(30, 15, 0, 10))));
         recursos.Add("ChatEntryBackgroundColor", Color.FromRgb(247, 247, 248));
         recursos.Add("ChatEntryContainerStyle", CrearEstilo(typeof(Frame),
-            Ajuste(Frame.BackgroundColorProperty, BuscarRecurso("ChatEntryBackgroundColor")),
-            Ajuste(Frame.HeightRequestProperty, 72d),
-            Ajuste(Frame.CornerRadiusProperty, 32f),
-            Ajuste(Frame.HasShadowProperty, false),
-            Ajuste(Frame.PaddingProperty, new Thickness(4)),
-            Ajuste(Frame.MarginProperty, new Thickness(12))));
+            Ajuste(Microsoft.Maui.Controls.Frame.BackgroundColorProperty, BuscarRecurso("ChatEntryBackgroundColor")),
+            Ajuste(Microsoft.Maui.Controls.Frame.HeightRequestProperty, 72d),
+            Ajuste(Microsoft.Maui.Controls.Frame.CornerRadiusProperty, 32f),
+            Ajuste(Microsoft.Maui.Controls.Frame.HasShadowProperty, false),
+            Ajuste(Microsoft.Maui.Controls.Frame.PaddingProperty, new Thickness(4)),
+            Ajuste(Microsoft.Maui.Controls.Frame.MarginProperty, new Thickness(12))));
         recursos.Add("ChatEntryStyle", CrearEstilo(typeof(Entry),
             Ajuste(Entry.FontSizeProperty, 12d),
             Ajuste(Entry.VerticalOptionsProperty, LayoutOptions.Center),
@@ -257,7 +250,7 @@ public partial class NotificacionesChatPage : ContentPage
             HelpTextColor = Colors.Red,
             BorderThickness = 0,
             PlaceholderText = "Escribe tu mensaje aquí...",
-            ReturnType = ReturnType.Done,
+            ReturnType = Microsoft.Maui.ReturnType.Done,
             AutofillContentType = DevExpress.Maui.Editors.AutofillContentType.None,
             BorderColor = Colors.White,
             CornerRadius = new CornerRadius(20),
@@ -337,16 +330,17 @@ public partial class NotificacionesChatPage : ContentPage
     {
         base.OnAppearing();
 
+        _viewModel.CargaDatos();
+
         // This subscribes on every appearance and nothing unsubscribes, so after three visits one
         // event scrolls three times.
         _viewModel.GenerarSearchMessageEvent +=
                              (object send, EventArgs args) =>
                              {
-                                 // The event sender is cast to ChatMessages, so it must be that
-                                 // type or this handler throws; an empty collection scrolls to
-                                 // index 0 instead of computing -1.
-                                 if (((ChatMessages)send).ChatMessageCollection.Count > 0)
-                                     collectionViewChats.ScrollTo(((ChatMessages)send).ChatMessageCollection.Count - 1, position: ScrollToPosition.Start, animate: true);
+                                 // The event sender is the view model; an empty collection scrolls
+                                 // to index 0 instead of computing -1.
+                                 if (((SMSViewModel)send).SMSChatCollection.Count > 0)
+                                     collectionViewChats.ScrollTo(((SMSViewModel)send).SMSChatCollection.Count - 1, position: ScrollToPosition.Start, animate: true);
                                  else
                                      collectionViewChats.ScrollTo(0, position: ScrollToPosition.Start, animate: true);
                              };
@@ -371,10 +365,8 @@ public partial class NotificacionesChatPage : ContentPage
                 _viewModel.TextoEnviar.Value = "";
                 if (_viewModel.SMSChatCollection != null)
                 {
-                    // BindingContext is cast to ChatMessages although it was set to the view
-                    // model, so the view model must derive from that type or this throws.
-                    if (((ChatMessages)BindingContext).ChatMessageCollection.Count > 0)
-                        collectionViewChats.ScrollTo(((ChatMessages)BindingContext).ChatMessageCollection.Count - 1,
+                    if (_viewModel.SMSChatCollection.Count > 0)
+                        collectionViewChats.ScrollTo(_viewModel.SMSChatCollection.Count - 1,
                                                  position: ScrollToPosition.Start,
                                                  animate: true);
                     else
@@ -394,8 +386,8 @@ public partial class NotificacionesChatPage : ContentPage
     {
         if (_viewModel.SMSChatCollection != null)
         {
-            if (((ChatMessages)BindingContext).ChatMessageCollection.Count > 0)
-                collectionViewChats.ScrollTo(((ChatMessages)BindingContext).ChatMessageCollection.Count - 1,
+            if (_viewModel.SMSChatCollection.Count > 0)
+                collectionViewChats.ScrollTo(_viewModel.SMSChatCollection.Count - 1,
                                          position: ScrollToPosition.Start,
                                          animate: true);
             else
