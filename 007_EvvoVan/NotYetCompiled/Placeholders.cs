@@ -8,10 +8,7 @@ namespace EvvoVan.Views.Documentos { public partial class DocumentosPage : Conte
 namespace EvvoVan.Views.Firma { public partial class FirmaDocsPage : ContentPage {} }
 namespace EvvoVan.Views.Inicio { public partial class SplashPage : ContentPage {} }
 namespace EvvoVan.Views.Login { public partial class LoginPage : ContentPage {} }
-namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesChatPage : ContentPage {} }
 namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesPage : ContentPage {} }
-namespace EvvoVan.Views.Ofertas { public partial class OfertasEmpleoPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class ActEmbeddedPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class ConexionPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class EmbeddedPage : ContentPage {} }
 namespace EvvoVan.Views.Videos { public partial class VideosPage : ContentPage {} }
