@@ -15,5 +15,4 @@ namespace EvvoVan.Views.Videos { public partial class VideosPage : ContentPage {
 namespace EvvoVan { public partial class MainPage : ContentPage {} }
 namespace EvvoVan.Controls { public partial class PopupContentView : CommunityToolkit.Maui.Views.Popup { public PopupContentView(string s, bool a=false, bool b=false, bool c=false){} } }
 namespace EvvoVan.ViewModels.Login { public class LoginViewModel : EvvoVan.ViewModels.Base.ViewModelBase { public LoginViewModel(EvvoVan.Services.Data.DataLogin d){} public Task ExecuteSubmitCommand(string u, string p) => Task.CompletedTask; } }
-namespace EvvoVan.Controls { public partial class MenuInferiorContentView : ContentView { public void Personalizar(bool a, int b){} } }
 namespace EvvoVan.Controls { public partial class MenuInferiorContentView : ContentView { public void Personalizar(bool activarOpcionesCandidato = false, int opcionActivada = -1){} } }
