@@ -26,14 +26,11 @@ namespace EvvoVan.Views.Firma { public partial class ActFirmaDocsPage : ContentP
 namespace EvvoVan.Views.Firma { public partial class ActSubFirmaDocsPage : ContentPage {} }
 namespace EvvoVan.Views.Firma { public partial class FirmaDocsPage : ContentPage {} }
 namespace EvvoVan.Views.Firma { public partial class RecMedicoPage : ContentPage {} }
-namespace EvvoVan.Views.Inicio { public partial class SplashPage : ContentPage {} }
 namespace EvvoVan.Views.Login { public partial class CambiaContraPage : ContentPage {} }
-namespace EvvoVan.Views.Login { public partial class LoginPage : ContentPage {} }
 namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesChatPage : ContentPage {} }
 namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesPage : ContentPage {} }
 namespace EvvoVan.Views.Ofertas { public partial class OfertasEmpleoPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class ActEmbeddedPage : ContentPage {} }
-namespace EvvoVan.Views.Otros { public partial class ConexionPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class ConfirmaPINPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class EmbeddedPage : ContentPage {} }
 namespace EvvoVan.Views.Otros { public partial class FirmaCambioIRPFPage : ContentPage {} }
@@ -63,14 +60,11 @@ namespace EvvoVan.Views.Solicitudes { public partial class AutorizarSolicitudesP
 namespace EvvoVan.Views.Solicitudes { public partial class SolicitudesGlobalPage : ContentPage {} }
 namespace EvvoVan.Views.Solicitudes { public partial class SolicitudesPage : ContentPage {} }
 namespace EvvoVan.Views.Videos { public partial class VideosPage : ContentPage {} }
-namespace EvvoVan { public partial class MainPage : ContentPage {} }
-namespace EvvoVan.Controls { public partial class PopupContentView : CommunityToolkit.Maui.Views.Popup { public PopupContentView(string s, bool a=false, bool b=false, bool c=false){} } }
 namespace EvvoVan.Controls { public partial class PopupCambioBDEmpresa : CommunityToolkit.Maui.Views.Popup {} }
 namespace EvvoVan.Controls.Documentos { public partial class CertificadoIRPFContentView : ContentView {} }
 namespace EvvoVan.Controls.Documentos { public partial class DocEmpresaContentView : ContentView {} }
 namespace EvvoVan.Controls.Documentos { public partial class DocPersonalContentView : ContentView {} }
 namespace EvvoVan.Controls.Documentos { public partial class NominasContentView : ContentView {} }
-namespace EvvoVan.ViewModels.Login { public class LoginViewModel : EvvoVan.ViewModels.Base.ViewModelBase { public LoginViewModel(EvvoVan.Services.Data.DataLogin d){} public Task ExecuteSubmitCommand(string u, string p) => Task.CompletedTask; } }
 namespace EvvoVan.ViewModels.MisDatos { public class ActAscendienteViewModel {} }
 namespace EvvoVan.ViewModels.MisDatos { public class DatosIRPFViewModel {} }
 namespace EvvoVan.ViewModels.Otros { public class FirmaCambioIRPFViewModel {} }

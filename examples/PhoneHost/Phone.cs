@@ -28,6 +28,7 @@ public sealed class Phone
     {
         PhoneDevice.Install(dataFolder, location);
         DispatcherProvider.SetCurrent(Ui);
+        DependencyService.Register<IFontNamedSizeService, NamedFontSizes>();
         return Ui.Invoke(() => new Phone(backendUrl));
     }
 
@@ -199,6 +200,16 @@ public sealed class Phone
     {
         if (page != null && !page.IsPlatformEnabled)
             typeof(VisualElement).GetProperty(nameof(VisualElement.IsPlatformEnabled))!.SetValue(page, true);
+    }
+
+    /// <summary>Android's sizes of the named font sizes ("Large", "Header", ...), in sp.</summary>
+    sealed class NamedFontSizes : IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10, NamedSize.Small or NamedSize.Default => 14, NamedSize.Medium => 17, NamedSize.Large => 22,
+            NamedSize.Body or NamedSize.Subtitle => 16, NamedSize.Caption => 12, NamedSize.Title => 24, NamedSize.Header => 96, _ => 14,
+        };
     }
 
     sealed class WindowStandIn() : ElementHandler<IWindow, object>(new PropertyMapper<IWindow, WindowStandIn>(), null)

@@ -59,7 +59,7 @@ sealed class Screen
         string off = node is VisualElement { IsEnabled: false } ? " (disabled)" : "";
         switch (node)
         {
-            case Label label:
+            case Label label when !HasTap(label):
                 string text = label.FormattedText?.ToString() ?? label.Text;
                 if (!string.IsNullOrWhiteSpace(text))
                     Add("label", text);
@@ -70,7 +70,7 @@ sealed class Screen
                     break;
                 return;
             case TextEditBase edit:
-                Add("edit", Edit(edit, edit.Text) + off, type: x => edit.Text = x);
+                Add("edit", Edit(edit, edit is PasswordEdit ? new string('*', edit.Text?.Length ?? 0) : edit.Text) + off, type: x => edit.Text = x);
                 return;
             case NumericEdit numeric:
                 Add("edit", Edit(numeric, numeric.DisplayText) + off, type: x => numeric.Value = decimal.Parse(x));
@@ -132,7 +132,7 @@ sealed class Screen
                 }
                 return;
         }
-        if (node is View tappable && tappable.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+        if (node is View tappable && HasTap(tappable))
         {
             Add("tap", TextOf(tappable) + off, () =>
             {
@@ -169,6 +169,8 @@ sealed class Screen
             return own;
         var texts = new List<string>();
         Collect(view, texts);
+        if (texts.Count == 0 && view is ImageButton { Source: FileImageSource image })
+            texts.Add($"({image.File})");
         return string.Join(" | ", texts);
     }
 
@@ -186,5 +188,7 @@ sealed class Screen
     static bool HasInteractive(IVisualTreeElement node) =>
         node.GetVisualChildren().Any(child => child is not VisualElement { IsVisible: false }
             && (child is IButton or EditBase or InputView or CheckEdit or CheckBox or Switch or Picker or ZenbeDor or ItemsView
-                || child is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || HasInteractive(child)));
+                || child is View v && HasTap(v) || HasInteractive(child)));
+
+    static bool HasTap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 }

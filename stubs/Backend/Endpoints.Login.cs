@@ -49,6 +49,9 @@ public partial class Endpoints
 		l.CalendarioLocalizacion = hoy.FirstOrDefault()?.Location;
 		l.MapaOfertas = Mapa(u.BBDD, u.Empresa);
 		l.Redirect = Pasos(u).FirstOrDefault() ?? "";
+		// The app stores the login's texts as they come (value.ToString()): none may be null.
+		foreach (var texto in typeof(Login).GetProperties().Where(p => p.PropertyType == typeof(string) && p.GetValue(l) == null))
+			texto.SetValue(l, "");
 		l.Mensaje = null;
 		return l;
 	}

@@ -18,6 +18,9 @@ public partial class PopupContentView : Popup
 
             this.BindingContext = new PopupViewModel(sInfoText);
 
+            btnAceptar.IsVisible = bMostrarBotones;
+            btnCancelar.IsVisible = bMostrarBotones && bMostrarCancelar;
+
             if (bEsSalir == true)
             {
                 image.Source = "salir.png";

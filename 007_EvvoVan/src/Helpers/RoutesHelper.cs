@@ -88,6 +88,7 @@ namespace EvvoVan.Helpers
             mauiAppBuilder.Services.AddTransient<Views.Inicio.SplashPage>();
             Routing.RegisterRoute(PageLogin.PageRoute, PageLogin.PageType);
             mauiAppBuilder.Services.AddTransient<Views.Login.LoginPage>();
+            mauiAppBuilder.Services.AddTransient<Services.Data.DataLogin>();
 
             Routing.RegisterRoute(PageChatNotificaciones.PageRoute, PageChatNotificaciones.PageType);
             mauiAppBuilder.Services.AddTransient<Views.Notificaciones.NotificacionesChatPage>();

@@ -128,7 +128,7 @@ namespace EvvoVan.Views.Inicio
                 }
                 else
                 {
-                    Controls.UserDialogs.Maui.AlertConfig miAlertConfig = new Controls.UserDialogs.Maui.AlertConfig();
+                    global::Controls.UserDialogs.Maui.AlertConfig miAlertConfig = new global::Controls.UserDialogs.Maui.AlertConfig();
 
                     ResourceDictionary temaActual = Application.Current.Resources.MergedDictionaries.ElementAt(2);
 

@@ -1,7 +1,5 @@
-using EvvoVan.Model;
 using EvvoVan.Models;
 using EvvoVan.Services;
-using EvvoVan.Validators;
 using CommunityToolkit.Maui.Converters;
 using CommunityToolkit.Mvvm.Input;
 using DevExpress.Maui.Editors;
@@ -29,14 +27,6 @@ namespace EvvoVan.Views.Login
         private ComboBoxEdit cboEmpresasBD;
         private Button btnCancelarFiltros;
         private Button btnAceptar;
-
-        public LoginPage()
-        {
-            InitializeComponent();
-            // Fire-and-forget: the constructor cannot await, so any exception from this task is
-            // not observed here.
-            _ = ValidarAperturaOperarioTarjeta();
-        }
 
         private void InitializeComponent()
         {
@@ -362,7 +352,7 @@ namespace EvvoVan.Views.Login
                 BackgroundColor = Colors.White,
                 TextColor = (Color)BuscarRecurso("Secondary")
             };
-            btnAceptar.Clicked += btnAceptar_Clicked;
+            btnAceptar.Clicked += buttonAceptarConexionSelected;
             botonesPopUp.Children.Add(btnAceptar);
 
             cuerpoPopUp.Children.Add(botonesPopUp);

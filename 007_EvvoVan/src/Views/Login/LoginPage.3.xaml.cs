@@ -1,17 +1,10 @@
 using EvvoVan.ViewModels.Login;
-using EvvoVan.Util.Varios;
-using EvvoVan.Util;
 using System;
 using System.Net.Mail;
-using DevExpress.Maui.Core.Native;
 using System.Net.Http;
 using System.Linq;
 using Newtonsoft.Json;
 using Controls.UserDialogs.Maui;
-using AppWebPeldeZaEspecialistasETT.Models.GenericModels;
-using EvvoVan.Models.EmpresaModels;
-using EvvoVan.Util.Manager.Constantes;
-using Shiny.Extensions.DependencyInjection;
 
 namespace EvvoVan.Views.Login;
 
