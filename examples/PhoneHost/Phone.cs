@@ -74,11 +74,11 @@ public sealed class Phone
     /// <summary>The number of the first element of the last screen read whose line holds text, or 0.</summary>
     public int Find(string text) => screen.Elements.FindIndex(x => x.Text.Contains(text, StringComparison.OrdinalIgnoreCase)) + 1;
 
-    public void Tap(int n) => Act(n, x => x.Tap, (e, tap) => tap());
+    public void Tap(int n) => Act(n, x => x.Tap, tap => tap());
 
-    public void Type(int n, string text) => Act(n, x => x.Type, (e, type) => type(text));
+    public void Type(int n, string text) => Act(n, x => x.Type, type => type(text));
 
-    public void Pick(int n, int index) => Act(n, x => x.Pick, (e, pick) => pick(index));
+    public void Pick(int n, int index) => Act(n, x => x.Pick, pick => pick(index));
 
     /// <summary>The back button.</summary>
     public void Back() => Ui.Invoke(() => ((IWindow)window).BackButtonClicked());
@@ -146,13 +146,12 @@ public sealed class Phone
         ((IWindow)window).Destroying();
     });
 
-    void Act<T>(int n, Func<Screen.Line, T?> action, Action<Screen.Line, T> run) where T : Delegate
+    void Act<T>(int n, Func<Screen.Line, T?> action, Action<T> run) where T : Delegate
     {
         if (n < 1 || n > screen.Elements.Count)
             throw new ArgumentException($"no element {n}");
-        Screen.Line element = screen.Elements[n - 1];
-        T? what = action(element) ?? throw new ArgumentException($"element {n} can't do that: {element.Text}");
-        Ui.Invoke(() => run(element, what));
+        T what = action(screen.Elements[n - 1]) ?? throw new ArgumentException($"element {n} can't do that: {screen.Elements[n - 1].Text}");
+        Ui.Invoke(() => run(what));
     }
 
     Task<string?> Ask(string text, string[]? choices)
