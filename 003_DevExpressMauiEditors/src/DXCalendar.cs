@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using DevExpress.Maui.Core;
 using DevExpress.Maui.Core.Internal;
@@ -11,8 +12,10 @@ namespace DevExpress.Maui.Editors {
 	/// change of SelectedDate, tapped or set, raises SelectedDateChanged. When the days are laid
 	/// out (the shown month, the first day of the week, trailing days or the selection changed)
 	/// CustomDayCellAppearance is raised once per shown day so handlers can style it.
+	/// The month is shown as its child: a header (previous month, "month year", next month)
+	/// and one label per shown day, styled as the handlers said; tapping a day selects it.
 	/// </summary>
-	public class DXCalendar : View {
+	public class DXCalendar : View, IVisualTreeElement {
 		public static readonly BindableProperty SelectedDateProperty;
 		public static readonly BindableProperty DisplayDateProperty;
 		public static readonly BindableProperty ActiveViewTypeProperty;
@@ -36,6 +39,13 @@ namespace DevExpress.Maui.Editors {
 			DayOfWeekCellAppearanceProperty = registrar.Create<CalendarDayOfWeekCellAppearance>(nameof(DayOfWeekCellAppearance));
 			MonthCellAppearanceProperty = registrar.Create<CalendarMonthCellAppearance>(nameof(MonthCellAppearance));
 			YearCellAppearanceProperty = registrar.Create<CalendarYearCellAppearance>(nameof(YearCellAppearance));
+		}
+
+		readonly VerticalStackLayout month = new VerticalStackLayout();
+
+		public DXCalendar() {
+			AddLogicalChild(month);
+			LayoutDays();
 		}
 
 		public DateTime? SelectedDate {
@@ -102,18 +112,37 @@ namespace DevExpress.Maui.Editors {
 		/// day, each starting on FirstDayOfWeek; the days outside the month are trailing days.
 		/// </summary>
 		void LayoutDays() {
-			if(CustomDayCellAppearance == null)
-				return;
 			var monthStart = new DateTime(DisplayDate.Year, DisplayDate.Month, 1);
 			var monthEnd = monthStart.AddMonths(1).AddDays(-1);
 			DateTime day = monthStart.AddDays(-(((int)monthStart.DayOfWeek - (int)FirstDayOfWeek + 7) % 7));
 			DateTime last = monthEnd.AddDays(((int)FirstDayOfWeek + 6 - (int)monthEnd.DayOfWeek) % 7);
+			month.Children.Clear();
+			var previous = new Button { Text = "<" };
+			previous.Clicked += (_, _) => DisplayDate = monthStart.AddMonths(-1);
+			var next = new Button { Text = ">" };
+			next.Clicked += (_, _) => DisplayDate = monthStart.AddMonths(1);
+			month.Children.Add(new HorizontalStackLayout { previous, new Label { Text = monthStart.ToString("MMMM yyyy") }, next });
 			for(; day <= last; day = day.AddDays(1)) {
 				bool isTrailing = day < monthStart || day > monthEnd;
 				if(isTrailing && !ShowTrailingDays)
 					continue;
-				CustomDayCellAppearance(this, new CustomDayCellAppearanceEventArgs(day, isTrailing, day == SelectedDate?.Date));
+				var args = new CustomDayCellAppearanceEventArgs(day, isTrailing, day == SelectedDate?.Date);
+				CustomDayCellAppearance?.Invoke(this, args);
+				DateTime date = day;
+				var cell = new Label { Text = day.Day.ToString(), FontAttributes = args.FontAttributes ?? FontAttributes.None };
+				if(args.TextColor != null)
+					cell.TextColor = args.TextColor;
+				if(args.EllipseBackgroundColor != null)
+					cell.BackgroundColor = args.EllipseBackgroundColor;
+				var tap = new TapGestureRecognizer();
+				tap.Tapped += (_, _) => SelectedDate = date;
+				cell.GestureRecognizers.Add(tap);
+				month.Children.Add(cell);
 			}
+		}
+
+		IReadOnlyList<IVisualTreeElement> IVisualTreeElement.GetVisualChildren() {
+			return new IVisualTreeElement[] { month };
 		}
 	}
 

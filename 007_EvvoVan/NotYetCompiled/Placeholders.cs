@@ -2,8 +2,6 @@
 // "Not yet compiled" list of EvvoVan.csproj, so that the rest of the app builds meanwhile. Each line goes
 // when its type's own file comes into the build; this file is deleted when the list is empty.
 namespace EvvoVan.Views.Configuracion { public partial class ContactarPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class CalendarioPage : ContentPage {} }
-namespace EvvoVan.Views.Datos { public partial class MisDatosPage : ContentPage {} }
 namespace EvvoVan.Views.Documentos { public partial class DocumentosPage : ContentPage {} }
 namespace EvvoVan.Views.Firma { public partial class FirmaDocsPage : ContentPage {} }
 namespace EvvoVan.Views.Inicio { public partial class SplashPage : ContentPage {} }

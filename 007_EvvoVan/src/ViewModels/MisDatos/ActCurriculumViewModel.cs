@@ -173,7 +173,11 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     PickOptions options = new PickOptions
                     {
+#if ANDROID
                         FileTypes = FilePickerFileType.Pdf
+#else
+                        FileTypes = new FilePickerFileType(new Dictionary<DevicePlatform, IEnumerable<string>> { { DeviceInfo.Platform, new[] { ".pdf" } } })
+#endif
                     };
 
                     var pdf = await FilePicker.Default.PickAsync(options);
@@ -184,7 +188,11 @@ namespace EvvoVan.ViewModels.MisDatos
                     {
                         long long_size = 0;
 
+#if ANDROID
                         var f = await pdf.OpenReadAsync();
+#else
+                        using var f = File.OpenRead(pdf.FullPath);
+#endif
                         byte[] bytes;
                         using (var memstream = new MemoryStream())
                         {

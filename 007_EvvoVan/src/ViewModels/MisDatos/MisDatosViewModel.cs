@@ -84,7 +84,11 @@ public partial class MisDatosViewModel : ViewModelBase
                 {
                     long tamanyo;
                     byte[] bytes;
+#if ANDROID
                     using Stream stream = await image.OpenReadAsync();
+#else
+                    using Stream stream = File.OpenRead(image.FullPath);
+#endif
                     using (var memoryStream = new MemoryStream())
                     {
                         stream.CopyTo(memoryStream);

@@ -4,8 +4,90 @@ namespace EvvoVan.Views.Datos;
 
 public partial class CalendarioPage : ContentPage
 {
+    private Grid grid;
+    private DevExpress.Maui.Controls.DXPopup popUpCargando;
+    private DevExpress.Maui.Editors.DXCalendar calendar;
+    private StackLayout stackLayout;
+    private Label lblEventos;
+    private DevExpress.Maui.CollectionView.ZenbeDor collectionView;
+    private EvvoVan.Controls.MenuInferiorContentView menuInferior;
+
+    private CalendarioViewModel viewModel;
+
+    public CalendarioPage(CalendarioViewModel viewModel)
+    {
+        InitializeComponent();
+        BindingContext = this.viewModel = viewModel;
+    }
+
+    /// <summary>
+    /// Loads the current month once the header is shown, and closes the loading popup the page
+    /// that opened this one left open.
+    /// </summary>
+    private async void Frame_Loaded(object sender, EventArgs e)
+    {
+        try
+        {
+            menuInferior.Personalizar(!App.miMainPage.SettingsService.EsTrabajador);
+            if (App.miMainPage.popup != null)
+            {
+                _ = App.miMainPage.popup.CloseAsync();
+                App.miMainPage.popup = null;
+            }
+            if (!viewModel.bFechaCargada)
+                await viewModel.CargaCalendario();
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A tapped day shows its entries; the day arrives here before the binding hands it on.
+    /// </summary>
+    private void calendar_SelectedDateChanged(object sender, DevExpress.Maui.Core.ValueChangedEventArgs<DateTime?> e)
+    {
+        viewModel.SelectedDate = e.NewValue;
+        viewModel.LoadAppointments();
+    }
+
+    /// <summary>
+    /// Moving to another month loads that month.
+    /// </summary>
+    private async void calendar_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        try
+        {
+            if (e.PropertyName != nameof(calendar.DisplayDate) || viewModel.SelectedDate == null)
+                return;
+            if (calendar.DisplayDate.Month != viewModel.SelectedDate.Value.Month || calendar.DisplayDate.Year != viewModel.SelectedDate.Value.Year)
+                await viewModel.CargaCalendario(calendar.DisplayDate.Month, calendar.DisplayDate.Year);
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Working days are marked in bold.
+    /// </summary>
+    private void calendar_CustomDayCellAppearance(object sender, DevExpress.Maui.Editors.CustomDayCellAppearanceEventArgs e)
+    {
+        if (viewModel != null && viewModel.DiaLaboral(e.Date))
+            e.FontAttributes = FontAttributes.Bold;
+    }
+
+    private void popUpCargando_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+    {
+        if (viewModel != null && viewModel.IsBusy)
+            e.Cancel = true;
+    }
+
     private sealed partial class iu
     {
+        internal CalendarioPage root;
+        internal object[] parentValues;
+
         internal object LoadDataTemplate()
         {
             var dayLabel = new Label

@@ -3,7 +3,6 @@ using EvvoVan.Helpers;
 using EvvoVan.Services.Data;
 using EvvoVan.Services.Interfaces;
 using EvvoVan.ViewModels;
-using EvvoVan.ViewModels.MisAlertas;
 using EvvoVan.ViewModels.MisDatos;
 using CommunityToolkit.Maui.Behaviors;
 using CommunityToolkit.Maui.Views;

@@ -431,10 +431,9 @@ namespace EvvoVan.Views.Datos
 
         private void popUpCargando_Closing(object sender, CancelEventArgs e)
         {
-            // Cancelling every close request keeps the loading popup from closing on its own, so
-            // it closes only when IsBusy goes false through its binding or when the error path
-            // sets IsOpen directly.
-            e.Cancel = true;
+            // The loading popup cannot be closed while a save runs; it closes when IsBusy goes
+            // false through its binding.
+            e.Cancel = viewModel.IsBusy;
         }
 
         private async void btnVolver_Clicked(object sender, EventArgs e)
