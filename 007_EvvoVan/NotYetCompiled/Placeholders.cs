@@ -4,8 +4,6 @@
 namespace EvvoVan.Views.Configuracion { public partial class ContactarPage : ContentPage {} }
 namespace EvvoVan.Views.Datos { public partial class CalendarioPage : ContentPage {} }
 namespace EvvoVan.Views.Datos { public partial class MisDatosPage : ContentPage {} }
-namespace EvvoVan.Views.Documentos { public partial class DocumentosPage : ContentPage {} }
-namespace EvvoVan.Views.Firma { public partial class FirmaDocsPage : ContentPage {} }
 namespace EvvoVan.Views.Inicio { public partial class SplashPage : ContentPage {} }
 namespace EvvoVan.Views.Login { public partial class LoginPage : ContentPage {} }
 namespace EvvoVan.Views.Notificaciones { public partial class NotificacionesPage : ContentPage {} }

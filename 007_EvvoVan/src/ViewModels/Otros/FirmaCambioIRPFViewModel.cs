@@ -10,8 +10,8 @@ using EvvoVan.ViewModels.Base;
 namespace EvvoVan.ViewModels.Otros;
 
 /// <summary>
-/// Signs a request to change the minimum IRPF % (DATOS) with the PIN the request page had sent
-/// for N4CM. The request is saved first and deleted again when the signature is refused.
+/// Signs a request to change the minimum IRPF % (DATOS) with a PIN sent for N4CM when the page
+/// opens. The request is saved first and deleted again when the signature is refused.
 /// Imagen1 and Imagen2 come with the page's query but this request carries no documents.
 /// </summary>
 public partial class FirmaCambioIRPFViewModel : ViewModelBase
@@ -85,6 +85,18 @@ public partial class FirmaCambioIRPFViewModel : ViewModelBase
 		{
 			IsBusy = true;
 			var settings = App.miMainPage.SettingsService;
+			FuncionesGlobales fg = new FuncionesGlobales();
+
+			// The request page sends the request here unsigned; the signing PIN is asked for now.
+			string retorno = await _dataRedirect.GenerarEnviarPIN(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato, settings.Trabajador, "N4CM", settings.Usuario, await fg.GetIP());
+			if (retorno.StartsWith("KOK"))
+			{
+				await ((Page)App.miMainPage).DisplayAlert("Información", retorno.Replace("KOK-", ""), "Aceptar");
+			}
+			else if (retorno != "OK")
+			{
+				await ((Page)App.miMainPage).DisplayAlert("¡Atención!", retorno.Replace("KO-", ""), "Ok");
+			}
 			FirmaAvanzada = await _dataMisDatos.GetTrabajadorConFirmaDigitalAvanzada(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato);
 			bool enviarPINviaEmail = await _dataMisDatos.GetEnvioPINFirmaViaEmail(settings.BBDD.ToString(), settings.Empresa);
 

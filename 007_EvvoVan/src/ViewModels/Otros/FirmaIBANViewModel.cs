@@ -11,7 +11,7 @@ using EvvoVan.ViewModels.Base;
 namespace EvvoVan.ViewModels.Otros;
 
 /// <summary>
-/// Signs a request to change the IBAN (DATOS) with the PIN the request page had sent for N4IF.
+/// Signs a request to change the IBAN (DATOS) with a PIN sent for N4IF when the page opens.
 /// The request and the holder's document (Imagen1, or Imagen2 when the worker is not the holder)
 /// are saved first, and the request is deleted again when the signature is refused.
 /// </summary>
@@ -86,6 +86,18 @@ public partial class FirmaIBANViewModel : ViewModelBase
 		{
 			IsBusy = true;
 			var settings = App.miMainPage.SettingsService;
+			FuncionesGlobales fg = new FuncionesGlobales();
+
+			// The request page sends the request here unsigned; the signing PIN is asked for now.
+			string retorno = await _dataRedirect.GenerarEnviarPIN(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato, settings.Trabajador, "N4IF", settings.Usuario, await fg.GetIP());
+			if (retorno.StartsWith("KOK"))
+			{
+				await ((Page)App.miMainPage).DisplayAlert("Información", retorno.Replace("KOK-", ""), "Aceptar");
+			}
+			else if (retorno != "OK")
+			{
+				await ((Page)App.miMainPage).DisplayAlert("¡Atención!", retorno.Replace("KO-", ""), "Ok");
+			}
 			FirmaAvanzada = await _dataMisDatos.GetTrabajadorConFirmaDigitalAvanzada(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato);
 			bool enviarPINviaEmail = await _dataMisDatos.GetEnvioPINFirmaViaEmail(settings.BBDD.ToString(), settings.Empresa);
 
