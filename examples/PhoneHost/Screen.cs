@@ -65,7 +65,8 @@ sealed class Screen
                     Add("label", text);
                 return;
             case IButton button when node is View view:
-                Add("button", TextOf(view) + off, button.Clicked);
+                // A tap on a button reaches its tap gestures too.
+                Add("button", TextOf(view) + off, () => { button.Clicked(); SendTaps(view); });
                 if (HasInteractive(view))
                     break;
                 return;
@@ -134,16 +135,18 @@ sealed class Screen
         }
         if (node is View tappable && tappable.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
         {
-            Add("tap", TextOf(tappable) + off, () =>
-            {
-                foreach (TapGestureRecognizer tap in tappable.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
-                    SendTapped.Invoke(tap, new object?[] { tappable, null });
-            });
+            Add("tap", TextOf(tappable) + off, () => SendTaps(tappable));
             if (!HasInteractive(tappable))
                 return;
         }
         foreach (IVisualTreeElement child in node.GetVisualChildren())
             Walk(child);
+    }
+
+    static void SendTaps(View view)
+    {
+        foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+            SendTapped.Invoke(tap, new object?[] { view, null });
     }
 
     static string Edit(EditBase edit, string? text)

@@ -58,6 +58,8 @@ public partial class Endpoints
 				return "KO-La fecha fin debe ser posterior a la fecha de inicio.";
 			if (s.TipoSolicitud == "N4CM" && S.Solicitudes.Any(o => o.Trabajador == s.Trabajador && o.TipoSolicitud == "N4CM" && o.Estado == "P"))
 				return "KO-Ya tienes una solicitud de cambio de IRPF pendiente.";
+			if (S.Contratos.FirstOrDefault(x => x.Empresa == s.Empresa && x.CentroxContra == s.Centro && x.Contrato == s.Contrato) is ContratoSeed k)
+				(s.Cliente, s.NombreCliente, s.CentroCliente, s.NombreCentroCliente) = (k.Cliente, k.NombreCliente, k.CentroCliente, k.NombreCentroCliente);
 			s.NumSolicitud = S.Solicitudes.Select(o => o.NumSolicitud).DefaultIfEmpty().Max() + 1;
 			s.FechaApertura = DateTime.Now;
 			s.Estado = "P";

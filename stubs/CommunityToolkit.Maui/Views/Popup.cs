@@ -14,6 +14,21 @@ public class Popup : ContentView
         navigation = owner.Navigation;
         page = new ContentPage { Content = this };
         _ = navigation.PushModalAsync(page, false);
+        // A popup is no page of the app's navigation: a shell navigation started under it closes
+        // it first, else Shell would push the next page over the popup's modal page.
+        if (Shell.Current is Shell shell)
+        {
+            async void Navigating(object? sender, ShellNavigatingEventArgs e)
+            {
+                shell.Navigating -= Navigating;
+                if (page == null)
+                    return;
+                ShellNavigatingDeferral deferral = e.GetDeferral();
+                await CloseAsync();
+                deferral.Complete();
+            }
+            shell.Navigating += Navigating;
+        }
     }
 
     public void Close() => _ = CloseAsync();

@@ -38,6 +38,7 @@ namespace EvvoVan.ViewModels.Solicitudes
         /// </summary>
         private int[] TotalesVacaciones = new int[] { };
         private bool bDiasLaborables;
+        private int iEjercicio;
         private int iDiasOriginales;
 
         [ObservableProperty]
@@ -108,7 +109,16 @@ namespace EvvoVan.ViewModels.Solicitudes
                 // registered with DependencyService.
                 DataSolicitud = DependencyService.Get<IDataSolicitudesVacaciones>() ?? new DataSolicitudesVacaciones();
                 // The day count follows the dates as the user picks them.
-                FechaInicio.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(FechaInicio.Value)) CalcularDias(); };
+                // A vacation starting in another year is measured against that year's balance.
+                FechaInicio.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName != nameof(FechaInicio.Value))
+                        return;
+                    if (EsVacaciones && (FechaInicio.Value ?? DateTime.Today).Year != iEjercicio)
+                        CambioTipo();
+                    else
+                        CalcularDias();
+                };
                 FechaFin.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(FechaFin.Value)) CalcularDias(); };
             }
             catch (Exception)
@@ -170,7 +180,7 @@ namespace EvvoVan.ViewModels.Solicitudes
                 if (EsVacaciones)
                 {
                     // The balance is that of the year the vacation starts in, or of this year.
-                    int iEjercicio = (FechaInicio.Value ?? DateTime.Today).Year;
+                    iEjercicio = (FechaInicio.Value ?? DateTime.Today).Year;
                     bDiasLaborables = await DataSolicitud.GetTipoDiasVacacionesConvenio(Solicitud.Empresa, Solicitud.Centro, Solicitud.Contrato) == "L";
                     TotalesVacaciones = await DataSolicitud.GetTotalesVacaciones(Solicitud.Empresa, Solicitud.Centro, Solicitud.Contrato, iEjercicio);
                     if (TotalesVacaciones.Length == 4)

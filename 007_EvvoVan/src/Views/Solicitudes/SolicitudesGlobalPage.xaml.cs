@@ -67,7 +67,9 @@ namespace EvvoVan.Views.Solicitudes
                 App.miMainPage.popup = new PopupContentView("Accediendo a Consulta de Solicitudes...", false, false, false);
                 this.ShowPopup(App.miMainPage.popup);
                 await Task.Delay(120);
-                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageSolicitudes.PageRoute, null, true);
+                // The list is a shell item (AppShell item 10), which Shell reaches only by an
+                // absolute route.
+                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageSolicitudes.PageRoute, null);
             }
             catch (Exception)
             {
