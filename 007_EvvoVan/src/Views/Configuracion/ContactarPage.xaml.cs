@@ -1,6 +1,6 @@
 namespace EvvoVan.Views.Configuracion;
 using System.ComponentModel;
-using EvvoVan.Classes;
+using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using EvvoVan.ViewModels.Contactar;
 using DevExpress.Maui.Editors;
 

@@ -153,7 +153,9 @@ public partial class NotificacionesPage : ContentPage
     {
         try
         {
+#if ANDROID
             ((dpFechaDesde.Handler as IDatePickerHandler).PlatformView as Android.Views.View).PerformClick();
+#endif
             dpFechaDesde.Focus();
         }
         catch { }
@@ -163,7 +165,9 @@ public partial class NotificacionesPage : ContentPage
     {
         try
         {
+#if ANDROID
             ((dpFechaHasta.Handler as IDatePickerHandler).PlatformView as Android.Views.View).PerformClick();
+#endif
             dpFechaHasta.Focus();
         }
         catch { }

@@ -7,7 +7,7 @@ public partial class VideosPage : ContentPage
         InitializeComponent();
         // The factory runs for each item view the list creates, so every card gets its own
         // controls, binding, trigger and click subscription.
-        VideosView.ItemTemplate = new DataTemplate(() =>
+        collectionViewVideos.ItemTemplate = new DataTemplate(() =>
         {
             Frame frame = new Frame
             {

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using EvvoVan.Controls;
 using EvvoVan.Helpers;
-using EvvoVan.ViewModels.Filtro;
+using EvvoVan.Models;
 using EvvoVan.ViewModels.Videos;
 using CommunityToolkit.Maui.Converters;
 using DevExpress.Maui.Controls;
@@ -27,11 +27,7 @@ public partial class VideosPage : ContentPage
     private Button btnCancelar;
     private Button btnActualizar;
     private MenuInferiorContentView menuInferior;
-
-    public VideosPage()
-    {
-        InitializeComponent();
-    }
+    private bool BottomSheetIsOpen;
 
     /// <summary>
     /// Throws if the key is missing from the application resources or holds another type.
@@ -210,7 +206,6 @@ public partial class VideosPage : ContentPage
         };
         collectionViewVideos.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
         collectionViewVideos.SetBinding(ItemsView.ItemsSourceProperty, new Binding("VideosDataCollection"));
-        collectionViewVideos.ItemTemplate = new DataTemplate(CrearPlantillaVideo);
         verticalStackLayoutVideos.Children.Add(collectionViewVideos);
 
         var frameSinDatos = new Frame
@@ -465,7 +460,13 @@ public partial class VideosPage : ContentPage
     {
         base.OnAppearing();
 
-        menuInferior.MarcarPaginaActiva(GlobalHelper.MenuPrincipal);
+        menuInferior.Personalizar(!App.miMainPage.SettingsService.EsTrabajador);
+
+        // The view model comes from the app's services on the first visit; every visit loads the
+        // videos of the chosen filter.
+        if (BindingContext == null)
+            BindingContext = MauiProgram.Services.GetService<VideosViewModel>();
+        ((VideosViewModel)BindingContext).CargaDatos();
 
         // On the first visit the Loaded handler calls LaunchApp; on later visits the list already
         // has a height, so the call happens here instead.
@@ -504,7 +505,6 @@ public partial class VideosPage : ContentPage
         }
         catch (Exception ex)
         {
-            SecurityConfiguration.WriteError("Views.Videos.VideosPage->FiltroTapGestureRecognizer_Tapped():", ex);
         }
     }
 
@@ -528,10 +528,10 @@ public partial class VideosPage : ContentPage
         {
             case BottomSheetState.MediumOpen:
             case BottomSheetState.FullOpen:
-                GlobalHelper.BottomSheetIsOpen = true;
+                BottomSheetIsOpen = true;
                 break;
             default:
-                GlobalHelper.BottomSheetIsOpen = false;
+                BottomSheetIsOpen = false;
                 break;
         }
 
@@ -546,7 +546,7 @@ public partial class VideosPage : ContentPage
     private void RefrescarLayaoutCollectionView()
     {
         // A larger bottom margin while the sheet is open keeps the last items reachable above it.
-        collectionViewVideos.Margin = GlobalHelper.BottomSheetIsOpen ? new Thickness(5, 5, 5, 100) : new Thickness(5, 5, 5, 20);
+        collectionViewVideos.Margin = BottomSheetIsOpen ? new Thickness(5, 5, 5, 100) : new Thickness(5, 5, 5, 20);
     }
 
     private async void LaunchApp()
@@ -555,9 +555,9 @@ public partial class VideosPage : ContentPage
         {
             // A missing preference reads as "0". It is set to "1" before the delays so that a
             // second call during the animation cannot replay it.
-            if (Preferences.Get(GlobalHelper.PrimeraVezEnVideos, "0") == "0")
+            if (Preferences.Get("PrimeraVezEnVideos", "0") == "0")
             {
-                Preferences.Set(GlobalHelper.PrimeraVezEnVideos, "1");
+                Preferences.Set("PrimeraVezEnVideos", "1");
 
                 // Opens the sheet for a moment and closes it again, once per install.
                 await Task.Delay(600);
@@ -569,8 +569,16 @@ public partial class VideosPage : ContentPage
         }
         catch (Exception ex)
         {
-            SecurityConfiguration.WriteError("Views.Videos.VideosPage->LaunchApp():", ex);
         }
+    }
+
+    /// <summary>
+    /// Opens the tapped video in the sheet; a video still pending is recorded as watched.
+    /// </summary>
+    private void btnReproducir_Clicked(object sender, EventArgs e)
+    {
+        ((VideosViewModel)BindingContext).CargaVideo((Video)((SimpleButton)sender).BindingContext);
+        bottomSheet.IsOpen = true;
     }
 
     private void btnCancelar_Clicked(object sender, EventArgs e)
@@ -584,33 +592,29 @@ public partial class VideosPage : ContentPage
         {
             // Resolves the view model when the page has no binding context yet.
             if (BindingContext == null)
-                BindingContext = GlobalHelper.Sphere.Resolve<VideosViewModel>();
+                BindingContext = MauiProgram.Services.GetService<VideosViewModel>();
 
             BindingContext = BindingContext as VideosViewModel;
 
-            if (((FiltroViewModel)cboEstados.SelectedItem).Valor == "VER_TODOS")
+            // The chosen state is already the view model's SelectedEstado (bound to the combo);
+            // "Todos" (value "2") shows no filter card.
+            if (((ClaseGenerica)cboEstados.SelectedItem).Valor == "2")
             {
                 // An empty label hides the active-filter card through its data trigger.
                 lblFiltro.Text = "";
-
-                ((VideosViewModel)BindingContext).SearchText = "";
             }
             else
             {
-                lblFiltro.Text = ((FiltroViewModel)cboEstados.SelectedItem).Descripcion;
-
-                ((VideosViewModel)BindingContext).SearchText = (bool)((FiltroViewModel)cboEstados.SelectedItem).Valor ? "1" : "0";
+                lblFiltro.Text = ((ClaseGenerica)cboEstados.SelectedItem).Descripcion;
             }
 
-            await ((VideosViewModel)BindingContext).ActualizarVideos();
+            ((VideosViewModel)BindingContext).CargaDatos();
 
-            // The popup closes only after the refresh finishes; if the refresh throws, it stays
-            // open.
+            // The popup closes once the refresh has started.
             popUpFiltros.IsOpen = !popUpFiltros.IsOpen;
         }
         catch (Exception ex)
         {
-            SecurityConfiguration.WriteError("Views.Videos.VideosPage->btnActualizar_Clicked():", ex);
         }
     }
 }
