@@ -35,9 +35,12 @@ namespace EvvoVan.Services.Firebase
                 }
 
                 // Without an active session nothing is flagged, and the open-by-notification flag
-                // is cleared.
+                // is cleared; with one, the app opens the notification's chat once the main page
+                // has loaded (FuncionesGlobales.Redirect).
                 if (App.miMainPage.SettingsService.SessionActiva)
                 {
+                    App.miMainPage.SettingsService.AbrirPorNotificacion = true;
+
                     // Only in this mode is the notification matched against the current account;
                     // in every other mode it is flagged as pending straight away.
                     if (App.miMainPage.SettingsService.Particularidades == "TELSAZO")
@@ -199,7 +202,12 @@ namespace EvvoVan.Services.Firebase
         }
 
         // you will receive a new token if anything should cause it to change
-        public override async Task OnNewToken(string token) { }
+        public override async Task OnNewToken(string token)
+        {
+            // The new token is kept and registered with the backend for the session's user.
+            App.miMainPage.SettingsService.TokenNotificaciones = token;
+            await App.miMainPage.fg.EnvioTokenNotificacionesAsync();
+        }
 
         // This is sent when the app is alerted that the device has been unregistered
         public override async Task OnUnRegistered(string token) { }
