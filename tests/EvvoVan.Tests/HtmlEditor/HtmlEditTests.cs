@@ -17,9 +17,8 @@ namespace EvvoVan.Tests.HtmlEditor;
 /// </summary>
 sealed class EditorOnPage {
 	public EditorOnPage() {
-		if(Dispatcher.GetForCurrentThread() == null)
-			DispatcherProvider.SetCurrent(new ImmediateDispatcher());
-		Application.Current ??= new Application();
+		DispatcherProvider.SetCurrent(new ImmediateDispatcher());
+		Application.Current = new Application();
 		((IView)Edit).Measure(400, 600);
 		Host = new ScriptHost(Edit.HtmlEditWebView);
 	}
