@@ -13,7 +13,7 @@ namespace DevExpress.Maui.Editors {
 	/// out (the shown month, the first day of the week, trailing days or the selection changed)
 	/// CustomDayCellAppearance is raised once per shown day so handlers can style it.
 	/// The month is shown as its child: a header (previous month, "month year", next month)
-	/// and one label per shown day, styled as the handlers said; tapping a day selects it.
+	/// and one button per shown day, styled as the handlers said; tapping a day selects it.
 	/// </summary>
 	public class DXCalendar : View, IVisualTreeElement {
 		public static readonly BindableProperty SelectedDateProperty;
@@ -129,14 +129,12 @@ namespace DevExpress.Maui.Editors {
 				var args = new CustomDayCellAppearanceEventArgs(day, isTrailing, day == SelectedDate?.Date);
 				CustomDayCellAppearance?.Invoke(this, args);
 				DateTime date = day;
-				var cell = new Label { Text = day.Day.ToString(), FontAttributes = args.FontAttributes ?? FontAttributes.None };
+				var cell = new Button { Text = day.Day.ToString(), FontAttributes = args.FontAttributes ?? FontAttributes.None };
 				if(args.TextColor != null)
 					cell.TextColor = args.TextColor;
 				if(args.EllipseBackgroundColor != null)
 					cell.BackgroundColor = args.EllipseBackgroundColor;
-				var tap = new TapGestureRecognizer();
-				tap.Tapped += (_, _) => SelectedDate = date;
-				cell.GestureRecognizers.Add(tap);
+				cell.Clicked += (_, _) => SelectedDate = date;
 				month.Children.Add(cell);
 			}
 		}

@@ -238,6 +238,7 @@ public partial class Endpoints
 		if (e.FechaFin != null && e.FechaFin < e.FechaIni)
 			return "KO-La fecha fin debe ser posterior a la fecha de inicio.";
 		e.NivelEstudiosDescripcion = Desc("NivelEstudio", e.NivelEstudios);
+		e.TipoDescripcion = e.Tipo == "1" ? "Curso" : "E. Reglada";
 		e.TituloDescripcion = Desc("Titulacion", e.Titulo) ?? e.Titulo;
 		e.Mensaje = null;
 		if (nuevo)

@@ -85,6 +85,10 @@ public partial class DatosIRPFViewModel : ViewModelBase
             DatosIRPF = datos;
             DescendienteCollection = new ObservableCollection<Descendiente>(datos.Descencientes ?? new List<Descendiente>());
             AscendienteCollection = new ObservableCollection<Ascendiente>(datos.Ascencientes ?? new List<Ascendiente>());
+            // The settings hold the lists the descendant and ascendant pages edit and the page
+            // takes back on return, so they start as loaded.
+            App.miMainPage.SettingsService.Descendientes = DescendienteCollection.ToList();
+            App.miMainPage.SettingsService.Ascendientes = AscendienteCollection.ToList();
             MovilidadHabilitado = datos.Discapacidad33;
             EstaHabilitado = false;
             ActualizaAltura();

@@ -45,6 +45,9 @@ public partial class DatosIRPFPage : ContentPage, IQueryAttributable
             // the form goes back to read-only mode.
             if (bRecargar)
             {
+                // A plain return brings no query, so ApplyQueryAttributes doesn't run: the lists
+                // the descendant and ascendant pages left in the settings are taken here.
+                _viewModel!.ActualizarAscendientesDescendientes();
                 _viewModel!.ActualizaAltura();
 
                 if (_viewModel.DatosIRPF!.Mensaje == "OK")

@@ -45,6 +45,10 @@ public partial class ExperienciaPage : ContentPage
     {
         InitializeComponent();
         BindingContext = this.viewModel = viewModel;
+        // One list per platform, as in EstudiosPage: the other platform's list stays hidden.
+        View listaOculta = DeviceInfo.Current.Platform == DevicePlatform.iOS ? listExperienciasAndroid : listExperienciasiOS;
+        listaOculta.RemoveBinding(VisualElement.IsVisibleProperty);
+        listaOculta.IsVisible = false;
     }
 
     /// <summary>

@@ -21,6 +21,10 @@ public partial class IdiomasPage : ContentPage
         InitializeComponent();
         this.Title = "Idiomas";
         BindingContext = this.viewModel = viewModel;
+        // One list per platform, as in EstudiosPage: the other platform's list stays hidden.
+        View listaOculta = DeviceInfo.Current.Platform == DevicePlatform.iOS ? listIdiomasAndroid : listIdiomasiOS;
+        listaOculta.RemoveBinding(VisualElement.IsVisibleProperty);
+        listaOculta.IsVisible = false;
         #if IOS
 			On<iOS>().SetUseSafeArea(true);
 		#endif

@@ -64,19 +64,18 @@ namespace EvvoVan.Views.Datos
             };
             nombre.SetBinding(Label.TextProperty, new Binding("NombrePrenda"));
 
-            var talla = new DevExpress.Maui.Editors.ComboBoxEdit
-            {
-                Style = GetRecurso("ComboBoxEditStyle") as Style,
-                LabelText = "Talla",
-                DisplayMember = "NombreTalla",
-                ValueMember = "IdTalla",
-                IsFilterEnabled = true,
-                FilterCondition = DevExpress.Maui.Core.DataFilterCondition.Contains,
-                PickerShowMode = DevExpress.Maui.Editors.DropDownShowMode.Dialog,
-                ReserveBottomTextLine = true
-            };
+            // The sizes are bound before the position in them, so the position finds its list.
+            var talla = new DevExpress.Maui.Editors.ComboBoxEdit();
             talla.SetBinding(DevExpress.Maui.Editors.ItemsEditBase.ItemsSourceProperty, new Binding("Tallas"));
             talla.SetBinding(DevExpress.Maui.Editors.ComboBoxEdit.SelectedIndexProperty, new Binding("Index", BindingMode.TwoWay));
+            talla.Style = GetRecurso("ComboBoxEditStyle") as Style;
+            talla.LabelText = "Talla";
+            talla.DisplayMember = "NombreTalla";
+            talla.ValueMember = "IdTalla";
+            talla.IsFilterEnabled = true;
+            talla.FilterCondition = DevExpress.Maui.Core.DataFilterCondition.Contains;
+            talla.PickerShowMode = DevExpress.Maui.Editors.DropDownShowMode.Dialog;
+            talla.ReserveBottomTextLine = true;
 
             var tarjeta = new Frame
             {
