@@ -59,18 +59,19 @@ sealed class Screen
         string off = node is VisualElement { IsEnabled: false } ? " (disabled)" : "";
         switch (node)
         {
-            case Label label:
+            case Label label when !HasTap(label):
                 string text = label.FormattedText?.ToString() ?? label.Text;
                 if (!string.IsNullOrWhiteSpace(text))
                     Add("label", text);
                 return;
             case IButton button when node is View view:
-                Add("button", TextOf(view) + off, button.Clicked);
+                // A tap on a button reaches its tap gestures too.
+                Add("button", TextOf(view) + off, () => { button.Clicked(); SendTaps(view); });
                 if (HasInteractive(view))
                     break;
                 return;
             case TextEditBase edit:
-                Add("edit", Edit(edit, edit.Text) + off, type: x => edit.Text = x);
+                Add("edit", Edit(edit, edit is PasswordEdit ? new string('*', edit.Text?.Length ?? 0) : edit.Text) + off, type: x => edit.Text = x);
                 return;
             case NumericEdit numeric:
                 Add("edit", Edit(numeric, numeric.DisplayText) + off, type: x => numeric.Value = decimal.Parse(x));
@@ -132,18 +133,20 @@ sealed class Screen
                 }
                 return;
         }
-        if (node is View tappable && tappable.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+        if (node is View tappable && HasTap(tappable))
         {
-            Add("tap", TextOf(tappable) + off, () =>
-            {
-                foreach (TapGestureRecognizer tap in tappable.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
-                    SendTapped.Invoke(tap, new object?[] { tappable, null });
-            });
+            Add("tap", TextOf(tappable) + off, () => SendTaps(tappable));
             if (!HasInteractive(tappable))
                 return;
         }
         foreach (IVisualTreeElement child in node.GetVisualChildren())
             Walk(child);
+    }
+
+    static void SendTaps(View view)
+    {
+        foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+            SendTapped.Invoke(tap, new object?[] { view, null });
     }
 
     static string Edit(EditBase edit, string? text)
@@ -169,6 +172,8 @@ sealed class Screen
             return own;
         var texts = new List<string>();
         Collect(view, texts);
+        if (texts.Count == 0 && view is ImageButton { Source: FileImageSource image })
+            texts.Add($"({image.File})");
         return string.Join(" | ", texts);
     }
 
@@ -186,5 +191,7 @@ sealed class Screen
     static bool HasInteractive(IVisualTreeElement node) =>
         node.GetVisualChildren().Any(child => child is not VisualElement { IsVisible: false }
             && (child is IButton or EditBase or InputView or CheckEdit or CheckBox or Switch or Picker or ZenbeDor or ItemsView
-                || child is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || HasInteractive(child)));
+                || child is View v && HasTap(v) || HasInteractive(child)));
+
+    static bool HasTap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 }
