@@ -71,7 +71,9 @@ sealed class Screen
                     break;
                 return;
             case TextEditBase edit:
-                Add("edit", Edit(edit, edit is PasswordEdit ? new string('*', edit.Text?.Length ?? 0) : edit.Text) + off, type: x => edit.Text = x);
+                // A tap on an editor is a tap on its end icon, where it shows one.
+                Add("edit", Edit(edit, edit is PasswordEdit ? new string('*', edit.Text?.Length ?? 0) : edit.Text) + off,
+                    edit.EndIcon != null && edit.IsEndIconVisible ? ((DevExpress.Maui.Editors.Internal.IEditController)edit).SendEndIconClicked : null, x => edit.Text = x);
                 return;
             case NumericEdit numeric:
                 Add("edit", Edit(numeric, numeric.DisplayText) + off, type: x => numeric.Value = decimal.Parse(x));
@@ -130,6 +132,8 @@ sealed class Screen
                     View view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
                     view.BindingContext = item;
                     Add("item", TextOf(view), () => (items as SelectableItemsView)!.SelectedItem = item);
+                    if (HasInteractive(view))
+                        Walk(view);
                 }
                 return;
         }
