@@ -22,21 +22,24 @@ public sealed class Phone
     /// <summary>
     /// Starts the app. backendUrl, when given, replaces the app's Settings:APIBackendUrl; dataFolder
     /// keeps the phone's preferences and secure storage, so a later start with it finds the session;
-    /// location is where the phone is (else PHONE_LOCATION, else nowhere).
+    /// location is where the phone is (else PHONE_LOCATION, else nowhere); settings replace other
+    /// values of the app's Settings section (a client's Particularidades).
     /// </summary>
-    public static Phone Start(string? backendUrl, string dataFolder, Location? location = null)
+    public static Phone Start(string? backendUrl, string dataFolder, Location? location = null, IReadOnlyDictionary<string, string>? settings = null)
     {
         PhoneDevice.Install(dataFolder, location);
         DispatcherProvider.SetCurrent(Ui);
         DependencyService.Register<IFontNamedSizeService, NamedFontSizes>();
-        return Ui.Invoke(() => new Phone(backendUrl));
+        return Ui.Invoke(() => new Phone(backendUrl, settings));
     }
 
-    Phone(string? backendUrl)
+    Phone(string? backendUrl, IReadOnlyDictionary<string, string>? settings)
     {
         MauiApp mauiApp = MauiProgram.CreateMauiApp();
         if (backendUrl != null)
             mauiApp.Services.GetRequiredService<IConfiguration>()["Settings:APIBackendUrl"] = backendUrl;
+        foreach (var (key, value) in settings ?? new Dictionary<string, string>())
+            mauiApp.Services.GetRequiredService<IConfiguration>()["Settings:" + key] = value;
 
         var app = (IApplication)mauiApp.Services.GetRequiredService<IApplication>();
         window = (Window)app.CreateWindow(null);

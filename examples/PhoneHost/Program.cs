@@ -4,7 +4,9 @@ using PhoneHost;
 string? Option(string name) => Array.IndexOf(args, name) is int i and >= 0 && i + 1 < args.Length ? args[i + 1] : null;
 
 string data = Option("--data") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "EvvoVan.PhoneHost");
-Phone phone = Phone.Start(Option("--backend"), data);
+// --setting Key=Value: a value of the app's Settings section, as a client's settings file gives it.
+var settings = Option("--setting")?.Split('=', 2) is [string key, string value] ? new Dictionary<string, string> { [key] = value } : null;
+Phone phone = Phone.Start(Option("--backend"), data, settings: settings);
 
 string shown = "";
 object print = new();

@@ -78,4 +78,21 @@ public class AccountJobsTests
 
         await host.LogInAsync("nuria.gil@correo.es", "Nuria1234");
     }
+
+    [Fact]
+    public async Task ChooseDatabaseAndCompanyBeforeLogIn()
+    {
+        await using var host = await JobHost.StartAsync(settings: new Dictionary<string, string> { ["Particularidades"] = "VELTARENINTERNOS" });
+        await host.TapAsync("Aceptar");
+        await host.Phone.WaitForAsync("¡Selecciona una base de datos!");
+
+        host.Phone.Pick(host.Phone.Find("Base de Datos:"), 0);
+        host.Phone.Pick(host.Phone.Find("Empresa:"), 1);
+        await host.TapAsync("Aceptar");
+
+        host.Restart();
+        Assert.DoesNotContain("Me voy a conectar a...", await host.Phone.WaitForAsync("Inicia sesión"));
+        string screen = await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
+        Assert.DoesNotContain("Tienes documentos pendientes de firma", screen);
+    }
 }

@@ -14,16 +14,18 @@ public sealed class JobHost : IAsyncDisposable
 {
     readonly string data = Path.Combine(Path.GetTempPath(), "evvovan-job-" + Guid.NewGuid().ToString("N"));
     Microsoft.AspNetCore.Builder.WebApplication? backend;
+    IReadOnlyDictionary<string, string>? settings;
 
     public Phone Phone { get; private set; } = null!;
     public string Url { get; } = "http://127.0.0.1:" + FreePort();
 
-    public static async Task<JobHost> StartAsync(bool backendUp = true)
+    /// <summary>settings: values of the app's Settings section (a client's Particularidades).</summary>
+    public static async Task<JobHost> StartAsync(bool backendUp = true, IReadOnlyDictionary<string, string>? settings = null)
     {
-        var host = new JobHost();
+        var host = new JobHost { settings = settings };
         if (backendUp)
             await host.StartBackendAsync();
-        host.Phone = Phone.Start(host.Url, host.data);
+        host.Phone = Phone.Start(host.Url, host.data, settings: settings);
         return host;
     }
 
@@ -65,7 +67,7 @@ public sealed class JobHost : IAsyncDisposable
     public void Restart()
     {
         Phone.Quit();
-        Phone = Phone.Start(Url, data);
+        Phone = Phone.Start(Url, data, settings: settings);
     }
 
     public async Task StartBackendAsync()
