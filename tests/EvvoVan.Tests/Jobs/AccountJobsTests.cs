@@ -95,4 +95,15 @@ public class AccountJobsTests
         string screen = await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
         Assert.DoesNotContain("Tienes documentos pendientes de firma", screen);
     }
+
+    [Fact]
+    public async Task BrowseAsAGuestLandsOnTheJobOffers()
+    {
+        await using var host = await JobHost.StartAsync();
+
+        await host.TapAsync("Accede como invitado");
+
+        string screen = await host.Phone.WaitForAsync("Mozo/a de almacén");
+        Assert.StartsWith("== //Views_Ofertas_OfertasEmpleoPage | Ofertas de Empleo", screen);
+    }
 }
