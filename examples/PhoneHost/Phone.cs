@@ -18,6 +18,8 @@ public sealed class Phone
     readonly Window window;
     readonly Queue<(string Text, string[]? Choices, TaskCompletionSource<string?> Answer)> dialogs = new();
     Screen screen = new();
+    Page? itemPage;
+    readonly HashSet<Page> away = new();
 
     /// <summary>
     /// Starts the app. backendUrl, when given, replaces the app's Settings:APIBackendUrl; dataFolder
@@ -57,8 +59,8 @@ public sealed class Phone
         ((IWindow)window).Activated();
         if (window.Page is Shell shell)
         {
-            shell.Navigated += (_, _) => Ui.Dispatch(() => Realize(shell));
-            Realize(shell);
+            shell.Navigated += (_, _) => Ui.Dispatch(() => Reshow(shell));
+            itemPage = Realize(shell);
         }
     }
 
@@ -195,7 +197,31 @@ public sealed class Phone
     }
 
     /// <summary>The platform builds the page of the shell's current item when it shows it.</summary>
-    static void Realize(Shell shell) => (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.GetOrCreateContent();
+    static Page? Realize(Shell shell) => (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.GetOrCreateContent();
+
+    /// <summary>
+    /// The platform takes the page of a shell item off the screen when another item is shown and puts
+    /// it back when its item is shown again: its elements get Unloaded, and later Loaded again.
+    /// </summary>
+    void Reshow(Shell shell)
+    {
+        Page? page = Realize(shell);
+        if (page == itemPage)
+            return;
+        if (itemPage != null && away.Add(itemPage))
+            Send(itemPage, "SendUnloaded");
+        if (page != null && away.Remove(page))
+            Send(page, "SendLoaded");
+        itemPage = page;
+    }
+
+    static void Send(IVisualTreeElement node, string method)
+    {
+        if (node is VisualElement element)
+            typeof(VisualElement).GetMethod(method, Hidden, new[] { typeof(bool) })!.Invoke(element, new object[] { false });
+        foreach (IVisualTreeElement child in node.GetVisualChildren())
+            Send(child, method);
+    }
 
     /// <summary>Pages show their alerts only once the platform has them; here every page the window gets has.</summary>
     static void Enable(Page? page)

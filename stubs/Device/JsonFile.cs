@@ -25,7 +25,10 @@ sealed class JsonFile<T> where T : new()
         lock (this)
         {
             change(data);
-            File.WriteAllText(path, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
+            // Written aside and moved into place, so a phone starting meanwhile never reads half a file.
+            string written = path + "." + Guid.NewGuid().ToString("N");
+            File.WriteAllText(written, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
+            File.Move(written, path, true);
         }
     }
 }

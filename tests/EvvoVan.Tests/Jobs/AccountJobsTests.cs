@@ -55,12 +55,12 @@ public class AccountJobsTests
         host.Type("Contraseña:", "nuria1234");
         host.Type("Confirmación Contraseña:", "nuria1234");
         await host.TapAsync("Acepto la");
-        await host.TapAsync("Continuar");
+        await host.TapAsync("button Continuar");
         await host.Phone.WaitForAsync("La contraseña debe incluir mayúsculas, minúsculas y números.");
 
         host.Type("Contraseña:", "Nuria1234");
         host.Type("Confirmación Contraseña:", "Nuria1234");
-        await host.TapAsync("Continuar");
+        await host.TapAsync("button Continuar");
         await host.Phone.WaitForAsync("Datos Personales");
         host.Type("Nombre*:", "Nuria");
         host.Type("Apellido 1*:", "Gil");
@@ -105,5 +105,50 @@ public class AccountJobsTests
 
         string screen = await host.Phone.WaitForAsync("Mozo/a de almacén");
         Assert.StartsWith("== //Views_Ofertas_OfertasEmpleoPage | Ofertas de Empleo", screen);
+    }
+
+    [Fact]
+    public async Task TheMandatoryStepsAfterLogIn()
+    {
+        await using var host = await JobHost.StartAsync();
+        await host.SubmitLogInAsync("luis.martin@correo.es", "Luis12345");
+        await host.Phone.WaitForAsync("Aceptación de RGPD");
+        await host.TapAsync("Cancelar");
+        await host.Phone.WaitForAsync("Es obligatorio aceptar la Política de Privacidad y Aviso Legal. ¿Estás seguro de que quieres salir?");
+        host.Phone.Answer("Si");
+        await host.Phone.WaitForAsync("== //Views_Inicio_SplashPage | ");
+
+        await host.SubmitLogInAsync("luis.martin@correo.es", "Luis12345");
+        await host.Phone.WaitForAsync("Aceptación de RGPD");
+        await host.TapAsync("conforme con la Política de Privacidad");
+        await host.TapAsync("Guardar");
+        // Advanced signing without a certificate: it is created first.
+        await host.Phone.WaitForAsync("Nuevo Certificado de Firma Digital");
+        host.Type("Contraseña :", "Cert1234");
+        host.Type("Repetición contraseña :", "Cert1234");
+        await host.TapAsync("Crear Mi Certificado Digital y continuar");
+        await host.Phone.WaitForAsync("¡Certificado creado!");
+        host.Phone.Answer("Continuar");
+
+        await host.TapAsync("conforme con lo anteriormente especificado en la Autorización de la Firma Digital");
+        await host.TapAsync("Guardar");
+        await FirmarConPinAsync(host);
+        await host.TapAsync("He leído, he entendido y confirmo el IBAN");
+        await FirmarConPinAsync(host);
+        await host.Phone.WaitForAsync("== //MainPage | Inicio");
+
+        host.Restart();
+        Assert.DoesNotContain("Antes de continuar...", await host.LogInAsync("luis.martin@correo.es", "Luis12345"));
+    }
+
+    /// <summary>Signs on the PIN page with the PIN the backend sent and the certificate's key.</summary>
+    static async Task FirmarConPinAsync(JobHost host)
+    {
+        await host.Phone.WaitForAsync("Claves de Firma");
+        host.Type("Código de firma", host.Store.Enviados.Last().Texto.Split(' ').Last());
+        host.Type("Contraseña del Certificado: \"", "Cert1234");
+        await host.TapAsync("button Enviar y Firmar");
+        await host.Phone.WaitForAsync("¡Documentos firmados correctamente!");
+        await host.TapAsync("button Continuar");
     }
 }
