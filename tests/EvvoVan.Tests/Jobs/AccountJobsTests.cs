@@ -151,4 +151,20 @@ public class AccountJobsTests
         await host.Phone.WaitForAsync("¡Documentos firmados correctamente!");
         await host.TapAsync("button Continuar");
     }
+
+    [Fact]
+    public async Task LogOutClearsTheKeptSession()
+    {
+        await using var host = await JobHost.StartAsync();
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345", keepSession: true);
+
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Cierre de sesión");
+        await host.TapAsync("button Cerrar sesión");
+        await host.Phone.WaitForAsync("== //Views_Inicio_SplashPage | ");
+
+        host.Restart();
+        await host.Phone.WaitForAsync("Inicia sesión");
+        Assert.StartsWith("== //Views_Inicio_SplashPage | ", host.Phone.Settle());
+    }
 }
