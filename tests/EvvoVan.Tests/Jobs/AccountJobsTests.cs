@@ -167,4 +167,36 @@ public class AccountJobsTests
         await host.Phone.WaitForAsync("Inicia sesión");
         Assert.StartsWith("== //Views_Inicio_SplashPage | ", host.Phone.Settle());
     }
+
+    [Fact]
+    public async Task SwitchToAnotherSavedSession()
+    {
+        // A client whose users log in to one of their companies: each log-in is kept as a session.
+        await using var host = await JobHost.StartAsync(settings: new Dictionary<string, string> { ["Particularidades"] = "TELSAZO" });
+        await LogInToCompanyAsync(host, 0);
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Cierre de sesión");
+        await host.TapAsync("button Cerrar sesión");
+        await LogInToCompanyAsync(host, 1);
+        Assert.DoesNotContain("Tienes documentos pendientes de firma", host.Phone.Settle());
+
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Cambiar empresa");
+        await host.TapAsync("button Aceptar");
+        await host.Phone.WaitForAsync("Debe seleccionar una sesión válida, para poder cambiar de conexión");
+        host.Phone.Answer("Aceptar");
+        await host.TapAsync("tap 0001 | |  Trabajo Temporal Demo S.L.");
+        await host.TapAsync("button Aceptar");
+
+        await host.Phone.WaitForAsync("Tienes documentos pendientes de firma");
+    }
+
+    static async Task LogInToCompanyAsync(JobHost host, int empresa)
+    {
+        await host.SubmitLogInAsync("ana.garcia@correo.es", "Ana12345");
+        await host.Phone.WaitForAsync("Me voy a conectar a...");
+        host.Phone.Pick(host.Phone.Find("combo Empresa:"), empresa);
+        await host.TapAsync("button Aceptar");
+        await host.Phone.WaitForAsync("== //MainPage | ");
+    }
 }

@@ -193,9 +193,8 @@ namespace EvvoVan.ViewModels.Login
         /// </summary>
         public async Task LoginEstandar(string usuario, string pass, string token)
         {
-            if (IsBusy)
-                return;
-
+            // No busy guard: the log-in page marks the view model busy before a change of
+            // connection calls this.
             IsBusy = true;
             Mensaje = "Iniciando sesión...";
 
