@@ -57,6 +57,9 @@ sealed class Screen
         if (node is VisualElement { IsVisible: false })
             return;
         string off = node is VisualElement { IsEnabled: false } ? " (disabled)" : "";
+        // An editor's end icon (an error icon, for one) takes its own tap; it is listed before the editor.
+        if (node is EditBase { IsEndIconVisible: true, EndIcon: not null } iconed)
+            Add("icon", iconed.LabelText ?? iconed.PlaceholderText, ((DevExpress.Maui.Editors.Internal.IEditController)iconed).SendEndIconClicked);
         switch (node)
         {
             case Label label when !HasTap(label):
@@ -130,6 +133,8 @@ sealed class Screen
                     View view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
                     view.BindingContext = item;
                     Add("item", TextOf(view), () => (items as SelectableItemsView)!.SelectedItem = item);
+                    if (HasInteractive(view))
+                        Walk(view);
                 }
                 return;
         }

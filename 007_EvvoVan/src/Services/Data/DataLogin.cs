@@ -187,7 +187,8 @@ namespace EvvoVan.Services.Data
                 _settingsService.ImagenCandidato = login.ImagenCandidato == "KO" ? "" : login.ImagenCandidato;
                 _settingsService.HayContactar = login.HayContactar;
                 _settingsService.NombreContactar = login.NombreContactar;
-                _settingsService.TamanyoMaximoSubida = login.TamanyoMaximoSubida;
+                // The login gives the limit in MB; the pages that check a file compare its bytes.
+                _settingsService.TamanyoMaximoSubida = login.TamanyoMaximoSubida * 1024 * 1024;
                 _settingsService.PermiteModificarTrabajador = login.PermiteModificarTrabajador;
                 _settingsService.Particularidades = login.Particularidades;
                 _settingsService.HayOfertas = login.HayOfertas;
