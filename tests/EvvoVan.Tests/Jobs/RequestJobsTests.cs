@@ -4,6 +4,76 @@ using EvvoVan.ViewModels.Solicitudes;
 namespace EvvoVan.Tests.Jobs;
 
 /// <summary>
+/// Requests as the worker Ana (who also authorises them) makes them from the menu: a new vacation
+/// request sent and seen pending, its error messages.
+/// </summary>
+public class RequestJobsTests
+{
+    /// <summary>The next Monday at least a week away, so the request lies ahead.</summary>
+    static readonly DateTime Lunes = DateTime.Today.AddDays(7 + ((8 - (int)DateTime.Today.DayOfWeek) % 7));
+
+    /// <summary>Logs in as Ana and opens her requests by the menu.</summary>
+    static async Task<JobHost> MisSolicitudesAsync()
+    {
+        var host = await JobHost.StartAsync();
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Solicitudes");
+        await host.TapAsync("Consulta de Solicitudes");
+        await host.Phone.WaitForAsync("Nueva solicitud");
+        return host;
+    }
+
+    /// <summary>Opens a new request on Ana's second contract (working-day vacations, 22 a year) and fills it in.</summary>
+    static async Task RellenarVacacionesAsync(JobHost host, DateTime inicio, DateTime fin)
+    {
+        await host.TapAsync("Nueva solicitud");
+        await host.TapAsync("button Tienda Centro");
+        await host.Phone.WaitForAsync("0 Vacaciones");
+        host.Phone.Pick(host.Phone.Find("Tipo de solicitud"), 0);
+        await host.Phone.WaitForAsync("disponibles");
+        host.Type("Fecha inicio", inicio.ToString("yyyy-MM-dd"));
+        host.Type("Fecha fin", fin.ToString("yyyy-MM-dd"));
+    }
+
+    [Fact]
+    public async Task AVacationRequestIsSentAndShowsPendingInTheList()
+    {
+        await using var host = await MisSolicitudesAsync();
+        await RellenarVacacionesAsync(host, Lunes, Lunes.AddDays(4));
+        await host.Phone.WaitForAsync("Días: \"5\"");
+
+        await host.TapAsync("Enviar solicitud");
+        await host.Phone.WaitForAsync("Tu solicitud queda pendiente de autorizar.");
+        host.Phone.Answer("Aceptar");
+
+        string screen = await host.Phone.WaitForAsync("Estado: Pendiente");
+        Assert.StartsWith("== //Views_Solicitudes_SolicitudesPage |", screen);
+        Assert.Contains("Vacaciones | Estado: Pendiente | Fecha Grabación: " + DateTime.Today.ToString("dd/MM/yyyy") + " | Contrato: 007002", screen);
+    }
+
+    [Fact]
+    public async Task AnEndBeforeTheStartAndDaysOverTheBalanceAreNotSent()
+    {
+        await using var host = await MisSolicitudesAsync();
+        await RellenarVacacionesAsync(host, Lunes, Lunes.AddDays(-3));
+
+        await host.TapAsync("Enviar solicitud");
+        await host.Phone.WaitForAsync("No se ha podido guardar. ¡Revisa los datos introducidos!");
+        host.Phone.Answer("Ok");
+        await host.Phone.WaitForAsync("(La fecha fin debe ser posterior a la fecha de inicio.)");
+
+        host.Type("Fecha fin", Lunes.AddDays(32).ToString("yyyy-MM-dd"));
+        await host.TapAsync("Enviar solicitud");
+        await host.Phone.WaitForAsync("No se ha podido guardar. ¡Revisa los datos introducidos!");
+        host.Phone.Answer("Ok");
+        string screen = await host.Phone.WaitForAsync("(Solo te quedan 22 días de vacaciones disponibles.)");
+        Assert.Contains("Días: \"25\"", screen);
+        Assert.StartsWith("== //Views_Solicitudes_SolicitudesPage/Views_Solicitudes_ActSolicitudesPage |", screen);
+    }
+}
+
+/// <summary>
 /// The rules the request form rests on: how many days a request takes, and its date check.
 /// </summary>
 public class RequestRulesTests
