@@ -5,7 +5,7 @@ namespace EvvoVan.Tests.Jobs;
 
 /// <summary>
 /// Requests as the worker Ana (who also authorises them) makes them from the menu: a new vacation
-/// request sent and seen pending, its error messages.
+/// request sent and seen pending, its error messages, a pending one cancelled.
 /// </summary>
 public class RequestJobsTests
 {
@@ -30,6 +30,7 @@ public class RequestJobsTests
         await host.TapAsync("Nueva solicitud");
         await host.TapAsync("button Tienda Centro");
         await host.Phone.WaitForAsync("0 Vacaciones");
+        host.Phone.Settle();
         host.Phone.Pick(host.Phone.Find("Tipo de solicitud"), 0);
         await host.Phone.WaitForAsync("disponibles");
         host.Type("Fecha inicio", inicio.ToString("yyyy-MM-dd"));
@@ -50,6 +51,29 @@ public class RequestJobsTests
         string screen = await host.Phone.WaitForAsync("Estado: Pendiente");
         Assert.StartsWith("== //Views_Solicitudes_SolicitudesPage |", screen);
         Assert.Contains("Vacaciones | Estado: Pendiente | Fecha Grabación: " + DateTime.Today.ToString("dd/MM/yyyy") + " | Contrato: 007002", screen);
+    }
+
+    [Fact]
+    public async Task APendingRequestIsCancelledAndShowsCancelled()
+    {
+        await using var host = await MisSolicitudesAsync();
+        await RellenarVacacionesAsync(host, Lunes, Lunes.AddDays(1));
+        await host.TapAsync("Enviar solicitud");
+        await host.Phone.WaitForAsync("Tu solicitud queda pendiente de autorizar.");
+        host.Phone.Answer("Aceptar");
+
+        await host.TapAsync("button Vacaciones | Estado: Pendiente");
+        await host.Phone.WaitForAsync("toolbar Anular");
+        host.Phone.Settle();
+        await host.TapAsync("toolbar Anular");
+        await host.Phone.WaitForAsync("Se anulará la solicitud, ¿estás seguro?");
+        host.Phone.Answer("Sí");
+        await host.Phone.WaitForAsync("¡Solicitud anulada!");
+        host.Phone.Answer("Aceptar");
+
+        string screen = await host.Phone.WaitForAsync("Estado: Anulada");
+        Assert.StartsWith("== //Views_Solicitudes_SolicitudesPage |", screen);
+        Assert.DoesNotContain("Estado: Pendiente", screen);
     }
 
     [Fact]
