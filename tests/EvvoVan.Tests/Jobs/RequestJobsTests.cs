@@ -5,7 +5,8 @@ namespace EvvoVan.Tests.Jobs;
 
 /// <summary>
 /// Requests as the worker Ana (who also authorises them) makes them from the menu: a new vacation
-/// request sent and seen pending, its error messages, a pending one cancelled.
+/// request sent and seen pending, its error messages, a pending one cancelled, and a request
+/// authorised (rejected with its reason) and seen by its requester.
 /// </summary>
 public class RequestJobsTests
 {
@@ -74,6 +75,60 @@ public class RequestJobsTests
         string screen = await host.Phone.WaitForAsync("Estado: Anulada");
         Assert.StartsWith("== //Views_Solicitudes_SolicitudesPage |", screen);
         Assert.DoesNotContain("Estado: Pendiente", screen);
+    }
+
+    /// <summary>
+    /// From any page, opens the pending requests Ana authorises, then the one whose card holds
+    /// card, and takes her decision (1 Autorizar, 2 Rechazar) with its notes in her sheet.
+    /// </summary>
+    static async Task DecidirAsync(JobHost host, string card, int decision, string notas)
+    {
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Solicitudes");
+        await host.TapAsync("Autorizaciones");
+        await host.TapAsync("button " + card);
+        await host.Phone.WaitForAsync("button Autorizadores");
+        host.Phone.Settle();
+        await host.TapAsync("button Autorizadores");
+        await host.TapAsync("ANA GARCÍA PÉREZ | Estado: P");
+        await host.Phone.WaitForAsync("Decisión");
+        host.Phone.Pick(host.Phone.Find("Decisión"), decision);
+        host.Type("Notas", notas);
+        host.Phone.Tap(host.Phone.Find("button Cancelar") + 1);
+        await host.TapAsync("button Guardar");
+    }
+
+    [Fact]
+    public async Task AnAuthoriserRejectsARequestWithItsReasonAndTheRequesterSeesItRejected()
+    {
+        await using var host = await MisSolicitudesAsync();
+        await RellenarVacacionesAsync(host, Lunes, Lunes.AddDays(2));
+        await host.TapAsync("Enviar solicitud");
+        await host.Phone.WaitForAsync("Tu solicitud queda pendiente de autorizar.");
+        host.Phone.Answer("Aceptar");
+
+        await DecidirAsync(host, "Vacaciones | Estado: Pendiente", 2, "Inventario de fin de año");
+        await host.Phone.WaitForAsync("¡Autorización guardada correctamente!");
+        host.Phone.Answer("Aceptar");
+        await host.Phone.WaitForAsync("== //Views_Solicitudes_SolicitudesGlobalPage/Views_Solicitudes_AutorizarSolicitudesPage |");
+
+        host.Phone.Back();
+        await host.TapAsync("Consulta de Solicitudes");
+        string screen = await host.Phone.WaitForAsync("Vacaciones | Estado: Rechazada");
+        Assert.DoesNotContain("Estado: Pendiente", screen);
+    }
+
+    [Fact]
+    public async Task RejectingWithoutAReasonIsNotSaved()
+    {
+        await using var host = await JobHost.StartAsync();
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
+
+        await DecidirAsync(host, "Permiso retribuido | Estado: Pendiente", 2, "");
+
+        await host.Phone.WaitForAsync("Indica la causa por la cual rechazas la solicitud");
+        host.Phone.Answer("Aceptar");
+        Assert.StartsWith("== //Views_Solicitudes_SolicitudesGlobalPage/Views_Solicitudes_AutorizarSolicitudesPage/Views_Solicitudes_ActAutorizarSolicitudesPage |", host.Phone.Settle());
     }
 
     [Fact]
