@@ -187,7 +187,9 @@ public sealed class Phone
 
         Assembly maui = typeof(Window).Assembly;
         Type subscription = maui.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription")!;
-        Delegate none = Expression.Lambda(typeof(Func<>).MakeGenericType(subscription), Expression.Constant(null, subscription)).Compile();
+        // What the delegates don't take (a page's busy indicator) goes to a subscription that shows nothing.
+        object nothing = DispatchProxy.Create(subscription, typeof(NoSubscription));
+        Delegate none = Expression.Lambda(typeof(Func<>).MakeGenericType(subscription), Expression.Constant(nothing, subscription)).Compile();
         object delegates = Activator.CreateInstance(maui.GetType("Microsoft.Maui.Controls.Platform.DelegateAlertSubscription")!, Hidden | BindingFlags.Public, null,
             new object[] { alert, sheet, prompt, none }, null)!;
         object manager = typeof(Window).GetProperty("AlertManager", Hidden)!.GetValue(window)!;
@@ -212,6 +214,11 @@ public sealed class Phone
             NamedSize.Micro => 10, NamedSize.Small or NamedSize.Default => 14, NamedSize.Medium => 17, NamedSize.Large => 22,
             NamedSize.Body or NamedSize.Subtitle => 16, NamedSize.Caption => 12, NamedSize.Title => 24, NamedSize.Header => 96, _ => 14,
         };
+    }
+
+    public class NoSubscription : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => null;
     }
 
     sealed class WindowStandIn() : ElementHandler<IWindow, object>(new PropertyMapper<IWindow, WindowStandIn>(), null)

@@ -133,6 +133,8 @@ sealed class Screen
                 {
                     DataTemplate? template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
                     View view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                    // As on the platform, the row sits in the list: bindings to its ancestors find them.
+                    view.Parent = items;
                     view.BindingContext = item;
                     Add("item", TextOf(view), () => (items as SelectableItemsView)!.SelectedItem = item);
                     if (HasInteractive(view))

@@ -15,6 +15,7 @@ public sealed class JobHost : IAsyncDisposable
     readonly string data = Path.Combine(Path.GetTempPath(), "evvovan-job-" + Guid.NewGuid().ToString("N"));
     Microsoft.AspNetCore.Builder.WebApplication? backend;
     IReadOnlyDictionary<string, string>? settings;
+    Location? location;
 
     public Phone Phone { get; private set; } = null!;
 
@@ -22,13 +23,13 @@ public sealed class JobHost : IAsyncDisposable
     public Backend::EvvoVan.Backend.Store Store => (Backend::EvvoVan.Backend.Store)backend!.Services.GetService(typeof(Backend::EvvoVan.Backend.Store))!;
     public string Url { get; } = "http://127.0.0.1:" + FreePort();
 
-    /// <summary>settings: values of the app's Settings section (a client's Particularidades).</summary>
-    public static async Task<JobHost> StartAsync(bool backendUp = true, IReadOnlyDictionary<string, string>? settings = null)
+    /// <summary>settings: values of the app's Settings section (a client's Particularidades); location: where the phone is.</summary>
+    public static async Task<JobHost> StartAsync(bool backendUp = true, IReadOnlyDictionary<string, string>? settings = null, Location? location = null)
     {
-        var host = new JobHost { settings = settings };
+        var host = new JobHost { settings = settings, location = location };
         if (backendUp)
             await host.StartBackendAsync();
-        host.Phone = Phone.Start(host.Url, host.data, settings: settings);
+        host.Phone = Phone.Start(host.Url, host.data, location, settings);
         return host;
     }
 
@@ -70,7 +71,7 @@ public sealed class JobHost : IAsyncDisposable
     public void Restart()
     {
         Phone.Quit();
-        Phone = Phone.Start(Url, data, settings: settings);
+        Phone = Phone.Start(Url, data, location, settings);
     }
 
     public async Task StartBackendAsync()
