@@ -204,7 +204,7 @@ public partial class Endpoints
 		Get(app, "api/Presencias/GetTipoConcepto", c => TipoConcepto(c.I("Empresa"), c.I("Concepto")) ?? "KO-No existe el concepto.");
 		Get(app, "api/presencias/GetClientesConPartes", c => Contratos(c.I("Empresa"), c.I("Trabajador")).DistinctBy(x => x.Cliente)
 			.Select(x => new Cliente(x.Empresa, x.CentroxContra, x.Cliente, x.NombreCliente)).ToList());
-		Get(app, "api/presencias/GetCenCliConPartes", c => Contratos(c.I("Empresa"), c.I("Trabajador")).Where(x => x.Cliente == c.I("Cliente")).DistinctBy(x => x.CentroCliente)
+		Get(app, "api/presencias/GetCenCliConPartes", c => Contratos(c.I("Empresa"), c.I("Trabajador")).Where(x => Es(x.Cliente, c.I("Cliente"))).DistinctBy(x => (x.Cliente, x.CentroCliente))
 			.Select(x => new CentroCliente(x.Empresa, x.CentroxContra, S.Conf(c.Yo().BBDD, x.Empresa).Centros.FirstOrDefault(k => k.Codigo == x.CentroxContra)?.Descripcion, x.Cliente, x.NombreCliente, x.CentroCliente, x.NombreCentroCliente)).ToList());
 		foreach (var (ruta, porConceptos) in new[] { ("GetPartes", false), ("GetPartesPorConceptos", true) })
 			Get(app, "api/presencias/" + ruta, c => S.Partes.Where(p => p.PorConceptos == porConceptos && p.Empresa == c.I("Empresa") && p.Trabajador == c.I("Trabajador")

@@ -309,8 +309,9 @@ public class Store : Seed
 			d.Archivo = Pdf.Base64(d.Nombre, d.Texto ?? d.Descripcion ?? d.Nombre);
 		foreach (var d in store.Documentos.Where(d => d.Ambito == "NOMINA" && d.MesLiquidacion == 0))
 			(d.MesLiquidacion, d.AnyoLiquidacion, d.FechaDesde, d.FechaHasta) = (d.FechaLiquidacion.Month, d.FechaLiquidacion.Year, d.FechaLiquidacion, d.FechaLiquidacion.AddMonths(1).AddDays(-1));
+		// The app names the record's file after its period, so the period holds no slash.
 		foreach (var p in store.Presencias.Where(p => p.Periodo == null))
-			p.Periodo = p.Mes.ToString("MM/yyyy");
+			p.Periodo = p.Mes.ToString("MM-yyyy");
 		foreach (var e in store.Envios.Where(e => e.EnvioFirmado && e.FechaEnvioFirmado == null))
 			e.FechaEnvioFirmado = e.Docs.Max(d => d.FechaEstado).ToString("dd/MM/yyyy");
 		return store;

@@ -67,7 +67,7 @@ namespace EvvoVan.ViewModels.Produccion
                     // "CENTROUNICO" = "S" tells the reports page that the centre was not picked
                     // from a list.
                     routeParameters.Add("CENTROUNICO", "S");
-                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PagePartesProduccion.PageRoute, routeParameters);
+                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PagePartesProduccion.PageRoute, routeParameters, true);
                     return;
                 }
 
@@ -79,7 +79,7 @@ namespace EvvoVan.ViewModels.Produccion
                 if (!NoHayDatos & bCargarCentrosEnProduccionPage)
                 {
                     routeParameters.Add("CENTROS", CentroCollection);
-                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageSeleccionaCentro.PageRoute, routeParameters);
+                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageSeleccionaCentro.PageRoute, routeParameters, true);
                 }
 
             }
@@ -112,7 +112,7 @@ namespace EvvoVan.ViewModels.Produccion
                 IsBusy = true;
                 routeParameters.Add("CENTRO", centroCliente);
                 
-                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PagePartesProduccion.PageRoute, routeParameters);
+                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PagePartesProduccion.PageRoute, routeParameters, true);
             }
             catch (Exception ex)
             {

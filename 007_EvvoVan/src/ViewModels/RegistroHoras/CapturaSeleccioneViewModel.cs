@@ -88,7 +88,7 @@ public partial class CapturaSeleccioneViewModel : ViewModelBase, IQueryAttributa
             parameters.Add("SELECCION", "S");
 
             if (_tipo == "2") {
-                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaMarcaje.PageRoute, parameters);
+                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaMarcaje.PageRoute, parameters, true);
                 return;
             }
 
@@ -106,10 +106,10 @@ public partial class CapturaSeleccioneViewModel : ViewModelBase, IQueryAttributa
                     // Short pause after showing the popup before navigating.
                     await Task.Delay(120);
 
-                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PagePresConsultaPartes.PageRoute, parameters);
+                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PagePresConsultaPartes.PageRoute, parameters, true);
                 }
                 else {
-                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaPresencia.PageRoute, parameters);
+                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaPresencia.PageRoute, parameters, true);
                 }
 
                 return;

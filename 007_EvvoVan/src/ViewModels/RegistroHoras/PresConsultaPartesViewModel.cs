@@ -452,11 +452,11 @@ public partial class PresConsultaPartesViewModel : ViewModelBase
             // CargaDatos uses to decide how sheets were loaded.
             if ((App.miMainPage.SettingsService.Particularidades.ToUpper() == "CRIT") && (Contrato.UsaPartesPorConcepto))
             {
-                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaParte.PageRoute, routeParameters);
+                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaParte.PageRoute, routeParameters, true);
             }
             else
             {
-                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaPresencia.PageRoute, routeParameters);
+                await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaPresencia.PageRoute, routeParameters, true);
             }
         }
         catch (Exception)
@@ -481,12 +481,12 @@ public partial class PresConsultaPartesViewModel : ViewModelBase
                 if (Contrato.UsaPartesPorConcepto)
                 {
                     routeParameters.Add("CONTRATO", Contrato);
-                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaParte.PageRoute, routeParameters);
+                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaParte.PageRoute, routeParameters, true);
                 }
                 else
                 {
                     routeParameters.Add("CONTRATO", Contrato);
-                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaPresencia.PageRoute, routeParameters);
+                    await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaPresencia.PageRoute, routeParameters, true);
                 }
             }
             else
@@ -507,7 +507,7 @@ public partial class PresConsultaPartesViewModel : ViewModelBase
                     {
                         routeParameters.Add("TIPO", "3");
                         routeParameters.Add("CONTRATOS", contratos);
-                        await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaSeleccione.PageRoute, routeParameters);
+                        await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaSeleccione.PageRoute, routeParameters, true);
                     }
                     else
                     {
@@ -516,7 +516,7 @@ public partial class PresConsultaPartesViewModel : ViewModelBase
                         if (contratos.Count == 1)
                         {
                             routeParameters.Add("CONTRATOUNICO", contratos[0]);
-                            await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaPresencia.PageRoute, routeParameters);
+                            await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageCapturaPresencia.PageRoute, routeParameters, true);
                         }
                         else
                         {
