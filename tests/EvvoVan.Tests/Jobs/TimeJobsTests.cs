@@ -94,6 +94,29 @@ public class TimeJobsTests
     }
 
     [Fact]
+    public async Task UnderCritAReportByConceptsIsSavedForTheChosenContract()
+    {
+        await using var host = await JobHost.StartAsync();
+        host.Store.Usuarios.Where(u => u.Usuario == "ana.garcia@correo.es").ToList().ForEach(u => u.Modulos.Particularidades = "CRIT");
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
+        await host.TapAsync("Registro de horas");
+        await host.TapAsync("button Grabar Partes");
+        await host.TapAsync("button Tienda Centro");
+        await host.TapAsync("button Nuevo parte");
+        await host.Phone.WaitForAsync("Reposición nocturna");
+
+        host.Type("Entrada 1", "22:00");
+        host.Type("Salida 1", "23:30");
+        host.Type("Reposición nocturna", "5");
+        await host.TapAsync("button Guardar");
+        await host.Phone.WaitForAsync("¡Parte guardado correctamente!");
+        host.Phone.Answer("No");
+
+        await host.Phone.WaitForAsync($"button {Hoy} | Tienda Centro | 5 horas");
+        Assert.Contains(host.Store.Partes, p => p.PorConceptos && p.Contrato == 7002 && p.Conceptos.Any(c => c.Codigo == 31 && c.Cantidad == 5));
+    }
+
+    [Fact]
     public async Task AnIncidenceOnAWorkReportNeedsItsMessage()
     {
         await using var host = await RegistroHorasAsync();
@@ -180,6 +203,25 @@ public class TimeJobsTests
         await host.TapAsync("button LUIS MARTÍN RUIZ");
         string screen = await host.Phone.WaitForAsync("Pedidos preparados: \"120\"");
         Assert.Contains("Otra ausencia: \"Ausencia justificada\"", screen);
+    }
+
+    [Fact]
+    public async Task WithTwoProductionCentresTheCentreIsChosenFirst()
+    {
+        await using var host = await JobHost.StartAsync();
+        var almacen = host.Store.Produccion[0];
+        host.Store.Produccion.Add(new() { Empresa = 1, Centro = 1, Cliente = 302, NombreCliente = "Supermercados Sur S.A.", CentroCliente = 1, NombreCentroCliente = "Tienda Centro",
+            Responsable = 501, Trabajadores = almacen.Trabajadores.Take(1).ToList(), Presencias = almacen.Presencias, Lineas = almacen.Lineas });
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Producción");
+        await host.TapAsync("button Partes de Producción");
+
+        await host.TapAsync("button Tienda Centro");
+
+        string screen = await host.Phone.WaitForAsync("Parte de producción Tienda Centro");
+        Assert.Contains("button ANA GARCÍA PÉREZ", screen);
+        Assert.DoesNotContain("LUIS", screen);
     }
 }
 
