@@ -56,7 +56,7 @@ public partial class Endpoints
 		{
 			var v = Copia(p);
 			var id = S.Tallas.FirstOrDefault(t => t.Empresa == c.I("Empresa") && t.Candidato == c.I("Codigo") && t.IdPrenda == p.IdPrenda)?.IdTalla;
-			v.TallaSeleccionada = v.Tallas.FirstOrDefault(t => t.IdTalla == id) ?? new Talla { IdTalla = "", NombreTalla = "" };
+			v.TallaSeleccionada = v.Tallas.FirstOrDefault(t => t.IdTalla == id) ?? new Talla { NombreTalla = "" };
 			return v;
 		}).ToList());
 		Post<Vestuario>(app, "api/datos/PostActualizarVestuario", (c, v) =>
