@@ -57,9 +57,6 @@ sealed class Screen
         if (node is VisualElement { IsVisible: false })
             return;
         string off = node is VisualElement { IsEnabled: false } ? " (disabled)" : "";
-        // An editor's end icon (an error icon, for one) takes its own tap; it is listed before the editor.
-        if (node is EditBase { IsEndIconVisible: true, EndIcon: not null } iconed)
-            Add("icon", iconed.LabelText ?? iconed.PlaceholderText, ((DevExpress.Maui.Editors.Internal.IEditController)iconed).SendEndIconClicked);
         switch (node)
         {
             case Label label when !HasTap(label):
@@ -75,23 +72,22 @@ sealed class Screen
                 return;
             case TextEditBase edit:
                 // A tap on an editor is a tap on its end icon, where it shows one.
-                Add("edit", Edit(edit, edit is PasswordEdit ? new string('*', edit.Text?.Length ?? 0) : edit.Text) + off,
-                    edit.EndIcon != null && edit.IsEndIconVisible ? ((DevExpress.Maui.Editors.Internal.IEditController)edit).SendEndIconClicked : null, x => edit.Text = x);
+                Add("edit", Edit(edit, edit is PasswordEdit ? new string('*', edit.Text?.Length ?? 0) : edit.Text) + off, EndIcon(edit), x => edit.Text = x);
                 return;
             case NumericEdit numeric:
-                Add("edit", Edit(numeric, numeric.DisplayText) + off, type: x => numeric.Value = decimal.Parse(x));
+                Add("edit", Edit(numeric, numeric.DisplayText) + off, EndIcon(numeric), x => numeric.Value = decimal.Parse(x));
                 return;
             case DateEdit date:
-                Add("date", Edit(date, date.DisplayText) + off, type: x => date.Date = DateTime.Parse(x));
+                Add("date", Edit(date, date.DisplayText) + off, EndIcon(date), x => date.Date = DateTime.Parse(x));
                 return;
             case TimeEdit time:
-                Add("time", Edit(time, time.DisplayText) + off, type: x => time.TimeSpan = TimeSpan.Parse(x));
+                Add("time", Edit(time, time.DisplayText) + off, EndIcon(time), x => time.TimeSpan = TimeSpan.Parse(x));
                 return;
             case ComboBoxEdit combo:
-                Add("combo", Edit(combo, combo.DisplayText) + Choices(combo.ItemsSource, combo.DisplayMember) + off, pick: x => combo.SelectedIndex = x);
+                Add("combo", Edit(combo, combo.DisplayText) + Choices(combo.ItemsSource, combo.DisplayMember) + off, EndIcon(combo), pick: x => combo.SelectedIndex = x);
                 return;
             case EditBase other:
-                Add("edit", Edit(other, other.DisplayText) + off);
+                Add("edit", Edit(other, other.DisplayText) + off, EndIcon(other));
                 return;
             case InputView input:
                 Add("entry", $"{input.Placeholder}: \"{input.Text}\"{off}", type: x => input.Text = x);
@@ -149,6 +145,9 @@ sealed class Screen
         foreach (IVisualTreeElement child in node.GetVisualChildren())
             Walk(child);
     }
+
+    static Action? EndIcon(EditBase edit) =>
+        edit.EndIcon != null && edit.IsEndIconVisible ? ((DevExpress.Maui.Editors.Internal.IEditController)edit).SendEndIconClicked : null;
 
     static void SendTaps(View view)
     {

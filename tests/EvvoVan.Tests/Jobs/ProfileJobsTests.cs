@@ -88,7 +88,7 @@ public class ProfileJobsTests
         host.Type("edit Nombre *", "");
         await host.TapAsync("button Guardar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos!", "Ok");
-        await host.TapAsync("icon Nombre *");
+        await host.TapAsync("edit Nombre *");
         await host.Phone.WaitForAsync("El nombre es obligatorio.");
         await host.TapAsync("Aceptar");
 
@@ -96,7 +96,7 @@ public class ProfileJobsTests
         host.Type("edit NIF *", "12345678Z");
         await host.TapAsync("button Guardar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos!", "Ok");
-        await host.TapAsync("icon NIF *");
+        await host.TapAsync("edit NIF *");
         await host.Phone.WaitForAsync("NIF ya registrado.");
         await host.TapAsync("Aceptar");
 
@@ -146,7 +146,7 @@ public class ProfileJobsTests
 
         await host.TapAsync("button Guardar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
-        await host.TapAsync("icon Nivel de estudios *");
+        await host.TapAsync("combo Nivel de estudios *");
         await host.Phone.WaitForAsync("El nivel de estudio es obligatorio.");
         await host.TapAsync("Aceptar");
 
@@ -183,8 +183,9 @@ public class ProfileJobsTests
 
         await host.TapAsync("button Guardar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
-        Assert.Contains("icon Habla *", host.Phone.Read());
-        Assert.Contains("icon Lee *", host.Phone.Read());
+        await host.TapAsync("combo Habla *");
+        await host.Phone.WaitForAsync("El nivel de habla es obligatorio.");
+        await host.TapAsync("Aceptar");
 
         foreach (string nivel in new[] { "Habla *", "Escribe *", "Traduce *", "Lee *" })
             host.Phone.Pick(host.Phone.Find("combo " + nivel), 3);
@@ -225,7 +226,7 @@ public class ProfileJobsTests
         host.Type("edit Funciones *", "Carga y descarga con carretilla");
         await host.TapAsync("button Guardar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
-        await host.TapAsync("icon Fecha hasta");
+        await host.TapAsync("date Fecha hasta");
         await host.Phone.WaitForAsync("La fecha hasta debe ser posterior a la fecha desde");
         await host.TapAsync("Aceptar");
 
@@ -307,7 +308,7 @@ public class ProfileJobsTests
         await host.TapAsync("Nuevo descendiente");
         await host.TapAsync("Guardar y continuar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos!", "Ok");
-        await host.TapAsync("icon Año nacimiento");
+        await host.TapAsync("edit Año nacimiento");
         await host.Phone.WaitForAsync("Año de nacimiento obligatorio (no puede ser superior al año actual)");
         await host.TapAsync("Aceptar");
         host.Type("edit Año nacimiento", "2015");
@@ -322,7 +323,7 @@ public class ProfileJobsTests
         await host.TapAsync("Firmar y enviar");
         await host.TapAsync("button Enviar y Firmar");
         await AnswerAsync(host, "No se ha podido firmar. ¡Rellena todos los campos!", "Ok");
-        await host.TapAsync("icon Código de firma");
+        await host.TapAsync("edit Código de firma");
         await host.Phone.WaitForAsync("El código de firma no puede estar en blanco");
         await host.TapAsync("Aceptar");
 
