@@ -57,9 +57,6 @@ sealed class Screen
         if (node is VisualElement { IsVisible: false })
             return;
         string off = node is VisualElement { IsEnabled: false } ? " (disabled)" : "";
-        // An editor's end icon (an error icon, for one) takes its own tap; it is listed before the editor.
-        if (node is EditBase { IsEndIconVisible: true, EndIcon: not null } iconed)
-            Add("icon", iconed.LabelText ?? iconed.PlaceholderText, ((DevExpress.Maui.Editors.Internal.IEditController)iconed).SendEndIconClicked);
         switch (node)
         {
             case Label label when !HasTap(label):

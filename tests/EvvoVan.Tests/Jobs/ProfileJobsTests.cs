@@ -84,7 +84,7 @@ public class ProfileJobsTests
         host.Type("edit Nombre *", "");
         await host.TapAsync("button Guardar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos!", "Ok");
-        await host.TapAsync("icon Nombre *");
+        await host.TapAsync("edit Nombre *");
         await host.Phone.WaitForAsync("El nombre es obligatorio.");
         await host.TapAsync("Aceptar");
 
@@ -92,7 +92,7 @@ public class ProfileJobsTests
         host.Type("edit NIF *", "12345678Z");
         await host.TapAsync("button Guardar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos!", "Ok");
-        await host.TapAsync("icon NIF *");
+        await host.TapAsync("edit NIF *");
         await host.Phone.WaitForAsync("NIF ya registrado.");
         await host.TapAsync("Aceptar");
 
