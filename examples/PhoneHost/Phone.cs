@@ -1,4 +1,5 @@
 // The phone: starts the app as Android would (device, dispatcher, MauiProgram, the App's window and its lifecycle) and is its screen and its user's hands.
+using System.Globalization;
 using System.Linq.Expressions;
 using System.Reflection;
 using EvvoVan;
@@ -16,6 +17,7 @@ public sealed class Phone
     static readonly UiThread Ui = UiThread.Instance;
 
     readonly Window window;
+    (IDispatcherProvider Dispatchers, Application? App, CultureInfo? Culture, CultureInfo? UICulture) before;
     readonly Queue<(string Text, string[]? Choices, TaskCompletionSource<string?> Answer)> dialogs = new();
     Screen screen = new();
 
@@ -26,10 +28,13 @@ public sealed class Phone
     /// </summary>
     public static Phone Start(string? backendUrl, string dataFolder, Location? location = null)
     {
+        var before = (DispatcherProvider.Current, Application.Current, CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture);
         PhoneDevice.Install(dataFolder, location);
         DispatcherProvider.SetCurrent(Ui);
         DependencyService.Register<IFontNamedSizeService, NamedFontSizes>();
-        return Ui.Invoke(() => new Phone(backendUrl));
+        Phone phone = Ui.Invoke(() => new Phone(backendUrl));
+        phone.before = before;
+        return phone;
     }
 
     Phone(string? backendUrl)
@@ -138,13 +143,22 @@ public sealed class Phone
         throw new TimeoutException($"\"{text}\" not shown; the screen is:{Environment.NewLine}{Read()}{Environment.NewLine}dialog: {Dialog}");
     }
 
-    /// <summary>The app leaves the screen and ends, as when the user closes it.</summary>
-    public void Quit() => Ui.Invoke(() =>
+    /// <summary>
+    /// The app leaves the screen and ends, as when the user closes it; the dispatcher, the current
+    /// application and the default culture the app set (es-ES) are again those from before Start.
+    /// </summary>
+    public void Quit()
     {
-        ((IWindow)window).Deactivated();
-        ((IWindow)window).Stopped();
-        ((IWindow)window).Destroying();
-    });
+        Ui.Invoke(() =>
+        {
+            ((IWindow)window).Deactivated();
+            ((IWindow)window).Stopped();
+            ((IWindow)window).Destroying();
+        });
+        DispatcherProvider.SetCurrent(before.Dispatchers);
+        Application.Current = before.App;
+        (CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture) = (before.Culture, before.UICulture);
+    }
 
     void Act<T>(int n, Func<Screen.Line, T?> action, Action<T> run) where T : Delegate
     {

@@ -17,8 +17,9 @@ namespace EvvoVan.Tests.HtmlEditor;
 /// </summary>
 sealed class EditorOnPage {
 	public EditorOnPage() {
-		DispatcherProvider.SetCurrent(new ImmediateDispatcher());
-		Application.Current = new Application();
+		if(Dispatcher.GetForCurrentThread() == null)
+			DispatcherProvider.SetCurrent(new ImmediateDispatcher());
+		Application.Current ??= new Application();
 		((IView)Edit).Measure(400, 600);
 		Host = new ScriptHost(Edit.HtmlEditWebView);
 	}
