@@ -34,8 +34,8 @@ public class RequestJobsTests
         host.Phone.Settle();
         host.Phone.Pick(host.Phone.Find("Tipo de solicitud"), 0);
         await host.Phone.WaitForAsync("disponibles");
-        host.Type("Fecha inicio", inicio.ToString("yyyy-MM-dd"));
-        host.Type("Fecha fin", fin.ToString("yyyy-MM-dd"));
+        host.Type("date Fecha inicio", inicio.ToString("yyyy-MM-dd"));
+        host.Type("date Fecha fin", fin.ToString("yyyy-MM-dd"));
     }
 
     [Fact]
@@ -93,7 +93,7 @@ public class RequestJobsTests
         await host.TapAsync("ANA GARCÍA PÉREZ | Estado: P");
         await host.Phone.WaitForAsync("Decisión");
         host.Phone.Pick(host.Phone.Find("Decisión"), decision);
-        host.Type("Notas", notas);
+        host.Type("edit Notas", notas);
         host.Phone.Tap(host.Phone.Find("button Cancelar") + 1);
         await host.TapAsync("button Guardar");
     }
@@ -142,7 +142,7 @@ public class RequestJobsTests
         host.Phone.Answer("Ok");
         await host.Phone.WaitForAsync("(La fecha fin debe ser posterior a la fecha de inicio.)");
 
-        host.Type("Fecha fin", Lunes.AddDays(32).ToString("yyyy-MM-dd"));
+        host.Type("date Fecha fin", Lunes.AddDays(32).ToString("yyyy-MM-dd"));
         await host.TapAsync("Enviar solicitud");
         await host.Phone.WaitForAsync("No se ha podido guardar. ¡Revisa los datos introducidos!");
         host.Phone.Answer("Ok");
