@@ -1,4 +1,5 @@
 // The phone: starts the app as Android would (device, dispatcher, MauiProgram, the App's window and its lifecycle) and is its screen and its user's hands.
+using System.Globalization;
 using System.Linq.Expressions;
 using System.Reflection;
 using EvvoVan;
@@ -16,6 +17,7 @@ public sealed class Phone
     static readonly UiThread Ui = UiThread.Instance;
 
     readonly Window window;
+    (IDispatcherProvider Dispatchers, Application? App, CultureInfo? Culture, CultureInfo? UICulture) before;
     readonly Queue<(string Text, string[]? Choices, TaskCompletionSource<string?> Answer)> dialogs = new();
     Screen screen = new();
     Page? itemPage;
@@ -29,10 +31,13 @@ public sealed class Phone
     /// </summary>
     public static Phone Start(string? backendUrl, string dataFolder, Location? location = null, IReadOnlyDictionary<string, string>? settings = null)
     {
+        var before = (DispatcherProvider.Current, Application.Current, CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture);
         PhoneDevice.Install(dataFolder, location);
         DispatcherProvider.SetCurrent(Ui);
         DependencyService.Register<IFontNamedSizeService, NamedFontSizes>();
-        return Ui.Invoke(() => new Phone(backendUrl, settings));
+        Phone phone = Ui.Invoke(() => new Phone(backendUrl, settings));
+        phone.before = before;
+        return phone;
     }
 
     Phone(string? backendUrl, IReadOnlyDictionary<string, string>? settings)
@@ -143,13 +148,22 @@ public sealed class Phone
         throw new TimeoutException($"\"{text}\" not shown; the screen is:{Environment.NewLine}{Read()}{Environment.NewLine}dialog: {Dialog}");
     }
 
-    /// <summary>The app leaves the screen and ends, as when the user closes it.</summary>
-    public void Quit() => Ui.Invoke(() =>
+    /// <summary>
+    /// The app leaves the screen and ends, as when the user closes it; the dispatcher, the current
+    /// application and the default culture the app set (es-ES) are again those from before Start.
+    /// </summary>
+    public void Quit()
     {
-        ((IWindow)window).Deactivated();
-        ((IWindow)window).Stopped();
-        ((IWindow)window).Destroying();
-    });
+        Ui.Invoke(() =>
+        {
+            ((IWindow)window).Deactivated();
+            ((IWindow)window).Stopped();
+            ((IWindow)window).Destroying();
+        });
+        DispatcherProvider.SetCurrent(before.Dispatchers);
+        Application.Current = before.App;
+        (CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture) = (before.Culture, before.UICulture);
+    }
 
     void Act<T>(int n, Func<Screen.Line, T?> action, Action<T> run) where T : Delegate
     {
@@ -189,7 +203,9 @@ public sealed class Phone
 
         Assembly maui = typeof(Window).Assembly;
         Type subscription = maui.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription")!;
-        Delegate none = Expression.Lambda(typeof(Func<>).MakeGenericType(subscription), Expression.Constant(null, subscription)).Compile();
+        // What the delegates don't take (a page's busy indicator) goes to a subscription that shows nothing.
+        object nothing = DispatchProxy.Create(subscription, typeof(NoSubscription));
+        Delegate none = Expression.Lambda(typeof(Func<>).MakeGenericType(subscription), Expression.Constant(nothing, subscription)).Compile();
         object delegates = Activator.CreateInstance(maui.GetType("Microsoft.Maui.Controls.Platform.DelegateAlertSubscription")!, Hidden | BindingFlags.Public, null,
             new object[] { alert, sheet, prompt, none }, null)!;
         object manager = typeof(Window).GetProperty("AlertManager", Hidden)!.GetValue(window)!;
@@ -238,6 +254,11 @@ public sealed class Phone
             NamedSize.Micro => 10, NamedSize.Small or NamedSize.Default => 14, NamedSize.Medium => 17, NamedSize.Large => 22,
             NamedSize.Body or NamedSize.Subtitle => 16, NamedSize.Caption => 12, NamedSize.Title => 24, NamedSize.Header => 96, _ => 14,
         };
+    }
+
+    public class NoSubscription : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => null;
     }
 
     sealed class WindowStandIn() : ElementHandler<IWindow, object>(new PropertyMapper<IWindow, WindowStandIn>(), null)
