@@ -199,4 +199,25 @@ public class AccountJobsTests
         await host.TapAsync("button Aceptar");
         await host.Phone.WaitForAsync("== //MainPage | ");
     }
+
+    [Fact]
+    public async Task SelectAContractForANewRequest()
+    {
+        await using var host = await JobHost.StartAsync();
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Solicitudes");
+        await host.TapAsync("Consulta de Solicitudes");
+        await host.TapAsync("Nueva solicitud");
+
+        await host.Phone.WaitForAsync("Selecciona tu contrato");
+        Assert.Contains("button Tienda Centro | Supermercados Sur S.A. | Inicio del contrato:", host.Phone.Settle());
+        await host.TapAsync("button Almacén Zaragoza | Logística Norte S.L.");
+        await host.Phone.WaitForAsync("0 Vacaciones");
+        host.Phone.Settle();
+        host.Phone.Pick(host.Phone.Find("Tipo de solicitud"), 0);
+
+        // The first contract's vacations: 30 calendar days, 5 taken.
+        await host.Phone.WaitForAsync(": 30 días, 5 disfrutados");
+    }
 }
