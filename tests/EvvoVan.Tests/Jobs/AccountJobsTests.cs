@@ -1,8 +1,10 @@
 namespace EvvoVan.Tests.Jobs;
 
 /// <summary>
-/// The account jobs from the splash page: recover the password, change it, register as a
-/// candidate, the mandatory steps, switching company, preferences and logging out.
+/// The account jobs: recover or change the password, choose the database and company, browse as
+/// a guest, register as a candidate, the mandatory steps after log-in, log out, switch to another
+/// saved session, select a contract, the preferences (notifications, dark mode, delete the
+/// account) and verify the e-mail.
 /// </summary>
 public class AccountJobsTests
 {
@@ -219,5 +221,98 @@ public class AccountJobsTests
 
         // The first contract's vacations: 30 calendar days, 5 taken.
         await host.Phone.WaitForAsync(": 30 días, 5 disfrutados");
+    }
+
+    /// <summary>Logs in and opens the preferences from the notifications page (2: notifications switch, 4: dark mode).</summary>
+    static async Task PreferenciasAsync(JobHost host, string user, string password, bool keepSession = false)
+    {
+        await host.LogInAsync(user, password, keepSession);
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Chats");
+        await host.TapAsync("button Configuración");
+        await host.Phone.WaitForAsync("Preferencias");
+    }
+
+    /// <summary>Waits until what a job changes out of sight (the backend's data, the theme) holds.</summary>
+    static async Task UntilAsync(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++)
+            await Task.Delay(100);
+        Assert.True(done());
+    }
+
+    [Fact]
+    public async Task TurnNotificationsOffAndAFailingSwitchReverts()
+    {
+        await using var host = await JobHost.StartAsync();
+        await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123");
+
+        host.Phone.Tap(2);
+        await UntilAsync(() => !host.Store.Usuarios.First(u => u.Usuario == "carmen.lopez@correo.es").RecibeNotificaciones);
+        host.Restart();
+        await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123");
+        Assert.Contains("2. switch [off]", host.Phone.Settle());
+
+        await host.StopBackendAsync();
+        host.Phone.Tap(2);
+        await host.Phone.WaitForAsync("Lo sentimos, no se ha podido cambiar el estado en este momento, inténtalo de nuevo más tarde.");
+        host.Phone.Answer("Aceptar");
+        Assert.Contains("2. switch [off]", host.Phone.Settle());
+    }
+
+    [Fact]
+    public async Task DarkModeChangesTheThemeAndSurvivesARestart()
+    {
+        await using var host = await JobHost.StartAsync();
+        await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123", keepSession: true);
+
+        host.Phone.Tap(4);
+        await UntilAsync(() => Application.Current!.UserAppTheme == AppTheme.Dark);
+
+        host.Restart();
+        await host.Phone.WaitForAsync("== //MainPage | ");
+        Assert.Equal(AppTheme.Dark, Application.Current!.UserAppTheme);
+    }
+
+    [Fact]
+    public async Task DeleteMyAccountLogsOut()
+    {
+        await using var host = await JobHost.StartAsync();
+        await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123");
+
+        await host.TapAsync("button Eliminar mi cuenta");
+        await host.Phone.WaitForAsync("¿Estás seguro de que quieres eliminar tu cuenta?");
+        host.Phone.Answer("Sí, eliminar");
+        await host.Phone.WaitForAsync("Usuario carmen.lopez@correo.es eliminado con éxito.");
+        host.Phone.Answer("Aceptar");
+
+        await host.SubmitLogInAsync("carmen.lopez@correo.es", "Carmen123");
+        await host.Phone.WaitForAsync("El usuario no existe.");
+    }
+
+    [Fact]
+    public async Task VerifyMyEmailFromTheProfile()
+    {
+        await using var host = await JobHost.StartAsync();
+        await host.SubmitLogInAsync("pedro.sanchez@correo.es", "Pedro12345");
+        await host.Phone.WaitForAsync("Cambio de contraseña");
+        host.Type("Nueva contraseña:", "Nueva1234");
+        host.Type("Confirmación nueva contraseña:", "Nueva1234");
+        await host.TapAsync("Guardar");
+        await host.TapAsync("tap Mi Perfil");
+
+        await host.Phone.WaitForAsync("Correo electrónico sin verificar");
+        await host.TapAsync("button (emoji3.png)");
+        await host.Phone.WaitForAsync("¿Quieres verificarlo ahora?");
+        host.Phone.Answer("SÍ");
+        await host.Phone.WaitForAsync("¡Correo de verificación enviado con éxito!");
+        Assert.Equal("pedro.sanchez@correo.es", host.Store.Enviados.Last().Destino);
+        host.Phone.Answer("Aceptar");
+
+        await host.StopBackendAsync();
+        await host.TapAsync("button (emoji3.png)");
+        await host.Phone.WaitForAsync("¿Quieres verificarlo ahora?");
+        host.Phone.Answer("SÍ");
+        await host.Phone.WaitForAsync("No se ha podido enviar el correo de verificación. Inténtalo de nuevo más tarde.");
     }
 }
