@@ -130,6 +130,8 @@ sealed class Screen
                     View view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
                     view.BindingContext = item;
                     Add("item", TextOf(view), () => (items as SelectableItemsView)!.SelectedItem = item);
+                    if (HasInteractive(view))
+                        Walk(view);
                 }
                 return;
         }

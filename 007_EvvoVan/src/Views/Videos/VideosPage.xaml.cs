@@ -462,9 +462,9 @@ public partial class VideosPage : ContentPage
 
         menuInferior.Personalizar(!App.miMainPage.SettingsService.EsTrabajador);
 
-        // The view model comes from the app's services on the first visit; every visit loads the
-        // videos of the chosen filter.
-        if (BindingContext == null)
+        // The view model comes from the app's services on the first visit (until then the page
+        // inherits the shell's); every visit loads the videos of the chosen filter.
+        if (BindingContext is not VideosViewModel)
             BindingContext = MauiProgram.Services.GetService<VideosViewModel>();
         ((VideosViewModel)BindingContext).CargaDatos();
 
@@ -484,9 +484,9 @@ public partial class VideosPage : ContentPage
 
     void popUpCargando_Closing(object? sender, CancelEventArgs e)
     {
-        // Cancels every close request this event raises, including scrim taps, so the popup stays
-        // open while IsBusy is bound true.
-        e.Cancel = true;
+        // Cancels every close request while the view model is busy, scrim taps included, so the
+        // popup stays open while IsBusy is bound true and closes with it.
+        e.Cancel = (BindingContext as VideosViewModel)?.IsBusy == true;
     }
 
     private void Filtros_Clicked(object? sender, EventArgs e)
