@@ -18,6 +18,9 @@ public sealed class JobHost : IAsyncDisposable
     public Phone Phone { get; private set; } = null!;
     public string Url { get; } = "http://127.0.0.1:" + FreePort();
 
+    /// <summary>The backend stand-in's store, to check what a job saved where the app shows nothing of it.</summary>
+    public Backend::EvvoVan.Backend.Store Store => (Backend::EvvoVan.Backend.Store)backend!.Services.GetService(typeof(Backend::EvvoVan.Backend.Store))!;
+
     public static async Task<JobHost> StartAsync(bool backendUp = true)
     {
         var host = new JobHost();

@@ -182,7 +182,10 @@ public partial class NotificacionesViewModel : Base.ViewModelBase, IQueryAttribu
             if (query != null && query["NOTIFICACION"] != null)
             {
                
-                if (bool.Parse(query["NOTIFICACION"].ToString()) && App.miMainPage.SettingsService.AbrirPorNotificacion)
+                // Only FuncionesGlobales.Redirect passes true, having found the app opened from a
+                // notification; the main page clears that flag once its load ends, which may come
+                // before this page is built, so it is not read again here.
+                if (bool.Parse(query["NOTIFICACION"].ToString()))
                 {
                     chatNotificacion = new Models.CustomModels.SMS
                     {
