@@ -190,7 +190,10 @@ public class AccountJobsTests
         await host.TapAsync("tap 0001 | |  Trabajo Temporal Demo S.L.");
         await host.TapAsync("button Aceptar");
 
-        await host.Phone.WaitForAsync("Tienes documentos pendientes de firma");
+        // The worker's session of company 1 again: its modules are back in the side menu.
+        await host.TapAsync("tap Más");
+        await host.Phone.WaitForAsync("menu Firma de Documentos");
+        host.Phone.Settle();
     }
 
     static async Task LogInToCompanyAsync(JobHost host, int empresa)
@@ -270,8 +273,10 @@ public class AccountJobsTests
         await UntilAsync(() => Application.Current!.UserAppTheme == AppTheme.Dark);
 
         host.Restart();
-        await host.Phone.WaitForAsync("== //MainPage | ");
+        // The kept session logs in again before the main page loads its buttons.
+        await host.Phone.WaitForAsync("button Ofertas");
         Assert.Equal(AppTheme.Dark, Application.Current!.UserAppTheme);
+        host.Phone.Settle();
     }
 
     [Fact]
