@@ -3,6 +3,7 @@ using System.Collections;
 using System.Reflection;
 using DevExpress.Maui.CollectionView;
 using DevExpress.Maui.Editors;
+using DevExpress.Maui.Editors.Internal;
 
 namespace PhoneHost;
 
@@ -57,6 +58,9 @@ sealed class Screen
         if (node is VisualElement { IsVisible: false })
             return;
         string off = node is VisualElement { IsEnabled: false } ? " (disabled)" : "";
+        // An editor's end icon (the error icon, say) is tapped on its own.
+        if (node is EditBase { EndIcon: not null, IsEndIconVisible: true } icon)
+            Add("icon", icon.LabelText ?? icon.PlaceholderText, ((IEditController)icon).SendEndIconClicked);
         switch (node)
         {
             case Label label when !HasTap(label):

@@ -8,7 +8,7 @@ public partial class Endpoints
 	static string Entidad(int trabajador) => trabajador.ToString("00000000");
 
 	IEnumerable<DocSeed> Docs(string ambito, HttpContext c) =>
-		S.Documentos.Where(d => d.Ambito == ambito && EnRango(d.Fecha, c) && (c.Q("TipoDocumento") == "" || d.TipoDocumento?.Codigo == c.Q("TipoDocumento")));
+		S.Documentos.Where(d => d.Ambito == ambito && EnRango(d.Fecha, c) && (c.Q("TipoDocumento") is "" or "-1" || d.TipoDocumento?.Codigo == c.Q("TipoDocumento")));
 
 	static bool EnRango(DateTime fecha, HttpContext c) => Api.EnRango(fecha, c.F("FechaDesde"), c.F("FechaHasta"));
 
@@ -17,11 +17,17 @@ public partial class Endpoints
 		var v = Copia<Documento>(d);
 		v.Archivo = null;
 		v.Bytes = null;
+		// The app picks each document's card by the list it comes in.
+		v.Categoria = d.Ambito == "NOMINA" ? "NOMINAS" : d.Ambito == "EMPRESA" ? "DOCEMPRESA" : "DOCPERSONAL";
 		return v;
 	}
 
 	List<DocSeed> Nominas(int trabajador, int ejercicio, int empresa = 0) =>
 		S.Documentos.Where(d => d.Ambito == "NOMINA" && d.CodTrabajador == trabajador && d.AnyoLiquidacion == ejercicio && (empresa == 0 || d.Empresa == empresa)).ToList();
+
+	/// <summary>The mandatory document types the worker has not uploaded yet.</summary>
+	IEnumerable<TipoDocSeed> ObligatoriosPendientes(int bbdd, int empresa, int trabajador) => S.Conf(bbdd, empresa).TiposDocumento
+		.Where(t => t.Obligatorio && !S.Documentos.Any(d => d.Ambito == "TRABAJADOR" && d.Empresa == empresa && d.CodTrabajador == trabajador && d.TipoDocumento?.Codigo == t.Codigo));
 
 	void MapDocumentos(WebApplication app)
 	{
@@ -36,7 +42,7 @@ public partial class Endpoints
 			return new Documento
 			{
 				Nombre = $"Certificado de retenciones {c.Q("Ejercicio")}", Fecha = fecha, Empresa = c.I("Empresa"), NombreEmpresa = S.Conf(c.Yo().BBDD, c.I("Empresa")).Nombre,
-				Tipo = "CERTIFICADOIRPF", Descripcion = $"Ejercicio {c.Q("Ejercicio")}", Importe = total, Trabajador = Entidad(c.I("Trabajador")),
+				Tipo = "CERTIFICADOIRPF", Categoria = "CERTIFICADOIRPF", Descripcion = $"Ejercicio {c.Q("Ejercicio")}", Importe = total, Trabajador = Entidad(c.I("Trabajador")),
 				Archivo = Pdf.Base64("Certificado de retenciones e ingresos a cuenta del IRPF", $"Ejercicio: {c.Q("Ejercicio")}", $"Perceptor: {S.Nombre(candi)} ({candi?.Nif})",
 					$"Retribuciones dinerarias: {total.ToString("N2", Store.Es)} EUR", $"Nóminas incluidas: {nominas.Count}", $"Fecha: {Api.Fecha(fecha)}"),
 			};
@@ -54,10 +60,11 @@ public partial class Endpoints
 			&& EnRango(d.FechaLiquidacion, c) && (c.Q("TipoDocumento") == "" || d.TipoDocumento?.Codigo == c.Q("TipoDocumento")))
 			.OrderByDescending(d => d.FechaLiquidacion).Select(Vista).ToList());
 		Get(app, "api/documentos/GetTipoNominas", c => S.Conf(c.I("BBDD"), c.I("Empresa")).TiposNomina);
-		Get(app, "api/documentos/GetTipoDocumentos", c => S.Conf(c.I("BBDD"), c.I("Empresa")).TiposDocumento.Where(t => !c.B("EsSubida") || t.Subida)
-			.Select(t => new TipoDocumento { Codigo = t.Codigo, Nombre = t.Nombre, Reciente = t.Reciente }).ToList());
-		Get(app, "api/documentos/GetTipoDocumentosObligatoriosNoProporcionados", c => S.Conf(c.I("BBDD"), c.I("Empresa")).TiposDocumento
-			.Where(t => t.Obligatorio && !S.Documentos.Any(d => d.Ambito == "TRABAJADOR" && d.Empresa == c.I("Empresa") && d.CodTrabajador == c.I("Trabajador") && d.TipoDocumento?.Codigo == t.Codigo))
+		// The list for browsing starts with "-1" (all types); the one for uploading holds the types that can be uploaded.
+		Get(app, "api/documentos/GetTipoDocumentos", c => (c.B("EsSubida") ? new List<TipoDocumento>() : new List<TipoDocumento> { new() { Codigo = "-1", Nombre = "Todos" } })
+			.Concat(S.Conf(c.I("BBDD"), c.I("Empresa")).TiposDocumento.Where(t => !c.B("EsSubida") || t.Subida)
+			.Select(t => new TipoDocumento { Codigo = t.Codigo, Nombre = t.Nombre, Reciente = t.Reciente })).ToList());
+		Get(app, "api/documentos/GetTipoDocumentosObligatoriosNoProporcionados", c => ObligatoriosPendientes(c.I("BBDD"), c.I("Empresa"), c.I("Trabajador"))
 			.Select(t => new TipoDocumento { Codigo = t.Codigo, Nombre = t.Nombre }).ToList());
 		Get(app, "api/documentos/GetDocumentoByID", c =>
 		{
@@ -78,9 +85,10 @@ public partial class Endpoints
 			if (tipo == null)
 				return "KO-Ese tipo de documento no se puede subir.";
 			var archivo = d.Archivo ?? Convert.ToBase64String(d.Bytes);
-			long mb = S.Usuarios.FirstOrDefault(u => u.Candidato == c.I("Candidato") && u.Empresa == d.Empresa)?.Modulos.TamanyoMaximoSubida ?? 0;
-			if (mb > 0 && archivo.Length * 3L / 4 > mb * 1024 * 1024)
-				return $"KO-El documento supera el tamaño máximo de {mb} MB.";
+			// The upload limit is in bytes, as the app reads it.
+			long max = S.Usuarios.FirstOrDefault(u => u.Candidato == c.I("Candidato") && u.Empresa == d.Empresa)?.Modulos.TamanyoMaximoSubida ?? 0;
+			if (max > 0 && archivo.Length * 3L / 4 > max)
+				return $"KO-El documento supera el tamaño máximo de {max / 1048576.0:0.##} MB.";
 			int trabajador = S.CuentaDe(d.Empresa, c.L("Candidato"))?.Trabajador ?? 0;
 			S.Documentos.Add(new DocSeed
 			{

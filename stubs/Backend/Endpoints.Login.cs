@@ -66,6 +66,8 @@ public partial class Endpoints
 			pasos.Add("FIRMADIGITAL");
 		if (u.Trabajador > 0 && !u.IBANComprobado)
 			pasos.Add("COMPRUEBAIBAN");
+		if (u.Trabajador > 0 && ObligatoriosPendientes(u.BBDD, u.Empresa, u.Trabajador).Any())
+			pasos.Add("DOCUMENTOS");
 		return pasos;
 	}
 

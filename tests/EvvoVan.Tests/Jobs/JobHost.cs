@@ -16,6 +16,9 @@ public sealed class JobHost : IAsyncDisposable
     Microsoft.AspNetCore.Builder.WebApplication? backend;
 
     public Phone Phone { get; private set; } = null!;
+
+    /// <summary>The backend stand-in's data: the records a job leaves and its outbox (PINs, mails).</summary>
+    public Backend::EvvoVan.Backend.Store Store => (Backend::EvvoVan.Backend.Store)backend!.Services.GetService(typeof(Backend::EvvoVan.Backend.Store))!;
     public string Url { get; } = "http://127.0.0.1:" + FreePort();
 
     public static async Task<JobHost> StartAsync(bool backendUp = true)

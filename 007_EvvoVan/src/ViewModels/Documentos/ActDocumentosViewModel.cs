@@ -327,11 +327,8 @@ namespace EvvoVan.ViewModels.Documentos
                         {
                                 Carpeta4= new TipoDocumento { TipoDocumentoEnAPP=sTipoDocumento, Codigo = doc.TipoDocumento.Codigo, Nombre = doc.TipoDocumento.Nombre, NumDocumentos = lCountDocumento }; ;
                         }
-                        // The counter only ever becomes 1, so from the second distinct type onward
-                        // every type overwrites Carpeta2. Carpeta3 and Carpeta4 are never reached,
-                        // and with three types A, B, C the result is Carpeta1 = A and Carpeta2 =
-                        // C.
-                        i = 1; //siempre pongo 1, aunque no sean 4, para entrar en los ifs anteriores y seguir cargando las carpetas
+                        // Each distinct type takes the next folder; types beyond the fourth get none.
+                        i++;
                     }
                 }
 

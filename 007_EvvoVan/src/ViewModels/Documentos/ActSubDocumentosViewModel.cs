@@ -103,7 +103,7 @@ namespace EvvoVan.ViewModels.Documentos
                 SelectedTipoDocumento.Value = null;
 
                 // In mandatory mode only the types this worker has not yet provided are offered;
-                // otherwise all of the company's types are listed.
+                // otherwise the types the company lets upload, after a blank "no type chosen" entry.
                 if (App.miMainPage.SettingsService.Obligatorio)
                 {
                     var MisDocumentos = await _DataDocumentos.GetTipoDocumentosObligatoriosNoProporcionados(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.Trabajador);
@@ -111,7 +111,7 @@ namespace EvvoVan.ViewModels.Documentos
                 }
                 else
                 {
-                    var MisDocumentos = await _DataDocumentos.GetTipoDocumentos(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa);
+                    var MisDocumentos = await _DataDocumentos.GetTipoDocumentos(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, "", true);
                     TiposDocumentosCollection = MisDocumentos;
                 }                
 
@@ -302,11 +302,15 @@ namespace EvvoVan.ViewModels.Documentos
                 }
                 else //En el resto de versiones de Android habría que comprobar que tenemos permisos de acceder a los archivos del Teléfono
                 {
+#if ANDROID
                     var status = await Permissions.CheckStatusAsync<Permissions.StorageRead>();
                     if (status != PermissionStatus.Granted)
                         status = await Permissions.RequestAsync<Permissions.StorageRead>();
                     if (status == PermissionStatus.Granted)
                         bPermisoConcedido = true;
+#else
+                    bPermisoConcedido = true;
+#endif
                 }
 
                 if (bPermisoConcedido)
@@ -328,7 +332,11 @@ namespace EvvoVan.ViewModels.Documentos
                     if (fichero != null)
                     {
                         NombreAdjunto.Value = fichero.FileName;
+#if ANDROID
                         var stream = await fichero.OpenReadAsync();
+#else
+                        var stream = File.OpenRead(fichero.FullPath);
+#endif
                         using (var memoria = new MemoryStream())
                         {
                             stream.CopyTo(memoria);
@@ -376,7 +384,11 @@ namespace EvvoVan.ViewModels.Documentos
             IsBusy = true;
             try
             {                
+#if ANDROID
                 var status = await Permissions.CheckStatusAsync<Permissions.Camera>();
+#else
+                var status = PermissionStatus.Granted;
+#endif
                 // On first use this only asks for permission and does not open the camera; the
                 // user has to tap again once it is granted.
                 if (status != PermissionStatus.Granted)
@@ -389,7 +401,11 @@ namespace EvvoVan.ViewModels.Documentos
                         // Camera captures always get this fixed name, which the server receives as
                         // NombreFichero.
                         NombreAdjunto.Value = "Imagen.jpg";
+#if ANDROID
                         var stream = await fichero.OpenReadAsync();
+#else
+                        var stream = File.OpenRead(fichero.FullPath);
+#endif
                         using (var memoria = new MemoryStream())
                         {
                             stream.CopyTo(memoria);
