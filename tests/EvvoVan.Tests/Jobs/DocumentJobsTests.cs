@@ -1,3 +1,4 @@
+using System.Globalization;
 using Stubs.Device;
 
 namespace EvvoVan.Tests.Jobs;
@@ -16,6 +17,12 @@ public class DocumentJobsTests
         await host.LogInAsync(user, password);
         return host;
     }
+
+    /// <summary>The envío's line on the signing list: its start date, as the card shows it.</summary>
+    static string Envio(int days) => DateTime.Today.AddDays(days).ToString("dd MMMM yyyy", new CultureInfo("es-ES"));
+
+    /// <summary>The code of the last signing PIN the backend sent.</summary>
+    static string Pin(JobHost host) => host.Store.Enviados.Last(e => e.Texto.Contains("código de firma")).Texto[^6..];
 
     static async Task AnswerAsync(JobHost host, string dialog, string answer)
     {
@@ -113,6 +120,139 @@ public class DocumentJobsTests
 
         await host.Phone.WaitForAsync("== //MainPage | ");
         Assert.Contains(host.Store.Documentos, d => d.CodTrabajador == 502 && d.TipoDocumento.Codigo == "DNI");
+    }
+
+    [Fact]
+    public async Task SignAnEnvioWithThePinFromTheOutboxAfterTheCodeChecks()
+    {
+        await using var host = await LogInAsync();
+        await host.TapAsync("button Firmar");
+        await host.TapAsync("button PIN | Contrato: 007001 | Mozo de almacén | Almacén Zaragoza | Fecha inicio: |  " + Envio(3));
+        int opened = PhoneDevice.Opened.Count;
+        await host.TapAsync("Visualizar todos los documentos");
+        await WaitAsync(() => PhoneDevice.Opened.Count > opened);
+        await host.TapAsync("Aceptar o rechazar todos");
+        await host.TapAsync("He leído, he entendido y acepto");
+        await host.TapAsync("Aceptar Todos Docs");
+        await host.Phone.WaitForAsync("¿Quieres solicitar ahora el código de firma?");
+        await host.TapAsync("button Sí");
+
+        await host.TapAsync("button Enviar y Firmar");
+        await host.Phone.WaitForAsync("(Introduce el código de firma.)");
+        host.Type("edit Código de firma", "000000");
+        await host.TapAsync("button Enviar y Firmar");
+        await host.Phone.WaitForAsync("(El código de firma no es correcto.)");
+        host.Type("edit Código de firma", Pin(host));
+        await host.TapAsync("button Enviar y Firmar");
+        await host.Phone.WaitForAsync("¡Documentos firmados correctamente!");
+        Assert.True(host.Store.Envios.Single(e => e.IdDoc == "ENV-1").EnvioFirmado);
+
+        await host.TapAsync("button Continuar");
+        await host.Phone.WaitForAsync(Envio(30));
+        Assert.DoesNotContain(Envio(3), host.Phone.Settle());
+    }
+
+    [Fact]
+    public async Task SigningWithNothingSelectedIsRefused()
+    {
+        await using var host = await LogInAsync(before: h => h.Store.Usuarios.First(u => u.Usuario == "ana.garcia@correo.es").Modulos.MetodoFirma = "3");
+        await host.TapAsync("button Firmar");
+        await host.Phone.WaitForAsync("SELECCIÓN");
+        host.Phone.Settle();
+        await host.TapAsync("button Firmar");
+        await AnswerAsync(host, "¡Selecciona al menos un documento!", "Ok");
+    }
+
+    [Fact]
+    public async Task RejectADocumentOnlyWithItsCause()
+    {
+        await using var host = await LogInAsync();
+        await host.TapAsync("button Firmar");
+        await host.TapAsync("button PIN | Contrato: 007001 | Mozo de almacén | Almacén Zaragoza | Fecha inicio: |  " + Envio(3));
+        await host.TapAsync("Contrato de trabajo temporal");
+        await host.TapAsync("Visualizar documento en formato PDF");
+        await host.TapAsync("No estoy de acuerdo con el documento");
+        await host.TapAsync("Rechazar documento");
+        await host.Phone.WaitForAsync("(Indica la causa por la cual rechazas el presente documento)");
+
+        host.Type("Indico la causa del rechazo", "Falta la jornada");
+        await host.TapAsync("Rechazar documento");
+        await host.Phone.WaitForAsync("Estado: Rechazado");
+        var documento = host.Store.Envios.Single(e => e.IdDoc == "ENV-1").Docs.Single(d => d.IdDoc == "D-1-1");
+        Assert.Equal(("Rechazado", "Falta la jornada"), (documento.Estado, documento.Observaciones));
+    }
+
+    [Fact]
+    public async Task AcceptTheMedicalExamOnlyWithAnOptionChosen()
+    {
+        await using var host = await LogInAsync();
+        await host.TapAsync("button Firmar");
+        await host.TapAsync("button PIN | Contrato: 007001 | Mozo de almacén | Almacén Zaragoza | Fecha inicio: |  " + Envio(30));
+        await host.TapAsync("Guardar selección");
+        await AnswerAsync(host, "¡Debe seleccionar una opción!", "Ok");
+
+        await host.TapAsync("ACEPTO el reconocimiento médico");
+        await host.TapAsync("Guardar selección");
+        await host.Phone.WaitForAsync("Prórroga del contrato");
+        Assert.Equal("A", host.Store.Envios.Single(e => e.IdDoc == "ENV-2").OpcionRecMedico);
+    }
+
+    [Fact]
+    public async Task SignAnIrpfChangeRequestOnlyWithItsPin()
+    {
+        await using var host = await LogInAsync();
+        await NewRequestAsync(host, 3);
+        host.Type("IRPF solicitado", "18");
+        await host.TapAsync("Enviar solicitud");
+
+        // Once the page has asked for the PIN.
+        await host.Phone.WaitForAsync("que se te ha enviado por SMS");
+        host.Phone.Settle();
+        await host.TapAsync("button Enviar y Firmar");
+        await AnswerAsync(host, "No se ha podido firmar. ¡Rellena todos los campos!", "Ok");
+        await host.TapAsync("icon Código de firma");
+        await host.Phone.WaitForAsync("El código de firma no puede estar en blanco");
+        await host.TapAsync("button Aceptar");
+        host.Type("edit Código de firma", Pin(host));
+        await host.TapAsync("button Enviar y Firmar");
+        await host.TapAsync("Continuar");
+
+        await host.Phone.WaitForAsync("item Cambio de % de IRPF | Estado: Pendiente");
+        Assert.Contains(host.Store.Solicitudes, s => s.TipoSolicitud == "N4CM" && s.IrpfSolicitado == 18 && s.Autorizadores.Count > 0);
+    }
+
+    [Fact]
+    public async Task SignAnIbanChangeWithItsDocumentAndTheNewIbanIsKept()
+    {
+        await using var host = await LogInAsync();
+        await NewRequestAsync(host, 4);
+        host.Type("edit IBAN", "ES9121000418450200051332");
+        await host.TapAsync("No soy titular de la cuenta");
+        await TapAndAnswerFileAsync(host, "Añadir justificante", File("dni.pdf"));
+        await host.Phone.WaitForAsync("dni.pdf");
+        await host.TapAsync("Enviar solicitud");
+
+        await host.Phone.WaitForAsync("que se te ha enviado por SMS");
+        host.Phone.Settle();
+        host.Type("edit Código de firma", Pin(host));
+        await host.TapAsync("button Enviar y Firmar");
+        await host.TapAsync("Ya puedes seguir revisando tus datos");
+
+        await host.Phone.WaitForAsync("item Cambio de IBAN | Estado: Pendiente");
+        Assert.Equal("ES9121000418450200051332", host.Store.Candidatos.First(c => c.Codigo == 1001).IBAN);
+        Assert.Contains(host.Store.Documentos, d => d.Ambito == "IBAN" && d.NombreFichero.EndsWith("dni.pdf"));
+    }
+
+    /// <summary>From the menu: a new request on the first contract, of the type at that index.</summary>
+    static async Task NewRequestAsync(JobHost host, int tipo)
+    {
+        await host.TapAsync("Más");
+        await host.TapAsync("menu Solicitudes");
+        await host.TapAsync("Consulta de Solicitudes");
+        await host.TapAsync("Nueva solicitud");
+        await host.TapAsync("button Almacén Zaragoza");
+        await host.Phone.WaitForAsync("Tipo de solicitud");
+        Pick(host, "combo Tipo de solicitud", tipo);
     }
 
     static void Pick(JobHost host, string combo, int index)

@@ -20,7 +20,7 @@ public partial class FirmaCambioIRPFPage : ContentPage, IQueryAttributable
         try
         {
             InitializeComponent();
-            Title = RoutesHelper.PageFirmaIRPF.PageTitle;
+            Title = RoutesHelper.PageFirmaCambioIRPF.PageTitle;
             BindingContext = viewModel;
             _viewModel = viewModel;
         }
