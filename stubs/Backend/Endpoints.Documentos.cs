@@ -85,10 +85,9 @@ public partial class Endpoints
 			if (tipo == null)
 				return "KO-Ese tipo de documento no se puede subir.";
 			var archivo = d.Archivo ?? Convert.ToBase64String(d.Bytes);
-			// The upload limit is in bytes, as the app reads it.
-			long max = S.Usuarios.FirstOrDefault(u => u.Candidato == c.I("Candidato") && u.Empresa == d.Empresa)?.Modulos.TamanyoMaximoSubida ?? 0;
-			if (max > 0 && archivo.Length * 3L / 4 > max)
-				return $"KO-El documento supera el tamaño máximo de {max / 1048576.0:0.##} MB.";
+			long mb = S.Usuarios.FirstOrDefault(u => u.Candidato == c.I("Candidato") && u.Empresa == d.Empresa)?.Modulos.TamanyoMaximoSubida ?? 0;
+			if (mb > 0 && archivo.Length * 3L / 4 > mb * 1024 * 1024)
+				return $"KO-El documento supera el tamaño máximo de {mb} MB.";
 			int trabajador = S.CuentaDe(d.Empresa, c.L("Candidato"))?.Trabajador ?? 0;
 			S.Documentos.Add(new DocSeed
 			{
