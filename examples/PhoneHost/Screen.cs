@@ -58,9 +58,9 @@ sealed class Screen
         if (node is VisualElement { IsVisible: false })
             return;
         string off = node is VisualElement { IsEnabled: false } ? " (disabled)" : "";
-        // An editor's end icon (the error icon, say) is tapped on its own.
+        // An editor's end icon (the error icon, say) is tapped on its own, on the line before the editor's.
         if (node is EditBase { EndIcon: not null, IsEndIconVisible: true } icon)
-            Add("icon", icon.LabelText ?? icon.PlaceholderText, ((IEditController)icon).SendEndIconClicked);
+            Add("icon", $"({(icon.EndIcon as FileImageSource)?.File})", ((IEditController)icon).SendEndIconClicked);
         switch (node)
         {
             case Label label when !HasTap(label):

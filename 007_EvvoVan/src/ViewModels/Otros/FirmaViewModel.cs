@@ -103,6 +103,11 @@ public partial class FirmaViewModel : ViewModelBase, IQueryAttributable
         {
             IsBusy = true;
 
+            // The query comes before Shell pushes this page; signing waits for the page, as the
+            // stack changes below count on it being on top.
+            for (int i = 0; i < 100 && !(App.miMainPage.Navigation.NavigationStack.LastOrDefault() is FirmaPage); i++)
+                await Task.Delay(50);
+
             sDispositivo = Microsoft.Maui.Devices.DeviceInfo.Manufacturer.ToUpper() + " " + Microsoft.Maui.Devices.DeviceInfo.Model + " (v" + Microsoft.Maui.Devices.DeviceInfo.VersionString + ")";
 
             switch (TipoDocumento.ToUpper())
