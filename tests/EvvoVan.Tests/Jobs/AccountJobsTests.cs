@@ -1,8 +1,10 @@
 namespace EvvoVan.Tests.Jobs;
 
 /// <summary>
-/// The account jobs from the splash page: recover the password, change it, register as a
-/// candidate, the mandatory steps, switching company, preferences and logging out.
+/// The account jobs: recover or change the password, choose the database and company, browse as
+/// a guest, register as a candidate, the mandatory steps after log-in, log out, switch to another
+/// saved session, select a contract, the preferences (notifications, dark mode, delete the
+/// account) and verify the e-mail.
 /// </summary>
 public class AccountJobsTests
 {
@@ -55,12 +57,12 @@ public class AccountJobsTests
         host.Type("Contraseña:", "nuria1234");
         host.Type("Confirmación Contraseña:", "nuria1234");
         await host.TapAsync("Acepto la");
-        await host.TapAsync("Continuar");
+        await host.TapAsync("button Continuar");
         await host.Phone.WaitForAsync("La contraseña debe incluir mayúsculas, minúsculas y números.");
 
         host.Type("Contraseña:", "Nuria1234");
         host.Type("Confirmación Contraseña:", "Nuria1234");
-        await host.TapAsync("Continuar");
+        await host.TapAsync("button Continuar");
         await host.Phone.WaitForAsync("Datos Personales");
         host.Type("Nombre*:", "Nuria");
         host.Type("Apellido 1*:", "Gil");
@@ -105,5 +107,212 @@ public class AccountJobsTests
 
         string screen = await host.Phone.WaitForAsync("Mozo/a de almacén");
         Assert.StartsWith("== //Views_Ofertas_OfertasEmpleoPage | Ofertas de Empleo", screen);
+    }
+
+    [Fact]
+    public async Task TheMandatoryStepsAfterLogIn()
+    {
+        await using var host = await JobHost.StartAsync();
+        await host.SubmitLogInAsync("luis.martin@correo.es", "Luis12345");
+        await host.Phone.WaitForAsync("Aceptación de RGPD");
+        await host.TapAsync("Cancelar");
+        await host.Phone.WaitForAsync("Es obligatorio aceptar la Política de Privacidad y Aviso Legal. ¿Estás seguro de que quieres salir?");
+        host.Phone.Answer("Si");
+        await host.Phone.WaitForAsync("== //Views_Inicio_SplashPage | ");
+
+        await host.SubmitLogInAsync("luis.martin@correo.es", "Luis12345");
+        await host.Phone.WaitForAsync("Aceptación de RGPD");
+        await host.TapAsync("conforme con la Política de Privacidad");
+        await host.TapAsync("Guardar");
+        // Advanced signing without a certificate: it is created first.
+        await host.Phone.WaitForAsync("Nuevo Certificado de Firma Digital");
+        host.Type("Contraseña :", "Cert1234");
+        host.Type("Repetición contraseña :", "Cert1234");
+        await host.TapAsync("Crear Mi Certificado Digital y continuar");
+        await host.Phone.WaitForAsync("¡Certificado creado!");
+        host.Phone.Answer("Continuar");
+
+        await host.TapAsync("conforme con lo anteriormente especificado en la Autorización de la Firma Digital");
+        await host.TapAsync("Guardar");
+        await FirmarConPinAsync(host);
+        await host.TapAsync("He leído, he entendido y confirmo el IBAN");
+        await FirmarConPinAsync(host);
+        await host.Phone.WaitForAsync("== //MainPage | Inicio");
+
+        host.Restart();
+        Assert.DoesNotContain("Antes de continuar...", await host.LogInAsync("luis.martin@correo.es", "Luis12345"));
+    }
+
+    /// <summary>Signs on the PIN page with the PIN the backend sent and the certificate's key.</summary>
+    static async Task FirmarConPinAsync(JobHost host)
+    {
+        await host.Phone.WaitForAsync("Claves de Firma");
+        host.Type("Código de firma", host.Store.Enviados.Last().Texto.Split(' ').Last());
+        host.Type("Contraseña del Certificado: \"", "Cert1234");
+        await host.TapAsync("button Enviar y Firmar");
+        await host.Phone.WaitForAsync("¡Documentos firmados correctamente!");
+        await host.TapAsync("button Continuar");
+    }
+
+    [Fact]
+    public async Task LogOutClearsTheKeptSession()
+    {
+        await using var host = await JobHost.StartAsync();
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345", keepSession: true);
+
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Cierre de sesión");
+        await host.TapAsync("button Cerrar sesión");
+        await host.Phone.WaitForAsync("== //Views_Inicio_SplashPage | ");
+
+        host.Restart();
+        await host.Phone.WaitForAsync("Inicia sesión");
+        Assert.StartsWith("== //Views_Inicio_SplashPage | ", host.Phone.Settle());
+    }
+
+    [Fact]
+    public async Task SwitchToAnotherSavedSession()
+    {
+        // A client whose users log in to one of their companies: each log-in is kept as a session.
+        await using var host = await JobHost.StartAsync(settings: new Dictionary<string, string> { ["Particularidades"] = "TELSAZO" });
+        await LogInToCompanyAsync(host, 0);
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Cierre de sesión");
+        await host.TapAsync("button Cerrar sesión");
+        await LogInToCompanyAsync(host, 1);
+        Assert.DoesNotContain("Tienes documentos pendientes de firma", host.Phone.Settle());
+
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Cambiar empresa");
+        await host.TapAsync("button Aceptar");
+        await host.Phone.WaitForAsync("Debe seleccionar una sesión válida, para poder cambiar de conexión");
+        host.Phone.Answer("Aceptar");
+        await host.TapAsync("tap 0001 | |  Trabajo Temporal Demo S.L.");
+        await host.TapAsync("button Aceptar");
+
+        await host.Phone.WaitForAsync("Tienes documentos pendientes de firma");
+    }
+
+    static async Task LogInToCompanyAsync(JobHost host, int empresa)
+    {
+        await host.SubmitLogInAsync("ana.garcia@correo.es", "Ana12345");
+        await host.Phone.WaitForAsync("Me voy a conectar a...");
+        host.Phone.Pick(host.Phone.Find("combo Empresa:"), empresa);
+        await host.TapAsync("button Aceptar");
+        await host.Phone.WaitForAsync("== //MainPage | ");
+    }
+
+    [Fact]
+    public async Task SelectAContractForANewRequest()
+    {
+        await using var host = await JobHost.StartAsync();
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Solicitudes");
+        await host.TapAsync("Consulta de Solicitudes");
+        await host.TapAsync("Nueva solicitud");
+
+        await host.Phone.WaitForAsync("Selecciona tu contrato");
+        Assert.Contains("button Tienda Centro | Supermercados Sur S.A. | Inicio del contrato:", host.Phone.Settle());
+        await host.TapAsync("button Almacén Zaragoza | Logística Norte S.L.");
+        await host.Phone.WaitForAsync("0 Vacaciones");
+        host.Phone.Settle();
+        host.Phone.Pick(host.Phone.Find("Tipo de solicitud"), 0);
+
+        // The first contract's vacations: 30 calendar days, 5 taken.
+        await host.Phone.WaitForAsync(": 30 días, 5 disfrutados");
+    }
+
+    /// <summary>Logs in and opens the preferences from the notifications page (2: notifications switch, 4: dark mode).</summary>
+    static async Task PreferenciasAsync(JobHost host, string user, string password, bool keepSession = false)
+    {
+        await host.LogInAsync(user, password, keepSession);
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Chats");
+        await host.TapAsync("button Configuración");
+        await host.Phone.WaitForAsync("Preferencias");
+    }
+
+    /// <summary>Waits until what a job changes out of sight (the backend's data, the theme) holds.</summary>
+    static async Task UntilAsync(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++)
+            await Task.Delay(100);
+        Assert.True(done());
+    }
+
+    [Fact]
+    public async Task TurnNotificationsOffAndAFailingSwitchReverts()
+    {
+        await using var host = await JobHost.StartAsync();
+        await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123");
+
+        host.Phone.Tap(2);
+        await UntilAsync(() => !host.Store.Usuarios.First(u => u.Usuario == "carmen.lopez@correo.es").RecibeNotificaciones);
+        host.Restart();
+        await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123");
+        Assert.Contains("2. switch [off]", host.Phone.Settle());
+
+        await host.StopBackendAsync();
+        host.Phone.Tap(2);
+        await host.Phone.WaitForAsync("Lo sentimos, no se ha podido cambiar el estado en este momento, inténtalo de nuevo más tarde.");
+        host.Phone.Answer("Aceptar");
+        Assert.Contains("2. switch [off]", host.Phone.Settle());
+    }
+
+    [Fact]
+    public async Task DarkModeChangesTheThemeAndSurvivesARestart()
+    {
+        await using var host = await JobHost.StartAsync();
+        await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123", keepSession: true);
+
+        host.Phone.Tap(4);
+        await UntilAsync(() => Application.Current!.UserAppTheme == AppTheme.Dark);
+
+        host.Restart();
+        await host.Phone.WaitForAsync("== //MainPage | ");
+        Assert.Equal(AppTheme.Dark, Application.Current!.UserAppTheme);
+    }
+
+    [Fact]
+    public async Task DeleteMyAccountLogsOut()
+    {
+        await using var host = await JobHost.StartAsync();
+        await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123");
+
+        await host.TapAsync("button Eliminar mi cuenta");
+        await host.Phone.WaitForAsync("¿Estás seguro de que quieres eliminar tu cuenta?");
+        host.Phone.Answer("Sí, eliminar");
+        await host.Phone.WaitForAsync("Usuario carmen.lopez@correo.es eliminado con éxito.");
+        host.Phone.Answer("Aceptar");
+
+        await host.SubmitLogInAsync("carmen.lopez@correo.es", "Carmen123");
+        await host.Phone.WaitForAsync("El usuario no existe.");
+    }
+
+    [Fact]
+    public async Task VerifyMyEmailFromTheProfile()
+    {
+        await using var host = await JobHost.StartAsync();
+        await host.SubmitLogInAsync("pedro.sanchez@correo.es", "Pedro12345");
+        await host.Phone.WaitForAsync("Cambio de contraseña");
+        host.Type("Nueva contraseña:", "Nueva1234");
+        host.Type("Confirmación nueva contraseña:", "Nueva1234");
+        await host.TapAsync("Guardar");
+        await host.TapAsync("tap Mi Perfil");
+
+        await host.Phone.WaitForAsync("Correo electrónico sin verificar");
+        await host.TapAsync("button (emoji3.png)");
+        await host.Phone.WaitForAsync("¿Quieres verificarlo ahora?");
+        host.Phone.Answer("SÍ");
+        await host.Phone.WaitForAsync("¡Correo de verificación enviado con éxito!");
+        Assert.Equal("pedro.sanchez@correo.es", host.Store.Enviados.Last().Destino);
+        host.Phone.Answer("Aceptar");
+
+        await host.StopBackendAsync();
+        await host.TapAsync("button (emoji3.png)");
+        await host.Phone.WaitForAsync("¿Quieres verificarlo ahora?");
+        host.Phone.Answer("SÍ");
+        await host.Phone.WaitForAsync("No se ha podido enviar el correo de verificación. Inténtalo de nuevo más tarde.");
     }
 }
