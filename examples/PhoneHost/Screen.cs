@@ -58,9 +58,6 @@ sealed class Screen
         if (node is VisualElement { IsVisible: false })
             return;
         string off = node is VisualElement { IsEnabled: false } ? " (disabled)" : "";
-        // An editor's end icon (the error icon, say) is tapped on its own.
-        if (node is EditBase { EndIcon: not null, IsEndIconVisible: true } icon)
-            Add("icon", icon.LabelText ?? icon.PlaceholderText, ((IEditController)icon).SendEndIconClicked);
         switch (node)
         {
             case Label label when !HasTap(label):

@@ -83,7 +83,7 @@ public class DocumentJobsTests
         await host.TapAsync("Subir");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
         await host.Phone.WaitForAsync("El documento a anexar es obligatorio.");
-        await host.TapAsync("icon Tipo*");
+        await host.TapAsync("combo Tipo*");
         await host.Phone.WaitForAsync("El tipo de documento es obligatorio.");
         await host.TapAsync("button Aceptar");
 
@@ -210,7 +210,7 @@ public class DocumentJobsTests
         host.Phone.Settle();
         await host.TapAsync("button Enviar y Firmar");
         await AnswerAsync(host, "No se ha podido firmar. ¡Rellena todos los campos!", "Ok");
-        await host.TapAsync("icon Código de firma");
+        await host.TapAsync("edit Código de firma");
         await host.Phone.WaitForAsync("El código de firma no puede estar en blanco");
         await host.TapAsync("button Aceptar");
         host.Type("edit Código de firma", Pin(host));
