@@ -3,6 +3,7 @@ using System.Collections;
 using System.Reflection;
 using DevExpress.Maui.CollectionView;
 using DevExpress.Maui.Editors;
+using DevExpress.Maui.Editors.Internal;
 
 namespace PhoneHost;
 
