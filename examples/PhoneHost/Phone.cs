@@ -14,10 +14,10 @@ public sealed class Phone
 {
     const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
 
-    static readonly UiThread Ui = UiThread.Instance;
-
+    readonly UiThread ui;
     readonly Window window;
     (IDispatcherProvider Dispatchers, Application? App, CultureInfo? Culture, CultureInfo? UICulture) before;
+    IDisposable device = null!;
     readonly Queue<(string Text, string[]? Choices, TaskCompletionSource<string?> Answer)> dialogs = new();
     Screen screen = new();
     Page? itemPage;
@@ -27,21 +27,25 @@ public sealed class Phone
     /// Starts the app. backendUrl, when given, replaces the app's Settings:APIBackendUrl; dataFolder
     /// keeps the phone's preferences and secure storage, so a later start with it finds the session;
     /// location is where the phone is (else PHONE_LOCATION, else nowhere); settings replace other
-    /// values of the app's Settings section (a client's Particularidades).
+    /// values of the app's Settings section (a client's Particularidades); launch runs as the app's
+    /// window is made, before it is shown: what the app was opened by (a tapped notification).
     /// </summary>
-    public static Phone Start(string? backendUrl, string dataFolder, Location? location = null, IReadOnlyDictionary<string, string>? settings = null)
+    public static Phone Start(string? backendUrl, string dataFolder, Location? location = null, IReadOnlyDictionary<string, string>? settings = null, Action? launch = null)
     {
         var before = (DispatcherProvider.Current, Application.Current, CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture);
-        PhoneDevice.Install(dataFolder, location);
-        DispatcherProvider.SetCurrent(Ui);
+        IDisposable device = PhoneDevice.Install(dataFolder, location);
+        // A UI thread of its own, made after the device: the app's work belongs to this start of the phone.
+        var ui = new UiThread();
+        DispatcherProvider.SetCurrent(ui);
         DependencyService.Register<IFontNamedSizeService, NamedFontSizes>();
-        Phone phone = Ui.Invoke(() => new Phone(backendUrl, settings));
-        phone.before = before;
+        Phone phone = ui.Invoke(() => new Phone(ui, backendUrl, settings, launch));
+        (phone.before, phone.device) = (before, device);
         return phone;
     }
 
-    Phone(string? backendUrl, IReadOnlyDictionary<string, string>? settings)
+    Phone(UiThread ui, string? backendUrl, IReadOnlyDictionary<string, string>? settings, Action? launch)
     {
+        this.ui = ui;
         MauiApp mauiApp = MauiProgram.CreateMauiApp();
         if (backendUrl != null)
             mauiApp.Services.GetRequiredService<IConfiguration>()["Settings:APIBackendUrl"] = backendUrl;
@@ -61,16 +65,17 @@ public sealed class Phone
         Enable(window.Page);
 
         ((IWindow)window).Created();
+        launch?.Invoke();
         ((IWindow)window).Activated();
         if (window.Page is Shell shell)
         {
-            shell.Navigated += (_, _) => Ui.Dispatch(() => Reshow(shell));
+            shell.Navigated += (_, _) => ui.Dispatch(() => Reshow(shell));
             itemPage = Realize(shell);
         }
     }
 
     /// <summary>The screen as text: "== route | title", then one numbered line per element.</summary>
-    public string Read() => Ui.Invoke(() =>
+    public string Read() => ui.Invoke(() =>
     {
         if (window.Page is Shell shell)
             Realize(shell);
@@ -91,7 +96,7 @@ public sealed class Phone
     public void Pick(int n, int index) => Act(n, x => x.Pick, pick => pick(index));
 
     /// <summary>The back button.</summary>
-    public void Back() => Ui.Invoke(() => ((IWindow)window).BackButtonClicked());
+    public void Back() => ui.Invoke(() => ((IWindow)window).BackButtonClicked());
 
     /// <summary>The alert, action sheet or prompt waiting for its answer, or null.</summary>
     public string? Dialog
@@ -149,17 +154,20 @@ public sealed class Phone
     }
 
     /// <summary>
-    /// The app leaves the screen and ends, as when the user closes it; the dispatcher, the current
-    /// application and the default culture the app set (es-ES) are again those from before Start.
+    /// The app leaves the screen and ends, as when the user closes it: its UI thread stops and what
+    /// its work still does reaches neither the phone's storage nor a later start. The dispatcher, the
+    /// current application and the default culture the app set (es-ES) are again those from before Start.
     /// </summary>
     public void Quit()
     {
-        Ui.Invoke(() =>
+        ui.Invoke(() =>
         {
             ((IWindow)window).Deactivated();
             ((IWindow)window).Stopped();
             ((IWindow)window).Destroying();
         });
+        ui.Stop();
+        device.Dispose();
         DispatcherProvider.SetCurrent(before.Dispatchers);
         Application.Current = before.App;
         (CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture) = (before.Culture, before.UICulture);
@@ -170,7 +178,7 @@ public sealed class Phone
         if (n < 1 || n > screen.Elements.Count)
             throw new ArgumentException($"no element {n}");
         T what = action(screen.Elements[n - 1]) ?? throw new ArgumentException($"element {n} can't do that: {screen.Elements[n - 1].Text}");
-        Ui.Invoke(() => run(what));
+        ui.Invoke(() => run(what));
     }
 
     Task<string?> Ask(string text, string[]? choices)

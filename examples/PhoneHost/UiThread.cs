@@ -1,16 +1,17 @@
 // The phone's UI thread: one thread that runs the app's dispatched work and async continuations in order.
 using System.Collections.Concurrent;
+using Stubs.Device;
 
 namespace PhoneHost;
 
 sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 {
-    public static readonly UiThread Instance = new();
-
     readonly BlockingCollection<Action> queue = new();
+    readonly CancellationTokenSource stopped = new();
     readonly Thread thread;
 
-    UiThread()
+    /// <summary>A new thread, of the start of the phone that the calling code belongs to.</summary>
+    public UiThread()
     {
         thread = new Thread(Run) { IsBackground = true, Name = "UI" };
         thread.Start();
@@ -19,18 +20,32 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
     void Run()
     {
         SetSynchronizationContext(this);
-        foreach (Action action in queue.GetConsumingEnumerable())
+        try
         {
-            try
+            foreach (Action action in queue.GetConsumingEnumerable(stopped.Token))
             {
-                action();
-            }
-            catch (Exception ex)
-            {
-                // What would crash the app on a phone is shown and the phone goes on.
-                Console.Error.WriteLine("[app error] " + ex);
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    // What would crash the app on a phone is shown and the phone goes on.
+                    Console.Error.WriteLine("[app error] " + ex);
+                }
             }
         }
+        catch (OperationCanceledException)
+        {
+        }
+    }
+
+    /// <summary>The app has ended: what it still has queued is dropped and its thread ends once the work running ends.</summary>
+    public void Stop()
+    {
+        stopped.Cancel();
+        if (IsDispatchRequired)
+            thread.Join();
     }
 
     /// <summary>Runs func on the UI thread and waits for its result.</summary>
@@ -50,12 +65,12 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
                 done.SetException(ex);
             }
         });
-        return done.Task.GetAwaiter().GetResult();
+        return done.Task.WaitAsync(stopped.Token).GetAwaiter().GetResult();
     }
 
     public void Invoke(Action action) => Invoke(() => { action(); return 0; });
 
-    public override void Post(SendOrPostCallback d, object? state) => queue.Add(() => d(state));
+    public override void Post(SendOrPostCallback d, object? state) => Dispatch(() => d(state));
 
     public override void Send(SendOrPostCallback d, object? state) => Invoke(() => d(state));
 
@@ -63,15 +78,18 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 
     public bool IsDispatchRequired => Thread.CurrentThread != thread;
 
+    /// <summary>Takes no work once stopped, nor any work of a closed app (which a static of the app may lead here).</summary>
     public bool Dispatch(Action action)
     {
+        if (stopped.IsCancellationRequested || PhoneDevice.Closed)
+            return false;
         queue.Add(action);
         return true;
     }
 
     public bool DispatchDelayed(TimeSpan delay, Action action)
     {
-        Task.Delay(delay).ContinueWith(_ => queue.Add(action));
+        Task.Delay(delay).ContinueWith(_ => Dispatch(action));
         return true;
     }
 

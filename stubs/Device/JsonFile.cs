@@ -7,6 +7,7 @@ sealed class JsonFile<T> where T : new()
 {
     readonly string path;
     readonly T data;
+    bool closed;
 
     public JsonFile(string path)
     {
@@ -24,11 +25,20 @@ sealed class JsonFile<T> where T : new()
     {
         lock (this)
         {
+            if (closed)
+                return;
             change(data);
             // Written aside and moved into place, so a phone starting meanwhile never reads half a file.
             string written = path + "." + Guid.NewGuid().ToString("N");
             File.WriteAllText(written, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
             File.Move(written, path, true);
         }
+    }
+
+    /// <summary>Later changes go nowhere.</summary>
+    public void Close()
+    {
+        lock (this)
+            closed = true;
     }
 }

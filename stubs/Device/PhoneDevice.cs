@@ -7,6 +7,10 @@ namespace Stubs.Device;
 public static class PhoneDevice
 {
     static readonly List<string> opened = new();
+    // The start of the phone that the calling code belongs to: the work an app starts (awaits,
+    // Task.Run, timers) carries it along, so the work of a closed app reaches no later start.
+    static readonly AsyncLocal<Start?> flow = new();
+    static Start? latest;
 
     /// <summary>What the launcher and the browser were asked to open, in order.</summary>
     public static IReadOnlyList<string> Opened
@@ -21,13 +25,19 @@ public static class PhoneDevice
     /// <summary>The phone's id, kept in the data folder (the Android id on a phone).</summary>
     public static string DeviceId { get; private set; }
 
+    /// <summary>Whether the calling code is work of an app whose start of the phone was closed.</summary>
+    public static bool Closed => Current?.Closed == true;
+
+    internal static Start? Current => flow.Value ?? latest;
+
     /// <summary>
     /// Installs the phone's services. Preferences, secure storage, the device id and the app's
     /// folders live under dataFolder, so a later start with the same folder finds them. The phone
     /// is where location says, else where the PHONE_LOCATION variable says ("latitude,longitude"),
-    /// else it has no location.
+    /// else it has no location. The calling code and all it starts belong to this start of the
+    /// phone until it is disposed: later writes of its work to the phone's storage go nowhere.
     /// </summary>
-    public static void Install(string dataFolder, Location? location = null)
+    public static IDisposable Install(string dataFolder, Location? location = null)
     {
         Directory.CreateDirectory(dataFolder);
         location ??= ParseLocation(Environment.GetEnvironmentVariable("PHONE_LOCATION"));
@@ -39,8 +49,9 @@ public static class PhoneDevice
         // The app's DetallesDispositivo (stubs/Device/App) reads the id from here.
         AppContext.SetData("PhoneDevice.DeviceId", DeviceId);
 
-        Set(typeof(Preferences), "SetDefault", new PhonePreferences(Path.Combine(dataFolder, "preferences.json")));
-        Set(typeof(SecureStorage), "SetDefault", new PhoneSecureStorage(Path.Combine(dataFolder, "securestorage.json")));
+        flow.Value = latest = new Start(dataFolder);
+        Set(typeof(Preferences), "SetDefault", new PhonePreferences());
+        Set(typeof(SecureStorage), "SetDefault", new PhoneSecureStorage());
         Set(typeof(FileSystem), "SetCurrent", new PhoneFileSystem(dataFolder));
         Set(typeof(DeviceInfo), "SetCurrent", new PhoneInfo());
         Set(typeof(DeviceDisplay), "SetCurrent", new PhoneDisplay());
@@ -53,11 +64,14 @@ public static class PhoneDevice
         Set(typeof(MediaPicker), "SetDefault", new PhoneMediaPicker());
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
             .Invoke(null, new object[] { (Func<bool>)PhoneMainThread.IsMainThread, (Action<Action>)PhoneMainThread.BeginInvoke });
+        return latest;
     }
 
     /// <summary>Records what the phone was asked to open and prints it as "[kind] what".</summary>
     internal static void Open(string kind, string what)
     {
+        if (Closed)
+            return;
         lock (opened)
             opened.Add(what);
         Console.Out.WriteLine($"[{kind}] {what}");
@@ -71,6 +85,22 @@ public static class PhoneDevice
         if (modals.Count > 0)
             return modals[modals.Count - 1];
         return page is Shell shell ? shell.CurrentPage : page;
+    }
+
+    /// <summary>One start of the phone: its storage, which takes no writes once the start is closed.</summary>
+    internal sealed class Start(string dataFolder) : IDisposable
+    {
+        public readonly JsonFile<Dictionary<string, Dictionary<string, string>>> Preferences = new(Path.Combine(dataFolder, "preferences.json"));
+        public readonly JsonFile<Dictionary<string, string>> SecureStorage = new(Path.Combine(dataFolder, "securestorage.json"));
+
+        public bool Closed { get; private set; }
+
+        public void Dispose()
+        {
+            Closed = true;
+            Preferences.Close();
+            SecureStorage.Close();
+        }
     }
 
     // Essentials' setters are internal.

@@ -7,8 +7,11 @@ static class PhoneMainThread
 
     public static bool IsMainThread() => Dispatcher is not IDispatcher dispatcher || !dispatcher.IsDispatchRequired;
 
+    /// <summary>Work of a closed app reaches no main thread.</summary>
     public static void BeginInvoke(Action action)
     {
+        if (PhoneDevice.Closed)
+            return;
         if (Dispatcher is IDispatcher dispatcher)
             dispatcher.Dispatch(action);
         else

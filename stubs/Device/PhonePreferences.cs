@@ -5,9 +5,8 @@ namespace Stubs.Device;
 
 sealed class PhonePreferences : IPreferences
 {
-    readonly JsonFile<Dictionary<string, Dictionary<string, string>>> file;
-
-    public PhonePreferences(string path) => file = new(path);
+    // Those of the start of the phone that the calling code belongs to.
+    static JsonFile<Dictionary<string, Dictionary<string, string>>> file => PhoneDevice.Current!.Preferences;
 
     public bool ContainsKey(string key, string? sharedName = null) =>
         file.Read(d => d.TryGetValue(sharedName ?? "", out var values) && values.ContainsKey(key));

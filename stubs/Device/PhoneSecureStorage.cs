@@ -3,9 +3,8 @@ namespace Stubs.Device;
 
 sealed class PhoneSecureStorage : ISecureStorage
 {
-    readonly JsonFile<Dictionary<string, string>> file;
-
-    public PhoneSecureStorage(string path) => file = new(path);
+    // That of the start of the phone that the calling code belongs to.
+    static JsonFile<Dictionary<string, string>> file => PhoneDevice.Current!.SecureStorage;
 
     public Task<string?> GetAsync(string key) => Task.FromResult(file.Read(d => d.TryGetValue(key, out var value) ? value : null));
 

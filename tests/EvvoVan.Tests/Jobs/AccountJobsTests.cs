@@ -137,7 +137,8 @@ public class AccountJobsTests
         await FirmarConPinAsync(host);
         await host.TapAsync("He leído, he entendido y confirmo el IBAN");
         await FirmarConPinAsync(host);
-        await host.Phone.WaitForAsync("== //MainPage | Inicio");
+        // The main page goes on to his last step: the document he still has to hand in.
+        await host.Phone.WaitForAsync("== //MainPage/Views_Documentos_ActSubDocumentosPage | ");
 
         host.Restart();
         Assert.DoesNotContain("Antes de continuar...", await host.LogInAsync("luis.martin@correo.es", "Luis12345"));

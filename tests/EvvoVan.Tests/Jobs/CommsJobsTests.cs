@@ -40,13 +40,13 @@ public class CommsJobsTests
         string token = await Until(() => EvvoVan.App.miMainPage.SettingsService.TokenNotificaciones);
         await Until(() => host.Store.Dispositivos.FirstOrDefault(d => d.StartsWith("1|1|1001|" + PhoneDevice.DeviceId) && d.EndsWith(token)));
 
-        host.Restart();
-        await ((PushManager)Host.Current.Services.GetService(typeof(IPushManager))!).Tap(new PushNotification(
+        // The app is opened by tapping the push.
+        host.Restart(() => ((PushManager)Host.Current.Services.GetService(typeof(IPushManager))!).Tap(new PushNotification(
             new Dictionary<string, string> { ["baseDatos"] = "1", ["empresa"] = "1", ["codCandidato"] = "1001", ["codigoconversacion"] = "1" },
-            new Notification("Reconocimiento médico", "Tienes cita el lunes a las 9:00")));
+            new Notification("Reconocimiento médico", "Tienes cita el lunes a las 9:00"))));
 
-        string chat = await host.Phone.WaitForAsync("Views_Notificaciones_NotificacionesChatPage");
-        Assert.Contains("item Tienes cita para el reconocimiento médico", chat);
+        string chat = await host.Phone.WaitForAsync("item Tienes cita para el reconocimiento médico");
+        Assert.Contains("Views_Notificaciones_NotificacionesChatPage", chat);
     }
 
     [Fact]
@@ -64,9 +64,8 @@ public class CommsJobsTests
         await host.TapAsync("button Filtros");
         await host.TapAsync("check [ ] Mis ofertas");
         await host.TapAsync("button Actualizar");
-        string mine = await host.Phone.WaitForAsync("item Zaragoza");
+        string mine = await host.WaitForAsync("item Zaragoza", gone: "Mozo/a de almacén");
         Assert.Contains("Carretillero/a", mine);
-        Assert.DoesNotContain("Mozo/a de almacén", mine);
     }
 
     [Fact]

@@ -148,8 +148,7 @@ public class DocumentJobsTests
         Assert.True(host.Store.Envios.Single(e => e.IdDoc == "ENV-1").EnvioFirmado);
 
         await host.TapAsync("button Continuar");
-        await host.Phone.WaitForAsync(Envio(30));
-        Assert.DoesNotContain(Envio(3), host.Phone.Settle());
+        Assert.DoesNotContain(Envio(3), await host.WaitForAsync(Envio(30), gone: Envio(3)));
     }
 
     [Fact]
@@ -202,6 +201,7 @@ public class DocumentJobsTests
     {
         await using var host = await LogInAsync();
         await NewRequestAsync(host, 3);
+        await host.Phone.WaitForAsync("IRPF solicitado");
         host.Type("IRPF solicitado", "18");
         await host.TapAsync("Enviar solicitud");
 
@@ -226,6 +226,7 @@ public class DocumentJobsTests
     {
         await using var host = await LogInAsync();
         await NewRequestAsync(host, 4);
+        await host.Phone.WaitForAsync("edit IBAN");
         host.Type("edit IBAN", "ES9121000418450200051332");
         await host.TapAsync("No soy titular de la cuenta");
         await TapAndAnswerFileAsync(host, "Añadir justificante", File("dni.pdf"));
@@ -259,6 +260,9 @@ public class DocumentJobsTests
     {
         host.Phone.Settle();
         host.Phone.Pick(host.Phone.Find(combo), index);
+        // Lists the page is still loading on a busy machine empty the choice: it is made again, as the user would.
+        for (int i = 0; i < 3 && host.Phone.Settle().Contains(combo + ": \"\""); i++)
+            host.Phone.Pick(host.Phone.Find(combo), index);
     }
 
     static async Task WaitAsync(Func<bool> done)

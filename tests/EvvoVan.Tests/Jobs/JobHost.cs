@@ -60,6 +60,18 @@ public sealed class JobHost : IAsyncDisposable
         Phone.Tap(Phone.Find(text));
     }
 
+    /// <summary>Waits until the screen holds text and no longer holds gone; returns the screen (throws after 20 s).</summary>
+    public async Task<string> WaitForAsync(string text, string gone)
+    {
+        for (var start = DateTime.UtcNow; DateTime.UtcNow - start < TimeSpan.FromSeconds(20); await Task.Delay(100))
+        {
+            string now = await Phone.WaitForAsync(text);
+            if (!now.Contains(gone))
+                return now;
+        }
+        throw new TimeoutException($"\"{gone}\" still shown; the screen is:{Environment.NewLine}{Phone.Read()}");
+    }
+
     /// <summary>Types value into the first editor whose line holds field.</summary>
     public void Type(string field, string value)
     {
@@ -67,11 +79,11 @@ public sealed class JobHost : IAsyncDisposable
         Phone.Type(Phone.Find(field), value);
     }
 
-    /// <summary>Closes the app and starts it again on the same phone, stored session included.</summary>
-    public void Restart()
+    /// <summary>Closes the app and starts it again on the same phone, stored session included; launch: what opens it (Phone.Start).</summary>
+    public void Restart(Action? launch = null)
     {
         Phone.Quit();
-        Phone = Phone.Start(Url, data, location, settings);
+        Phone = Phone.Start(Url, data, location, settings, launch);
     }
 
     public async Task StartBackendAsync()

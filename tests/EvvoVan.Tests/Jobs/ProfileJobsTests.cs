@@ -159,6 +159,10 @@ public class ProfileJobsTests
         await host.TapAsync("button Grado en Administración de Empresas");
 
         await host.Phone.WaitForAsync("edit Horas: \"0\"");
+        // The page loads on a background thread; where the level's own check comes after the load
+        // (a fast backend on a busy machine), it reloads the titles and the title is chosen again.
+        if (host.Phone.Settle().Contains("combo Título *: \"Selecciona\""))
+            host.Phone.Pick(host.Phone.Find("combo Título *"), 1);
         host.Type("edit Especialidad", "Finanzas");
         await host.TapAsync("button Guardar");
         await host.Phone.WaitForAsync("¡Estudio guardado correctamente!");

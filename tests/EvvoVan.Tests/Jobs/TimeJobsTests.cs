@@ -81,6 +81,8 @@ public class TimeJobsTests
 
         await host.TapAsync($"button {Hoy} | Almacén Zaragoza | 6 horas");
         await host.Phone.WaitForAsync("Salida 1: \"" + DateTime.MinValue.AddHours(14).ToString("t"));
+        // Its concepts load last: the page takes the change once they show.
+        await host.Phone.WaitForAsync("Horas normales: \"6,00\"");
         host.Type("Salida 1", "15:00");
         await host.TapAsync("button Modificar");
         await host.TapAsync($"button {Hoy} | Almacén Zaragoza | 7 horas");
@@ -146,8 +148,9 @@ public class TimeJobsTests
         await host.TapAsync("button Actualizar");
 
         await host.Phone.WaitForAsync("Filtro activado: " + ayer);
-        Assert.Contains("item " + ayer, host.Phone.Settle());
-        Assert.DoesNotContain(anteayer, host.Phone.Read());
+        string screen = await host.WaitForAsync("item " + ayer, gone: anteayer);
+        Assert.Contains("item " + ayer, screen);
+        Assert.DoesNotContain(anteayer, screen);
         await host.TapAsync("button " + ayer);
         await host.Phone.WaitForAsync("Día: " + ayer);
         Assert.Contains("07:58", host.Phone.Read());
@@ -219,8 +222,8 @@ public class TimeJobsTests
 
         await host.TapAsync("button Tienda Centro");
 
-        string screen = await host.Phone.WaitForAsync("Parte de producción Tienda Centro");
-        Assert.Contains("button ANA GARCÍA PÉREZ", screen);
+        string screen = await host.Phone.WaitForAsync("button ANA GARCÍA PÉREZ");
+        Assert.Contains("Parte de producción Tienda Centro", screen);
         Assert.DoesNotContain("LUIS", screen);
     }
 }
