@@ -207,8 +207,9 @@ public partial class MainPageViewModel : ViewModelBase
                     await LoginViewModel.ExecuteSubmitCommand(App.miMainPage.SettingsService.Usuario, "");
 
                 // The user menu is refreshed on the UI thread because this can run from a
-                // background task.
-                App.miMainPage.Dispatcher.Dispatch(() => { App.miMainPage.ViewModel.RefrescarMenuUsuario(); });
+                // background task; it is awaited, as its move to the main page must come before a
+                // redirect of the load that follows.
+                await App.miMainPage.Dispatcher.DispatchAsync(() => { App.miMainPage.ViewModel.RefrescarMenuUsuario(); });
                 
                 MensajeCarga = "¡Sesión iniciada correctamente!";
 
