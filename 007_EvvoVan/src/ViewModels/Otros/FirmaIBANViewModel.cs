@@ -1,265 +1,39 @@
-using System;
 using System.Collections.ObjectModel;
-using CommunityToolkit.Mvvm.ComponentModel;
-using CommunityToolkit.Mvvm.Input;
 using EvvoVan.Helpers;
 using EvvoVan.Models;
 using EvvoVan.Services.Interfaces;
-using EvvoVan.Validations;
-using EvvoVan.ViewModels.Base;
 
 namespace EvvoVan.ViewModels.Otros;
 
 /// <summary>
 /// Signs a request to change the IBAN (DATOS) with a PIN sent for N4IF when the page opens.
-/// The request and the holder's document (Imagen1, or Imagen2 when the worker is not the holder)
-/// are saved first, and the request is deleted again when the signature is refused.
+/// The holder's document (Imagen1, or Imagen2 when the worker is not the holder) is saved with the
+/// request before it is signed.
 /// </summary>
-public partial class FirmaIBANViewModel : ViewModelBase
+public partial class FirmaIBANViewModel : FirmaSolicitudViewModel
 {
-	#region Services
-
-	private IDataMisDatos _dataMisDatos;
-	private IDataRedirect _dataRedirect;
-	private IDataSolicitudesVacaciones _dataSolicitud;
-
-	#endregion
-
-	#region Properties
-
-	[ObservableProperty]
-	public SolicitudVacaciones solicitud;
-
-	[ObservableProperty]
-	public Documento imagen1;
-
-	[ObservableProperty]
-	public Documento imagen2;
-
-	[ObservableProperty]
-	public ValidatableObject<string> codigoFirma = new ValidatableObject<string>();
-
-	[ObservableProperty]
-	public ValidatableObject<string> claveCertificado = new ValidatableObject<string>();
-
-	[ObservableProperty]
-	public bool solicitudEnviada;
-
-	[ObservableProperty]
-	public bool firmaAvanzada;
-
-	[ObservableProperty]
-	public string texto;
-
-	[ObservableProperty]
-	public string mensajeAccion;
-
-	[ObservableProperty]
-	public string mensaje;
-
-	#endregion Properties
-
 	public FirmaIBANViewModel(IDataMisDatos dataMisDatos, IDataRedirect dataRedirect, IDataSolicitudesVacaciones dataSolicitud)
+		: base(dataMisDatos, dataRedirect, dataSolicitud)
 	{
-		try
-		{
-			_dataMisDatos = dataMisDatos;
-			_dataRedirect = dataRedirect;
-			_dataSolicitud = dataSolicitud;
-			MensajeAccion = "Un segundo...";
-			LoadDatos();
-		}
-		catch (Exception ex)
-		{
-		}
 	}
 
-	#region Events and Commands
+	protected override string TipoPIN => "N4IF";
 
-	public async void LoadDatos()
+	protected override string Asunto => "el cambio de IBAN";
+
+	protected override string Dato => "IBAN";
+
+	protected override async Task<string> FirmarSolicitud(FuncionesGlobales fg, string sDispositivo)
 	{
-		if (IsBusy)
-		{
-			return;
-		}
-		try
-		{
-			IsBusy = true;
-			var settings = App.miMainPage.SettingsService;
-			FuncionesGlobales fg = new FuncionesGlobales();
-
-			// The request page sends the request here unsigned; the signing PIN is asked for now.
-			string retorno = await _dataRedirect.GenerarEnviarPIN(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato, settings.Trabajador, "N4IF", settings.Usuario, await fg.GetIP());
-			if (retorno.StartsWith("KOK"))
-			{
-				await ((Page)App.miMainPage).DisplayAlert("Información", retorno.Replace("KOK-", ""), "Aceptar");
-			}
-			else if (retorno != "OK")
-			{
-				await ((Page)App.miMainPage).DisplayAlert("¡Atención!", retorno.Replace("KO-", ""), "Ok");
-			}
-			FirmaAvanzada = await _dataMisDatos.GetTrabajadorConFirmaDigitalAvanzada(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato);
-			bool enviarPINviaEmail = await _dataMisDatos.GetEnvioPINFirmaViaEmail(settings.BBDD.ToString(), settings.Empresa);
-
-			// The same wording as the other signing pages: the channel the PIN went by, and the
-			// certificate password only with advanced signing.
-			Texto = "A continuación, introduce el PIN de firma, que se te ha enviado por " + (settings.EnvioOTPSmsEmail == true ? "E-Mail/SMS" : (enviarPINviaEmail == true ? "E-Mail" : "SMS")) + (FirmaAvanzada == true ? ", y la contraseña del Certificado:" : ":");
-		}
-		catch (Exception ex)
-		{
-		}
-		finally
-		{
-			IsBusy = false;
-			MensajeAccion = "Un segundo...";
-		}
-	}
-
-	[RelayCommand]
-	private async Task NuevoCertificado()
-	{
-		try
-		{
-			await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageNuevoCertificado.PageRoute, null, true, false);
-		}
-		catch (Exception ex)
-		{
-		}
-	}
-
-	[RelayCommand]
-	private async Task Enviar()
-	{
-		FuncionesGlobales fg = new FuncionesGlobales();
 		var settings = App.miMainPage.SettingsService;
-
-		if (IsBusy)
-			return;
-		try
+		var documentos = new ObservableCollection<Documento>(new[] { Imagen1, Imagen2 }.Where(d => d != null));
+		if (documentos.Count > 0)
 		{
-			MensajeAccion = "Firmando el cambio de IBAN...";
-			IsBusy = true;
-
-			if (Validar() == false)
-			{
-				await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido firmar. ¡Rellena todos los campos!", "Ok");
-				return;
-			}
-
-			// The request is saved first: its number ("OK-125") ties the documents and the
-			// signature to it.
-			string sResult = await _dataSolicitud.InsertSolicitud(Solicitud);
+			string sResult = await _dataSolicitud.InsertDocuCambioIBAN(Solicitud.Empresa, Solicitud.Centro, Solicitud.NumSolicitud, Solicitud.Trabajador, documentos);
 			if (sResult.StartsWith("KO"))
-			{
-				await ((Page)App.miMainPage).DisplayAlert("¡Atención!", sResult.Replace("KO-", ""), "Aceptar");
-				return;
-			}
-			Solicitud.NumSolicitud = Convert.ToInt32(sResult.Split('-')[1]);
-
-			var documentos = new ObservableCollection<Documento>(new[] { Imagen1, Imagen2 }.Where(d => d != null));
-			if (documentos.Count > 0)
-			{
-				sResult = await _dataSolicitud.InsertDocuCambioIBAN(Solicitud.Empresa, Solicitud.Centro, Solicitud.NumSolicitud, Solicitud.Trabajador, documentos);
-			}
-
-			if (!sResult.StartsWith("KO"))
-			{
-				string sDispositivo = Microsoft.Maui.Devices.DeviceInfo.Manufacturer.ToUpper() + " " + Microsoft.Maui.Devices.DeviceInfo.Model + " (v" + Microsoft.Maui.Devices.DeviceInfo.VersionString + ")";
-				sResult = await _dataRedirect.AceptarComprobacionIBAN(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato, settings.Trabajador, settings.Usuario,
-					await fg.GetIP(), CodigoFirma.Value, sDispositivo, ClaveCertificado.Value ?? "", Solicitud.IBAN);
-			}
-
-			// A refused signature leaves no unsigned request on file, as with the IRPF change.
-			if (sResult != "OK")
-			{
-				await _dataSolicitud.DeleteSolicitud(Solicitud);
-				await ((Page)App.miMainPage).DisplayAlert("Información", "No se ha podido firmar el cambio de IBAN. " + sResult.Replace("KO-", ""), "Aceptar");
-				await App.miMainPage.NavigationService.PopAsync();
-				return;
-			}
-
-			// Approvers are recorded only after the signature succeeds.
-			await _dataSolicitud.InsertAutorizadores(Solicitud);
-
-			Mensaje = "¡Solicitud de cambio de IBAN firmada y enviada correctamente!";
-			SolicitudEnviada = true;
+				return sResult;
 		}
-		catch (Exception ex)
-		{
-		}
-		finally
-		{
-			IsBusy = false;
-			MensajeAccion = "Un segundo...";
-		}
+		return await _dataRedirect.AceptarComprobacionIBAN(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato, settings.Trabajador, settings.Usuario,
+			await fg.GetIP(), CodigoFirma.Value, sDispositivo, ClaveCertificado.Value ?? "", Solicitud.IBAN);
 	}
-
-	[RelayCommand]
-	public async Task Cancelar()
-	{
-		try
-		{
-			// Once signed, the request form below has done its work and goes too, so the user
-			// lands on the list that now holds the request.
-			if (SolicitudEnviada == true)
-			{
-				((Page)App.miMainPage).Navigation.RemovePage(((Page)App.miMainPage).Navigation.NavigationStack[((Page)App.miMainPage).Navigation.NavigationStack.Count - 2]);
-			}
-			await App.miMainPage.NavigationService.PopAsync();
-		}
-		catch (Exception ex)
-		{
-		}
-	}
-
-	[RelayCommand]
-	private void ValidatePIN()
-	{
-		try
-		{
-			CodigoFirma.IsValid = true;
-			CodigoFirma.Error = "";
-			CodigoFirma.HelpText = "";
-
-			if (string.IsNullOrWhiteSpace(CodigoFirma.Value))
-			{
-				CodigoFirma.IsValid = false;
-				CodigoFirma.Error = "El código de firma no puede estar en blanco";
-				CodigoFirma.HelpText = "Pulsa el icono para ver más detalles";
-			}
-		}
-		catch (Exception ex)
-		{
-		}
-	}
-
-	[RelayCommand]
-	private void ValidateClave()
-	{
-		try
-		{
-			ClaveCertificado.IsValid = true;
-			ClaveCertificado.Error = "";
-			ClaveCertificado.HelpText = "";
-
-			if (FirmaAvanzada == true && string.IsNullOrWhiteSpace(ClaveCertificado.Value))
-			{
-				ClaveCertificado.IsValid = false;
-				ClaveCertificado.Error = "Introduce la clave del certificado.";
-				ClaveCertificado.HelpText = "Pulsa el icono para ver más detalles";
-			}
-		}
-		catch (Exception ex)
-		{
-		}
-	}
-
-	public bool Validar()
-	{
-		ValidatePIN();
-		ValidateClave();
-
-		return CodigoFirma.IsValid && ClaveCertificado.IsValid;
-	}
-	#endregion Events and Commands
 }
