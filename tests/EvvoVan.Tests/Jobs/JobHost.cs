@@ -65,11 +65,11 @@ public sealed class JobHost : IAsyncDisposable
     {
         for (var start = DateTime.UtcNow; DateTime.UtcNow - start < TimeSpan.FromSeconds(20); await Task.Delay(100))
         {
-            string now = await Phone.WaitForAsync(text);
-            if (!now.Contains(gone))
+            string now = Phone.Read();
+            if (now.Contains(text) && !now.Contains(gone))
                 return now;
         }
-        throw new TimeoutException($"\"{gone}\" still shown; the screen is:{Environment.NewLine}{Phone.Read()}");
+        throw new TimeoutException($"\"{text}\" not shown or \"{gone}\" still shown; the screen is:{Environment.NewLine}{Phone.Read()}");
     }
 
     /// <summary>Types value into the first editor whose line holds field.</summary>
