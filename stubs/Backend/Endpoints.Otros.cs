@@ -1,4 +1,6 @@
 // Backend stand-in: work calendar, job offers, notifications and chats, videos and production reports.
+using System.IO.Compression;
+using System.Text;
 using EvvoVan.Models;
 using EvvoVan.Models.CustomModels;
 
@@ -12,8 +14,45 @@ public partial class Endpoints
 		return new MapaOfertas
 		{
 			Ofertas = ofertas.Count, OfertasHoy = ofertas.Count(o => o.Publicada.Date == DateTime.Today),
-			Mapa = string.Join(";", ofertas.GroupBy(o => o.Provincia).Select(g => $"{g.Key}:{g.Count()}")),
+			Mapa = Png(ofertas.GroupBy(o => o.Provincia).Select(g => g.Count()).ToList()),
 		};
+	}
+
+	/// <summary>
+	/// The map renderer is not rebuilt: a grey PNG placeholder in Base64, with one dark bar a
+	/// province as high as its share of the offers.
+	/// </summary>
+	static string Png(List<int> barras)
+	{
+		int ancho = Math.Max(1, barras.Count) * 20, alto = 100, max = barras.DefaultIfEmpty(1).Max();
+		var filas = new MemoryStream();
+		using (var z = new ZLibStream(filas, CompressionLevel.Fastest, true))
+			for (int y = 0; y < alto; y++)
+			{
+				z.WriteByte(0);
+				for (int x = 0; x < ancho; x++)
+					z.WriteByte((byte)(x / 20 < barras.Count && x % 20 >= 4 && alto - y <= barras[x / 20] * alto / max ? 0x40 : 0xE0));
+			}
+		byte[] BigEndian(int n) => [(byte)(n >> 24), (byte)(n >> 16), (byte)(n >> 8), (byte)n];
+		var png = new MemoryStream();
+		png.Write([137, 80, 78, 71, 13, 10, 26, 10]);
+		void Trozo(string tipo, byte[] datos)
+		{
+			byte[] cuerpo = [.. Encoding.ASCII.GetBytes(tipo), .. datos];
+			uint crc = ~0u;
+			foreach (byte b in cuerpo)
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++)
+					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			png.Write([.. BigEndian(datos.Length), .. cuerpo, .. BigEndian((int)~crc)]);
+		}
+		// 8-bit greyscale, no interlace.
+		Trozo("IHDR", [.. BigEndian(ancho), .. BigEndian(alto), 8, 0, 0, 0, 0]);
+		Trozo("IDAT", filas.ToArray());
+		Trozo("IEND", []);
+		return Convert.ToBase64String(png.ToArray());
 	}
 
 	CardDataModel Tarjeta(OfertaSeed o, long candidato)

@@ -33,13 +33,15 @@ public static class PhoneDevice
     /// <summary>
     /// Installs the phone's services. Preferences, secure storage, the device id and the app's
     /// folders live under dataFolder, so a later start with the same folder finds them. The phone
-    /// is where location says, else where the PHONE_LOCATION variable says ("latitude,longitude"),
-    /// else it has no location. The calling code and all it starts belong to this start of the
-    /// phone until it is disposed: later writes of its work to the phone's storage go nowhere.
+    /// is where location says, else where the PHONE_LOCATION variable says ("latitude,longitude",
+    /// then the town there, which the geocoder names, if given), else it has no location. The
+    /// calling code and all it starts belong to this start of the phone until it is disposed:
+    /// later writes of its work to the phone's storage go nowhere.
     /// </summary>
     public static IDisposable Install(string dataFolder, Location? location = null)
     {
         Directory.CreateDirectory(dataFolder);
+        string? town = location == null ? Environment.GetEnvironmentVariable("PHONE_LOCATION")?.Split(',').ElementAtOrDefault(2)?.Trim() : null;
         location ??= ParseLocation(Environment.GetEnvironmentVariable("PHONE_LOCATION"));
 
         string idFile = Path.Combine(dataFolder, "device-id");
@@ -57,7 +59,7 @@ public static class PhoneDevice
         Set(typeof(DeviceDisplay), "SetCurrent", new PhoneDisplay());
         Set(typeof(Connectivity), "SetCurrent", new PhoneConnectivity());
         Set(typeof(Geolocation), "SetDefault", new PhoneGeolocation(location));
-        Set(typeof(Geocoding), "SetCurrent", new PhoneGeocoding());
+        Set(typeof(Geocoding), "SetCurrent", new PhoneGeocoding(location, town));
         Set(typeof(Launcher), "SetDefault", new PhoneLauncher());
         Set(typeof(Browser), "SetDefault", new PhoneBrowser());
         Set(typeof(FilePicker), "SetDefault", new PhoneFilePicker());

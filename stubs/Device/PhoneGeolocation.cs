@@ -1,4 +1,4 @@
-// Stand-in for the phone's GPS and geocoder (Essentials' IGeolocation, IGeocoding): the location given at install, and no address lookup.
+// Stand-in for the phone's GPS and geocoder (Essentials' IGeolocation, IGeocoding): the location given at install, and the name of its town when given.
 namespace Stubs.Device;
 
 sealed class PhoneGeolocation : IGeolocation
@@ -36,10 +36,15 @@ sealed class PhoneGeolocation : IGeolocation
     }
 }
 
-/// <summary>No geocoding service can be had here: no address is found for a place.</summary>
-sealed class PhoneGeocoding : IGeocoding
+/// <summary>
+/// No geocoding service can be had here: only the phone's own location has a place, the town the
+/// phone was given (its area unknown, the town stands for it too); no address is found for others.
+/// </summary>
+sealed class PhoneGeocoding(Location? location, string? town) : IGeocoding
 {
-    public Task<IEnumerable<Placemark>> GetPlacemarksAsync(double latitude, double longitude) => Task.FromResult(Enumerable.Empty<Placemark>());
+    public Task<IEnumerable<Placemark>> GetPlacemarksAsync(double latitude, double longitude) => Task.FromResult(
+        town != null && location?.Latitude == latitude && location.Longitude == longitude
+            ? new[] { new Placemark { Location = location, Locality = town, SubAdminArea = town } } : Enumerable.Empty<Placemark>());
 
     public Task<IEnumerable<Location>> GetLocationsAsync(string address) => Task.FromResult(Enumerable.Empty<Location>());
 }

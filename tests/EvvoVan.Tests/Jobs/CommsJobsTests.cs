@@ -54,6 +54,10 @@ public class CommsJobsTests
     {
         await using var host = await JobHost.StartAsync();
         await host.LogInAsync("carmen.lopez@correo.es", "Carmen123");
+        // The main page's offers map is the image the backend sends (a PNG in Base64).
+        var mapa = ((IVisualTreeElement)Shell.Current.CurrentPage).GetVisualTreeDescendants().OfType<Image>().Single(i => i.Source is StreamImageSource);
+        using (Stream png = await ((StreamImageSource)mapa.Source).Stream(default))
+            Assert.Equal(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, new BinaryReader(png).ReadBytes(8));
         await OpenOffersAsync(host);
 
         await host.TapAsync("item Zaragoza | " + DateTime.Today.ToString("dd/MM/yyyy") + " | Mozo/a de almacén");
@@ -84,9 +88,13 @@ public class CommsJobsTests
     [Fact]
     public async Task SigningUpTwiceShowsTheBackendsAnswer()
     {
+        // The phone is in Zaragoza: the offers open filtered by the user's town.
+        Environment.SetEnvironmentVariable("PHONE_LOCATION", "41.6490,-0.8890,Zaragoza");
         await using var host = await JobHost.StartAsync();
+        Environment.SetEnvironmentVariable("PHONE_LOCATION", null);
         await host.LogInAsync("carmen.lopez@correo.es", "Carmen123");
-        await OpenOffersAsync(host);
+        await host.TapAsync("button Ofertas");
+        Assert.DoesNotContain("Huesca", await host.Phone.WaitForAsync("Mi Localidad: Zaragoza/Zaragoza"));
         await host.TapAsync("Mozo/a de almacén");
         await host.Phone.WaitForAsync("button Inscribirse");
 
@@ -128,13 +136,22 @@ public class CommsJobsTests
         await host.TapAsync("button Enviar");
         await host.Phone.WaitForAsync("No se ha podido guardar. ¡Revisa los datos introducidos!");
         host.Phone.Answer("Ok");
+        // Her log-in's client (PERSONAL7) lets a reason ask for an attachment: a PDF is picked.
+        host.Phone.Pick(host.Phone.Find("combo Motivo"), 1);
+        await host.TapAsync("button Examinar");
+        await host.Phone.WaitForAsync("Path of the file");
+        string pdf = Path.Combine(Path.GetTempPath(), "nomina-" + Guid.NewGuid().ToString("N") + ".pdf");
+        File.WriteAllText(pdf, "%PDF-1.4");
+        host.Phone.Answer(pdf);
+        await host.Phone.WaitForAsync("label " + Path.GetFileName(pdf));
+        File.Delete(pdf);
         host.Type("Descripción", "Quisiera cambiar mi turno");
         host.Type("Email de contacto", "ana.garcia@correo.es");
         host.Type("Teléfono de contacto", "600111222");
         await host.TapAsync("button Enviar");
 
         await host.Phone.WaitForAsync("¡Solicitud enviada correctamente!");
-        Assert.Contains(host.Store.Contactos, c => c.Descripcion == "Quisiera cambiar mi turno" && c.Motivo.Nombre == "Consulta general");
+        Assert.Contains(host.Store.Contactos, c => c.Descripcion == "Quisiera cambiar mi turno" && c.Motivo.Nombre == "Duda sobre mi nómina" && c.Adjunto.Length == 8);
     }
 
     [Fact]

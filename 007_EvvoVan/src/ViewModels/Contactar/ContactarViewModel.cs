@@ -493,7 +493,11 @@ public partial class ContactarViewModel : ViewModelBase
             {
                 var opcionesSeleccion = new PickOptions
                 {
+#if ANDROID
                     FileTypes = FilePickerFileType.Pdf
+#else
+                    FileTypes = new FilePickerFileType(new Dictionary<DevicePlatform, IEnumerable<string>> { { DeviceInfo.Platform, new[] { ".pdf" } } })
+#endif
                 };
                 var pdf = await FilePicker.Default.PickAsync(opcionesSeleccion);
 
@@ -503,7 +507,11 @@ public partial class ContactarViewModel : ViewModelBase
                 {
                     long length;
 
+#if ANDROID
                     Stream stream = await pdf.OpenReadAsync();
+#else
+                    using var stream = File.OpenRead(pdf.FullPath);
+#endif
                     using (var ms = new MemoryStream())
                     {
                         stream.CopyTo(ms);
