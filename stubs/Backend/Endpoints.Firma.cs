@@ -82,7 +82,9 @@ public partial class Endpoints
 				return new FirmaDocumentoRecMedico { Mensaje = "KO-No se encuentra el envío a firma." };
 			return new FirmaDocumentoRecMedico
 			{
-				MostrarVentanaRecMedico = e.RecMedico && e.OpcionRecMedico == null, Opcion = e.OpcionRecMedico, HayDocRecRenuncia = e.RecMedico ? "S" : "N", IdDoc = e.IdDoc,
+				// The app's codes: RMPR asks the worker, whose waiver rejects the envío (RMPRN, mandatory) or not (RMPRS); RMOB: a mandatory exam waived.
+				MostrarVentanaRecMedico = e.RecMedico && e.OpcionRecMedico == null, Opcion = e.RecObligatorio && e.OpcionRecMedico == "R" ? "RMOB" : "RMPR",
+				HayDocRecRenuncia = e.RecObligatorio ? "RMPRN" : "RMPRS", IdDoc = e.IdDoc,
 				Contrato = e.Contrato, NombreCentro = e.NombreCentro, FechaInicio = e.FechaInicio, FechaFinReal = e.FechaFinReal,
 				RenuncioPorDefecto = S.Conf(c.Yo().BBDD, e.Empresa).ParamWeb.GetValueOrDefault("RenuncioPorDefecto") == "S",
 			};
@@ -96,7 +98,11 @@ public partial class Endpoints
 				return "KO-¡Debe seleccionar una opción!";
 			e.OpcionRecMedico = c.B("AceptarSeleccionado") ? "A" : "R";
 			S.Registro.Add($"Reconocimiento médico del envío {e.IdDoc}: {e.OpcionRecMedico} por {c.Q("Usuario")} desde {c.Q("IP")}");
-			return "OK";
+			if (e.OpcionRecMedico == "A" || !e.RecObligatorio)
+				return "OK";
+			// A mandatory exam waived: the envío's documents are rejected and the app leaves it out of the signing.
+			e.Docs.ForEach(d => Decidir(d, "R", "Renuncia al reconocimiento médico obligatorio."));
+			return "OK-NOREDIRECT";
 		});
 		Post<FirmaDocumentoVisualizado>(app, "api/firma/PostVisualizado", (c, v) =>
 		{

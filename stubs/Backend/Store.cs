@@ -172,6 +172,8 @@ public class PresenciaSeed : Presencia
 public class EnvioSeed : FirmaDocumento
 {
 	public bool RecMedico { get; set; }
+	/// <summary>A mandatory exam: waiving it rejects the envío's documents.</summary>
+	public bool RecObligatorio { get; set; }
 	public string OpcionRecMedico { get; set; }
 	public List<DocFirma> Docs { get; set; } = new();
 }

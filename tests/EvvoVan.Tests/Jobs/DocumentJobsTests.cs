@@ -152,14 +152,28 @@ public class DocumentJobsTests
     }
 
     [Fact]
-    public async Task SigningWithNothingSelectedIsRefused()
+    public async Task SigningSelectedEnviosNeedsOneAndWaivingAMandatoryExamCancelsIt()
     {
-        await using var host = await LogInAsync(before: h => h.Store.Usuarios.First(u => u.Usuario == "ana.garcia@correo.es").Modulos.MetodoFirma = "3");
+        await using var host = await LogInAsync(before: h =>
+        {
+            h.Store.Usuarios.First(u => u.Usuario == "ana.garcia@correo.es").Modulos.MetodoFirma = "3";
+            h.Store.Envios.Single(e => e.IdDoc == "ENV-2").RecObligatorio = true;
+        });
         await host.TapAsync("button Firmar");
         await host.Phone.WaitForAsync("SELECCIÓN");
         host.Phone.Settle();
         await host.TapAsync("button Firmar");
         await AnswerAsync(host, "¡Selecciona al menos un documento!", "Ok");
+
+        // The envío with the exam ticked and signed: waiving its exam rejects it.
+        await host.TapAsync("SELECCIÓN DESACTIVADA");
+        await host.Phone.WaitForAsync("SELECCIÓN ACTIVADA");
+        host.Phone.Tap(host.Phone.Find("item PIN | Contrato: 007001 | Mozo de almacén | Almacén Zaragoza | Fecha inicio: |  " + Envio(30)) + 1);
+        await host.TapAsync("button Firmar");
+        await host.TapAsync("RENUNCIO al reconocimiento médico");
+        await host.TapAsync("Guardar selección");
+        await AnswerAsync(host, "¡Proceso de firma cancelado!", "Ok");
+        Assert.All(host.Store.Envios.Single(e => e.IdDoc == "ENV-2").Docs, d => Assert.Equal("Rechazado", d.Estado));
     }
 
     [Fact]
@@ -187,6 +201,7 @@ public class DocumentJobsTests
         await using var host = await LogInAsync();
         await host.TapAsync("button Firmar");
         await host.TapAsync("button PIN | Contrato: 007001 | Mozo de almacén | Almacén Zaragoza | Fecha inicio: |  " + Envio(30));
+        await host.Phone.WaitForAsync("El reconocimiento médico es voluntario para tu puesto.");
         await host.TapAsync("Guardar selección");
         await AnswerAsync(host, "¡Debe seleccionar una opción!", "Ok");
 

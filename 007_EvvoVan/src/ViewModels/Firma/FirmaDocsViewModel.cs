@@ -391,7 +391,7 @@ namespace EvvoVan.ViewModels.Firma
                 foreach (FirmaDocumento envio in listDocumentosSeleccionados)
                 {
                     this._actFirmaDocsViewModel.SelectedFirmaDocumento = envio;
-                    if (await this._actFirmaDocsViewModel.CargaDatos(false))
+                    if (await this._actFirmaDocsViewModel.CargaDatos(true))
                     {
                         this.listDocumentosPermitidos.Add(envio);
                     }
