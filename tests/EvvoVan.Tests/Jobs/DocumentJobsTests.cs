@@ -216,7 +216,7 @@ public class DocumentJobsTests
     {
         await using var host = await LogInAsync();
         await NewRequestAsync(host, 3);
-        await host.Phone.WaitForAsync("IRPF solicitado");
+        await host.Phone.WaitForAsync("IRPF actual (%): \"12,5\"");
         host.Type("IRPF solicitado", "18");
         await host.TapAsync("Enviar solicitud");
 
@@ -232,8 +232,10 @@ public class DocumentJobsTests
         await host.TapAsync("button Enviar y Firmar");
         await host.TapAsync("Continuar");
 
-        await host.Phone.WaitForAsync("item Cambio de % de IRPF | Estado: Pendiente");
+        await host.Phone.WaitForAsync("Ejercicio: " + DateTime.Today.Year);
         Assert.Contains(host.Store.Solicitudes, s => s.TipoSolicitud == "N4CM" && s.IrpfSolicitado == 18 && s.Autorizadores.Count > 0);
+        await NewRequestAsync(host, 3);
+        await AnswerAsync(host, "Ya tienes una solicitud de cambio de IRPF pendiente.", "Aceptar");
     }
 
     [Fact]

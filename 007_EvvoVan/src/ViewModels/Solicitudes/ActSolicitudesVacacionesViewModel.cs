@@ -187,6 +187,18 @@ namespace EvvoVan.ViewModels.Solicitudes
                         TextoVacaciones = $"Vacaciones {iEjercicio}: {TotalesVacaciones[0]} días, {TotalesVacaciones[1]} disfrutados, {TotalesVacaciones[2]} pendientes de autorizar, {TotalesVacaciones[3]} disponibles ({(bDiasLaborables ? "días laborables" : "días naturales")}).";
                     CalcularDias();
                 }
+                // A new IRPF change shows the worker's current %; a second one waits until the pending one is decided.
+                if (sTipo == "N4CM" && Insert)
+                {
+                    if (await DataSolicitud.GetExistenSolicitudesIRPFPendientes(Solicitud.Empresa, Solicitud.Trabajador))
+                    {
+                        await App.miMainPage.DisplayAlert("¡Atención!", "Ya tienes una solicitud de cambio de IRPF pendiente.", "Aceptar");
+                        SelectedTipo.Value = null;
+                        return;
+                    }
+                    Solicitud.IrpfOriginal = await DataSolicitud.GetPorcentajeIRPFTrabajador(Solicitud.Empresa, Solicitud.Trabajador);
+                    OnPropertyChanged(nameof(Solicitud));
+                }
             }
             catch (Exception)
             {
@@ -293,7 +305,7 @@ namespace EvvoVan.ViewModels.Solicitudes
                 Solicitud.FechaFin = FechaFin.Value;
                 Solicitud.Dias = (int?)Dias.Value;
                 Solicitud.Importe = ImporteAnticipo.Value;
-                Solicitud.Ejercicio = FechaInicio.Value?.Year;
+                Solicitud.Ejercicio = (FechaInicio.Value ?? DateTime.Today).Year;
                 Solicitud.Usuario = App.miMainPage.SettingsService.Usuario;
 
                 // The IRPF and IBAN changes are signed with a PIN first; the signing page inserts them.
