@@ -23,14 +23,14 @@ namespace EvvoVan
         public FuncionesGlobales fg { get; private set; }
 
         /// <summary>
-        /// Datos del login de la sesión actual; null sin sesión (LimpiarSesion lo vacía).
+        /// The current session's login data; null with no session (LimpiarSesion clears it).
         /// </summary>
         public Login Login { get; set; }
         public MainPageViewModel MainPageViewModel { get; set; }
         public PopupContentView popup { get; set; }
 
         /// <summary>
-        /// Navegación de páginas sin rutas de Shell (push y pop directos sobre la pila).
+        /// Navigation of pages without Shell routes (direct push and pop on the stack).
         /// </summary>
         public INavigation NativeNavigation => Navigation;
 
@@ -42,8 +42,8 @@ namespace EvvoVan
         public string NombreEmpresaActualParaCambioConexion { get; set; } = "";
 
         /// <summary>
-        /// Mientras es true, Oculta también esconde la barra de navegación; la página principal lo
-        /// pone a false cuando ya no quedan pasos obligatorios.
+        /// While true, Oculta also hides the navigation bar; the main page sets it to false once no
+        /// mandatory steps remain.
         /// </summary>
         public bool bSePuedeOcultarNavBar { get; set; } = true;
 
@@ -51,7 +51,7 @@ namespace EvvoVan
 
         public AppShell()
         {
-            // Se entrega en cuanto existe: las páginas y servicios creados desde aquí ya lo usan.
+            // Handed out as soon as it exists: the pages and services created from here already use it.
             App.miMainPage = this;
 
             InitializeComponent();
@@ -64,8 +64,8 @@ namespace EvvoVan
 
             AgregarItems();
 
-            // Con una sesión guardada se empieza en la página principal, que vuelve a iniciar la
-            // sesión al abrirse; sin ella, en la de bienvenida (item 0).
+            // With a stored session it starts on the main page, which logs in again when it opens;
+            // without one, on the welcome page (item 0).
             if (!string.IsNullOrEmpty(SettingsService.TokenAcceso))
             {
                 EnProcesoLogin = true;
@@ -75,10 +75,9 @@ namespace EvvoVan
 
         #region ITEMS
         /// <summary>
-        /// Añade los items en el orden de sus índices (ver la cabecera de la clase) y después las
-        /// entradas de menú. Cada item muestra la página de su ruta, creada por el contenedor de
-        /// servicios con su view model; se ve en el menú lateral según la propiedad indicada de
-        /// AppShellViewModel.
+        /// Adds the items in the order of their indices (see the class header), then the menu
+        /// entries. Each item shows the page of its route, created by the service container with
+        /// its view model; it shows in the side menu as the given AppShellViewModel property says.
         /// </summary>
         private void AgregarItems()
         {
@@ -143,8 +142,8 @@ namespace EvvoVan
         #endregion
 
         /// <summary>
-        /// La primera vez que se muestra arranca la navegación (NavigationService.InitializeAsync:
-        /// la página principal con una sesión guardada, la de bienvenida sin ella).
+        /// The first time it shows, it starts the navigation (NavigationService.InitializeAsync: the
+        /// main page with a stored session, the welcome page without one).
         /// </summary>
         protected override async void OnAppearing()
         {
@@ -167,7 +166,7 @@ namespace EvvoVan
         {
             try
             {
-                // Sin sesión, la cabecera ("Iniciar sesión") lleva al login.
+                // With no session, the header ("Iniciar sesión") leads to the log-in.
                 if (Login == null || string.IsNullOrEmpty(Login.TokenAcceso))
                 {
                     FlyoutIsPresented = false;
@@ -180,8 +179,8 @@ namespace EvvoVan
         }
 
         /// <summary>
-        /// Rehace el menú lateral según el login actual, en el hilo de la interfaz. Durante un
-        /// login lleva a la página principal; durante un cierre de sesión, a la de bienvenida.
+        /// Rebuilds the side menu for the current login, on the UI thread. During a log-in it goes
+        /// to the main page; during a log-out, to the welcome page.
         /// </summary>
         public void GenerarMenu()
         {
@@ -189,8 +188,8 @@ namespace EvvoVan
         }
 
         /// <summary>
-        /// Mientras se inicia sesión o hay un paso obligatorio, el menú lateral no se puede abrir y,
-        /// si bSePuedeOcultarNavBar, la barra de navegación de la página actual se oculta.
+        /// While logging in or while a mandatory step is pending, the side menu can't be opened and,
+        /// if bSePuedeOcultarNavBar, the current page's navigation bar is hidden.
         /// </summary>
         public void Oculta(bool bOcultar)
         {
@@ -204,8 +203,8 @@ namespace EvvoVan
         }
 
         /// <summary>
-        /// Cierra la sesión: limpia los datos guardados (y, con bVaciarEmpresasGuardadas, las
-        /// sesiones de otras empresas), rehace el menú y vuelve a la página de bienvenida.
+        /// Closes the session: clears the stored data (and, with bVaciarEmpresasGuardadas, the
+        /// sessions of the other companies), rebuilds the menu and goes back to the welcome page.
         /// </summary>
         public void CerrarSesion(bool bVaciarEmpresasGuardadas)
         {
@@ -249,8 +248,8 @@ namespace EvvoVan
         }
 
         /// <summary>
-        /// Muestra la fotografía guardada del candidato en el menú lateral y, si se pasa, en la
-        /// imagen indicada; sin fotografía, la imagen genérica.
+        /// Shows the candidate's stored photo in the side menu and, when given, in the given image;
+        /// with no photo, the generic image.
         /// </summary>
         public void ActualizarImagenCandidato(Image imagen)
         {

@@ -6,20 +6,20 @@ using System.Text;
 namespace EvvoVan.Helpers
 {
     /// <summary>
-    /// Las funciones comunes que no dependen de la sesión: red local, cifrado, distancias y
-    /// ubicación, y comprobación de NIF y NSS.
+    /// The common functions that do not depend on the session: local network, encryption,
+    /// distances and location, and NIF and NSS checks.
     /// </summary>
     public partial class FuncionesGlobales
     {
         /// <summary>
-        /// Letras de control del NIF, indexadas por el número módulo 23.
+        /// The NIF's check letters, indexed by the number modulo 23.
         /// </summary>
         private const string LetrasNIF = "TRWAGMYFPDXBNJZSQVHLCKE";
 
         #region RED
         /// <summary>
-        /// Dirección IPv4 del dispositivo en su red local (la de la primera interfaz activa que no
-        /// es de bucle); sin red, la de bucle.
+        /// The device's IPv4 address on its local network (that of the first interface up that is
+        /// not loopback); with no network, the loopback address.
         /// </summary>
         public Task<string> GetIP()
         {
@@ -45,7 +45,7 @@ namespace EvvoVan.Helpers
         }
 
         /// <summary>
-        /// True cuando el dispositivo tiene salida a internet.
+        /// True when the device has internet access.
         /// </summary>
         public bool AccesoAInternet()
         {
@@ -62,8 +62,8 @@ namespace EvvoVan.Helpers
 
         #region CIFRADO
         /// <summary>
-        /// Cifra un texto para enviarlo a la API: AES-256-CBC con relleno PKCS7, clave SHA-256 de
-        /// "EvvoVan", vector de inicio a ceros, resultado en Base64.
+        /// Encrypts a text to send it to the API: AES-256-CBC with PKCS7 padding, key SHA-256 of
+        /// "EvvoVan", zero initialisation vector, result in Base64.
         /// </summary>
         public string Encrypt(string sTexto)
         {
@@ -81,8 +81,8 @@ namespace EvvoVan.Helpers
 
         #region UBICACIÓN
         /// <summary>
-        /// Distancia en metros entre dos puntos (fórmula del semiverseno). Los argumentos van por
-        /// pares: las dos latitudes y luego las dos longitudes.
+        /// Distance in metres between two points (haversine formula). The arguments go in pairs: the
+        /// two latitudes, then the two longitudes.
         /// </summary>
         public double GetDistance(double lat1, double lat2, double lon1, double lon2)
         {
@@ -104,8 +104,8 @@ namespace EvvoVan.Helpers
         }
 
         /// <summary>
-        /// Ubicación actual del dispositivo (precisión media, 10 segundos como máximo); null si no
-        /// se obtiene o se cancela.
+        /// The device's current location (medium accuracy, 10 seconds at most); null if it is not
+        /// obtained or is cancelled.
         /// </summary>
         public async Task<Location> GetCurrentLocation(CancellationTokenSource cts)
         {
@@ -123,8 +123,8 @@ namespace EvvoVan.Helpers
 
         #region DOCUMENTOS DE IDENTIDAD
         /// <summary>
-        /// Comprueba la letra de un NIF (8 cifras y letra) o de un NIE (X, Y o Z, 7 cifras y
-        /// letra; X, Y y Z valen 0, 1 y 2).
+        /// Checks the letter of a NIF (8 digits and a letter) or of a NIE (X, Y or Z, 7 digits and a
+        /// letter; X, Y and Z count as 0, 1 and 2).
         /// </summary>
         public bool LetraNIF(string sNIF)
         {
@@ -147,9 +147,9 @@ namespace EvvoVan.Helpers
         }
 
         /// <summary>
-        /// Calcula los dos dígitos de control del Número de la Seguridad Social a partir de la
-        /// provincia (2 cifras) y el número (8 cifras): el resto entre 97 de provincia y número
-        /// juntos, o de provincia * 10.000.000 + número cuando el número es menor de 10.000.000.
+        /// Computes the two check digits of the Social Security Number from the province (2 digits)
+        /// and the number (8 digits): the remainder by 97 of province and number joined, or of
+        /// province * 10,000,000 + number when the number is below 10,000,000.
         /// </summary>
         public string CompruebaNSS(string sProvincia, string sNumero, string sDC)
         {

@@ -5,20 +5,20 @@ using Microsoft.Extensions.Configuration;
 namespace EvvoVan.Helpers
 {
     /// <summary>
-    /// Funciones comunes de la app: redirección obligatoria tras el login, parámetros web, token
-    /// de notificaciones y acceso a la API (las que dependen de la sesión y de los servicios de la
-    /// app); el resto, en FuncionesGlobales.Utilidades.cs.
+    /// The app's common functions: the mandatory redirect after the log-in, web parameters, the
+    /// notifications token and access to the API (those that depend on the session and the app's
+    /// services); the rest are in FuncionesGlobales.Utilidades.cs.
     /// </summary>
     public partial class FuncionesGlobales
     {
         #region REDIRECCIÓN
         /// <summary>
-        /// Lleva al paso obligatorio pendiente tras el login. Con bConsultar el paso se pregunta al
-        /// servidor (GetRedirect); si no, se usa sRedirect (el del login o "CAMBIOCONTRASEÑA").
-        /// Valores: "CAMBIOCONTRASEÑA", "RGPD", "FIRMADIGITAL", "COMPRUEBAIBAN", "DOCUMENTOS",
-        /// "FIRMADOCS" e "IRPF"; vacío, "OK" o "KO-..." es que no queda nada pendiente. Mientras
-        /// haya un paso pendiente SettingsService.Obligatorio queda a true y la página de ese paso
-        /// no deja salir sin cerrar la sesión.
+        /// Goes to the mandatory step pending after the log-in. With bConsultar the step is asked of
+        /// the server (GetRedirect); otherwise sRedirect is used (the log-in's or "CAMBIOCONTRASEÑA").
+        /// Values: "CAMBIOCONTRASEÑA", "RGPD", "FIRMADIGITAL", "COMPRUEBAIBAN", "DOCUMENTOS",
+        /// "FIRMADOCS" and "IRPF"; empty, "OK" or "KO-..." means nothing is pending. While a step
+        /// is pending SettingsService.Obligatorio stays true and that step's page lets no one out
+        /// without closing the session.
         /// </summary>
         public async Task Redirect(bool bConsultar, string sRedirect)
         {
@@ -39,7 +39,7 @@ namespace EvvoVan.Helpers
                 {
                     settings.Obligatorio = false;
 
-                    // Sin pasos pendientes, la app abierta desde una notificación va a su chat.
+                    // With no steps pending, the app opened from a notification goes to its chat.
                     if (settings.AbrirPorNotificacion)
                     {
                         routeParameters.Add("NOTIFICACION", true);
@@ -72,7 +72,7 @@ namespace EvvoVan.Helpers
                         await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageDatosIRPF.PageRoute, null, true, false);
                         break;
                     default:
-                        // Un paso que la app no conoce no puede cumplirse: no se bloquea al usuario.
+                        // A step the app does not know can't be done: the user is not blocked.
                         settings.Obligatorio = false;
                         break;
                 }
@@ -89,9 +89,9 @@ namespace EvvoVan.Helpers
 
         #region PARÁMETROS Y NOTIFICACIONES
         /// <summary>
-        /// Lee un parámetro de la configuración web de la empresa por su clave (la sección solo
-        /// dice a qué grupo pertenece: "TEXTOS", "APPSETTINGS"). Devuelve "" cuando el servidor no
-        /// lo tiene o falla.
+        /// Reads a parameter of the company's web configuration by its key (the section only says
+        /// which group it belongs to: "TEXTOS", "APPSETTINGS"). Returns "" when the server does not
+        /// have it or fails.
         /// </summary>
         public async Task<string> GetParamWebConfig(string BBDD, int Empresa, string sSeccion, string sClave)
         {
@@ -112,8 +112,8 @@ namespace EvvoVan.Helpers
         }
 
         /// <summary>
-        /// Da de alta en el servidor el token de notificaciones del dispositivo para el usuario de
-        /// la sesión; sin token no hay nada que enviar.
+        /// Registers the device's notifications token on the server for the session's user; with no
+        /// token there is nothing to send.
         /// </summary>
         public async Task<string> EnvioTokenNotificacionesAsync()
         {
@@ -134,8 +134,8 @@ namespace EvvoVan.Helpers
 
         #region API
         /// <summary>
-        /// True cuando el servidor de la API (Settings:APIBackendUrl) responde; un error del propio
-        /// servidor (5xx) o no obtener respuesta en 10 segundos cuenta como no accesible.
+        /// True when the API server (Settings:APIBackendUrl) answers; an error of the server itself
+        /// (5xx) or no answer within 10 seconds counts as not reachable.
         /// </summary>
         public async Task<bool> APIAccesible()
         {

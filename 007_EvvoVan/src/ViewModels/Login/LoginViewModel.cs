@@ -10,10 +10,10 @@ using Microsoft.Extensions.Configuration;
 namespace EvvoVan.ViewModels.Login
 {
     /// <summary>
-    /// Inicio de sesión: el de la página de login (usuario y contraseña) y el que repiten la página
-    /// principal y la de conexión con la sesión guardada (su usuario y su contraseña). Un login correcto guarda la sesión
-    /// (DataLogin.GuardarDatosSesion, que también deja el Login en App.miMainPage) y rehace el menú,
-    /// que lleva a la página principal.
+    /// Log-in: the one of the log-in page (user and password) and the one the main page and the
+    /// connection page repeat with the stored session (its user and password). A successful log-in stores the session
+    /// (DataLogin.GuardarDatosSesion, which also leaves the Login in App.miMainPage) and rebuilds the menu,
+    /// which leads to the main page.
     /// </summary>
     public partial class LoginViewModel : ViewModelBase
     {
@@ -32,7 +32,7 @@ namespace EvvoVan.ViewModels.Login
         public string errorPassword;
 
         /// <summary>
-        /// "Mantener la sesión abierta"; empieza como quedó la última sesión.
+        /// "Mantener la sesión abierta" (keep the session open); starts as the last session left it.
         /// </summary>
         [ObservableProperty]
         public bool isSwitchOn;
@@ -53,7 +53,7 @@ namespace EvvoVan.ViewModels.Login
         public ValidatableObject<ClaseGenerica> selectedEmpresaBD = new ValidatableObject<ClaseGenerica>();
 
         /// <summary>
-        /// Cancela la llamada de login en curso (botón Cancelar de la página).
+        /// Cancels the log-in call under way (the page's Cancelar button).
         /// </summary>
         public CancellationTokenSource TokenSource { get; private set; } = new CancellationTokenSource();
 
@@ -91,7 +91,7 @@ namespace EvvoVan.ViewModels.Login
         #region Métodos
 
         /// <summary>
-        /// "Acceder": usuario y contraseña son obligatorios; con los dos se inicia sesión.
+        /// "Acceder": user and password are required; with both, it logs in.
         /// </summary>
         private async Task Submit()
         {
@@ -116,10 +116,10 @@ namespace EvvoVan.ViewModels.Login
         }
 
         /// <summary>
-        /// Inicia sesión con usuario y contraseña; sin contraseña, con la de la sesión guardada. Los
-        /// clientes multiempresa (TELSAZO, ESPECIALISTAS) reciben un login por empresa: con una sola
-        /// se entra en ella; con varias se elige en el popup "Me voy a conectar a...", que entra con
-        /// el token de la elegida (LoginEstandar).
+        /// Logs in with user and password; with no password, with the stored session's. Multi-company
+        /// clients (TELSAZO, ESPECIALISTAS) get one login per company: with only one it enters it;
+        /// with several the user picks one in the "Me voy a conectar a..." popup, which enters with
+        /// the token of the one picked (LoginEstandar).
         /// </summary>
         public async Task ExecuteSubmitCommand(string usuario, string pass)
         {
@@ -187,9 +187,9 @@ namespace EvvoVan.ViewModels.Login
         }
 
         /// <summary>
-        /// Inicia sesión con usuario y contraseña, o con el token indicado. Con un login correcto
-        /// guarda la sesión, marca el login en curso y rehace el menú (RefrescarMenuUsuario lleva a
-        /// la página principal); si no, muestra el mensaje del servidor.
+        /// Logs in with user and password, or with the given token. On a successful log-in it stores
+        /// the session, marks the log-in as under way and rebuilds the menu (RefrescarMenuUsuario
+        /// leads to the main page); otherwise it shows the server's message.
         /// </summary>
         public async Task LoginEstandar(string usuario, string pass, string token)
         {
@@ -229,7 +229,7 @@ namespace EvvoVan.ViewModels.Login
         }
 
         /// <summary>
-        /// Los errores del servidor llegan como "KO-texto": se muestra el texto.
+        /// The server's errors come as "KO-text": the text is shown.
         /// </summary>
         private void MostrarError(string sMensaje)
         {
