@@ -45,12 +45,7 @@ namespace DevExpress.Maui.CollectionView {
         public static readonly BindableProperty SelectedItemProperty = BP.Create<object>(nameof(SelectedItem), changed: (x, ov, nv) => x.OnSelectedItemChanged(nv), mode: BindingMode.TwoWay);
         public static readonly BindableProperty SelectionChangedCommandProperty = BP.Create<ICommand>(nameof(SelectionChangedCommand));
         public static readonly BindableProperty TapCommandProperty = BP.Create<ICommand>(nameof(TapCommand));
-        public static readonly BindableProperty LongPressCommandProperty = BP.Create<ICommand>(nameof(LongPressCommand));
         public static readonly BindableProperty IsPullToRefreshEnabledProperty = BP.Create<bool>(nameof(IsPullToRefreshEnabled));
-        public static readonly BindableProperty IsRefreshingProperty = BP.Create<bool>(nameof(IsRefreshing), mode: BindingMode.TwoWay);
-        public static readonly BindableProperty PullToRefreshCommandProperty = BP.Create<ICommand>(nameof(PullToRefreshCommand));
-        public static readonly BindableProperty IsLoadMoreEnabledProperty = BP.Create<bool>(nameof(IsLoadMoreEnabled));
-        public static readonly BindableProperty LoadMoreCommandProperty = BP.Create<ICommand>(nameof(LoadMoreCommand));
         public static readonly BindableProperty IsScrollBarVisibleProperty = BP.Create(nameof(IsScrollBarVisible), true);
         public static readonly BindableProperty IsItemsSourceGroupedProperty = BP.Create<bool>(nameof(IsItemsSourceGrouped), changed: (x, ov, nv) => x.UpdateRows());
 
@@ -72,25 +67,14 @@ namespace DevExpress.Maui.CollectionView {
         /// </summary>
         public ICommand SelectionChangedCommand { get => (ICommand)GetValue(SelectionChangedCommandProperty); set => SetValue(SelectionChangedCommandProperty, value); }
         /// <summary>
-        /// Tap and long-press commands run with the item.
+        /// The tap command runs with the item.
         /// </summary>
         public ICommand TapCommand { get => (ICommand)GetValue(TapCommandProperty); set => SetValue(TapCommandProperty, value); }
-        public ICommand LongPressCommand { get => (ICommand)GetValue(LongPressCommandProperty); set => SetValue(LongPressCommandProperty, value); }
         public bool IsPullToRefreshEnabled { get => (bool)GetValue(IsPullToRefreshEnabledProperty); set => SetValue(IsPullToRefreshEnabledProperty, value); }
-        /// <summary>
-        /// Set by a pull; the owner of PullToRefreshCommand sets it back to false when done.
-        /// </summary>
-        public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
-        public ICommand PullToRefreshCommand { get => (ICommand)GetValue(PullToRefreshCommandProperty); set => SetValue(PullToRefreshCommandProperty, value); }
-        public bool IsLoadMoreEnabled { get => (bool)GetValue(IsLoadMoreEnabledProperty); set => SetValue(IsLoadMoreEnabledProperty, value); }
-        public ICommand LoadMoreCommand { get => (ICommand)GetValue(LoadMoreCommandProperty); set => SetValue(LoadMoreCommandProperty, value); }
         public bool IsScrollBarVisible { get => (bool)GetValue(IsScrollBarVisibleProperty); set => SetValue(IsScrollBarVisibleProperty, value); }
         public bool IsItemsSourceGrouped { get => (bool)GetValue(IsItemsSourceGroupedProperty); set => SetValue(IsItemsSourceGroupedProperty, value); }
 
-        public IReadOnlyList<object> SelectedItems => selectedItems;
-
         public event EventHandler<CollectionViewGestureEventArgs> Tap;
-        public event EventHandler<CollectionViewGestureEventArgs> LongPress;
         public event EventHandler<CollectionViewSelectionChangedEventArgs> SelectionChanged;
 
         class Row {
@@ -130,24 +114,6 @@ namespace DevExpress.Maui.CollectionView {
                     selection.Add(item);
                 SetSelection(selection);
             }
-        }
-        public void ItemLongPress(int visibleIndex) {
-            if(!IsEnabled || rows[visibleIndex].IsGroup) return;
-            object item = rows[visibleIndex].Item;
-            LongPress?.Invoke(this, new CollectionViewGestureEventArgs(item));
-            ExecuteCommand(LongPressCommand, item);
-        }
-        /// <summary>
-        /// A pull is refused while disabled or already refreshing.
-        /// </summary>
-        public void StartPullToRefresh() {
-            if(!IsPullToRefreshEnabled || IsRefreshing) return;
-            IsRefreshing = true;
-            ExecuteCommand(PullToRefreshCommand, null);
-        }
-        public void StartLoadMore() {
-            if(!IsLoadMoreEnabled) return;
-            ExecuteCommand(LoadMoreCommand, null);
         }
         /// <summary>
         /// Every row is realised and shown, so there is no viewport to move: the item is already

@@ -46,15 +46,6 @@ namespace DevExpress.Maui.Controls {
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
 
-        /// <summary>
-        /// The shadow settings take effect only while ShowShadow is true.
-        /// </summary>
-        public Color ShadowColor { get; set; }
-        public float ShadowOpacity { get; set; }
-        public double ShadowRadius { get; set; }
-        public double ShadowOffsetX { get; set; }
-        public double ShadowOffsetY { get; set; }
-
         public event EventHandler Clicked;
 
         /// <summary>

@@ -29,11 +29,6 @@ namespace EvvoVan
         public MainPageViewModel MainPageViewModel { get; set; }
         public PopupContentView popup { get; set; }
 
-        /// <summary>
-        /// Navigation of pages without Shell routes (direct push and pop on the stack).
-        /// </summary>
-        public INavigation NativeNavigation => Navigation;
-
         public bool EnProcesoLogin { get; set; }
         public bool LoginActivado { get; set; }
         public bool CerrandoSesion { get; set; }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Maui.Controls;
@@ -34,25 +33,6 @@ namespace DevExpress.Maui.HtmlEditor {
 
         public override Task<string> GetAsync(CancellationToken cancellationToken) {
             return Task.FromResult(Html);
-        }
-    }
-
-    /// <summary>
-    /// A document read as UTF-8 text from the stream the factory opens, each time it is loaded;
-    /// the stream is disposed after reading.
-    /// </summary>
-    public class StreamHtmlSource : HtmlSource {
-        public StreamHtmlSource(Func<CancellationToken, Task<Stream>> stream) {
-            Stream = stream;
-        }
-
-        public Func<CancellationToken, Task<Stream>> Stream { get; }
-
-        public override async Task<string> GetAsync(CancellationToken cancellationToken) {
-            using(var stream = await Stream(cancellationToken))
-            using(var reader = new StreamReader(stream)) {
-                return await reader.ReadToEndAsync(cancellationToken);
-            }
         }
     }
 }

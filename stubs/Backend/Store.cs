@@ -158,7 +158,6 @@ public class Jornada
 
 public class DiaEspecial : Calendario
 {
-	public int Empresa { get; set; }
 	public int Trabajador { get; set; }
 }
 
@@ -166,7 +165,6 @@ public class PresenciaSeed : Presencia
 {
 	public int Trabajador { get; set; }
 	public DateTime Mes { get; set; }
-	public string Texto { get; set; }
 }
 
 public class EnvioSeed : FirmaDocumento

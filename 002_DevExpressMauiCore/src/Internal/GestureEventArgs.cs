@@ -7,9 +7,6 @@ namespace DevExpress.Maui.Core.Internal {
     /// Position is relative to the view that raised the event.
     /// </summary>
     public class DXTapEventArgs : EventArgs {
-        public DXTapEventArgs(Point position) {
-            Position = position;
-        }
         public Point Position { get; }
     }
 
@@ -18,11 +15,6 @@ namespace DevExpress.Maui.Core.Internal {
     /// relative to the view.
     /// </summary>
     public class DXPanEventArgs : EventArgs {
-        public DXPanEventArgs(GestureStatus statusType, Point translation, Point position) {
-            StatusType = statusType;
-            Translation = translation;
-            Position = position;
-        }
         public GestureStatus StatusType { get; }
         public Point Translation { get; }
         public Point Position { get; }

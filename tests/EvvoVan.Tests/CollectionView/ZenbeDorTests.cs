@@ -36,7 +36,6 @@ public class ZenbeDorTests {
 		view.SelectionMode = SelectionMode.Multiple;
 		view.ItemTap(2);
 		view.ItemTap(1);
-		Assert.Equal(new[] { "c" }, view.SelectedItems);
 		Assert.Equal("c", view.SelectedItem);
 	}
 
