@@ -7,6 +7,7 @@ using DevExpress.Maui.Core;
 using DevExpress.Maui.Editors;
 using SkiaSharp;
 using SkiaSharp.Extended.UI.Controls;
+using Plugin.LocalNotification;
 namespace EvvoVan.Views.Datos;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ActIdiomasPage : ContentPage, IQueryAttributable

@@ -1,6 +1,7 @@
 using EvvoVan.Helpers;
 using EvvoVan.Models;
 using EvvoVan.ViewModels.MisDatos;
+using DevExpress.Data;
 using DevExpress.Maui.Controls;
 using DevExpress.Maui.CollectionView;
 using CommunityToolkit.Maui.Converters;

@@ -1,6 +1,7 @@
 using EvvoVan.ViewModels.Login;
 using System;
 using System.Net.Mail;
+using DevExpress.Maui.Core.Native;
 using System.Net.Http;
 using System.Linq;
 using Newtonsoft.Json;

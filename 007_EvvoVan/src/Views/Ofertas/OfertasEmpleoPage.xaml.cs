@@ -1,6 +1,7 @@
 using EvvoVan.Helpers;
 using EvvoVan.Models.CustomModels;
 using EvvoVan.ViewModels.Ofertas;
+using Plugin.LocalNotification;
 
 namespace EvvoVan.Views.Ofertas;
 
