@@ -1,4 +1,4 @@
-// Stand-in for Shiny's Firebase push manager (package not served here): hands out a registration token; Tap (not in the real API) delivers a tapped push to the app's delegates as Firebase would.
+// Stand-in for Shiny's Firebase push manager (package not served here): hands out a registration token; Receive and Tap (not in the real API) deliver a push to the app's delegates as Firebase would.
 using System.Security.Cryptography;
 
 namespace Shiny.Push;
@@ -23,6 +23,9 @@ public class PushManager : IPushManager
         }
         return new PushAccessState(AccessState.Available, token);
     }
+
+    /// <summary>A push arrives while the app runs (resolve IPushManager and cast to call it).</summary>
+    public Task Receive(PushNotification notification) => Task.WhenAll(delegates.Select(d => d.OnReceived(notification)));
 
     /// <summary>The user taps a push notification and the app opens from it.</summary>
     public Task Tap(PushNotification notification) => Task.WhenAll(delegates.Select(d => d.OnEntry(notification)));
