@@ -64,6 +64,7 @@ public class AccountJobsTests
         host.Type("Confirmación Contraseña:", "Nuria1234");
         await host.TapAsync("button Continuar");
         await host.Phone.WaitForAsync("Datos Personales");
+        await host.Phone.WaitForAsync("(Tamaño máximo: 5,0");
         host.Type("Nombre*:", "Nuria");
         host.Type("Apellido 1*:", "Gil");
         host.Type("Apellido 2*:", "Soler");

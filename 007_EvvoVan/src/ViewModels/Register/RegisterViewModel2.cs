@@ -74,6 +74,9 @@ namespace EvvoVan.ViewModels.Register
 
         byte[] cv;
 
+        // Before log-in the settings hold only their default limit; GetInfoCV gives the company's.
+        long tamanyoMaximoCV = App.miMainPage.SettingsService.TamanyoMaximoSubida;
+
         #endregion
 
         #region Constructor
@@ -91,6 +94,11 @@ namespace EvvoVan.ViewModels.Register
                 password = (string)query.GetValueOrDefault("PASSWORD");
 
                 ListTiposNIF = await DataRegister.GetTiposNIF();
+
+                // GetInfoCV answers the CV's size limit in MB, as the login does.
+                if (long.TryParse(await DataRegister.GetInfoCV(), out long maximoMB))
+                    tamanyoMaximoCV = maximoMB * 1024 * 1024;
+                NombreFichero.HelpText = "Tamaño máximo: " + (tamanyoMaximoCV / Math.Pow(1024, 2)).ToString("F", CultureInfo.CreateSpecificCulture("es-ES")) + " MB";
             }
             catch (Exception ex)
             {
@@ -156,9 +164,9 @@ namespace EvvoVan.ViewModels.Register
                 byte[] bytes = File.ReadAllBytes(pdf.FullPath);
 #endif
 
-                if (bytes.Length > App.miMainPage.SettingsService.TamanyoMaximoSubida)
+                if (bytes.Length > tamanyoMaximoCV)
                 {
-                    ErrorCv = "El archivo seleccionado tiene " + (bytes.Length / Math.Pow(1024, 2)).ToString("F", CultureInfo.CreateSpecificCulture("es-ES")) + "MB. (El máximo son " + (App.miMainPage.SettingsService.TamanyoMaximoSubida / Math.Pow(1024, 2)).ToString("F", CultureInfo.CreateSpecificCulture("es-ES")) + " MB)";
+                    ErrorCv = "El archivo seleccionado tiene " + (bytes.Length / Math.Pow(1024, 2)).ToString("F", CultureInfo.CreateSpecificCulture("es-ES")) + "MB. (El máximo son " + (tamanyoMaximoCV / Math.Pow(1024, 2)).ToString("F", CultureInfo.CreateSpecificCulture("es-ES")) + " MB)";
                     NombreFichero.IsValid = false;
                     return;
                 }

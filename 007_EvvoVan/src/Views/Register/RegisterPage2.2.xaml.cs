@@ -259,6 +259,7 @@ namespace EvvoVan.Views.Register
             txtCv.IsReadOnly = true;
             txtCv.BoxPadding = new Thickness(14d, 16d, 15d, 15d);
             txtCv.HorizontalOptions = LayoutOptions.StartAndExpand;
+            txtCv.SetBinding(global::DevExpress.Maui.Editors.EditBase.HelpTextProperty, new Binding("NombreFichero.HelpText"));
             txtCv.SetBinding(global::DevExpress.Maui.Editors.EditBase.ErrorTextProperty, new Binding("ErrorCv"));
             txtCv.SetBinding(global::DevExpress.Maui.Editors.EditBase.HasErrorProperty, new Binding("NombreFichero.IsValid", converter: invertedBoolConverter));
             txtCv.SetBinding(global::DevExpress.Maui.Editors.TextEditBase.TextProperty, new Binding("NombreFichero.Value", BindingMode.TwoWay));
