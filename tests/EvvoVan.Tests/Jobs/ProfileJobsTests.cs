@@ -84,12 +84,17 @@ public class ProfileJobsTests
         await using var host = await OpenProfileAsync("carmen.lopez@correo.es", "Carmen123");
         await host.TapAsync("tap Datos generales");
         await host.Phone.WaitForAsync("edit Nombre *: \"CARMEN\"");
+        await host.Phone.WaitForAsync("combo Sexo: \"Femenino\"");
 
         host.Type("edit Nombre *", "");
+        host.Type("edit NIF *", "12345678A");
         await host.TapAsync("button Guardar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos!", "Ok");
         await host.TapAsync("edit Nombre *");
         await host.Phone.WaitForAsync("El nombre es obligatorio.");
+        await host.TapAsync("Aceptar");
+        await host.TapAsync("edit NIF *");
+        await host.Phone.WaitForAsync("NIF incorrecto.");
         await host.TapAsync("Aceptar");
 
         host.Type("edit Nombre *", "CARMEN ROSA");
