@@ -147,6 +147,8 @@ public class ProfileJobsTests
         await using var host = await OpenProfileAsync();
         await host.TapAsync("tap Estudios");
         await host.TapAsync("Nuevo Estudio");
+        await host.TapAsync("button Cancelar");
+        await host.TapAsync("Nuevo Estudio");
         await host.Phone.WaitForAsync("Nivel de estudios *: \"Selecciona\"");
 
         await host.TapAsync("button Guardar");
@@ -223,6 +225,8 @@ public class ProfileJobsTests
     {
         await using var host = await OpenProfileAsync();
         await host.TapAsync("tap Experiencia");
+        await host.TapAsync("Nueva Experiencia");
+        await host.TapAsync("button Eliminar");
         await host.TapAsync("Nueva Experiencia");
         await host.Phone.WaitForAsync("combo Puesto *: \"Selecciona\"");
 

@@ -469,8 +469,8 @@ namespace EvvoVan.ViewModels.MisDatos
             string sResult;
             try
             {
-                // With no entry loaded there is nothing to delete, so the page just closes.
-                if (Estudio != null)
+                // Only saved entries can be deleted. For a new one the page is simply closed.
+                if (!EsInsercion)
                 {
                     var resultadoAlert = await App.miMainPage.DisplayAlert("¡Atención!", "Se eliminará el estudio, ¿estás seguro?", "Sí", "No");
                     if (resultadoAlert == true)
@@ -484,9 +484,7 @@ namespace EvvoVan.ViewModels.MisDatos
                         else
                         {
                             await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido, eliminar el estudio: " + sResult.Split('-')[1], "Ok");
-                            // Here a reply starting with "KO" marks the request as sent, the
-                            // reverse of the check in Guardar.
-                            if (sResult.StartsWith("KO"))
+                            if (!sResult.StartsWith("KO"))
                             {
                                 SolicitudEnviada = true;
                             }

@@ -466,8 +466,8 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
         string sResult = "";
         try
         {
-            // With no entry loaded there is nothing to delete, so the page just closes.
-            if (Experiencia != null)
+            // Only saved entries can be deleted. For a new one the page is simply closed.
+            if (!EsInsercion)
             {
                 bool resp = await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "Se eliminará la experiencia, ¿estás seguro?", "Sí", "No");
                 if (resp)
@@ -485,7 +485,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
                     else
                     {
                         await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido, eliminar la experiencia: " + sResult.Split('-')[1], "Ok");
-                        if (sResult.StartsWith("KO"))
+                        if (!sResult.StartsWith("KO"))
                             SolicitudEnviada = true;
                     }
                 }
