@@ -283,6 +283,10 @@ public class ProfileJobsTests
 
         host.Phone.Pick(host.Phone.Find("{0 38 |"), 2);
         await host.TapAsync("button Guardar");
+        await AnswerAsync(host, "¿Deseas continuar con la solicitud?", "Cancelar");
+        Assert.DoesNotContain(host.Store.Tallas, t => t.Candidato == 1001 && t.IdPrenda == "PAN");
+        await host.TapAsync("button Guardar");
+        await AnswerAsync(host, "¿Deseas continuar con la solicitud?", "Ok");
         await host.Phone.WaitForAsync("¡Tallas del vestuario, actualizadas correctamente!");
         Assert.Equal("42", host.Store.Tallas.Single(t => t.Candidato == 1001 && t.IdPrenda == "PAN").IdTalla);
 

@@ -76,13 +76,24 @@ namespace EvvoVan.ViewModels.MisDatos
             }
         }
 
-        [RelayCommand]
-        private async Task Guardar()
+        /// <summary>
+        /// True when a garment has a size chosen, which is what GuardarVestuario sends.
+        /// </summary>
+        public bool ValidarCampos()
         {
-            String result;
+            return VestuarioDataCollection.Any(vestuario => vestuario.TallaSeleccionada != null && vestuario.TallaSeleccionada.IdTalla != null);
+        }
+
+        /// <summary>
+        /// Gives the last answer ("KO-" ones are shown here), or null when the save failed
+        /// unexpectedly.
+        /// </summary>
+        public async Task<string> GuardarVestuario()
+        {
+            String result = "OK";
 
             if (IsBusy)
-                return;
+                return result;
 
             try
             {
@@ -105,17 +116,17 @@ namespace EvvoVan.ViewModels.MisDatos
                             {
                                 await ((Page)App.miMainPage).DisplayAlert("Información", "No se ha podido guardar la talla de " + vestuario.NombrePrenda + ". " + result.Replace("KO-", ""), "Aceptar");
                             });
-                            return;
+                            return result;
                         }
                     }
                 }
                 // Reached only when every sent item was accepted.
                 SolicitudEnviada = true;
-                return;
+                return result;
             }
             catch (Exception ex)
             {
-                return;
+                return null;
             }
             finally
             {

@@ -335,7 +335,7 @@ namespace EvvoVan.Views.Datos
                 HeightRequest = 50
             };
             btnGuardar.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
-            btnGuardar.SetBinding(SimpleButton.CommandProperty, new Binding("GuardarCommand"));
+            btnGuardar.Clicked += btnGuardar_Clicked;
 
             var contenidoGuardar = new HorizontalStackLayout { HorizontalOptions = LayoutOptions.Center };
             contenidoGuardar.Children.Add(new Image
@@ -433,6 +433,33 @@ namespace EvvoVan.Views.Datos
             // The loading popup cannot be closed while a save runs; it closes when IsBusy goes
             // false through its binding.
             e.Cancel = viewModel.IsBusy;
+        }
+
+        private async void btnGuardar_Clicked(object sender, EventArgs e)
+        {
+            VestuarioViewModel vm = (VestuarioViewModel)BindingContext;
+            bool respuesta;
+            bool camposValidos = vm.ValidarCampos();
+
+            // The confirmation is shown only when validation passes, because a confirmed request
+            // cannot be modified later.
+            if (camposValidos)
+            {
+                respuesta = await DisplayAlert("PortalApp", "Tu solicitud se tramitará y esta acción NO permitirá modificar más adelante. ¿Deseas continuar con la solicitud?", "Ok", "Cancelar");
+                if (respuesta == false)
+                {
+                    return;
+                }
+            }
+
+            dynamic resultado = await vm.GuardarVestuario();
+            // A null result is a failure the view model has not shown ("KO-" answers it shows).
+            if (resultado == null)
+            {
+                // The loading popup is closed explicitly so the error alert is not left behind it.
+                popUpCargando.IsOpen = false;
+                await DisplayAlert("PortalApp", "Ha ocurrido un error con tu solicitud. Vuelve a intentarlo y si el error persiste, ponte en contacto con nosotros", "Ok");
+            }
         }
 
         private async void btnVolver_Clicked(object sender, EventArgs e)
