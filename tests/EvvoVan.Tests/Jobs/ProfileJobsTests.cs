@@ -84,12 +84,17 @@ public class ProfileJobsTests
         await using var host = await OpenProfileAsync("carmen.lopez@correo.es", "Carmen123");
         await host.TapAsync("tap Datos generales");
         await host.Phone.WaitForAsync("edit Nombre *: \"CARMEN\"");
+        await host.Phone.WaitForAsync("combo Sexo: \"Femenino\"");
 
         host.Type("edit Nombre *", "");
+        host.Type("edit NIF *", "12345678A");
         await host.TapAsync("button Guardar");
         await AnswerAsync(host, "No se ha podido guardar. ¡Revisa los datos!", "Ok");
         await host.TapAsync("edit Nombre *");
         await host.Phone.WaitForAsync("El nombre es obligatorio.");
+        await host.TapAsync("Aceptar");
+        await host.TapAsync("edit NIF *");
+        await host.Phone.WaitForAsync("NIF incorrecto.");
         await host.TapAsync("Aceptar");
 
         host.Type("edit Nombre *", "CARMEN ROSA");
@@ -141,6 +146,8 @@ public class ProfileJobsTests
     {
         await using var host = await OpenProfileAsync();
         await host.TapAsync("tap Estudios");
+        await host.TapAsync("Nuevo Estudio");
+        await host.TapAsync("button Cancelar");
         await host.TapAsync("Nuevo Estudio");
         await host.Phone.WaitForAsync("Nivel de estudios *: \"Selecciona\"");
 
@@ -219,6 +226,8 @@ public class ProfileJobsTests
         await using var host = await OpenProfileAsync();
         await host.TapAsync("tap Experiencia");
         await host.TapAsync("Nueva Experiencia");
+        await host.TapAsync("button Eliminar");
+        await host.TapAsync("Nueva Experiencia");
         await host.Phone.WaitForAsync("combo Puesto *: \"Selecciona\"");
 
         host.Type("date Fecha desde *", "01/03/2021");
@@ -274,6 +283,10 @@ public class ProfileJobsTests
 
         host.Phone.Pick(host.Phone.Find("{0 38 |"), 2);
         await host.TapAsync("button Guardar");
+        await AnswerAsync(host, "¿Deseas continuar con la solicitud?", "Cancelar");
+        Assert.DoesNotContain(host.Store.Tallas, t => t.Candidato == 1001 && t.IdPrenda == "PAN");
+        await host.TapAsync("button Guardar");
+        await AnswerAsync(host, "¿Deseas continuar con la solicitud?", "Ok");
         await host.Phone.WaitForAsync("¡Tallas del vestuario, actualizadas correctamente!");
         Assert.Equal("42", host.Store.Tallas.Single(t => t.Candidato == 1001 && t.IdPrenda == "PAN").IdTalla);
 
