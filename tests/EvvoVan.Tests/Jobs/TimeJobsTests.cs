@@ -65,6 +65,8 @@ public class TimeJobsTests
         await using var host = await RegistroHorasAsync();
         await host.TapAsync("button Grabar Partes");
         await host.TapAsync("button Nuevo parte");
+        await host.Phone.WaitForAsync("button Tienda Centro");
+        Assert.Single(host.Phone.Settle().Split('\n'), l => l.Contains("button Almacén Zaragoza"));
         await host.TapAsync("button Almacén Zaragoza");
         await host.Phone.WaitForAsync("Horas normales");
 

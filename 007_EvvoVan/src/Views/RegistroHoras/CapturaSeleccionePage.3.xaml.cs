@@ -11,6 +11,8 @@ public partial class CapturaSeleccionePage : ContentPage, IQueryAttributable
     public CapturaSeleccionePage(CapturaSeleccioneViewModel viewModel)
     {
         InitializeComponent();
+        // Only the Android list is shown, as in SeleccionaContratoPage.
+        collectionViewiOS.IsVisible = false;
 
         BindingContext = viewModel;
     }
