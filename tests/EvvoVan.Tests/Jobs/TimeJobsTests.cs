@@ -91,7 +91,8 @@ public class TimeJobsTests
         await host.TapAsync("button Eliminar");
         await host.Phone.WaitForAsync("¿Seguro que quieres borrar este parte?");
         host.Phone.Answer("Sí");
-        await host.TapAsync("button Volver");
+        await host.Phone.WaitForAsync("¡Parte eliminado correctamente!");
+        await host.TapAsync("button Continuar");
 
         Assert.DoesNotContain(Hoy, await host.Phone.WaitForAsync("Horas totales: 7"));
         Assert.DoesNotContain(host.Store.Partes, p => p.Trabajador == 501 && p.FechaParte == DateTime.Today);
@@ -118,6 +119,12 @@ public class TimeJobsTests
 
         await host.Phone.WaitForAsync($"button {Hoy} | Tienda Centro | 5 horas");
         Assert.Contains(host.Store.Partes, p => p.PorConceptos && p.Contrato == 7002 && p.Conceptos.Any(c => c.Codigo == 31 && c.Cantidad == 5));
+
+        await host.TapAsync($"button {Hoy} | Tienda Centro | 5 horas");
+        await host.TapAsync("button Eliminar");
+        await host.Phone.WaitForAsync("¿Seguro que quieres borrar este parte?");
+        host.Phone.Answer("Sí");
+        await host.Phone.WaitForAsync("¡Parte eliminado correctamente!");
     }
 
     [Fact]
