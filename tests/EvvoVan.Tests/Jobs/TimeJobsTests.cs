@@ -163,6 +163,12 @@ public class TimeJobsTests
         await host.TapAsync("button " + ayer);
         await host.Phone.WaitForAsync("Día: " + ayer);
         Assert.Contains("07:58", host.Phone.Read());
+
+        await host.TapAsync("toolbar Filtros");
+        host.Type("date ", DateTime.Today.AddYears(-1).ToString("d"));
+        host.Phone.Type(host.Phone.Find("label Hasta") + 1, DateTime.Today.AddYears(-1).AddDays(4).ToString("d"));
+        await host.TapAsync("button Actualizar");
+        Assert.DoesNotContain("item ", await host.Phone.WaitForAsync("Sin datos para mostrar"));
     }
 
     [Fact]

@@ -121,9 +121,10 @@ namespace EvvoVan.ViewModels.RegistroHoras
                     }
                     else
                     {
-                        // Clears the selection so that no records from a previous site remain tied
-                        // to an empty site list.
+                        // Clears the selection and the records so that nothing from a previous
+                        // site or range stays on screen over an empty site list.
                         SelectedCentroCliente = null;
+                        MarcajeFechas.Clear();
                         NoHayDatos = true;
                         return;
                     }

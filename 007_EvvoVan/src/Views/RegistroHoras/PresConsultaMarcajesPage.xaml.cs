@@ -32,7 +32,8 @@ public partial class PresConsultaMarcajesPage : ContentPage
     {
         try
         {
-            if (_viewModel != null && !_viewModel.IsBusy)
+            // A selection emptied by a load that found no site has no records to load.
+            if (_viewModel != null && !_viewModel.IsBusy && _viewModel.SelectedCentroCliente != null)
             {
                 bottomSheet.Close();
                 Dispatcher.Dispatch(async () =>
