@@ -215,6 +215,11 @@ public class TimeJobsTests
         host.Type("edit Horas:", "2");
         await host.TapAsync("button Guardar");
         await host.Phone.WaitForAsync("Presencia: 8 h | Ausencia: 2 h | Producción: 120");
+        await host.TapAsync("button ANA GARCÍA PÉREZ");
+        await host.Phone.WaitForAsync("label ANA GARCÍA PÉREZ");
+        string ana = host.Phone.Settle();
+        Assert.Contains("Total presencia: 0 h", ana);
+        Assert.Single(ana.Split('\n'), l => l.Contains("edit Ausencia justificada"));
 
         host.Phone.Back();
         await host.TapAsync("button Partes de Producción");

@@ -285,14 +285,14 @@ namespace EvvoVan.ViewModels.Produccion
 			{
                 var resourceCollection = Application.Current.Resources.MergedDictionaries.ElementAt(1);
                 var resourceCollection2 = Application.Current.Resources.MergedDictionaries.ElementAt(0);
+				// The previous worker's editors and rows go first, as in the presence grid.
+				gridAusencias.Children.Clear();
+				gridAusencias.RowDefinitions.Clear();
 				foreach (var ausencia in ausencias)
 				{
 					if (i % 2 == 0)//fila para la izquierda
 					{
-						// Rows are inserted from index 0 upward instead of clearing the grid, so
-						// any row definitions already in gridAusencias stay below the generated
-						// ones; unlike the presence grid, existing children and rows are never
-						// removed here.
+						// Rows are inserted from index 0 upward into the grid emptied above.
 						gridAusencias.RowDefinitions.Insert(row + 1, new RowDefinition(GridLength.Star));
 						row++;
 						col = 0;
@@ -511,6 +511,10 @@ namespace EvvoVan.ViewModels.Produccion
                     CreaGridPresencias(DetalleTrabajador.Presencias);
 
 					CreaGridAusencias(DetalleTrabajador.Ausencias);
+
+					// The totals are worked out from this worker's concepts, not kept from the last one.
+					RecalcularPresencias();
+					RecalcularAusencias();
 				}
 			}
 			catch (Exception ex)
