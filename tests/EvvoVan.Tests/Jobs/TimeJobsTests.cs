@@ -65,6 +65,8 @@ public class TimeJobsTests
         await using var host = await RegistroHorasAsync();
         await host.TapAsync("button Grabar Partes");
         await host.TapAsync("button Nuevo parte");
+        await host.Phone.WaitForAsync("button Tienda Centro");
+        Assert.Single(host.Phone.Settle().Split('\n'), l => l.Contains("button Almacén Zaragoza"));
         await host.TapAsync("button Almacén Zaragoza");
         await host.Phone.WaitForAsync("Horas normales");
 
@@ -89,7 +91,8 @@ public class TimeJobsTests
         await host.TapAsync("button Eliminar");
         await host.Phone.WaitForAsync("¿Seguro que quieres borrar este parte?");
         host.Phone.Answer("Sí");
-        await host.TapAsync("button Volver");
+        await host.Phone.WaitForAsync("¡Parte eliminado correctamente!");
+        await host.TapAsync("button Continuar");
 
         Assert.DoesNotContain(Hoy, await host.Phone.WaitForAsync("Horas totales: 7"));
         Assert.DoesNotContain(host.Store.Partes, p => p.Trabajador == 501 && p.FechaParte == DateTime.Today);
@@ -116,6 +119,12 @@ public class TimeJobsTests
 
         await host.Phone.WaitForAsync($"button {Hoy} | Tienda Centro | 5 horas");
         Assert.Contains(host.Store.Partes, p => p.PorConceptos && p.Contrato == 7002 && p.Conceptos.Any(c => c.Codigo == 31 && c.Cantidad == 5));
+
+        await host.TapAsync($"button {Hoy} | Tienda Centro | 5 horas");
+        await host.TapAsync("button Eliminar");
+        await host.Phone.WaitForAsync("¿Seguro que quieres borrar este parte?");
+        host.Phone.Answer("Sí");
+        await host.Phone.WaitForAsync("¡Parte eliminado correctamente!");
     }
 
     [Fact]
@@ -154,6 +163,12 @@ public class TimeJobsTests
         await host.TapAsync("button " + ayer);
         await host.Phone.WaitForAsync("Día: " + ayer);
         Assert.Contains("07:58", host.Phone.Read());
+
+        await host.TapAsync("toolbar Filtros");
+        host.Type("date ", DateTime.Today.AddYears(-1).ToString("d"));
+        host.Phone.Type(host.Phone.Find("label Hasta") + 1, DateTime.Today.AddYears(-1).AddDays(4).ToString("d"));
+        await host.TapAsync("button Actualizar");
+        Assert.DoesNotContain("item ", await host.Phone.WaitForAsync("Sin datos para mostrar"));
     }
 
     [Fact]
@@ -200,6 +215,11 @@ public class TimeJobsTests
         host.Type("edit Horas:", "2");
         await host.TapAsync("button Guardar");
         await host.Phone.WaitForAsync("Presencia: 8 h | Ausencia: 2 h | Producción: 120");
+        await host.TapAsync("button ANA GARCÍA PÉREZ");
+        await host.Phone.WaitForAsync("label ANA GARCÍA PÉREZ");
+        string ana = host.Phone.Settle();
+        Assert.Contains("Total presencia: 0 h", ana);
+        Assert.Single(ana.Split('\n'), l => l.Contains("edit Ausencia justificada"));
 
         host.Phone.Back();
         await host.TapAsync("button Partes de Producción");
