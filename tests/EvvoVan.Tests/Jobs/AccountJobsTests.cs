@@ -29,11 +29,15 @@ public class AccountJobsTests
         await using var host = await JobHost.StartAsync();
         await host.SubmitLogInAsync("pedro.sanchez@correo.es", "Pedro12345");
         await host.Phone.WaitForAsync("Cambio de contraseña");
+        host.Type("Nueva contraseña:", "nueva");
+        await host.TapAsync("Guardar");
+        await host.Phone.WaitForAsync("(Pulse el icono para ver más detalles.)");
 
+        // After a refused password the confirmation is still checked.
         host.Type("Nueva contraseña:", "Nueva1234");
         host.Type("Confirmación nueva contraseña:", "Nueva1235");
         await host.TapAsync("Guardar");
-        await host.TapAsync("Pulse el icono para ver más detalles.");
+        await host.TapAsync("Confirmación nueva contraseña: \"*********\" (Pulse el icono");
         await host.Phone.WaitForAsync("La contraseña y su confirmación no coinciden");
         await host.TapAsync("Aceptar");
 

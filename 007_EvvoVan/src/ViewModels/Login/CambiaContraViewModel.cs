@@ -125,7 +125,7 @@ namespace EvvoVan.ViewModels.Login
 
                 // The confirmation is checked again only when the password passes, because a
                 // change to the password can make a match turn into a mismatch.
-                if (Password.IsValid)
+                if (string.IsNullOrWhiteSpace(Password.Error))
                 {
                     ValidateRepeatPassword();
                 }
