@@ -117,6 +117,18 @@ public class AccountJobsTests
     public async Task TheMandatoryStepsAfterLogIn()
     {
         await using var host = await JobHost.StartAsync();
+        // An earlier user of the same run, whose main page loads again (Mi Perfil and back), logs out.
+        await host.LogInAsync("carmen.lopez@correo.es", "Carmen123");
+        await host.TapAsync("tap Mi Perfil");
+        await host.Phone.WaitForAsync("== //Views_Datos_MisDatosPage");
+        await host.TapAsync("tap Inicio");
+        await host.Phone.WaitForAsync("== //MainPage | ");
+        host.Phone.Settle();
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Cierre de sesión");
+        await host.TapAsync("button Cerrar sesión");
+        await host.Phone.WaitForAsync("== //Views_Inicio_SplashPage | ");
+
         await host.SubmitLogInAsync("luis.martin@correo.es", "Luis12345");
         await host.Phone.WaitForAsync("Aceptación de RGPD");
         await host.TapAsync("Cancelar");

@@ -14,7 +14,7 @@ namespace EvvoVan.Services.Data
   private HttpClient client;
 
   /// <summary>
-  /// The bearer token is fixed when the instance is built.
+  /// Each call sets the bearer token again, so a later user's calls carry that user's token.
   /// </summary>
   public DataCalendario()
   {
@@ -37,6 +37,7 @@ namespace EvvoVan.Services.Data
     // BBDD is sent empty in this request.
     var uri = "api/calendario/getdias?APIUSU=API_USER_PLACEHOLDER&APIPWD=API_PASSWORD_PLACEHOLDER&BBDD=&empresa=" + empresa.ToString() + "&trabajador=" + trabajador.ToString() + "&mes=" + mes.ToString() + "&anho=" + anho.ToString();
 
+    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
     string response = await client.GetStringAsync(uri);
 
     // The body is a JSON-encoded string holding the JSON list, hence two deserializations.
@@ -59,6 +60,7 @@ namespace EvvoVan.Services.Data
    {
     var uri = $"api/calendario/GetDia?BBDD={BBDD}&Empresa={empresa}&Trabajador={trabajador}&Dia={dia}&Mes={mes}&Anho={anho}";
 
+    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
     HttpResponseMessage responseMessage = await client.GetAsync(uri);
 
     if (responseMessage.IsSuccessStatusCode)
@@ -84,6 +86,7 @@ namespace EvvoVan.Services.Data
    {
     var uri = $"api/calendario/GetNumAsignaCuadrante?BBDD={BBDD}&Empresa={empresa}&Trabajador={trabajador}";
 
+    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
     HttpResponseMessage responseMessage = await client.GetAsync(uri).ConfigureAwait(false);
 
     if (responseMessage.IsSuccessStatusCode)
@@ -108,6 +111,7 @@ namespace EvvoVan.Services.Data
 
    try
    {
+    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
     var responseMessage = await client.GetAsync($"api/calendario/GetCalendario?BBDD={BBDD}&Empresa={Empresa}&Trabajador={Trabajador}&FechaDesde={FechaDesde}&FechaHasta={FechaHasta}", tokenSource.Token);
 
     if (responseMessage.IsSuccessStatusCode)

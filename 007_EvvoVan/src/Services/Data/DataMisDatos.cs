@@ -21,8 +21,7 @@ public class DataMisDatos : IDataMisDatos
     Login login;
 
     /// <summary>
-    /// The bearer token is read once, when the service is built. A token that changes later in the
-    /// settings is not seen by this instance until a new one is created.
+    /// Each call sets the bearer token again, so a later user's calls carry that user's token.
     /// </summary>
     public DataMisDatos()
     {
@@ -54,6 +53,7 @@ public class DataMisDatos : IDataMisDatos
     {
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             string response = await client.GetStringAsync("api/MisDatos/GetHaySolicitudes");
 
             var dSiNo = Task.Run(() =>
@@ -83,6 +83,7 @@ public class DataMisDatos : IDataMisDatos
     {
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             string response = await client.GetStringAsync($"api/IRPF/GetTrabajadorConFirmaDigitalAvanzada?BBDD={BBDD}&Empresa={empresa}&Codigo={codigo}");
 
             var dSiNo = Task.Run(() =>
@@ -109,6 +110,7 @@ public class DataMisDatos : IDataMisDatos
     {
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             string response = await client.GetStringAsync($"api/IRPF/GetCertificadoDiscapacidadObligatorio?BBDD={BBDD}&Empresa={Empresa}");
 
             var dSiNo = JsonConvert.DeserializeObject<string>(response);
@@ -132,6 +134,7 @@ public class DataMisDatos : IDataMisDatos
     {
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             // The call blocks on .Result inside an async method. An exception raised here reaches
             // the catch wrapped in an AggregateException, so the "KO-" text shows that wrapper's
             // message.
@@ -169,6 +172,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             string response = await client.GetStringAsync($"api/datos/GetContratosActivos?BBDD={BBDD}&Empresa={empresa}&Trabajador={trabajador}");
 
             // A JSON null body becomes an empty collection rather than null.
@@ -190,6 +194,7 @@ public class DataMisDatos : IDataMisDatos
     {
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var result = await client.PostAsync($"api/MisDatos/DeleteImagen?BBDD={BBDD}&Empresa={Empresa}&Candidato={Candidato}", null);
 
             if (result.IsSuccessStatusCode)
@@ -229,6 +234,7 @@ public class DataMisDatos : IDataMisDatos
 
             var resultado = new StringContent(JsonConvert.SerializeObject(oImagenPerfil), Encoding.UTF8, "application/json");
 
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var request = await client.PostAsync("api/MisDatos/PostActualizarImagen", resultado);
 
             if (request.IsSuccessStatusCode)
@@ -260,6 +266,7 @@ public class DataMisDatos : IDataMisDatos
         {
             var resultado = new StringContent(JsonConvert.SerializeObject(imagen), Encoding.UTF8, "application/json");
             var url = $"api/datos/PostActualizarImagen";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var result = await client.PostAsync(url, resultado);
 
             if (result.IsSuccessStatusCode)
@@ -288,6 +295,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/GetEstudiosPorCodigo?BBDD={BBDD}&Empresa={Empresa}&Codigo={Candidato}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetStringAsync(url);
 
             estudios = Task.Run(() =>
@@ -311,6 +319,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/GetNivelEstudio?BBDD={BBDD}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetStringAsync(url);
 
             // The lookup lists below swallow errors the same way and return an empty collection.
@@ -335,6 +344,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/GetTitulacion?BBDD={BBDD}&Nivel={Nivel}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetStringAsync(url);
 
             titulaciones = Task.Run(() =>
@@ -358,6 +368,7 @@ public class DataMisDatos : IDataMisDatos
             var json = new StringContent(JsonConvert.SerializeObject(estudio), Encoding.UTF8, "application/json");
             var url = $"api/Datos/PostInsertarCandiEstudios?BBDD={BBDD}";
 
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, json);
             if (response.IsSuccessStatusCode)
             {
@@ -382,6 +393,7 @@ public class DataMisDatos : IDataMisDatos
             var json = new StringContent(JsonConvert.SerializeObject(estudio), Encoding.UTF8, "application/json");
             var url = $"api/Datos/PostActualizarCandiEstudios?BBDD={BBDD}";
 
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, json);
             if (response.IsSuccessStatusCode)
             {
@@ -405,6 +417,7 @@ public class DataMisDatos : IDataMisDatos
         {
             var url = $"api/Datos/PostEliminarCandiEstudios?BBDD={BBDD}&ID={codEstudio}";
 
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, null);
             if (response.IsSuccessStatusCode)
             {
@@ -432,6 +445,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetIdiomas?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)
@@ -465,6 +479,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/Datos/GetIdiomasPorCodigo?BBDD={BBDD}&Empresa={Empresa}&Codigo={Candidato}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
@@ -492,6 +507,7 @@ public class DataMisDatos : IDataMisDatos
             var resultado = new StringContent(JsonConvert.SerializeObject(Idioma), Encoding.UTF8, "application/json");
             var url = $"api/datos/PostInsertarCandiIdioma?BBDD={BBDD}";
 
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, resultado);
 
             if (response.IsSuccessStatusCode)
@@ -515,6 +531,7 @@ public class DataMisDatos : IDataMisDatos
         {
             var resultado = new StringContent(JsonConvert.SerializeObject(Idioma), Encoding.UTF8, "application/json");
             var url = $"api/datos/PostActualizarCandiIdioma?BBDD={BBDD}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, resultado);
 
             if (response.IsSuccessStatusCode)
@@ -537,6 +554,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/PostEliminarCandiIdioma?BBDD={BBDD}&ID={ID}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, null);
 
             if (response.IsSuccessStatusCode)
@@ -558,6 +576,7 @@ public class DataMisDatos : IDataMisDatos
     {
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             string response = await client.GetStringAsync("api/MisDatos/GetHayVestuario");
 
             var dSiNo = Task.Run(() =>
@@ -586,6 +605,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/GetVestuario?BBDD={_settingsService.BBDD}&Empresa={_settingsService.Empresa}&Codigo={_settingsService.CodigoCandidato}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetStringAsync(url);
 
             vestuario = Task.Run(() =>
@@ -612,6 +632,7 @@ public class DataMisDatos : IDataMisDatos
             var resultado = new StringContent(JsonConvert.SerializeObject(vestuario), Encoding.UTF8, "application/json");
 
             var url = $"api/datos/PostActualizarVestuario?BBDD={_settingsService.BBDD}&Empresa={_settingsService.Empresa}&Codigo={_settingsService.CodigoCandidato}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var result = await client.PostAsync(url, resultado);
 
             if (result.IsSuccessStatusCode)
@@ -636,6 +657,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/GetExperienciaPorCodigo?BBDD={BBDD}&Empresa={Empresa}&Codigo={Candidato}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetStringAsync(url);
 
             experiencias = Task.Run(() =>
@@ -658,6 +680,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetETT?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)
@@ -684,6 +707,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetAreaFun?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)
@@ -710,6 +734,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetSectores?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)
@@ -736,6 +761,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetPuestos?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)
@@ -763,6 +789,7 @@ public class DataMisDatos : IDataMisDatos
             var json = new StringContent(JsonConvert.SerializeObject(experiencia), Encoding.UTF8, "application/json");
 
             var url = $"api/Datos/PostInsertarCandiExperiencia?BBDD={BBDD}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, json);
 
             if (response.IsSuccessStatusCode)
@@ -787,6 +814,7 @@ public class DataMisDatos : IDataMisDatos
             var json = new StringContent(JsonConvert.SerializeObject(experiencia), Encoding.UTF8, "application/json");
 
             var url = $"api/Datos/PostActualizarCandiExperiencia?BBDD={BBDD}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, json);
 
             if (response.IsSuccessStatusCode)
@@ -810,6 +838,7 @@ public class DataMisDatos : IDataMisDatos
         {
             var url = $"api/Datos/PostEliminarCandiExperiencia?BBDD={BBDD}&ID={codExperiencia}";
 
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, null);
             if (response.IsSuccessStatusCode)
             {
@@ -861,6 +890,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/IRPF/GetDatosIRPF?BBDD={BBDD}&Empresa={Empresa}&Codigo={Codigo}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
@@ -902,6 +932,7 @@ public class DataMisDatos : IDataMisDatos
                 $"IP={Uri.EscapeDataString(IP ?? "")}&" +
                 $"Usuario={Uri.EscapeDataString(Usuario ?? "")}";
 
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, json);
 
             if (response.IsSuccessStatusCode)
@@ -930,6 +961,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/GetEnvioPINFirmaViaEmail?BBDD={BBDD}&Empresa={Empresa}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
@@ -952,6 +984,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/IRPF/PostNuevoCertificado?BBDD={BBDD}&Empresa={Empresa}&Trabajador={Trabajador}&Usuario={Uri.EscapeDataString(Usuario ?? "")}&Clave={Uri.EscapeDataString(Clave ?? "")}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, null);
 
             if (response.IsSuccessStatusCode)
@@ -977,6 +1010,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/GetTienePFX?BBDD={BBDD}&Empresa={Empresa}&Trabajador={Trabajador}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
@@ -998,6 +1032,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/Datos/GetDatosGenerales?BBDD={BBDD}&Empresa={Empresa}&Codigo={Codigo}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
@@ -1025,6 +1060,7 @@ public class DataMisDatos : IDataMisDatos
         {
             var resultado = new StringContent(JsonConvert.SerializeObject(Candidato), Encoding.UTF8, "application/json");
 
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(@"api/Datos/PostActualizarDatosGenerales?BBDD=" + BBDD + "&candi=" + Candidato + "&PropagarNumSS=" 
                 + bPropagaNumSS.ToString(), resultado);
 
@@ -1049,6 +1085,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetTipoIdenti?BBDD=" + BBDD + "&soloNifNie=" + soloNifNie);
 
             if (response.IsSuccessStatusCode)
@@ -1075,6 +1112,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetPaises?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)
@@ -1101,6 +1139,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetNivelesFormativos?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)
@@ -1127,6 +1166,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetMunicipios?BBDD=" + BBDD + "&CodigoPostal=" + CodigoPostal);
 
             if (response.IsSuccessStatusCode)
@@ -1153,6 +1193,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetProvincias?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)
@@ -1179,6 +1220,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetCentros?BBDD=" + BBDD + "&Empresa=" + Empresa);
 
             if (response.IsSuccessStatusCode)
@@ -1208,6 +1250,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/CompruebaNIFDuplicado?BBDD={BBDD}&Empresa={Empresa}&Candidato={Candidato}&NIF={NIF}&TipoIdentificador={TipoIdentificador}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
@@ -1230,6 +1273,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/CompruebaNumSSDuplicado?BBDD={BBDD}&Empresa={Empresa}&Candidato={Candidato}&NumSS={NumSS}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
@@ -1253,6 +1297,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetSiglas?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)
@@ -1281,6 +1326,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/datos/GetCV?BBDD={BBDD}&Empresa={Empresa}&Candidato={Candidato}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
@@ -1308,6 +1354,7 @@ public class DataMisDatos : IDataMisDatos
             var resultado = new StringContent(JsonConvert.SerializeObject(Curriculum), Encoding.UTF8, "application/json");
 
             var url = $"api/datos/PostActualizarCV?BBDD={BBDD}&Empresa={Empresa}&Candidato={Candidato}&Usuario={Usuario}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var result = await client.PostAsync(url, resultado);
 
             if (result.IsSuccessStatusCode)
@@ -1337,6 +1384,7 @@ public class DataMisDatos : IDataMisDatos
             var resultado = new StringContent(JsonConvert.SerializeObject(CV), Encoding.UTF8, "application/json");
 
             var url = $"api/datos/GetTextoCV?BBDD={BBDD}&NombreFichero={NombreFichero}&Empresa={Empresa}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             result = await client.PostAsync(url, resultado);
 
             if (result.IsSuccessStatusCode)
@@ -1358,6 +1406,7 @@ public class DataMisDatos : IDataMisDatos
         try
         {
             var url = $"api/Datos/GetClasificaciones?BBDD={BBDD}&Empresa={Empresa}&Codigo={Codigo}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
@@ -1382,6 +1431,7 @@ public class DataMisDatos : IDataMisDatos
             var json = new StringContent(JsonConvert.SerializeObject(clasificacion), Encoding.UTF8, "application/json");
 
             var url = $"api/Datos/PostClasificacion?BBDD={BBDD}";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.PostAsync(url, json);
 
             if (response.IsSuccessStatusCode)
@@ -1405,6 +1455,7 @@ public class DataMisDatos : IDataMisDatos
 
         try
         {
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             var response = await client.GetAsync("api/Datos/GetNivelesExperiencia?BBDD=" + BBDD);
 
             if (response.IsSuccessStatusCode)

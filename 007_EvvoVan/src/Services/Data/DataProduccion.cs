@@ -25,8 +25,7 @@ namespace EvvoVan.Services.Data
 
         public DataProduccion()
         {
-            // The bearer token is read once here, so a token that changes later is not picked up
-            // by an existing instance.
+            // Each call sets the bearer token again, so a later user's calls carry that user's token.
             _settingsService = (SettingsService)App.miMainPage.SettingsService;
             var settings = ((Microsoft.Extensions.Configuration.IConfiguration)MauiProgram.Services.GetService(typeof(Microsoft.Extensions.Configuration.IConfiguration)))!.GetRequiredSection("Settings").Get<AppSettings>();
             // The trailing slash matters: without it, relative paths such as
@@ -54,6 +53,7 @@ namespace EvvoVan.Services.Data
 
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 // A null token source falls back to CancellationToken.None, meaning the request
                 // cannot be cancelled and only the client timeout ends it.
                 var response = await client.GetAsync($"api/partesproduccion/GetCentros?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Trabajador={Trabajador}", tokenSource?.Token ?? CancellationToken.None);
@@ -89,6 +89,7 @@ namespace EvvoVan.Services.Data
 
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var response = await client.GetAsync($"api/partesproduccion/GetCabeceraParte?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Trabajador={Trabajador}&Centro={Centro}&Cliente={Cliente}&CentroCliente={CentroCliente}", tokenSource?.Token ?? CancellationToken.None);
 
                 if (response.IsSuccessStatusCode)
@@ -114,6 +115,7 @@ namespace EvvoVan.Services.Data
 
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 // The boolean is interpolated as "True" or "False"; the server must accept that
                 // casing.
                 var response = await client.GetAsync($"api/partesproduccion/GetTrabajadoresConCuadrante?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Centro={Centro}&Cliente={Cliente}&CentroCliente={CentroCliente}&Trabajador={Trabajador}&Fecha={EscapeQuery(Fecha)}&TrabajadorGrabaProduccion={TrabajadorGrabaProduccion}", tokenSource?.Token ?? CancellationToken.None);
@@ -147,6 +149,7 @@ namespace EvvoVan.Services.Data
             {
                 var stringContent = new StringContent(JsonConvert.SerializeObject(Trabajador), Encoding.UTF8, "application/json");
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var response = await client.PostAsync($"api/partesproduccion/GetDetalleTrabajador?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Centro={Centro}&Cliente={Cliente}&CentroCliente={CentroCliente}&Fecha={EscapeQuery(Fecha)}&TrabajadorGrabaProduccion={TrabajadorGrabaProduccion}", stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -178,6 +181,7 @@ namespace EvvoVan.Services.Data
             {
                 var stringContent = new StringContent(JsonConvert.SerializeObject(Trabajador), Encoding.UTF8, "application/json");
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var response = await client.PostAsync($"api/partesproduccion/UpdateDetalleTrabajador?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Centro={Centro}&Cliente={Cliente}&CentroCliente={CentroCliente}&Fecha={EscapeQuery(Fecha)}", stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -203,6 +207,7 @@ namespace EvvoVan.Services.Data
 
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 // The POST has no body; every argument travels in the query string.
                 var response = await client.PostAsync($"api/partesproduccion/PostCerrarDia?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Centro={Centro}&Cliente={Cliente}&CentroCliente={CentroCliente}&Trabajador={Trabajador}&Fecha={EscapeQuery(Fecha)}&TrabajadorGrabaProduccion={TrabajadorGrabaProduccion}", null);
 

@@ -34,8 +34,7 @@ namespace EvvoVan.Services.Data
             var settings = ((Microsoft.Extensions.Configuration.IConfiguration)MauiProgram.Services.GetService(typeof(Microsoft.Extensions.Configuration.IConfiguration)))!.GetRequiredSection("Settings").Get<AppSettings>();
 
             client.BaseAddress = new Uri(settings.APIBackendUrl + "/");
-            // The token is fixed at construction; later changes to TokenAcceso need a new
-            // instance.
+            // Each call sets the token again, so a later user's calls carry that user's token.
             client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
         }
 
@@ -48,6 +47,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var response = await client.GetAsync($"api/Redirect/GetRedirect?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Candidato={Candidato}&Trabajador={Trabajador}&iPaso={iPaso}");
                 if (response.IsSuccessStatusCode)
                 {
@@ -74,6 +74,7 @@ namespace EvvoVan.Services.Data
                 // escaped, not as raw text.
                 var stringContent = new StringContent(JsonConvert.SerializeObject(AvisoLegal), Encoding.UTF8, "application/json");
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var response = await client.PostAsync($"api/Redirect/AceptarRGPD?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Candidato={Candidato}", stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -101,6 +102,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var response = await client.GetAsync($"api/Redirect/GenerarEnviarPIN?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Candidato={Candidato}&Trabajador={Trabajador}&TipoDocumento={EscapeQuery(TipoDocumento)}&Usuario={EscapeQuery(Usuario)}&IP={EscapeQuery(IP)}&Centro={Centro}&Contrato={Contrato}&TipoContratoOtros={EscapeQuery(TipoContratoOtros)}&TipoDocContratoOtros={EscapeQuery(TipoDocContratoOtros)}&FechaVencRecMed={EscapeQuery(FechaVencRecMed)}&RdEmpresa={RdEmpresa}&RdCentro={RdCentro}&Contador={Contador}");
 
                 if (response.IsSuccessStatusCode)
@@ -130,6 +132,7 @@ namespace EvvoVan.Services.Data
             {
                 var stringContent = new StringContent(JsonConvert.SerializeObject(ListFirmaDocumentos), Encoding.UTF8, "application/json");
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var response = await client.PostAsync($"api/Redirect/GenerarEnviarPINConListaEnvios?BBDD={EscapeQuery(BBDD)}&TipoDocumento={EscapeQuery(Tipo)}&Empresa={Empresa}&Candidato={Candidato}&Usuario={EscapeQuery(Usuario)}&IP={EscapeQuery(IP)}", stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -153,6 +156,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 // The PIN and the password go in the query string of a GET. Both are URL-escaped
                 // so that special characters survive, and the key name contains 'ñ', which the
                 // server must match exactly.
@@ -181,6 +185,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 // All values, including the PIN, go in the query of a body-less POST.
                 var response = await client.PostAsync($"api/Redirect/AceptarAutorizacionFD?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Candidato={Candidato}&Trabajador={Trabajador}&Usuario={EscapeQuery(Usuario)}&IP={EscapeQuery(IP)}&PIN={EscapeQuery(PIN)}&Dispositivo={EscapeQuery(Dispositivo)}&Contraseña={EscapeQuery(Contraseña)}", null);
 
@@ -205,6 +210,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 // An IBAN left at its empty default is still sent, as an empty value.
                 var response = await client.PostAsync($"api/Redirect/AceptarComprobacionIBAN?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Candidato={Candidato}&Trabajador={Trabajador}&Usuario={EscapeQuery(Usuario)}&IP={EscapeQuery(IP)}&PIN={EscapeQuery(PIN)}&Dispositivo={EscapeQuery(Dispositivo)}&Contraseña={EscapeQuery(Contraseña)}&IBAN={EscapeQuery(IBAN)}", null);
 
@@ -229,6 +235,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 // The IRPF figures are sent as strings exactly as given; no numeric formatting is
                 // applied here.
                 var response = await client.PostAsync($"api/Redirect/AceptarSolicitudCambioIRPF?BBDD={EscapeQuery(BBDD)}&Empresa={Empresa}&Candidato={Candidato}&Trabajador={Trabajador}&CodSolicitud={EscapeQuery(CodSolicitud)}&IrpfSolicitado={EscapeQuery(IrpfSolicitado)}&EjercicioIRPF={EscapeQuery(EjercicioIRPF)}&Usuario={EscapeQuery(Usuario)}&IP={EscapeQuery(IP)}&PIN={EscapeQuery(PIN)}&Dispositivo={EscapeQuery(Dispositivo)}&Contraseña={EscapeQuery(Contraseña)}", null);

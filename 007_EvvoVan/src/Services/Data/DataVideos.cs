@@ -37,7 +37,7 @@ internal class DataVideos : IDataVideos
             // The trailing slash makes relative paths like "api/Videos/..." resolve under the
             // configured base path instead of replacing its last segment.
             client.BaseAddress = new Uri(appSettings!.APIBackendUrl + "/");
-            // The token is read once here, so a token changed later is not seen by this instance.
+            // Each call sets the token again, so a later user's calls carry that user's token.
             client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
         }
         catch (Exception ex)
@@ -55,6 +55,7 @@ internal class DataVideos : IDataVideos
         try
         {
 
+            client!.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             string json = await client!.GetStringAsync($"api/Videos/GetVideos?BBDD={BBDD}&empresa={empresa}&trabajador={trabajador}&estado={estado}");
             collectionVideos = await Task.Run(() => { return JsonConvert.DeserializeObject<ObservableCollection<Video>>(json); });
 
@@ -79,6 +80,7 @@ internal class DataVideos : IDataVideos
         try
         {
 
+            client!.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             response = await client!.PostAsync($"api/videos/PostActualizarVideo?BBDD={BBDD}&id={id}&trabajador={trabajador}&usuario={usuario}&fecha={fecha}&IP={IP}", null);
 
             if (response != null && response.IsSuccessStatusCode)
