@@ -36,6 +36,10 @@ namespace EvvoVan
 
                 dataPresencias = MauiProgram.Services.GetService<IDataPresencias>();
 
+                // Taken off screen, the page loads again once shown (BoxView_Loaded), so meanwhile
+                // it holds no loaded token.
+                Unloaded += (s, e) => sTokenCargadoInicialmente = "";
+
                 viewModel.UpdateMapa += () =>
                 {
                     if (viewModel.MapaOfertas == null || string.IsNullOrWhiteSpace(viewModel.MapaOfertas.Mapa))
@@ -274,6 +278,11 @@ namespace EvvoVan
         {
             try
             {
+                // Back from a change of connection without leaving the screen, the page loads the
+                // session switched to.
+                if (App.miMainPage.HuboCambioConexion && sTokenCargadoInicialmente != "" && sTokenCargadoInicialmente != App.miMainPage.SettingsService.TokenAcceso)
+                    BoxView_Loaded(null, null);
+
                 // The redirect runs only after a successful login, when Obligatorio is set and no
                 // password change is being requested.
                 if (viewModel.LoginCorrecto && App.miMainPage.SettingsService.Obligatorio && !App.miMainPage.SettingsService.SolicitarCambioContra)

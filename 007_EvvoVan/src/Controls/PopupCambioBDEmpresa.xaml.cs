@@ -55,7 +55,7 @@ public partial class PopupCambioBDEmpresa : CommunityToolkit.Maui.Views.Popup
 			await Task.Delay(120);
 
 			Close();
-			App.miMainPage.CurrentItem = App.miMainPage.Items[15];
+			App.miMainPage.HuboCambioConexion = true;
 
 			Page vistaActual = Shell.Current.Navigation.NavigationStack.LastOrDefault();
 			// Takes the route text after the last underscore and compares it, ignoring case, with
@@ -111,7 +111,7 @@ public partial class PopupCambioBDEmpresa : CommunityToolkit.Maui.Views.Popup
 		try
 		{
 			Close();
-			App.miMainPage.CurrentItem = App.miMainPage.Items[15];
+			App.miMainPage.HuboCambioConexion = true;
 			values.Add("NUEVACONEXION", "S");
 			await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageLogin.PageRoute, values, true);
 		}

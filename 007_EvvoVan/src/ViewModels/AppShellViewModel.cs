@@ -204,9 +204,10 @@ public partial class AppShellViewModel : ObservableObject
                         NombreOfertas = App.miMainPage.Login.NombreOfertas;
                 }
 
-                // During login the app moves to shell item 2 and pops the login page. The pop is
-                // not awaited, so it runs alongside the item change.
-                if (App.miMainPage.EnProcesoLogin && App.miMainPage.CurrentItem != App.miMainPage.Items[2])
+                // During login the app moves to shell item 2 and pops the login page (on a change of
+                // connection it may lie on item 2 itself). The pop is not awaited, so it runs
+                // alongside the item change.
+                if (App.miMainPage.EnProcesoLogin && (App.miMainPage.CurrentItem != App.miMainPage.Items[2] || App.miMainPage.HuboCambioConexion))
                 {
                     App.miMainPage.NavigationService.PopAsync();
                     App.miMainPage.CurrentItem = App.miMainPage.Items[2];

@@ -207,10 +207,16 @@ public class AccountJobsTests
         await host.TapAsync("tap 0001 | |  Trabajo Temporal Demo S.L.");
         await host.TapAsync("button Aceptar");
 
-        // The worker's session of company 1 again: its modules are back in the side menu.
+        // The worker's session of company 1 again: its dashboard and its modules in the side menu.
+        await host.Phone.WaitForAsync("Tienes documentos pendientes de firma");
         await host.TapAsync("tap Más");
         await host.Phone.WaitForAsync("menu Firma de Documentos");
-        host.Phone.Settle();
+
+        // A new connection opens the log-in page and stays there.
+        await host.TapAsync("menu Cambiar empresa");
+        await host.TapAsync("button Nueva conexión");
+        await host.Phone.WaitForAsync("Views_Login_LoginPage | Inicio de sesión");
+        Assert.StartsWith("== //MainPage/Views_Login_LoginPage | ", host.Phone.Settle());
     }
 
     static async Task LogInToCompanyAsync(JobHost host, int empresa)
