@@ -98,7 +98,8 @@ public class TimeJobsTests
     [Fact]
     public async Task UnderCritAReportByConceptsIsSavedForTheChosenContract()
     {
-        await using var host = await JobHost.StartAsync();
+        // The client's settings name CRIT, and no database or company.
+        await using var host = await JobHost.StartAsync(settings: new Dictionary<string, string> { ["Particularidades"] = "CRIT" });
         host.Store.Usuarios.Where(u => u.Usuario == "ana.garcia@correo.es").ToList().ForEach(u => u.Modulos.Particularidades = "CRIT");
         await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
         await host.TapAsync("Registro de horas");
