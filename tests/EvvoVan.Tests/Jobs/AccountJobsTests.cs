@@ -308,11 +308,22 @@ public class AccountJobsTests
         await using var host = await JobHost.StartAsync();
         await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123");
 
-        await host.TapAsync("button Eliminar mi cuenta");
-        await host.Phone.WaitForAsync("¿Estás seguro de que quieres eliminar tu cuenta?");
-        host.Phone.Answer("Sí, eliminar");
-        await host.Phone.WaitForAsync("Usuario carmen.lopez@correo.es eliminado con éxito.");
-        host.Phone.Answer("Aceptar");
+        async Task EliminarAsync(string aviso)
+        {
+            await host.TapAsync("button Eliminar mi cuenta");
+            await host.Phone.WaitForAsync("¿Estás seguro de que quieres eliminar tu cuenta?");
+            host.Phone.Answer("Sí, eliminar");
+            await host.Phone.WaitForAsync(aviso);
+            host.Phone.Answer("Aceptar");
+        }
+
+        // Gone meanwhile (deleted from a second phone): the backend refuses the call and the session stays.
+        var cuenta = host.Store.Usuarios.Single(u => u.Usuario == "carmen.lopez@correo.es");
+        host.Store.Usuarios.Remove(cuenta);
+        await EliminarAsync("No se ha podido eliminar el usuario. Ha ocurrido un problema inesperado");
+        host.Store.Usuarios.Add(cuenta);
+
+        await EliminarAsync("Usuario carmen.lopez@correo.es eliminado con éxito.");
 
         await host.SubmitLogInAsync("carmen.lopez@correo.es", "Carmen123");
         await host.Phone.WaitForAsync("El usuario no existe.");

@@ -144,15 +144,13 @@ public class DataMisDatos : IDataMisDatos
                 $"{((BBDD != null && BBDD != "") ? "&BBDD=" + BBDD : "")}",
                 null).Result;
 
-            // A non-success status returns null rather than a "KO-" text, so callers have to
-            // handle null as well as a "KO-" prefix.
             if (resultado.IsSuccessStatusCode)
             {
                 return JsonConvert.DeserializeObject<string>(await resultado.Content.ReadAsStringAsync());
             }
             else
             {
-                return null;
+                return "KO-Ha ocurrido un problema inesperado intentando eliminar el usuario.";
             }
 
         }

@@ -166,7 +166,8 @@ public partial class ConfiguracionViewModel : ViewModelBase
 
                 if (sError != null && sError.Contains("KO"))
                 {
-                    await App.miMainPage.DisplayAlert("Información", "No se ha podido eliminar el usuario. " + sError.Split(';')[1], "Aceptar");
+                    // The reason follows "KO;" (the backend's answer) or "KO-" (a failed call).
+                    await App.miMainPage.DisplayAlert("Información", "No se ha podido eliminar el usuario. " + sError.Substring(3), "Aceptar");
                 }
                 else
                 {
