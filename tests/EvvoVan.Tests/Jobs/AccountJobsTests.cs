@@ -29,11 +29,15 @@ public class AccountJobsTests
         await using var host = await JobHost.StartAsync();
         await host.SubmitLogInAsync("pedro.sanchez@correo.es", "Pedro12345");
         await host.Phone.WaitForAsync("Cambio de contraseña");
+        host.Type("Nueva contraseña:", "nueva");
+        await host.TapAsync("Guardar");
+        await host.Phone.WaitForAsync("(Pulse el icono para ver más detalles.)");
 
+        // After a refused password the confirmation is still checked.
         host.Type("Nueva contraseña:", "Nueva1234");
         host.Type("Confirmación nueva contraseña:", "Nueva1235");
         await host.TapAsync("Guardar");
-        await host.TapAsync("Pulse el icono para ver más detalles.");
+        await host.TapAsync("Confirmación nueva contraseña: \"*********\" (Pulse el icono");
         await host.Phone.WaitForAsync("La contraseña y su confirmación no coinciden");
         await host.TapAsync("Aceptar");
 
@@ -114,6 +118,18 @@ public class AccountJobsTests
     public async Task TheMandatoryStepsAfterLogIn()
     {
         await using var host = await JobHost.StartAsync();
+        // An earlier user of the same run, whose main page loads again (Mi Perfil and back), logs out.
+        await host.LogInAsync("carmen.lopez@correo.es", "Carmen123");
+        await host.TapAsync("tap Mi Perfil");
+        await host.Phone.WaitForAsync("== //Views_Datos_MisDatosPage");
+        await host.TapAsync("tap Inicio");
+        await host.Phone.WaitForAsync("== //MainPage | ");
+        host.Phone.Settle();
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Cierre de sesión");
+        await host.TapAsync("button Cerrar sesión");
+        await host.Phone.WaitForAsync("== //Views_Inicio_SplashPage | ");
+
         await host.SubmitLogInAsync("luis.martin@correo.es", "Luis12345");
         await host.Phone.WaitForAsync("Aceptación de RGPD");
         await host.TapAsync("Cancelar");
@@ -192,10 +208,16 @@ public class AccountJobsTests
         await host.TapAsync("tap 0001 | |  Trabajo Temporal Demo S.L.");
         await host.TapAsync("button Aceptar");
 
-        // The worker's session of company 1 again: its modules are back in the side menu.
+        // The worker's session of company 1 again: its dashboard and its modules in the side menu.
+        await host.Phone.WaitForAsync("Tienes documentos pendientes de firma");
         await host.TapAsync("tap Más");
         await host.Phone.WaitForAsync("menu Firma de Documentos");
-        host.Phone.Settle();
+
+        // A new connection opens the log-in page and stays there.
+        await host.TapAsync("menu Cambiar empresa");
+        await host.TapAsync("button Nueva conexión");
+        await host.Phone.WaitForAsync("Views_Login_LoginPage | Inicio de sesión");
+        Assert.StartsWith("== //MainPage/Views_Login_LoginPage | ", host.Phone.Settle());
     }
 
     static async Task LogInToCompanyAsync(JobHost host, int empresa)
@@ -287,11 +309,22 @@ public class AccountJobsTests
         await using var host = await JobHost.StartAsync();
         await PreferenciasAsync(host, "carmen.lopez@correo.es", "Carmen123");
 
-        await host.TapAsync("button Eliminar mi cuenta");
-        await host.Phone.WaitForAsync("¿Estás seguro de que quieres eliminar tu cuenta?");
-        host.Phone.Answer("Sí, eliminar");
-        await host.Phone.WaitForAsync("Usuario carmen.lopez@correo.es eliminado con éxito.");
-        host.Phone.Answer("Aceptar");
+        async Task EliminarAsync(string aviso)
+        {
+            await host.TapAsync("button Eliminar mi cuenta");
+            await host.Phone.WaitForAsync("¿Estás seguro de que quieres eliminar tu cuenta?");
+            host.Phone.Answer("Sí, eliminar");
+            await host.Phone.WaitForAsync(aviso);
+            host.Phone.Answer("Aceptar");
+        }
+
+        // Gone meanwhile (deleted from a second phone): the backend refuses the call and the session stays.
+        var cuenta = host.Store.Usuarios.Single(u => u.Usuario == "carmen.lopez@correo.es");
+        host.Store.Usuarios.Remove(cuenta);
+        await EliminarAsync("No se ha podido eliminar el usuario. Ha ocurrido un problema inesperado");
+        host.Store.Usuarios.Add(cuenta);
+
+        await EliminarAsync("Usuario carmen.lopez@correo.es eliminado con éxito.");
 
         await host.SubmitLogInAsync("carmen.lopez@correo.es", "Carmen123");
         await host.Phone.WaitForAsync("El usuario no existe.");
