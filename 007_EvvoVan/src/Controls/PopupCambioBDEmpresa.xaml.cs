@@ -56,6 +56,7 @@ public partial class PopupCambioBDEmpresa : CommunityToolkit.Maui.Views.Popup
 
 			Close();
 			App.miMainPage.HuboCambioConexion = true;
+			App.miMainPage.CurrentItem = App.miMainPage.Items[15];
 
 			Page vistaActual = Shell.Current.Navigation.NavigationStack.LastOrDefault();
 			// Takes the route text after the last underscore and compares it, ignoring case, with
@@ -111,6 +112,7 @@ public partial class PopupCambioBDEmpresa : CommunityToolkit.Maui.Views.Popup
 		try
 		{
 			Close();
+			// A new connection's log-in page opens over the current page, so cancelling it goes back there.
 			App.miMainPage.HuboCambioConexion = true;
 			values.Add("NUEVACONEXION", "S");
 			await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageLogin.PageRoute, values, true);

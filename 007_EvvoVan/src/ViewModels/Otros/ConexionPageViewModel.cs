@@ -36,6 +36,10 @@ namespace EvvoVan.ViewModels.Otros
             var helper = new FuncionesGlobales();
             MostrarTextoNoHayInternet = false;
             IsOcupado = true;
+            // On a change of connection the log-in page opened over this one logs in: this page
+            // only shows that it is connecting.
+            if (App.miMainPage.HuboCambioConexion)
+                return;
             try
             {
                 // The internet and API checks run only when no login has been activated yet, so
