@@ -328,6 +328,17 @@ public class AccountJobsTests
 
         await host.SubmitLogInAsync("carmen.lopez@correo.es", "Carmen123");
         await host.Phone.WaitForAsync("El usuario no existe.");
+
+        // The next user of the phone: the Chats page the deleted account opened (its Preferencias
+        // still on top) loads her chats with her own token.
+        host.Phone.Answer("OK");
+        await host.TapAsync("button Cancelar");
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Chats");
+        await host.Phone.WaitForAsync("Preferencias");
+        host.Phone.Back();
+        await host.Phone.WaitForAsync("Reconocimiento médico");
     }
 
     [Fact]

@@ -40,6 +40,7 @@ namespace EvvoVan.Services.Data
 
             try
             {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var responseMessage = await client.GetAsync($"api/Contactar/GetMotivosContacto?BBDD={BBDD}");
                 if (responseMessage.IsSuccessStatusCode)
                     result = JsonConvert.DeserializeObject<ObservableCollection<Motivo>>
@@ -70,6 +71,7 @@ namespace EvvoVan.Services.Data
             {
                 var contentJson = new StringContent(JsonConvert.SerializeObject(contactar), Encoding.UTF8, "application/json");
 
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 // The company goes in the query string as well as in the serialized body.
                 var responseMessage = await client.PostAsync($"api/contactar/PostContactar?BBDD={BBDD}&Empresa={contactar.Empresa}", contentJson);
                 if (responseMessage.IsSuccessStatusCode)
@@ -96,6 +98,7 @@ namespace EvvoVan.Services.Data
 
             try
             {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var responseMessage = await client.GetAsync($"api/Contactar/GetRRSS?BBDD={BBDD}&Empresa={Empresa}");
 
                 if (responseMessage.IsSuccessStatusCode)

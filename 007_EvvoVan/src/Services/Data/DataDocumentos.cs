@@ -10,8 +10,8 @@ namespace EvvoVan.Services.Data
 {
     /// <summary>
     /// Data service for document endpoints. Every call goes through one HttpClient whose base
-    /// address and bearer token are fixed in the constructor, so a token changed later in settings
-    /// is not picked up by an existing instance.
+    /// address is fixed in the constructor; each call sets the bearer token again, so a later
+    /// user's calls carry that user's token.
     /// </summary>
     public class DataDocumentos: IDataDocumentos
     {
@@ -61,6 +61,7 @@ namespace EvvoVan.Services.Data
                 if (dFecha != null)
                     sFecha = ((DateTime)dFecha).ToString("dd/MM/yyyy");
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 var json = await client.GetStringAsync($"api/documentos/GetCertificadosIRPF?BBDD={_settingsService!.BBDD}&Empresa={empresaCertificado}" +
                                                               $"&Trabajador={_settingsService.Trabajador}&Ejercicio={ejercicio}&Fecha={sFecha}&Usuario={_settingsService.Usuario}", TokenSource.Token);
 
@@ -97,6 +98,7 @@ namespace EvvoVan.Services.Data
                 var strLlamada = $"api/documentos/GetDocumentosPorEmpresa?BBDD={_settingsService!.BBDD}&Empresa={_settingsService.Empresa}&Trabajador={_settingsService.Trabajador}";
                 strLlamada += $"&FechaDesde={strFechaDesde}&FechaHasta={strFechaHasta}&TipoDocumento={sTipoDocumento}";
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 var json = await client.GetStringAsync(strLlamada, TokenSource.Token);
 
                 // If the response body is the JSON literal null, this assigns null, so callers can
@@ -124,6 +126,7 @@ namespace EvvoVan.Services.Data
                 var strLlamada = $"api/documentos/GetDocumentosPorTrabajador?BBDD={_settingsService!.BBDD}&Empresa={_settingsService.Empresa}&Trabajador={_settingsService.Trabajador}";
                 strLlamada += $"&Candidato={_settingsService.CodigoCandidato}&FechaDesde={strFechaDesde}&FechaHasta={strFechaHasta}&TipoDocumento={sTipoDocumento}";
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 var json = await client.GetStringAsync(strLlamada, TokenSource.Token);
 
                 documentos = await Task.Run(() => Newtonsoft.Json.JsonConvert.DeserializeObject<ObservableCollection<Documento>>(json));
@@ -148,6 +151,7 @@ namespace EvvoVan.Services.Data
                 strLlamada = $"api/documentos/GetDocumentoByID?BBDD={iBBDD}&Empresa={documento.Empresa}&Centro={documento.Centro}";
                 strLlamada += $"&TipoEntidad={documento.TipoEntidad}&Entidad={documento.Entidad}&TipoDocumento={documento.TipoDocumento!.Codigo}&Contador={documento.Contador}";
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 var json = await client.GetStringAsync(strLlamada);
 
                 sDocumento = await Task.Run(() => Newtonsoft.Json.JsonConvert.DeserializeObject<String>(json));
@@ -183,6 +187,7 @@ namespace EvvoVan.Services.Data
                 var strLlamada = $"api/documentos/GetNominas?BBDD={_settingsService!.BBDD}&Empresa={_settingsService.Empresa}&Trabajador={_settingsService.Trabajador}" +
                                  $"&FechaDesde={strFechaDesde}&FechaHasta={strFechaHasta}&TipoDocumento={strTipoDocumento}";
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 var response = await client.GetStringAsync(strLlamada, TokenSource.Token);
 
                 documentos = await Task.Run(() => Newtonsoft.Json.JsonConvert.DeserializeObject<ObservableCollection<Documento>>(response));
@@ -214,6 +219,7 @@ namespace EvvoVan.Services.Data
 
                 HttpResponseMessage response;
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 // Calls without a token source are not cancellable.
                 if (TokenSource == null)
                     response = await client.GetAsync(url);
@@ -255,6 +261,7 @@ namespace EvvoVan.Services.Data
 
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 var response = await client.GetAsync($"api/documentos/GetTipoDocumentosObligatoriosNoProporcionados?BBDD={BBDD}&Empresa={Empresa}&Trabajador={Trabajador}");
 
                 if (response.IsSuccessStatusCode)
@@ -281,6 +288,7 @@ namespace EvvoVan.Services.Data
                 strLlamada = $"api/documentos/GetEmpresasCertificadoIRPF?BBDD={iBBDD}&Empresa={_settingsService.Empresa}";
                 strLlamada += $"&Candidato={_settingsService.CodigoCandidato}&Ejercicio={sEjercicio}";
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 // A missing token source falls back to CancellationToken.None.
                 var json = await client.GetStringAsync(strLlamada, TokenSource?.Token ?? CancellationToken.None);
 
@@ -302,6 +310,7 @@ namespace EvvoVan.Services.Data
             {
                 var enviarDocumento = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(documento), System.Text.Encoding.UTF8, "application/json");
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync($"api/documentos/PostDocumento?" +
                             $"BBDD={_settingsService!.BBDD}&Candidato={_settingsService.CodigoCandidato}&Usuario={_settingsService.Usuario}", enviarDocumento);
 
@@ -331,6 +340,7 @@ namespace EvvoVan.Services.Data
                 // month 3 of 2024 gives "032024".
                 strLlamada += $"&Numero={nomina.NumRecibo}&MesAnioLiq={nomina.MesLiquidacion.ToString().PadLeft(2, '0') + nomina.AnyoLiquidacion.ToString()}&Usuario={_settingsService.Usuario}";
 
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService!.TokenAcceso);
                 var json = await client.GetStringAsync(strLlamada);
 
                 Documento docu2 = await Task.Run(() => Newtonsoft.Json.JsonConvert.DeserializeObject<Documento>(json));

@@ -22,10 +22,10 @@ namespace EvvoVan.Services.Data
         string sParticularidades;
 
         /// <summary>
-        /// The base address and bearer token are fixed here, from the "Settings" section and the
-        /// token held at construction time. If any step throws, the exception is swallowed and the
-        /// client is left without them, so each later request fails inside its own try and comes
-        /// back as "KO-" plus the exception text.
+        /// The base address is fixed here, from the "Settings" section; each call sets the bearer
+        /// token again, so a later user's calls carry that user's token. If any step throws, the
+        /// exception is swallowed and the client is left without its base address, so each later
+        /// request fails inside its own try and comes back as "KO-" plus the exception text.
         /// </summary>
         public DataFirma()
         {
@@ -39,9 +39,7 @@ namespace EvvoVan.Services.Data
                 var appSettings = configuration.GetRequiredSection("Settings").Get<AppSettings>();
                 client.BaseAddress = new Uri(appSettings.APIBackendUrl + "/");
 
-                // This holds the token value read now. A token renewed later is not seen by the
-                // other methods; only GetHayDocumentosPendientesFirma sets the header again before
-                // its request.
+                // Each call sets the token again, so a later user's calls carry that user's token.
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(
                       "Bearer", _settingsService.TokenAcceso
                     );
@@ -82,6 +80,7 @@ namespace EvvoVan.Services.Data
                 slink = String.Format("api/firma/GetFirmaDocs?BBDD={0}&Empresa={1}&Trabajador={2}&FechaDesde={3}&FechaHasta={4}&Ambito={5}" ,
                     BBDD, Empresa, Trabajador,FechaDesde.ToShortDateString(), FechaHasta.ToShortDateString(),ambitodatos);
 
+                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                     HttpResponseMessage response = await client.GetAsync(slink);
 
                     if (response.IsSuccessStatusCode)
@@ -134,6 +133,7 @@ namespace EvvoVan.Services.Data
                 slink = String.Format("api/firma/GetFirmaDocsRel?BBDD={0}&Empresa={1}&Centro={2}&Contrato={3}&Accion={4}&Entidad={5}&Contador={6}&TipoEntidad={7}&TipoDocumento={8}"  ,BBDD, 
                     Empresa, Centro,Contrato,Accion,Entidad,Contador,TipoEntidad,TipoDocumento);
 
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.GetAsync(slink);
 
                 if (response.IsSuccessStatusCode)
@@ -176,6 +176,7 @@ namespace EvvoVan.Services.Data
                 var uri = "api/firma/PostObtieneRecMed?BBDD=" + BBDD;
                 string json = JsonConvert.SerializeObject(FirmaDocumento);
                 var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync(uri,stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -216,6 +217,7 @@ namespace EvvoVan.Services.Data
                 // The body is the query string itself serialized as a JSON string literal, so the
                 // same values travel both in the URL and in the body.
                 var stringContent = new StringContent(JsonConvert.SerializeObject(querystring), Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync("api/firma/PostGuardaRecMed" + querystring, stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -263,6 +265,7 @@ namespace EvvoVan.Services.Data
                 var stringContent = new StringContent(JsonConvert.SerializeObject(docVisualizado), 
                     Encoding.UTF8, "application/json");
 
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync("api/firma/PostVisualizado?Empresa="+ Empresa, stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -310,6 +313,7 @@ namespace EvvoVan.Services.Data
 
                 var uri = "api/firma/PostTodosVisualizados";
                 var stringContent = new StringContent(JsonConvert.SerializeObject(docVisualizado), Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync(uri, stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -343,6 +347,7 @@ namespace EvvoVan.Services.Data
                
                 var uri = "api/firma/PostTodosEnviosVisualizados?Trabajador="+ Trabajador;
                 var stringContent = new StringContent(JsonConvert.SerializeObject(Lista), Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync(uri, stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -399,6 +404,7 @@ namespace EvvoVan.Services.Data
 
                 var uri = "api/firma/PostAceptadoRechazado";
                 var stringContent = new StringContent(JsonConvert.SerializeObject(firmadocacerec), Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync(uri, stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -455,6 +461,7 @@ namespace EvvoVan.Services.Data
 
                 var uri = "api/firma/PostTodosAceptadosRechazados";
                 var stringContent = new StringContent(JsonConvert.SerializeObject(firmadocacerec), Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync(uri, stringContent);
 
                 if (response.IsSuccessStatusCode)
@@ -520,6 +527,7 @@ namespace EvvoVan.Services.Data
 
                 var uri = "api/firma/PostFirmaDocumento?BBDD=" + BBDD;
                 var stringContent = new StringContent(JsonConvert.SerializeObject(firmadocenv), Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync(uri, stringContent);
 
                 if (response.IsSuccessStatusCode)

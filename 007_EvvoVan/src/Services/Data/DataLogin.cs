@@ -307,6 +307,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.GetAsync($"api/UpdatePWD?BBDD={Uri.EscapeDataString(BBDD ?? "")}&Empresa={Empresa}&Candidato={Candidato}&Usuario={Uri.EscapeDataString(Usuario ?? "")}&PWD={Uri.EscapeDataString(PWD ?? "")}");
                 if (response.IsSuccessStatusCode)
                 {
@@ -329,6 +330,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.GetAsync($"api/ComprobarContraseña?BBDD={Uri.EscapeDataString(BBDD ?? "")}&Empresa={Empresa}&Candidato={Candidato}&Usuario={Uri.EscapeDataString(Usuario ?? "")}&Contraseña={Uri.EscapeDataString(Contraseña ?? "")}");
                 if (response.IsSuccessStatusCode)
                 {

@@ -43,6 +43,7 @@ namespace EvvoVan.Services.Data
 
                 try
                 {
+                    client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                     using HttpResponseMessage httpResponse = await client.GetAsync($"GetParamWeb?BBDD={BBDD}" +
                                                         $"&Parametro={ Parametro }" +
                                                         $"&Empresa={ Empresa }" +

@@ -43,8 +43,7 @@ namespace EvvoVan.Services.Data
                 // Inicializar cliente rest
                 AppSettings appSettings = ((IConfiguration)MauiProgram.Services.GetService(typeof(IConfiguration))).GetRequiredSection("Settings").Get<AppSettings>();
                 client.BaseAddress = new Uri(appSettings.APIBackendUrl + "/");
-                // The token is read once at construction. A token stored in settings after this
-                // point is not sent by this instance.
+                // Each call sets the token again, so a later user's calls carry that user's token.
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
             }
             catch (Exception)
@@ -63,6 +62,7 @@ namespace EvvoVan.Services.Data
                 // selector.
                 sms.BBDD = iBBDD.ToString();
                 StringContent content = new StringContent(JsonConvert.SerializeObject(sms), Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync("api/Notificaciones/addsms", content);
 
                 // Enviado
@@ -95,6 +95,7 @@ namespace EvvoVan.Services.Data
             {
                 sms.BBDD = iBBDD.ToString();
                 StringContent content = new StringContent(JsonConvert.SerializeObject(sms), Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 HttpResponseMessage response = await client.PostAsync("api/Notificaciones/updatesms", content);
 
                 // Enviado
@@ -126,6 +127,7 @@ namespace EvvoVan.Services.Data
             string json;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 json = await client.GetStringAsync($"api/Notificaciones/sms?BBDD={iBBDD}&empresa={empresa}&codigo={codigo}&codigoconversacion={codigoconversacion}", TokenSource.Token);
                 // Runs on the result of GetStringAsync. If the request fails or is cancelled, the
                 // empty collection created above is returned, so callers cannot tell "no messages"
@@ -152,6 +154,7 @@ namespace EvvoVan.Services.Data
             string json;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 // The dates are inserted as given, without URL encoding. Their format must be one
                 // the endpoint accepts and must contain no query-reserved characters.
                 json = await client.GetStringAsync($"api/Notificaciones/chats?BBDD={iBBDD}&empresa={iEmpresa}&codigo={codigo}&tipo={tipo}&fechadesde={fechaDesde}&fechahasta={fechaHasta}", TokenSource.Token);

@@ -34,6 +34,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetNumITContraPeriodo" +
                                                             $"?BBDD={BBDD}&Empresa={empresa}&Sucursal={sucursal}&Contrato={contrato}" +
                                                             $"&fechaDesde={fechaDesde}&fechaHasta={fechaHasta}");
@@ -51,6 +52,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetSolicitudesVacaciones" +
                                                                 $"?BBDD={BBDD}&empresa={empresa}&trabajador={trabajador}" +
                                                                 $"&fechaDesde={fechaDesde}&fechaHasta={fechaHasta}" +
@@ -72,6 +74,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetSolicitudesVacacionesAutorizar" +
                                                                 $"?BBDD={BBDD}&usuario={usuario}&empresa={empresa}&sucursal={sucursal}&cliente={cliente}&cencli={cencli}&trabajador={trabajador}" +
                                                                 $"&fechaDesde={fechaDesde}&fechaHasta={fechaHasta}" +
@@ -94,6 +97,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 if (tokenSource == null)
                     json = await client.GetStringAsync($"api/solicitudesvacaciones/GetTiposSolicitud?BBDD={BBDD}&bTodos={bTodos}");
                 else
@@ -115,6 +119,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetTiposEstado?BBDD={BBDD}", tokenSource?.Token ?? System.Threading.CancellationToken.None);
                 collectionClaseGenerica = await Task.Run(() =>
                 {
@@ -133,6 +138,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetTiposPermiso?BBDD={BBDD}");
                 collectionClaseGenerica = await Task.Run(() =>
                 {
@@ -151,6 +157,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetSolicitud?BBDD={BBDD}&Empresa={empresa}&Centro={centro}&Codigo={codigo}");
                 solicitud = JsonConvert.DeserializeObject<SolicitudVacaciones>(json);
             }
@@ -166,6 +173,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetPorcentajeIRPFTrabajador?BBDD={BBDD}&Empresa={empresa}&Trabajador={trabajador}");
                 return JsonConvert.DeserializeObject<decimal>(json);
             }
@@ -180,6 +188,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetExistenSolicitudesIRPFPendientes?BBDD={BBDD}&Empresa={empresa}&Trabajador={trabajador}");
                 return JsonConvert.DeserializeObject<bool>(json);
             }
@@ -196,6 +205,7 @@ namespace EvvoVan.Services.Data
             {
                 var json = JsonConvert.SerializeObject(solicitud);
                 System.Net.Http.HttpContent postContent = new System.Net.Http.StringContent(json, Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.PostAsync($"api/solicitudesvacaciones/PostInsertSolicitud?BBDD={BBDD}", postContent);
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
@@ -217,6 +227,7 @@ namespace EvvoVan.Services.Data
             {
                 var json = JsonConvert.SerializeObject(solicitud);
                 System.Net.Http.HttpContent postContent = new System.Net.Http.StringContent(json, Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.PostAsync($"api/solicitudesvacaciones/PostUpdateSolicitud?BBDD={BBDD}", postContent);
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
@@ -240,6 +251,7 @@ namespace EvvoVan.Services.Data
             {
                 var json = JsonConvert.SerializeObject(solicitud);
                 System.Net.Http.HttpContent postContent = new System.Net.Http.StringContent(json, Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.PostAsync($"api/solicitudesvacaciones/PostUpdateEstadoSolicitud?BBDD={BBDD.ToString().PadLeft(3, '0')}" +
                                                                                                     $"&usuario={Usuario}&codigousuario={CodigoUsuario}&ip={IP}&PIN={PIN}&DispositivoNavegador={Dispositivo}&contraseña={Uri.EscapeDataString(Contraseña ?? "")}", postContent);
                 if (httpResponseMessage.IsSuccessStatusCode)
@@ -265,6 +277,7 @@ namespace EvvoVan.Services.Data
                 var json = JsonConvert.SerializeObject(solicitud);
                 System.Net.Http.HttpContent postContent = new System.Net.Http.StringContent(json, Encoding.UTF8,
                                                                                          "application/json");
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.PostAsync($"api/solicitudesvacaciones/PostDeleteSolicitud?BBDD={BBDD}", postContent);
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
@@ -286,6 +299,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.PostAsync($"api/solicitudesvacaciones/PostAnularSolicitud?BBDD={BBDD}" +
                                                                                                     $"&empresa={Empresa}&centro={Centro}&codigo={Solicitud}", null);
                 if (httpResponseMessage.IsSuccessStatusCode)
@@ -308,6 +322,7 @@ namespace EvvoVan.Services.Data
             {
                 var json = JsonConvert.SerializeObject(solicitud);
                 System.Net.Http.HttpContent postContent = new System.Net.Http.StringContent(json, Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.PostAsync($"api/solicitudesvacaciones/PostInsertAutorizadores?BBDD={BBDD.ToString().PadLeft(3, '0')}", postContent);
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
@@ -329,6 +344,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.PostAsync($"api/solicitudesvacaciones/PostUpdateAutorizador?BBDD={BBDD.ToString().PadLeft(3, '0')}" +
                                                                                                     $"&estado={estado}&usuario={usuario}&codigousuario={codigoUsuario}&empresaSolicitud={empresa}&centroSolicitud={centro}&numSolicitud={numSolicitud}&observaciones={Uri.EscapeDataString(observaciones ?? "")}&compartir={compartir}", null);
                 if (httpResponseMessage.IsSuccessStatusCode)
@@ -352,6 +368,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetJustificantes?BBDD={BBDD}&Empresa={Empresa}&Sucursal={Sucursal}&Solicitud={Solicitud}&Trabajador={Trabajador}");
                 documentosCollection = JsonConvert.DeserializeObject<ObservableCollection<Documento>>(json);
             }
@@ -369,6 +386,7 @@ namespace EvvoVan.Services.Data
             {
                 var json = JsonConvert.SerializeObject(justificantes);
                 System.Net.Http.HttpContent postContent = new System.Net.Http.StringContent(json, Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.PostAsync($"api/solicitudesvacaciones/PostUpdateJustificantes?BBDD={BBDD}" +
                                                                                                     $"&Empresa={Empresa}&Sucursal={Sucursal}&Solicitud={Solicitud}", postContent);
                 if (httpResponseMessage.IsSuccessStatusCode)
@@ -390,6 +408,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetDocuCambioIBAN?BBDD={BBDD}&Empresa={Empresa}&Sucursal={Sucursal}&Solicitud={Solicitud}&Trabajador={Trabajador}");
                 documentosCollection = JsonConvert.DeserializeObject<ObservableCollection<Documento>>(json);
             }
@@ -406,6 +425,7 @@ namespace EvvoVan.Services.Data
             {
                 var json = JsonConvert.SerializeObject(documentos);
                 System.Net.Http.HttpContent postContent = new System.Net.Http.StringContent(json, Encoding.UTF8, "application/json");
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.PostAsync($"api/solicitudesvacaciones/PostInsertDocuCambioIBAN?BBDD={BBDD}" +
                                                                                                     $"&Empresa={Empresa}&Sucursal={Sucursal}&Solicitud={Solicitud}&Trabajador={Trabajador}", postContent);
                 if (httpResponseMessage.IsSuccessStatusCode)
@@ -426,6 +446,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetTipoDiasVacacionesConvenio?BBDD={BBDD}&Empresa={Empresa}&Sucursal={Sucursal}&Contrato={Contrato}");
                 return JsonConvert.DeserializeObject<string>(json);
             }
@@ -441,6 +462,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetTotalesVacaciones?BBDD={BBDD}&Empresa={Empresa}&Sucursal={Sucursal}&Contrato={Contrato}&Ejercicio={Ejercicio}");
                 TotalesVacaciones = JsonConvert.DeserializeObject<int[]>(json);
             }
@@ -455,6 +477,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.GetAsync($"api/solicitudesvacaciones/GetTiposNotificacion?BBDD={BBDD}&Empresa={Empresa}&Trabajador={Trabajador}");
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
@@ -473,6 +496,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.GetAsync($"api/solicitudesvacaciones/GetEsUltimoAutorizador?BBDD={BBDD}&Empresa={Empresa}&Usuario={Usuario}&CodigoUsuario={CodigoUsuario}&EmpresaSolicitud={EmpresaSolicitud}&CentroSolicitud={CentroSolicitud}&NumSolicitud={NumSolicitud}");
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
@@ -491,6 +515,7 @@ namespace EvvoVan.Services.Data
         {
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 System.Net.Http.HttpResponseMessage httpResponseMessage = await client.GetAsync($"api/solicitudesvacaciones/GetUsuarioAutorizadorNET4?BBDD={BBDD}&Empresa={Empresa}&codigousuario={CodigoUsuario}");
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
@@ -511,6 +536,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetEmpresasConPermiso?BBDD={BBDD.ToString().PadLeft(3, '0')}" +
                                                         $"&usuario={usuario}&codigousuario={codigoUsuario}&empresausuario={empresaUsuario}&modulo={modulo}");
                 collectionClaseGenerica = await Task.Run(() =>
@@ -530,6 +556,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetCentrosConPermiso?BBDD={BBDD.ToString().PadLeft(3, '0')}" +
                                                         $"&usuario={usuario}&codigousuario={codigoUsuario}&empresausuario={empresaUsuario}&modulo={modulo}&empresa={empresa}");
                 collectionClaseGenerica = await Task.Run(() =>
@@ -549,6 +576,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetDatosContrato?BBDD={BBDD}&empresa={empresa}&centro={centro}&contrato={contrato}&trabajador={trabajador}");
                 datosContrato = await Task.Run(() =>
                 {
@@ -567,6 +595,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetDatosAutorizadores?BBDD={BBDD}&empresa={empresa}&centro={centro}&solicitud={solicitud}");
                 datosContrato = await Task.Run(() =>
                 {
@@ -585,6 +614,7 @@ namespace EvvoVan.Services.Data
             int BBDD = _settingsService.BBDD;
             try
             {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                 var json = await client.GetStringAsync($"api/solicitudesvacaciones/GetAnhoFinContrato?BBDD={BBDD}&empresa={empresa}&centro={centro}&contrato={contrato}");
                 res = await Task.Run(() =>
                 {
