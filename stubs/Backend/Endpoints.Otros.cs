@@ -1,6 +1,5 @@
 // Backend stand-in: work calendar, job offers, notifications and chats, videos and production reports.
-using System.IO.Compression;
-using System.Text;
+using SkiaSharp;
 using EvvoVan.Models;
 using EvvoVan.Models.CustomModels;
 
@@ -25,34 +24,15 @@ public partial class Endpoints
 	static string Png(List<int> barras)
 	{
 		int ancho = Math.Max(1, barras.Count) * 20, alto = 100, max = barras.DefaultIfEmpty(1).Max();
-		var filas = new MemoryStream();
-		using (var z = new ZLibStream(filas, CompressionLevel.Fastest, true))
-			for (int y = 0; y < alto; y++)
-			{
-				z.WriteByte(0);
-				for (int x = 0; x < ancho; x++)
-					z.WriteByte((byte)(x / 20 < barras.Count && x % 20 >= 4 && alto - y <= barras[x / 20] * alto / max ? 0x40 : 0xE0));
-			}
-		byte[] BigEndian(int n) => [(byte)(n >> 24), (byte)(n >> 16), (byte)(n >> 8), (byte)n];
-		var png = new MemoryStream();
-		png.Write([137, 80, 78, 71, 13, 10, 26, 10]);
-		void Trozo(string tipo, byte[] datos)
+		using var mapa = new SKBitmap(ancho, alto);
+		using (var lienzo = new SKCanvas(mapa))
+		using (var tinta = new SKPaint { Color = new SKColor(0x40, 0x40, 0x40) })
 		{
-			byte[] cuerpo = [.. Encoding.ASCII.GetBytes(tipo), .. datos];
-			uint crc = ~0u;
-			foreach (byte b in cuerpo)
-			{
-				crc ^= b;
-				for (int k = 0; k < 8; k++)
-					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-			}
-			png.Write([.. BigEndian(datos.Length), .. cuerpo, .. BigEndian((int)~crc)]);
+			lienzo.Clear(new SKColor(0xE0, 0xE0, 0xE0));
+			for (int i = 0; i < barras.Count; i++)
+				lienzo.DrawRect(i * 20 + 4, alto - barras[i] * alto / max, 16, barras[i] * alto / max, tinta);
 		}
-		// 8-bit greyscale, no interlace.
-		Trozo("IHDR", [.. BigEndian(ancho), .. BigEndian(alto), 8, 0, 0, 0, 0]);
-		Trozo("IDAT", filas.ToArray());
-		Trozo("IEND", []);
-		return Convert.ToBase64String(png.ToArray());
+		return Convert.ToBase64String(mapa.Encode(SKEncodedImageFormat.Png, 100).ToArray());
 	}
 
 	CardDataModel Tarjeta(OfertaSeed o, long candidato)
