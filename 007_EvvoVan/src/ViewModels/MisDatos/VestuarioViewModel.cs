@@ -81,8 +81,10 @@ namespace EvvoVan.ViewModels.MisDatos
         /// </summary>
         public bool ValidarCampos()
         {
-            return VestuarioDataCollection.Any(vestuario => vestuario.TallaSeleccionada != null && vestuario.TallaSeleccionada.IdTalla != null);
+            return VestuarioDataCollection.Any(TieneTalla);
         }
+
+        static bool TieneTalla(Vestuario vestuario) => vestuario.TallaSeleccionada != null && vestuario.TallaSeleccionada.IdTalla != null;
 
         /// <summary>
         /// Gives the last answer ("KO-" ones are shown here), or null when the save failed
@@ -103,7 +105,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 // skipped.
                 foreach (Vestuario vestuario in VestuarioDataCollection)
                 {
-                    if (vestuario.TallaSeleccionada != null && vestuario.TallaSeleccionada.IdTalla != null)
+                    if (TieneTalla(vestuario))
                     {
                         result = await _dataMisDatos.UpdateVestuario(vestuario);
 
