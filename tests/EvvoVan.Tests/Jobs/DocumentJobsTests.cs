@@ -152,7 +152,7 @@ public class DocumentJobsTests
     }
 
     [Fact]
-    public async Task SigningSelectedEnviosNeedsOneAndWaivingAMandatoryExamCancelsIt()
+    public async Task SigningSelectedEnviosNeedsOneWaivingAMandatoryExamCancelsItAndTheRestSignWithOnePin()
     {
         await using var host = await LogInAsync(before: h =>
         {
@@ -174,6 +174,18 @@ public class DocumentJobsTests
         await host.TapAsync("Guardar selección");
         await AnswerAsync(host, "¡Proceso de firma cancelado!", "Ok");
         Assert.All(host.Store.Envios.Single(e => e.IdDoc == "ENV-2").Docs, d => Assert.Equal("Rechazado", d.Estado));
+
+        // The other envío ticked and signed with the PIN: the result page stays until Continuar.
+        await host.TapAsync("SELECCIÓN DESACTIVADA");
+        await host.TapAsync("Seleccionar todos");
+        await host.TapAsync("button Firmar");
+        await host.Phone.WaitForAsync("Claves de Firma");
+        host.Type("edit Código de firma", Pin(host));
+        await host.TapAsync("button Enviar y Firmar");
+        await host.Phone.WaitForAsync("¡Todos los Documentos firmados correctamente!");
+        Assert.True(host.Store.Envios.Single(e => e.IdDoc == "ENV-1").EnvioFirmado);
+        await host.TapAsync("button Continuar");
+        await host.WaitForAsync("SELECCIÓN DESACTIVADA", gone: Envio(3));
     }
 
     [Fact]

@@ -353,9 +353,6 @@ public partial class FirmaViewModel : ViewModelBase, IQueryAttributable
                                                                             App.miMainPage.SettingsService.CodigoCandidato, oEnvio.Trabajador,
                                                                             FirmaDocsRelDataCollection);
 
-                            //Quitar la lista de Firma
-                            App.miMainPage.Navigation.RemovePage(App.miMainPage.Navigation.NavigationStack[App.miMainPage.Navigation.NavigationStack.Count - 1]);
-
                             // Any "KO" anywhere in the reply counts as a failure; only the last
                             // failure's text is kept in sError, earlier ones are overwritten, and
                             // the loop carries on signing the remaining envelopes.
@@ -366,6 +363,9 @@ public partial class FirmaViewModel : ViewModelBase, IQueryAttributable
                             }
                             iContador++;
                         }
+
+                        //Quitar la lista de Firma
+                        App.miMainPage.Navigation.RemovePage(App.miMainPage.Navigation.NavigationStack[App.miMainPage.Navigation.NavigationStack.Count - 2]);
 
                         if (bError == true)
                         {
