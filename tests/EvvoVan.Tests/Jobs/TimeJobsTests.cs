@@ -75,17 +75,21 @@ public class TimeJobsTests
         host.Phone.Answer("Ok");
         Assert.Contains("Entrada 1: \"\" (Entrada 1, obligatoria)", host.Phone.Read());
         host.Type("Entrada 1", "08:00");
-        host.Type("Salida 1", "14:00");
+        host.Type("Salida 1", "13:00");
+        await host.TapAsync("button Mostrar más horas");
+        host.Type("Entrada 2", "16:00");
+        host.Type("Salida 2", "17:00");
         host.Type("Horas normales", "6");
         await host.TapAsync("button Guardar");
         await host.Phone.WaitForAsync("¡Parte guardado correctamente!");
         host.Phone.Answer("No");
 
         await host.TapAsync($"button {Hoy} | Almacén Zaragoza | 6 horas");
-        await host.Phone.WaitForAsync("Salida 1: \"" + DateTime.MinValue.AddHours(14).ToString("t"));
+        await host.Phone.WaitForAsync("Salida 1: \"" + DateTime.MinValue.AddHours(13).ToString("t"));
+        await host.Phone.WaitForAsync("Salida 2: \"" + DateTime.MinValue.AddHours(17).ToString("t"));
         // Its concepts load last: the page takes the change once they show.
         await host.Phone.WaitForAsync("Horas normales: \"6,00\"");
-        host.Type("Salida 1", "15:00");
+        host.Type("Salida 1", "14:00");
         await host.TapAsync("button Modificar");
         await host.TapAsync($"button {Hoy} | Almacén Zaragoza | 7 horas");
         await host.TapAsync("button Eliminar");
