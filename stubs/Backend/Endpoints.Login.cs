@@ -99,8 +99,8 @@ public partial class Endpoints
 			bool multi = b.BBDDLogin == "" && b.EmpresaLogin == "";
 			var plano = Store.Decrypt(b.Password ?? "");
 			var cuentas = S.Usuarios.Where(u => string.Equals(u.Usuario, b.Usuario?.Trim(), StringComparison.OrdinalIgnoreCase)).ToList();
-			// -1 is what the app sends when nothing chose the database and company: not given, as "".
-			if (int.TryParse(b.BBDDLogin, out var bd) && int.TryParse(b.EmpresaLogin, out var em) && bd != -1 && em != -1)
+			// -1 (nothing chose the database and company) and 0 (what a log-out stores) are not given, as "".
+			if (int.TryParse(b.BBDDLogin, out var bd) && int.TryParse(b.EmpresaLogin, out var em) && bd > 0 && em > 0)
 				cuentas = cuentas.Where(u => u.BBDD == bd && u.Empresa == em).ToList();
 			string error = cuentas.Count == 0 ? "KO-El usuario no existe." : !cuentas.Any(u => u.Password == plano) ? "KO-La contraseña no es correcta." : null;
 			if (error != null)
