@@ -199,7 +199,8 @@ namespace EvvoVan
 
         /// <summary>
         /// Closes the session: clears the stored data (and, with bVaciarEmpresasGuardadas, the
-        /// sessions of the other companies), rebuilds the menu and goes back to the welcome page.
+        /// sessions of the other companies), rebuilds the menu and makes the items anew (no page or
+        /// bottom bar of the last user is left), on the welcome page.
         /// </summary>
         public void CerrarSesion(bool bVaciarEmpresasGuardadas)
         {
@@ -222,9 +223,9 @@ namespace EvvoVan
 
                         FlyoutIsPresented = false;
                         FlyoutBehavior = FlyoutBehavior.Flyout;
+                        Items.Clear();
+                        AgregarItems();
                         CurrentItem = Items[0];
-                        while (Navigation.NavigationStack.Count > 1)
-                            Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1]);
                     }
                     catch (Exception)
                     {

@@ -176,7 +176,25 @@ public class AccountJobsTests
     public async Task LogOutClearsTheKeptSession()
     {
         await using var host = await JobHost.StartAsync();
-        await host.LogInAsync("ana.garcia@correo.es", "Ana12345", keepSession: true);
+        // An earlier worker of the same run opens Contactar and logs out from Chats.
+        await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Contactar");
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Chats");
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Cierre de sesión");
+        await host.TapAsync("button Cerrar sesión");
+
+        // The candidate after her finds each tab at its root page, with her own bottom bar.
+        await host.LogInAsync("carmen.lopez@correo.es", "Carmen123", keepSession: true);
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Chats");
+        await host.Phone.WaitForAsync("== //Views_Notificaciones_NotificacionesPage | ");
+        await host.TapAsync("tap Más");
+        await host.TapAsync("menu Contactar");
+        await host.Phone.WaitForAsync("== //Views_Configuracion_ContactarPage | ");
+        Assert.DoesNotContain("tap Firma", host.Phone.Settle());
 
         await host.TapAsync("tap Más");
         await host.TapAsync("menu Cierre de sesión");
@@ -329,15 +347,13 @@ public class AccountJobsTests
         await host.SubmitLogInAsync("carmen.lopez@correo.es", "Carmen123");
         await host.Phone.WaitForAsync("El usuario no existe.");
 
-        // The next user of the phone: the Chats page the deleted account opened (its Preferencias
-        // still on top) loads her chats with her own token.
+        // The next user of the phone: Chats, which the deleted account left on its Preferencias,
+        // opens anew and loads her chats with her own token.
         host.Phone.Answer("OK");
         await host.TapAsync("button Cancelar");
         await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
         await host.TapAsync("tap Más");
         await host.TapAsync("menu Chats");
-        await host.Phone.WaitForAsync("Preferencias");
-        host.Phone.Back();
         await host.Phone.WaitForAsync("Reconocimiento médico");
     }
 
