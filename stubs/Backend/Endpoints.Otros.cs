@@ -19,7 +19,7 @@ public partial class Endpoints
 
 	/// <summary>
 	/// The map renderer is not rebuilt: a grey PNG placeholder in Base64, with one dark bar a
-	/// province as high as its share of the offers.
+	/// province, its height in proportion to its offers, the province with the most filling the height.
 	/// </summary>
 	static string Png(List<int> barras)
 	{
@@ -32,7 +32,8 @@ public partial class Endpoints
 			for (int i = 0; i < barras.Count; i++)
 				lienzo.DrawRect(i * 20 + 4, alto - barras[i] * alto / max, 16, barras[i] * alto / max, tinta);
 		}
-		return Convert.ToBase64String(mapa.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+		using var png = mapa.Encode(SKEncodedImageFormat.Png, 100);
+		return Convert.ToBase64String(png.ToArray());
 	}
 
 	CardDataModel Tarjeta(OfertaSeed o, long candidato)

@@ -81,15 +81,14 @@ namespace EvvoVan.ViewModels.MisDatos
         /// </summary>
         public bool ValidarCampos()
         {
-            return VestuarioDataCollection.Any(TieneTalla);
+            return VestuarioDataCollection.Any(vestuario => vestuario.TallaSeleccionada != null && vestuario.TallaSeleccionada.IdTalla != null);
         }
-
-        static bool TieneTalla(Vestuario vestuario) => vestuario.TallaSeleccionada != null && vestuario.TallaSeleccionada.IdTalla != null;
 
         /// <summary>
         /// Gives the last answer ("KO-" ones are shown here), or null when the save failed
         /// unexpectedly.
         /// </summary>
+        [RelayCommand]
         public async Task<string> GuardarVestuario()
         {
             String result = "OK";
@@ -105,7 +104,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 // skipped.
                 foreach (Vestuario vestuario in VestuarioDataCollection)
                 {
-                    if (TieneTalla(vestuario))
+                    if (vestuario.TallaSeleccionada != null && vestuario.TallaSeleccionada.IdTalla != null)
                     {
                         result = await _dataMisDatos.UpdateVestuario(vestuario);
 
