@@ -175,7 +175,8 @@ public class AccountJobsTests
     [Fact]
     public async Task LogOutClearsTheKeptSession()
     {
-        await using var host = await JobHost.StartAsync();
+        // A client naming no company: the log-out stores database and company 0 for the next log-in.
+        await using var host = await JobHost.StartAsync(settings: new Dictionary<string, string> { ["Particularidades"] = "PERSONAL7" });
         // An earlier worker of the same run opens Contactar and logs out from Chats.
         await host.LogInAsync("ana.garcia@correo.es", "Ana12345");
         await host.TapAsync("tap Más");
