@@ -60,12 +60,14 @@ namespace EvvoVan
             AgregarItems();
 
             // With a stored session it starts on the main page, which logs in again when it opens;
-            // without one, on the welcome page (item 0).
+            // without one, on the welcome page (item 0), with the signed-out menu.
             if (!string.IsNullOrEmpty(SettingsService.TokenAcceso))
             {
                 EnProcesoLogin = true;
                 CurrentItem = Items[2];
             }
+            else
+                ViewModel.RefrescarMenuUsuario();
         }
 
         #region ITEMS

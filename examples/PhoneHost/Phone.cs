@@ -98,6 +98,14 @@ public sealed class Phone
     /// <summary>The back button.</summary>
     public void Back() => ui.Invoke(() => ((IWindow)window).BackButtonClicked());
 
+    /// <summary>The navigation bar's side-menu button: there while the shell's flyout is enabled and the page shows its navigation bar.</summary>
+    public void Menu() => ui.Invoke(() =>
+    {
+        if (window.Page is not Shell { FlyoutBehavior: FlyoutBehavior.Flyout, CurrentPage: Page page } shell || !Shell.GetNavBarIsVisible(page))
+            throw new ArgumentException("this page has no side-menu button");
+        shell.FlyoutIsPresented = true;
+    });
+
     /// <summary>The alert, action sheet or prompt waiting for its answer, or null.</summary>
     public string? Dialog
     {

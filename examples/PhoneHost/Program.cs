@@ -54,8 +54,9 @@ while (true)
                 case "pick": phone.Pick(int.Parse(words[1]), int.Parse(words[2])); break;
                 case "push": Application.Current!.Dispatcher.Dispatch(() => Pushes().Receive(Push(words[1], words.Length > 2 ? words[2] : ""))); break;
                 case "back": phone.Back(); break;
+                case "menu": phone.Menu(); break;
                 case null: continue;
-                default: Console.Out.WriteLine("commands: tap N | type N TEXT | pick N INDEX | push DATA TITLE: MESSAGE | back | quit"); continue;
+                default: Console.Out.WriteLine("commands: tap N | type N TEXT | pick N INDEX | push DATA TITLE: MESSAGE | back | menu | quit"); continue;
             }
         }
         catch (Exception ex) when (ex is ArgumentException or FormatException or IndexOutOfRangeException)

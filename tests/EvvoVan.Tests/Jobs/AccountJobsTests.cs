@@ -112,6 +112,12 @@ public class AccountJobsTests
 
         string screen = await host.Phone.WaitForAsync("Mozo/a de almacén");
         Assert.StartsWith("== //Views_Ofertas_OfertasEmpleoPage | Ofertas de Empleo", screen);
+
+        // The side menu, from the navigation bar's button: its header leads the guest to the log-in.
+        host.Phone.Answer("No");
+        host.Phone.Menu();
+        await host.TapAsync("tap Iniciar sesión");
+        await host.Phone.WaitForAsync("/Views_Login_LoginPage | Inicio de sesión");
     }
 
     [Fact]
