@@ -51,7 +51,7 @@ public class DXSafeKeyboardAreaView : PView {
         GetLocationOnScreen(location);
         int offset = location[1] - rootLocation[1];
         var bottomInsets = AndroidX.Core.View.ViewCompat.GetRootWindowInsets(RootView)?.GetInsets(AndroidX.Core.View.WindowInsetsCompat.Type.SystemBars());
-        return RootView.Height - bottomInsets.Bottom - offset;
+        return RootView.Height - (bottomInsets?.Bottom ?? 0) - offset;
     }
     /// <summary>
     /// Keyboard tracking runs only while the view is visible; hiding it detaches the listeners and
