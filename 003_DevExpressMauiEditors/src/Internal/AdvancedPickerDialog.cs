@@ -269,6 +269,7 @@ namespace DevExpress.Maui.Editors.Internal {
 				okButton.Command = okCommand;
 				cancelButton.Command = cancelCommand;
 				clearButton.Command = clearCommand;
+				clearButton.IsEnabled = IsClearButtonEnabled;
 			} else {
 				// The old button references are cleared so the color setters skip them.
 				// clearButton is left assigned here.
