@@ -35,11 +35,6 @@ namespace DevExpress.Maui.Editors.Internal {
                     UpdateDisplayText();
                     return;
                 case "IsDropDownOpen":
-                    var element = Element;
-                    // With an empty item present, opening or closing the drop-down resets the
-                    // selection to null before the open state is applied.
-                    if(element != null && element.HasEmptyItem)
-                        MauiReflection.Element.SetValueFromRenderer(Element, ComboBoxEdit.SelectedItemProperty, null);
                     UpdateDropDownOpen();
                     return;
                 case "DisplayItemTemplate":
