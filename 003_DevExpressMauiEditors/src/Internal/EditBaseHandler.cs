@@ -102,7 +102,7 @@ namespace DevExpress.Maui.Editors.Internal {
             VirtualView.EditorLayoutWrapper = null;
             Controller.IconClickedHandlerChanged -= IconClickedHandlerChanged;
             Controller.IconPropertyChanged -= OnIconPropertyChanged;
-            PlatformView.OnFocusChangeListener = null;
+            PlatformView.ContainsFocusChangeListener = null;
             PlatformView.EditorGestureListener = null;
             PlatformView.OnEditActionListener = null;
             startIconClickedListener.Dispose();
