@@ -26,6 +26,8 @@ namespace EvvoVan
         {
             base.OnStart();
 
+            bEstoyEnForeground = true;
+
             // Theme is applied on start from the stored preference; light is the default.
             if (SettingsService != null && SettingsService.ModoOscuro)
             {
