@@ -88,9 +88,10 @@ namespace EvvoVan.Controls
         }
 
         /// <summary>
-        /// Highlights an option by swapping colours between Home and the chosen option, not by
-        /// applying a fixed palette. This assumes Home currently holds the highlight colours and
-        /// the chosen option holds the plain ones. Calling it with 1 swaps Home with itself and
+        /// Highlights an option by swapping colours between the previously selected option (Home
+        /// if none) and the chosen option, not by applying a fixed palette. This assumes the
+        /// previous option currently holds the highlight colours and the chosen option holds the
+        /// plain ones. Calling it with the current selection swaps that option with itself and
         /// leaves its colours as they are. A value outside 1..5 leaves the selected controls null,
         /// and the resulting exception is swallowed after iSeleccionada has already been updated.
         /// </summary>
@@ -100,6 +101,7 @@ namespace EvvoVan.Controls
             {
                 // Stored before any visual change, so the tap handlers' "already selected" checks
                 // see the new value even if restyling fails.
+                int iAnterior = iSeleccionada;
                 iSeleccionada = iOpcionMarcar;
                 Frame? frInicial = null;
                 Label? lblInicial = null;
@@ -112,8 +114,32 @@ namespace EvvoVan.Controls
                 lblInicial = lblHome;
                 imgInicial = imgHome;
 
-                // Captured before the switch. Once the assignments below run, Home's original
-                // colours would otherwise be lost.
+                switch (iAnterior)
+                {
+                    case 2:
+                        frInicial = frOpcionCalendario;
+                        lblInicial = lblCalendario;
+                        imgInicial = imgCalendario;
+                        break;
+                    case 3:
+                        frInicial = frOpcionFormsRRHH;
+                        lblInicial = lblFormsRRHH;
+                        imgInicial = imgFormsRRHH;
+                        break;
+                    case 4:
+                        frInicial = frOpcionAusencias;
+                        lblInicial = lblAusencia;
+                        imgInicial = imgAusencia;
+                        break;
+                    case 5:
+                        frInicial = frOpcionPersonal;
+                        lblInicial = lblPersonas;
+                        imgInicial = imgPersonas;
+                        break;
+                }
+
+                // Captured before the switch. Once the assignments below run, the previous
+                // option's original colours would otherwise be lost.
                 Color? colorLabelInicial = lblInicial.TextColor;
                 Color? colorFrameInicial = frInicial.BackgroundColor;
 
@@ -175,9 +201,9 @@ namespace EvvoVan.Controls
                     // file.
                     imgInicial.Source = App.Current!.RequestedTheme==AppTheme.Dark ? ImageSource.FromFile($"{imgInicial.StyleId}_secondary_dark.png") : ImageSource.FromFile($"{imgInicial.StyleId}_secondary.png");
                     imgSeleccionada.Source = App.Current!.RequestedTheme == AppTheme.Dark ? ImageSource.FromFile($"{imgSeleccionada.StyleId}_dark.png") : ImageSource.FromFile($"{imgSeleccionada.StyleId}.png");
-                    // Scales from Home's current height, so with the constructor's 25 the selected
-                    // icon becomes 37.5. Home is never reset, so if Home itself has been enlarged,
-                    // the next selection grows by 1.5 times that size.
+                    // The previous icon returns to the constructor's 25, and the selected icon
+                    // scales from it to 37.5.
+                    imgInicial.HeightRequest = 25;
                     imgSeleccionada.HeightRequest = imgInicial.HeightRequest * 1.5;
                     lblInicial.FontSize = 12;
                     lblInicial.FontAttributes = FontAttributes.None;
@@ -188,6 +214,7 @@ namespace EvvoVan.Controls
                 {
                     imgInicial.Source = ImageSource.FromFile($"{imgInicial.StyleId}_secondary_gray.png");
                     imgSeleccionada.Source = ImageSource.FromFile($"{imgSeleccionada.StyleId}_gray.png");
+                    imgInicial.HeightRequest = 25;
                     imgSeleccionada.HeightRequest = imgInicial.HeightRequest * 1.5;
                 }
             }
@@ -255,10 +282,10 @@ namespace EvvoVan.Controls
         {
             try
             {
-                if ((App.miMainPage.NavigationService != null) && (iSeleccionada != 2))
+                if ((App.miMainPage.NavigationService != null) && (iSeleccionada != 4))
                 {
-                    // Compares against 2 but marks option 4, so after this tap iSeleccionada is 4
-                    // and the guard on this handler does not block a repeat tap.
+                    // Marks option 4, so after this tap iSeleccionada is 4 and the guard on this
+                    // handler blocks a repeat tap.
                     MarcarOpcion(4);
                     App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageGestionEquipo.PageRoute);
                 }
