@@ -94,10 +94,10 @@ public partial class PopupCambioBDEmpresa : CommunityToolkit.Maui.Views.Popup
                 collectionBBDDEmpresas.ItemsSource = null;
                 collectionBBDDEmpresas.ItemsSource = listaSesiones;
 				List<BBDDEmpresa> listaUltimasSesiones = App.miMainPage.SettingsService.BBDDEmpresasGuardadas;
-                // The stored list is changed by database and company and then assigned back, so
-                // the settings service saves the removal. If no entry matches, FindIndex returns
-                // -1 and RemoveAt throws, which the catch swallows.
-                listaUltimasSesiones.RemoveAt(listaUltimasSesiones.FindIndex(h => (h.BBDD == BBDDEmpresaABorrar.BBDD) && (h.Empresa == BBDDEmpresaABorrar.Empresa)));
+                // The stored list is changed by database, company, user and candidate code and then
+                // assigned back, so the settings service saves the removal. If no entry matches,
+                // FindIndex returns -1 and RemoveAt throws, which the catch swallows.
+                listaUltimasSesiones.RemoveAt(listaUltimasSesiones.FindIndex(h => (h.BBDD == BBDDEmpresaABorrar.BBDD) && (h.Empresa == BBDDEmpresaABorrar.Empresa) && (h.Usuario == BBDDEmpresaABorrar.Usuario) && (h.CodigoCandidato == BBDDEmpresaABorrar.CodigoCandidato)));
                 App.miMainPage.SettingsService.BBDDEmpresasGuardadas = listaUltimasSesiones;
             }
         }
@@ -130,9 +130,8 @@ public partial class PopupCambioBDEmpresa : CommunityToolkit.Maui.Views.Popup
 			{
 				sesion.Seleccionado = false;
 			}
-            // Matching is by database and company only, so the first entry sharing both gets the
-            // mark, not necessarily the tapped one.
-            listaSesiones.FirstOrDefault(h => (h.BBDD == BBDDEmpresaActual.BBDD) && (h.Empresa == BBDDEmpresaActual.Empresa)).Seleccionado = true;
+            // The tapped entry itself gets the mark.
+            BBDDEmpresaActual.Seleccionado = true;
             // Clearing ItemsSource before setting it again forces the list to redraw, because the
             // same list instance with only changed flags would not refresh the radio buttons.
             collectionBBDDEmpresas.ItemsSource = null;
