@@ -5,8 +5,8 @@ public partial class SwitchBoardButton : ContentView
 	public SwitchBoardButton()
 	{
 		InitializeComponent();
-		// Must follow InitializeComponent, since Label2 reads the named label. Checked only here,
-		// so assigning Label2 later never reveals the caption.
+		// Must follow InitializeComponent, since Label2 reads the named label. Assigning Label2
+		// later updates the caption's visibility in its setter.
 		if (Label2 == null)
 		{
 			SwitchboardLabel2.IsVisible = false;
@@ -26,6 +26,6 @@ public partial class SwitchBoardButton : ContentView
 	public string Label2
 	{
 		get => SwitchboardLabel2.Text;
-		set => SwitchboardLabel2.Text = value;
+		set { SwitchboardLabel2.Text = value; SwitchboardLabel2.IsVisible = value != null; }
 	}
 }
