@@ -341,7 +341,7 @@ namespace EvvoVan
                         //Ocultamos la pantalla de carga
                         if (App.miMainPage.popup != null)
                         {
-                            App.miMainPage.popup.CloseAsync();
+                            await MainThread.InvokeOnMainThreadAsync(() => App.miMainPage.popup.CloseAsync());
                             // Cleared after closing so a later load does not try to close the same
                             // popup again.
                             App.miMainPage.popup = null;
