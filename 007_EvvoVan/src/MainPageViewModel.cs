@@ -341,7 +341,7 @@ public partial class MainPageViewModel : ViewModelBase
                             // After a fresh sign-in or a connection change the login response is
                             // the source of truth; otherwise the values stored in settings are
                             // used. The same rule picks the source for every flag below.
-                            strTexto = App.miMainPage.Login.TextoUltimoRegistro;
+                            strTexto = App.miMainPage.Login.TextoUltimoRegistro ?? App.miMainPage.SettingsService.TextoUltimoRegistro;
                         }
                         else
                         {
