@@ -24,9 +24,9 @@ namespace EvvoVan.Models {
 		public Marcaje(DateTime fechahora, string tipo, string incidencia) {
 			FechaHora = fechahora;
             Tipo = tipo;
-            // incidencia.ToUpper() runs only when tipo is "S"; a null incidencia with "S" throws
-            // NullReferenceException.
-            if((tipo == "S") && ((incidencia.ToUpper() != "ENTRADA") && (incidencia.ToUpper() != "SALIDA"))){
+            // incidencia.ToUpper() runs only when tipo is "S" and incidencia is not null; a null
+            // incidencia leaves Incidencia null.
+            if((tipo == "S") && (incidencia != null) && ((incidencia.ToUpper() != "ENTRADA") && (incidencia.ToUpper() != "SALIDA"))){
                 Incidencia = incidencia;
             }
 		}
