@@ -80,8 +80,8 @@ namespace EvvoVan.Services.Data
         }
 
         /// <summary>
-        /// Unlike the other list methods, dates here use ToShortDateString, so their format follows
-        /// the device culture rather than a fixed "dd/MM/yyyy".
+        /// Like the other list methods, dates here are sent in a fixed "dd/MM/yyyy" format,
+        /// whatever the device culture.
         /// </summary>
         public async Task<ObservableCollection<Documento>> GetDocumentosEmpresa(DateTime? dFechaDesde, DateTime? dFechaHasta, string sTipoDocumento, CancellationTokenSource TokenSource)
         {
@@ -92,8 +92,8 @@ namespace EvvoVan.Services.Data
 
             try
             {
-                if (dFechaDesde != null) strFechaDesde = ((DateTime)dFechaDesde).ToShortDateString();
-                if (dFechaHasta != null) strFechaHasta = ((DateTime)dFechaHasta).ToShortDateString();
+                if (dFechaDesde != null) strFechaDesde = ((DateTime)dFechaDesde).ToString("dd/MM/yyyy");
+                if (dFechaHasta != null) strFechaHasta = ((DateTime)dFechaHasta).ToString("dd/MM/yyyy");
 
                 var strLlamada = $"api/documentos/GetDocumentosPorEmpresa?BBDD={_settingsService!.BBDD}&Empresa={_settingsService.Empresa}&Trabajador={_settingsService.Trabajador}";
                 strLlamada += $"&FechaDesde={strFechaDesde}&FechaHasta={strFechaHasta}&TipoDocumento={sTipoDocumento}";
@@ -300,9 +300,8 @@ namespace EvvoVan.Services.Data
         }
 
         /// <summary>
-        /// Returns the backend's string on a success status. It returns "OK" both on a non-success
-        /// status and when an exception is thrown, so "OK" alone does not prove the upload
-        /// happened.
+        /// Returns the backend's string on a success status. It returns a "KO-" message both on a
+        /// non-success status and when an exception is thrown.
         /// </summary>
         public async Task<string> AddDocumento(Documento documento)
         {
@@ -319,7 +318,7 @@ namespace EvvoVan.Services.Data
             }
             catch (Exception) { }
 
-            return "OK";
+            return "KO-Ha ocurrido un error inesperado al intentar subir el documento.";
         }
 
         /// <summary>
