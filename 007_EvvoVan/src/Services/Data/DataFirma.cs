@@ -4,6 +4,7 @@ using EvvoVan.Services.Settings;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Net.Http.Headers;
 using System.Text;
 
@@ -73,12 +74,12 @@ namespace EvvoVan.Services.Data
                 {
                     ambitodatos = "2";
                 }
-                // ToShortDateString follows the device's current culture, so the same date can
-                // reach the server as "27/04/2026" on one phone and "4/27/2026" on another. Values
+                // Dates are sent as "dd/MM/yyyy" with the invariant culture, so every phone sends
+                // the same text whatever its regional settings. Values
                 // go into the URL without escaping, so a BBDD holding '&' or '=' changes the
                 // query.
                 slink = String.Format("api/firma/GetFirmaDocs?BBDD={0}&Empresa={1}&Trabajador={2}&FechaDesde={3}&FechaHasta={4}&Ambito={5}" ,
-                    BBDD, Empresa, Trabajador,FechaDesde.ToShortDateString(), FechaHasta.ToShortDateString(),ambitodatos);
+                    BBDD, Empresa, Trabajador,FechaDesde.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), FechaHasta.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),ambitodatos);
 
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _settingsService.TokenAcceso);
                     HttpResponseMessage response = await client.GetAsync(slink);
