@@ -11,6 +11,7 @@ using static EvvoVan.MauiProgram;
 using EvvoVan.Services.Settings;
 using Microsoft.Extensions.DependencyInjection;
 using System.Text;
+using System.Globalization;
 using Microsoft.Extensions.Configuration;
 
 namespace EvvoVan.Services.Data
@@ -314,19 +315,18 @@ namespace EvvoVan.Services.Data
                 string response;
                 if (tokenSource == null)
                 {
-                    // ToShortDateString follows the device's current culture. The date text, and
-                    // the order of day and month, therefore depend on the phone's regional
-                    // settings, unlike the fixed "dd/MM/yyyy" used elsewhere in this class.
+                    // The dates are sent as "dd/MM/yyyy" with the invariant culture, so they do
+                    // not depend on the phone's regional settings.
                     // SoloDiscrepancias is sent as "True" or "False".
                     response = await client.GetStringAsync("api/presencias/GetPartes?BBDD=" + BBDD + "&Empresa=" + Empresa + "&Centro=" + Centro + "&Cliente=" + Cliente + "&CentroCliente=" + CentroCliente +
-                    "&Trabajador=" + Trabajador + "&FechaDesde=" + FechaDesde.ToShortDateString() + "&FechaHasta=" + FechaHasta.ToShortDateString() + "&SoloDiscrepancias=" + SoloDiscrepancias);
+                    "&Trabajador=" + Trabajador + "&FechaDesde=" + FechaDesde.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "&FechaHasta=" + FechaHasta.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "&SoloDiscrepancias=" + SoloDiscrepancias);
                 }
                 else
                 {
                     // Same URL as the branch above, with the cancellation token added. Both
                     // branches must be kept identical.
                     response = await client.GetStringAsync("api/presencias/GetPartes?BBDD=" + BBDD + "&Empresa=" + Empresa + "&Centro=" + Centro + "&Cliente=" + Cliente + "&CentroCliente=" + CentroCliente +
-                    "&Trabajador=" + Trabajador + "&FechaDesde=" + FechaDesde.ToShortDateString() + "&FechaHasta=" + FechaHasta.ToShortDateString() + "&SoloDiscrepancias=" + SoloDiscrepancias, tokenSource.Token);
+                    "&Trabajador=" + Trabajador + "&FechaDesde=" + FechaDesde.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "&FechaHasta=" + FechaHasta.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "&SoloDiscrepancias=" + SoloDiscrepancias, tokenSource.Token);
                 }
                 string json = response;
                 listPartes = Task.Run(() => JsonConvert.DeserializeObject<ObservableCollection<Parte>>(json)).Result;
@@ -360,9 +360,9 @@ namespace EvvoVan.Services.Data
                 // UP330283 -- 20/12/21
                 client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", App.miMainPage.SettingsService.TokenAcceso);
                 // Contrato is sent after Trabajador, not in the parameter order. The dates use the
-                // culture-dependent short date format, as in GetPartes.
+                // invariant "dd/MM/yyyy" format, as in GetPartes.
                 string response = await client.GetStringAsync("api/presencias/GetPartesPorConceptos?BBDD=" + BBDD + "&Empresa=" + Empresa + "&Centro=" + Centro + "&Cliente=" + Cliente + "&CentroCliente=" + CentroCliente +
-                    "&Trabajador=" + Trabajador + "&Contrato=" + Contrato + "&FechaDesde=" + FechaDesde.ToShortDateString() + "&FechaHasta=" + FechaHasta.ToShortDateString() + "&SoloDiscrepancias=" + SoloDiscrepancias);
+                    "&Trabajador=" + Trabajador + "&Contrato=" + Contrato + "&FechaDesde=" + FechaDesde.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "&FechaHasta=" + FechaHasta.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "&SoloDiscrepancias=" + SoloDiscrepancias);
                 string json = response;
                 listPartes = Task.Run(() => JsonConvert.DeserializeObject<ObservableCollection<Parte>>(json)).Result;
             }
