@@ -441,6 +441,7 @@ public partial class ContactarViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
+            await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido enviar la solicitud. " + ex.Message, "Ok");
             return;
         }
         finally
