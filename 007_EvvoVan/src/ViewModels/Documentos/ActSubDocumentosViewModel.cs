@@ -180,6 +180,10 @@ namespace EvvoVan.ViewModels.Documentos
                     MensajeError = "El documento a anexar es obligatorio.";
                     NombreAdjunto.IsValid = false;
                 }
+                else if (Adjunto != null && Adjunto.Length > App.miMainPage.SettingsService.TamanyoMaximoSubida)
+                {
+                    NombreAdjunto.IsValid = false;
+                }
             }
             catch (Exception ex)
             {
@@ -215,8 +219,8 @@ namespace EvvoVan.ViewModels.Documentos
                 {
                     // The service answers with a text that contains "OK" on success; otherwise the
                     // part after the first "-" is shown. For example "ERROR-Fichero no válido"
-                    // gives "Fichero no válido". A reply with no "-" throws here and the message
-                    // is lost in the catch.
+                    // gives "Fichero no válido". A reply with no "-" throws here and the catch
+                    // shows a generic message instead.
                     MensajeError = result.Split("-")[1];     
                 }
                 else
@@ -238,7 +242,7 @@ namespace EvvoVan.ViewModels.Documentos
             }
             catch (Exception ex)
             {
-
+                MensajeError = "No se ha podido enviar el documento.";
             }
             finally
             {
@@ -344,9 +348,8 @@ namespace EvvoVan.ViewModels.Documentos
                             Adjunto = memoria.ToArray();
                         }
                         // Only a warning is set here; Adjunto keeps the oversized bytes and the
-                        // name stays. Validar later resets NombreAdjunto.IsValid to true and
-                        // checks only the name, so sending depends on the user picking again or
-                        // clearing.
+                        // name stays. Validar checks the size again, so sending is blocked until
+                        // the user picks again or clears.
                         if (tamnyo > App.miMainPage.SettingsService.TamanyoMaximoSubida)
                         {
                             NombreAdjunto.IsValid = false;
