@@ -20,6 +20,8 @@ namespace EvvoVan.ViewModels.Firma
 		private IDataRedirect _dataRedirect;
 		private string sDiasPermitirFirmarFueraDePlazo = "";
 		private bool bValida = false, bTodosAceptados = false, bMostrarAvisoSiCorresponde = true, bContinuarPaginaIntroducirCodigoFirma = false;
+		private FirmaDocumento oDocFechaInicioOriginal = null;
+		private DateTime dFechaInicioOriginal;
 
 		public ActFirmaDocsViewModel(IDataFirma dataFirma, IDataRedirect dataRedirect, IDataMisDatos dataMisDatos)
 		{
@@ -232,10 +234,15 @@ namespace EvvoVan.ViewModels.Firma
 							// extra days. With start 10/03 and "2", the deadline is 12/03
 							// 23:59:59. With empty or "0", the deadline is 10/03 23:59:59.
 							// FechaInicio on the selected document is overwritten with this value.
+							if (oDocFechaInicioOriginal != SelectedFirmaDocumento)
+							{
+								oDocFechaInicioOriginal = SelectedFirmaDocumento;
+								dFechaInicioOriginal = SelectedFirmaDocumento.FechaInicio;
+							}
 							if ((!string.IsNullOrEmpty(sDiasPermitirFirmarFueraDePlazo)) && (sDiasPermitirFirmarFueraDePlazo != "0"))
-								SelectedFirmaDocumento.FechaInicio = new DateTime(SelectedFirmaDocumento.FechaInicio.Year, SelectedFirmaDocumento.FechaInicio.Month, SelectedFirmaDocumento.FechaInicio.Day, 23, 59, 59).AddDays(int.Parse(sDiasPermitirFirmarFueraDePlazo));
+								SelectedFirmaDocumento.FechaInicio = new DateTime(dFechaInicioOriginal.Year, dFechaInicioOriginal.Month, dFechaInicioOriginal.Day, 23, 59, 59).AddDays(int.Parse(sDiasPermitirFirmarFueraDePlazo));
 							else
-								SelectedFirmaDocumento.FechaInicio = new DateTime(SelectedFirmaDocumento.FechaInicio.Year, SelectedFirmaDocumento.FechaInicio.Month, SelectedFirmaDocumento.FechaInicio.Day, 23, 59, 59);
+								SelectedFirmaDocumento.FechaInicio = new DateTime(dFechaInicioOriginal.Year, dFechaInicioOriginal.Month, dFechaInicioOriginal.Day, 23, 59, 59);
 							if (DateTime.Now.CompareTo(SelectedFirmaDocumento.FechaInicio) > 0)
 							{
 								// Only actions "0" and "1" are blocked once the deadline has
@@ -247,10 +254,10 @@ namespace EvvoVan.ViewModels.Firma
 										System.Environment.NewLine + "Por favor, ponte en contacto con la oficina urgentemente.";
 									bPuedeFirmar = false;
 								}
+								CollapsarFrameRelacionDocumentos = false;
+								TextoAceptarTodosOSolicitarCodigo = "";
+								bContinuarPaginaIntroducirCodigoFirma = false;
 							}
-							CollapsarFrameRelacionDocumentos = false;
-							TextoAceptarTodosOSolicitarCodigo = "";
-							bContinuarPaginaIntroducirCodigoFirma = false;
 						}
 
 						//CASO 2
