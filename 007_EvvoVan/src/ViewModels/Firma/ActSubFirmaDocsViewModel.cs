@@ -172,7 +172,7 @@ public partial class ActSubFirmaDocsViewModel : ViewModelBase, IQueryAttributabl
                 if (SelectedDocumentoPDF != null && SelectedDocumentoPDF.Mensaje != null)
                 {
                     await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido obtener información del documento: " + SelectedDocumentoPDF.Mensaje.Replace("KO-", ""), "Aceptar");
-                    
+                    SelectedDocumentoPDF = null;
                     return;
                 }
                 else
@@ -182,6 +182,7 @@ public partial class ActSubFirmaDocsViewModel : ViewModelBase, IQueryAttributabl
                     if (SelectedDocumentoPDF == null || string.IsNullOrEmpty(SelectedDocumentoPDF.Nombre))
                     {
                         await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido obtener información del documento, inténtalo, de nuevo, más tarde", "Aceptar");
+                        SelectedDocumentoPDF = null;
                         return;
                     }
                 }
@@ -252,8 +253,9 @@ public partial class ActSubFirmaDocsViewModel : ViewModelBase, IQueryAttributabl
         FuncionesGlobales fGlobales = new FuncionesGlobales();
         string respuesta;
 
-        // Read before the try block, so a null selected document throws out of an async void
-        // method instead of being caught below.
+        // Read before the try block; a save with no selected document yet is dropped first.
+        if (SelectedDocumentoPDF == null)
+            return;
         Int32 EmpresaPdf = SelectedDocumentoPDF.Empresa;
         Int32 CentroPdf = SelectedDocumentoPDF.Centro;        
 
