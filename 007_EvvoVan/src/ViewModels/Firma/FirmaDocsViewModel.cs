@@ -503,7 +503,7 @@ namespace EvvoVan.ViewModels.Firma
                 {
                     this.MostrarAceptoRechazoPopUp = true;
                 }
-                else if (await VisualizarAceptarRechazarTodosDocumentos(App.miMainPage.SettingsService.MetodoFirma3Visualizando))
+                else if (await VisualizarAceptarRechazarTodosDocumentos(!App.miMainPage.SettingsService.MetodoFirma3Visualizando))
                 {
                     await EnviarPIN();
                 }
