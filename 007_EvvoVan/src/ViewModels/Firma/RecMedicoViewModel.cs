@@ -229,9 +229,9 @@ namespace EvvoVan.ViewModels.Firma
                     // si estamos con el asistente de firma, con la renuncia por defecto activada, hay que redirigir de nuevo a firmas
                     if (resultado.Contains("NOREDIRECT"))
                     {                        
-                        // Not awaited, so this pop may still be running while the navigation below
-                        // starts.
-                        App.miMainPage.NavigationService.PopAsync();                        
+                        // Returns to the previous page and skips the navigation below.
+                        await App.miMainPage.NavigationService.PopAsync();
+                        return;
                     }                   
 
                     // The signing page is given the contract document (FirmaDoc), not the check-up
