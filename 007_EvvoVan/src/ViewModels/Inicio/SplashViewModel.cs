@@ -232,6 +232,7 @@ namespace EvvoVan.ViewModels.Inicio
             }
             catch (System.Exception)
             {
+                await App.miMainPage.DisplayAlert(NombreAPP, "No se ha podido obtener el listado de bases de datos.", "Aceptar");
             }
             finally { IsBusy = false; }
 
