@@ -283,6 +283,7 @@ namespace EvvoVan.ViewModels.MisDatos
             }
             catch (Exception)
             {
+                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido guardar la clasificación.", "Ok");
             }
             finally
             {
