@@ -222,7 +222,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
             // bCargaDatos is true only while CargaDatos fills the pickers, so the placeholder
             // defaults it sets are accepted then and errors appear only for the user's own
             // choices.
-            if (!bCargaDatos && string.IsNullOrWhiteSpace(SelectedIdioma.Value.Valor))
+            if (!bCargaDatos && string.IsNullOrWhiteSpace(SelectedIdioma.Value?.Valor))
             {
                 SelectedIdioma.IsValid = false;
                 SelectedIdioma.Error = "El idioma es obligatorio.";
@@ -243,7 +243,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
             Habla.IsValid = true;
             Habla.Error = "";
             Habla.HelpText = "";
-            if (!bCargaDatos && Habla.Value.Codigo == -1)
+            if (!bCargaDatos && (Habla.Value?.Codigo ?? -1) == -1)
             {
                 Habla.IsValid = false;
                 Habla.Error = "El nivel de habla es obligatorio.";
@@ -264,7 +264,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
             Escribe.IsValid = true;
             Escribe.Error = "";
             Escribe.HelpText = "";
-            if (!bCargaDatos && Escribe.Value.Codigo == -1)
+            if (!bCargaDatos && (Escribe.Value?.Codigo ?? -1) == -1)
             {
                 Escribe.IsValid = false;
                 Escribe.Error = "El nivel de escritura es obligatorio.";
@@ -285,7 +285,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
             Traduce.IsValid = true;
             Traduce.Error = "";
             Traduce.HelpText = "";
-            if (!bCargaDatos && Traduce.Value.Codigo == -1)
+            if (!bCargaDatos && (Traduce.Value?.Codigo ?? -1) == -1)
             {
                 Traduce.IsValid = false;
                 Traduce.Error = "El nivel de traducción es obligatorio.";
@@ -306,7 +306,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
             Lee.IsValid = true;
             Lee.Error = "";
             Lee.HelpText = "";
-            if (!bCargaDatos && Lee.Value.Codigo == -1)
+            if (!bCargaDatos && (Lee.Value?.Codigo ?? -1) == -1)
             {
                 Lee.IsValid = false;
                 Lee.Error = "El nivel de lectura es obligatorio.";
@@ -405,6 +405,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
         }
         catch (Exception ex)
         {
+            await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido guardar: " + ex.Message, "Ok");
         }
         finally
         {
