@@ -1421,10 +1421,10 @@ namespace EvvoVan.ViewModels.MisDatos
 
                 Candidato.Nombre = Nombre.Value;
                 Candidato.Apellido1 = Apellido1.Value;
-                Candidato.TipoIdent = SelectedTipoIdentificador.Value.Codigo;
+                Candidato.TipoIdent = SelectedTipoIdentificador.Value?.Codigo ?? Candidato.TipoIdent;
                 Candidato.Nif = Nif.Value;
                 Candidato.FechaNac = FechaNac.Value;
-                Candidato.Nacionalidad = SelectedNacionalidad.Value.Valor;
+                Candidato.Nacionalidad = SelectedNacionalidad.Value?.Valor ?? Candidato.Nacionalidad;
                 // The first letter is saved: "Femenino" gives "F", "Masculino" gives "M" and "No
                 // informar" gives "N", which is the reverse of the mapping in CargaDatos.
                 // "Seleccione" saves as an empty string.
@@ -1434,7 +1434,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 // everyone else, the stored values are sent back unchanged.
                 if (this.EsIxrelin)
                 {
-                    Candidato.NivFormativo = SelectedNivelFormativo.Value.Codigo;
+                    Candidato.NivFormativo = SelectedNivelFormativo.Value?.Codigo ?? Candidato.NivFormativo;
                     Candidato.NumSS = NumSS.Value;
                 }
 
@@ -1443,9 +1443,9 @@ namespace EvvoVan.ViewModels.MisDatos
                 Candidato.Numero = Numero.Value;
                 Candidato.Poblacion = Poblacion.Value;
                 Candidato.CodPostal = CodPostal.Value.ToString();
-                Candidato.Municipio = SelectedMunicipio.Value.Codigo;
-                Candidato.Provincia = SelectedProvincia.Value.Valor;
-                Candidato.Pais = SelectedPais.Value.Valor;
+                Candidato.Municipio = SelectedMunicipio.Value?.Codigo ?? Candidato.Municipio;
+                Candidato.Provincia = SelectedProvincia.Value?.Valor ?? Candidato.Provincia;
+                Candidato.Pais = SelectedPais.Value?.Valor ?? Candidato.Pais;
                 Candidato.TelefMovil = TelefMovil.Value;
                 Candidato.Email = Email.Value;
                 // "Sí" saves as "S" and "No" as "N". An empty choice also saves as "N".
@@ -1453,10 +1453,10 @@ namespace EvvoVan.ViewModels.MisDatos
                 // "Casado", "Soltero", "Viudo" and "Divorciado" save as C, S, V and D, which
                 // reverses the load mapping. "Seleccione" saves as an empty string.
                 Candidato.Estado = !string.IsNullOrWhiteSpace(SelectedEstadoCivil) && SelectedEstadoCivil != "Seleccione" ? SelectedEstadoCivil[0].ToString() : "";
-                Candidato.Centro = SelectedSucursalProxima.Value.Codigo;
+                Candidato.Centro = SelectedSucursalProxima.Value?.Codigo ?? Candidato.Centro;
                 if (EsZenvito)
                 {
-                    Candidato.Sigla = SelectedSigla.Value.Valor;
+                    Candidato.Sigla = SelectedSigla.Value?.Valor ?? Candidato.Sigla;
                 }
                 sResult = await DataMisDatos.UpdateDatosGenerales(App.miMainPage.SettingsService.BBDD.ToString(), Candidato, bPropagarNumSSHAYS);
                 if (sResult == "OK")
