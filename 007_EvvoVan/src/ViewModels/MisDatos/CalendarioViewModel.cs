@@ -114,7 +114,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 bFechaCargada = true;
                 // Today is selected only when the loaded month is the current month and year; any
                 // other month opens on its first day.
-                SelectedDate = mes == DateTime.Now.Month && año == DateTime.Now.Year ? DateTime.Now.Date : Convert.ToDateTime(sFechaDesde);
+                SelectedDate = mes == DateTime.Now.Month && año == DateTime.Now.Year ? DateTime.Now.Date : DateTime.ParseExact(sFechaDesde, "dd/MM/yyyy", null);
                 LoadAppointments();
             }
             catch (Exception)
