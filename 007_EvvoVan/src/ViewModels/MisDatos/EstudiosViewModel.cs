@@ -46,7 +46,7 @@ namespace EvvoVan.ViewModels.MisDatos
             {
                 IsBusy = true;
                 // Empties the list on screen while the request runs.
-                EstudiosDataCollection.Clear();
+                EstudiosDataCollection?.Clear();
 
                 var result = await _dataMisDatos.GetEstudios(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.CodigoCandidato);
 
