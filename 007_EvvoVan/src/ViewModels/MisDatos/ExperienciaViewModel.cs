@@ -47,7 +47,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 IsBusy = true;
 
                 // The old records leave the screen before the request starts.
-                ExperienciaDataCollection.Clear();
+                ExperienciaDataCollection?.Clear();
 
                 var result = await _dataMisDatos.GetExperiencia(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.CodigoCandidato);
 
