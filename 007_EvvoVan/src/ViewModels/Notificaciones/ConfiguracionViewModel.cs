@@ -162,7 +162,7 @@ public partial class ConfiguracionViewModel : ViewModelBase
 
             if (result)
             {
-                var sError = DataMisDatos.DeleteUsuario(SettingsService.Empresa, SettingsService.CodigoCandidato, "").Result;
+                var sError = await DataMisDatos.DeleteUsuario(SettingsService.Empresa, SettingsService.CodigoCandidato, "");
 
                 if (sError != null && sError.Contains("KO"))
                 {
