@@ -112,6 +112,11 @@ public partial class NotificacionesViewModel : Base.ViewModelBase, IQueryAttribu
 #if DEBUG
             Console.WriteLine(ex.Message);
 #endif
+            if (SMSCollection == null)
+            {
+                SMSCollection = [];
+                NoHayDatos = true;
+            }
         }
         finally
         {
@@ -141,6 +146,7 @@ public partial class NotificacionesViewModel : Base.ViewModelBase, IQueryAttribu
 #if DEBUG
             Console.WriteLine(ex.Message);
 #endif
+            CargaDatos();
         }
     }
 
