@@ -219,6 +219,7 @@ public partial class CardDataViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
+            IsBusy = false;
         }
     }
 
