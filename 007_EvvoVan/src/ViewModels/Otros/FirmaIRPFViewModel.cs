@@ -162,6 +162,7 @@ public partial class FirmaIRPFViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
+			await ((Page) App.miMainPage).DisplayAlert("Información", "No se ha podido firmar el modelo 145.", "Aceptar");
 		}
 		finally
 		{
