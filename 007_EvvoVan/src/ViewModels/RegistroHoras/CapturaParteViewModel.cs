@@ -167,12 +167,12 @@ namespace EvvoVan.ViewModels.RegistroHoras
                     // The second slot is shown if the report already has a second entry or carries
                     // a discrepancy.
                     HayHorario2 = (Parte.Entrada2 != null || HayDiscrepancia);
-                    // A null nullable TimeSpan gives "" from ToString. A value gives "hh:mm:ss"
-                    // with the colons removed, e.g. 08:30 becomes "083000".
-                    Entrada1IOS = Entrada1.Value.ToString().Replace(":", "");
-                    Salida1IOS = Salida1.Value.ToString().Replace(":", "");
-                    Entrada2IOS = Entrada2.Value.ToString().Replace(":", "");
-                    Salida2IOS = Salida2.Value.ToString().Replace(":", "");
+                    // A null nullable TimeSpan gives "". A value gives "hhmm", e.g. 08:30 becomes
+                    // "0830".
+                    Entrada1IOS = Entrada1.Value?.ToString("hhmm") ?? "";
+                    Salida1IOS = Salida1.Value?.ToString("hhmm") ?? "";
+                    Entrada2IOS = Entrada2.Value?.ToString("hhmm") ?? "";
+                    Salida2IOS = Salida2.Value?.ToString("hhmm") ?? "";
 
                     await CargaConceptos(App.miMainPage.SettingsService.BBDD.ToString(), Parte.Empresa, Parte.Centro, Parte.Cliente, Parte.CentroCliente, Parte.Trabajador, Parte.Contrato, Parte.CPD, Parte.FechaParte,HayDiscrepancia);
                     // The discrepancy is loaded only when the report is flagged with one, and
@@ -303,8 +303,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
                 }
             }
             catch (Exception EX) {
-                if (Conceptos != null)
-                    Conceptos.Clear();
+                await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "Se ha producido un impreviso al cargar las discrepancias: " + EX.Message, "Ok");
             }
         }
         /// <summary>
