@@ -166,14 +166,14 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
                 Salida4Inicial = Salida4.Value = Parte.Salida4;
 
                 //para IOS
-                Entrada1IOS = Entrada1.Value.ToString().Replace(":", "");
-                Salida1IOS = Salida1.Value.ToString().Replace(":", "");
-                Entrada2IOS = Entrada2.Value.ToString().Replace(":", "");
-                Salida2IOS = Salida2.Value.ToString().Replace(":", "");
-                Entrada3IOS = Entrada3.Value.ToString().Replace(":", "");
-                Salida3IOS = Salida3.Value.ToString().Replace(":", "");
-                Entrada4IOS = Entrada4.Value.ToString().Replace(":", "");
-                Salida4IOS = Salida4.Value.ToString().Replace(":", "");
+                Entrada1IOS = Entrada1.Value?.ToString(strFormatoHora).Replace(":", "");
+                Salida1IOS = Salida1.Value?.ToString(strFormatoHora).Replace(":", "");
+                Entrada2IOS = Entrada2.Value?.ToString(strFormatoHora).Replace(":", "");
+                Salida2IOS = Salida2.Value?.ToString(strFormatoHora).Replace(":", "");
+                Entrada3IOS = Entrada3.Value?.ToString(strFormatoHora).Replace(":", "");
+                Salida3IOS = Salida3.Value?.ToString(strFormatoHora).Replace(":", "");
+                Entrada4IOS = Entrada4.Value?.ToString(strFormatoHora).Replace(":", "");
+                Salida4IOS = Salida4.Value?.ToString(strFormatoHora).Replace(":", "");
 
                 HayHorario4 = Parte.Entrada4 != null;
 
@@ -337,13 +337,9 @@ public partial class CapturaPresenciaViewModel : ViewModelBase
                 Discrepancia = bResult;
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            if (Conceptos != null)
-                Conceptos.Clear();
-
-            if (OtrosConceptos != null)
-                OtrosConceptos.Clear();
+            await App.miMainPage.DisplayAlert("¡Atención!", "Se ha producido un impreviso al cargar las discrepancias: " + ex.Message, "Ok");
         }
     }
 
