@@ -345,6 +345,9 @@ namespace EvvoVan.ViewModels.RegistroHoras
 
                 foreach (var pre in PresenciaDataCollection)
                 {
+                    if (pre.PreparadoParaValidar != true)
+                        continue;
+
                     // p is the same object as pre, so these assignments change the records in the
                     // displayed collection itself; the Sucursal, Cliente and CentroCliente lines
                     // assign a value back to itself.
@@ -361,10 +364,10 @@ namespace EvvoVan.ViewModels.RegistroHoras
                     presencias.Add(p);
 
                 }
-                // Not awaited: the PIN request runs at the same time as the advanced-signature
-                // check and navigation, and its own finally clears IsBusy, possibly before this
-                // command finishes.
-                this.EnviarCodigoFirma(presencias);
+                // Awaited: if the PIN request fails (a KO answer) or returns nothing, no navigation
+                // happens. Its own finally clears IsBusy before this command finishes.
+                if (!await this.EnviarCodigoFirma(presencias))
+                    return;
 
                 // Primero comprobamos si tenemos Firma avanzada:
                 bool usaFirmaAvanzada = await DataMisDatos.GetTrabajadorConFirmaDigitalAvanzada( App.miMainPage.SettingsService.BBDD.ToString(),
@@ -429,7 +432,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
 
             return iNumValidar;
         }
-        public async void EnviarCodigoFirma(List<Presencia> listPresencias)
+        public async Task<bool> EnviarCodigoFirma(List<Presencia> listPresencias)
         {
 
             FuncionesGlobales f = new FuncionesGlobales();
@@ -443,16 +446,26 @@ namespace EvvoVan.ViewModels.RegistroHoras
                                                                           App.miMainPage.SettingsService.Usuario,
                                                                           await f.GetIP(),
                                                                           listPresencias);
+                if (sResultado == null)
+                    return false;
                 // "KOK" is tested first because it also contains "KO"; KOK results are shown as
-                // information, any other result containing KO as a warning, and all else silently.
+                // information, any other result containing KO as a warning that stops the
+                // validation, and all else silently.
                 if (sResultado.StartsWith("KOK"))
                     await App.miMainPage.DisplayAlert("Información", sResultado.Replace("KOK-", ""), "Aceptar");
                 else if (sResultado.Contains("KO"))
+                {
                     await App.miMainPage.DisplayAlert("¡Atención!", sResultado.Replace("KO-", ""), "Aceptar");
+                    return false;
+                }
 
+                return true;
             }
             catch (Exception ex)
-            { }
+            {
+                await App.miMainPage.DisplayAlert("¡Atención!", ex.Message, "Aceptar");
+                return false;
+            }
             finally
             { IsBusy = false; }
         }
