@@ -7,6 +7,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DevExpress.Maui.Core.Internal;
 using System.Collections.ObjectModel;
+using Microsoft.Maui.ApplicationModel;
 
 namespace EvvoVan.ViewModels.SMS
 {
@@ -105,11 +106,9 @@ namespace EvvoVan.ViewModels.SMS
             IsRefreshing = true;
             try
             {                
-                // Cleared before the request so a failed load leaves the collection null; SendSMS
-                // and RefrescaChat then fail inside their catch blocks until a load succeeds.
-                SMSChatCollection = null;
+                // Replaced only after the request, so a failed load keeps the messages already shown.
                 TokenSource = new CancellationTokenSource();
-                SMSChatCollection = await _dataSMS.GetMisSMSPorChat(chat.Empresa, chat.Codigo, chat.CodigoConversacion,TokenSource);
+                SMSChatCollection = await _dataSMS.GetMisSMSPorChat(chat.Empresa, chat.Codigo, chat.CodigoConversacion,TokenSource) ?? SMSChatCollection;
 
                 DisplayFinalizado();
 
@@ -203,14 +202,22 @@ namespace EvvoVan.ViewModels.SMS
 
                     // The result is only checked for containing "OK", so any response with that
                     // substring counts as success.
-                    sResultado=await _dataSMS.AddSMS(smsNuevo);
+                    try
+                    {
+                        sResultado=await _dataSMS.AddSMS(smsNuevo);
+                    }
+                    catch (Exception ex)
+                    {
+                        sResultado = ex.Message;
+                    }
 
                     //error al mandar el sms
-                    if (!sResultado.Contains("OK"))
+                    if (sResultado == null || !sResultado.Contains("OK"))
                     {
                         ErrorSMS = sResultado;
                         DisplayInvalidSMSPrompt();                        
                         SMSChatCollection.Remove(smsNuevo);
+                        TextoEnviar.Value = smsNuevo.TextoExtendido;
                     }
 
                     //para que se deslice hasta abajo del todo
@@ -277,7 +284,7 @@ namespace EvvoVan.ViewModels.SMS
         #endregion
         #region REFRESCA EL CHAT
         /// <summary>
-        /// Timer callback: runs on a timer thread, so collection changes happen off the UI thread.
+        /// Timer callback: runs on a timer thread; collection changes are made on the UI thread.
         /// It adds only company messages, then scrolls when any were added.
         /// </summary>
         public async void RefrescaChat(Object source, System.Timers.ElapsedEventArgs e)
@@ -293,6 +300,8 @@ namespace EvvoVan.ViewModels.SMS
                 listaSMS = new ObservableCollection<Models.CustomModels.SMS>((await _dataSMS.GetMisSMSPorChat(chat.Empresa, chat.Codigo, chat.CodigoConversacion,TokenSource)).Where(x => x.Emisor == "EMPRESA").ToList());
 
                 //comparamos con los que tenemos en el chat a ver si hay algún nuevo sms
+                await MainThread.InvokeOnMainThreadAsync(() =>
+                {
                 foreach (var i in listaSMS)
                 {
                     // A company message counts as new when no loaded message has the same Empresa,
@@ -307,6 +316,7 @@ namespace EvvoVan.ViewModels.SMS
                         bHayNuevosMensajes = true;
                     }
                 }
+                });
             }
             catch (Exception)
             {
