@@ -16,7 +16,7 @@ public partial class ContactarPage : ContentPage
                 Title = App.miMainPage.SettingsService.NombreContactar;
                 BindingContext = viewModel = new ContactarViewModel(new Services.Data.DataContactar());
                 // The error popup is made at least as wide as the display.
-                popUpError.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+                popUpError.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
                 // The bottom menu is customised by the negation of EsTrabajador.
                 menuInferior.Personalizar(!App.miMainPage.SettingsService.EsTrabajador);
             }
