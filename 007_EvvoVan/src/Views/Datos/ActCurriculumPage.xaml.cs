@@ -33,7 +33,8 @@ public partial class ActCurriculumPage : ContentPage
         }
         catch (Exception ex)
         {
-
+            popUpCargando.IsOpen = false;
+            popUpError.IsOpen = true;
         }
     }
 
