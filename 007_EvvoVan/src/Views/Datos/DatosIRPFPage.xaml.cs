@@ -270,12 +270,12 @@ public partial class DatosIRPFPage : ContentPage, IQueryAttributable
             // Para saber si mostramos un texto o un control: enCampañaRenta == "N"
 
             if (_viewModel!.EnCampañaRenta == "N" && sender is Label label && label!.FontSize == 30 && !label.IsVisible)
-                await Task.Run(() =>
+                await MainThread.InvokeOnMainThreadAsync(() =>
                 {
                     label.IsVisible = Convert.ToBoolean(_viewModel.DatosIRPF!.MostrarSoloLectura);
                 });
             else if (sender is ContentView control && control!.HeightRequest == 53 && !control!.IsVisible)
-                await Task.Run(() =>
+                await MainThread.InvokeOnMainThreadAsync(() =>
                 {
                     control.IsVisible = !Convert.ToBoolean(_viewModel.DatosIRPF!.MostrarSoloLectura);
                 });
