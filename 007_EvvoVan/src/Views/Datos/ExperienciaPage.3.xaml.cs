@@ -100,7 +100,7 @@ public partial class ExperienciaPage : ContentPage
             var fechaFinTrigger = new DataTrigger(typeof(Label))
             {
                 Binding = new Binding("FechaFin", converter: new IsStringNotNullOrEmptyConverter()),
-                Value = "True"
+                Value = "False"
             };
             fechaFinTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
             fechaFinLabel.Triggers.Add(fechaFinTrigger);
