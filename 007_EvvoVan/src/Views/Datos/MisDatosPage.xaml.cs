@@ -40,8 +40,8 @@ public partial class MisDatosPage : ContentPage
                 App.miMainPage.ActualizarImagenCandidato(null);
             };
 
-            // The photo popup is at least as wide as the main display's width value.
-            popUpFotografia.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+            // The photo popup is at least as wide as the main display's width in device-independent units.
+            popUpFotografia.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
         }
         catch (Exception)
         {
