@@ -22,9 +22,9 @@ public partial class ActDocumentosPage : ContentPage
             InitializeComponent();
             BindingContext = _viewModel = new ActDocumentosViewModel();
             // MainDisplayInfo.Width is measured in pixels. The popups are given at least that
-            // width.
-            popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
-            popUpOrden.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+            // width, converted to device-independent units.
+            popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
+            popUpOrden.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
         }
         catch (Exception ex)
         {
