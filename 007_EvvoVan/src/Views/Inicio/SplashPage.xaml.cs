@@ -97,6 +97,13 @@ namespace EvvoVan.Views.Inicio
             }
             catch (Exception ex)
             {
+                System.Diagnostics.Debug.WriteLine(ex);
+
+                this.Dispatcher.Dispatch(new Action(() =>
+                {
+                    stackInicioSesion.IsVisible = true;
+                    stackEnProceso.IsVisible = false;
+                }));
             }
         }
 
