@@ -22,7 +22,7 @@ public partial class CambiaContraPage : ContentPage
             BindingContext = viewModel = new CambiaContraViewModel();
 
             // Widens the error popup to the display width, overriding the XAML minimum of 300.
-            popUpError.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+            popUpError.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
         }
         catch (Exception)
         {
