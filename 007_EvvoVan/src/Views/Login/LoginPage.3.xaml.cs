@@ -44,7 +44,7 @@ public partial class LoginPage : ContentPage, IQueryAttributable
                     // Assumes Descripcion has the form "number - ... (reference)". A missing '-'
                     // or '(' or a non-numeric prefix throws, and the catch ignores it silently.
                     int numeroEmpresaActual = int.Parse(viewModel.SelectedEmpresaBD.Value.Descripcion.ToString().Split('-')[0].Trim());
-                    string numeroReferenciaEmpresa = viewModel.SelectedEmpresaBD.Value.Descripcion.ToString().Split('(')[1].Split(')')[0].Trim();
+                    string numeroReferenciaEmpresa = viewModel.SelectedEmpresaBD.Value.Descripcion.ToString().Split('(').Last().Split(')')[0].Trim();
                     EnviarCorreoRecuperacion((string)arrayResource["NombreAPP"], true, numeroReferenciaEmpresa, numeroEmpresaActual.ToString());
                 }
                 else
