@@ -23,8 +23,8 @@ public partial class LoginPage : ContentPage, IQueryAttributable
 
             BindingContext = viewModel = loginViewModel;
 
-            // The pop-up is at least as wide as the display's pixel width.
-            popUpEmpresaBD.MinimumWidthRequest = Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Width;
+            // The pop-up is at least as wide as the display's device-independent width.
+            popUpEmpresaBD.MinimumWidthRequest = Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Width / Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Density;
         }
         catch (Exception)
         {
