@@ -24,8 +24,8 @@ public partial class NotificacionesPage : ContentPage
 
             _viewModel = new NotificacionesViewModel();
             this.BindingContext = _viewModel;
-            // The filter popup is stretched to at least the display width in pixels.
-            popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+            // The filter popup is stretched to at least the display width in device-independent units.
+            popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
         }
         catch (Exception ex)
         {
