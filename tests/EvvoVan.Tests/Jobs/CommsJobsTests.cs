@@ -164,7 +164,7 @@ public class CommsJobsTests
         await host.TapAsync("button Formularios RRHH");
         await host.Phone.WaitForAsync("== //Views_Otros_EmbeddedPage/Views_Otros_ActEmbeddedPage | Formularios RRHH");
         await host.TapAsync("button Abrir en navegador");
-        await Opened("https://portal.example/FORMULARIOS");
+        await Opened("https://portal.example/formularios");
     }
 
     /// <summary>

@@ -98,8 +98,8 @@ namespace EvvoVan.Views.Otros
     {
       try
       {
-        // The prefix test and the split both run on the upper-cased link, so a matching link is
-        // sent to the embedded page with its file part in capitals; the original casing is lost.
+        // The prefix test runs on the upper-cased link; a matching link is sent to the embedded
+        // page with its file part in its original casing.
         if (App.miMainPage.SettingsService.LinkOtrosModulos.ToUpper().StartsWith("CANDI/CANDIOTROSMODULOS.ASPX?FILE="))
         {
           // The dictionary is reused across taps, so it is cleared first; Add throws on a
@@ -107,9 +107,9 @@ namespace EvvoVan.Views.Otros
           routeParameters.Clear();
           routeParameters.Add("ID", "OTROSMODULOS1");
           routeParameters.Add("TITLE", App.miMainPage.SettingsService.NombreOtrosModulos);
-          // Split on "?FILE=" takes element 1, everything after the first marker; a second marker
-          // would cut the value short. The prefix check guarantees element 1 exists.
-          routeParameters.Add("SOURCE", App.miMainPage.SettingsService.LinkOtrosModulos.ToUpper().Split("?FILE=")[1]);
+          // The value is everything after the first "?FILE=" marker, found ignoring case. The
+          // prefix check guarantees the marker exists.
+          routeParameters.Add("SOURCE", App.miMainPage.SettingsService.LinkOtrosModulos.Substring(App.miMainPage.SettingsService.LinkOtrosModulos.IndexOf("?FILE=", StringComparison.OrdinalIgnoreCase) + 6));
           await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageActEmbedded.PageRoute, routeParameters, true, false);
         }
         else
@@ -134,7 +134,7 @@ namespace EvvoVan.Views.Otros
           routeParameters.Clear();
           routeParameters.Add("ID", "OTROSMODULOS2");
           routeParameters.Add("TITLE", App.miMainPage.SettingsService.NombreOtrosModulos2);
-          routeParameters.Add("SOURCE", App.miMainPage.SettingsService.LinkOtrosModulos2.ToUpper().Split("?FILE=")[1]);
+          routeParameters.Add("SOURCE", App.miMainPage.SettingsService.LinkOtrosModulos2.Substring(App.miMainPage.SettingsService.LinkOtrosModulos2.IndexOf("?FILE=", StringComparison.OrdinalIgnoreCase) + 6));
           await App.miMainPage.NavigationService.NavigateToAsync(RoutesHelper.PageActEmbedded.PageRoute, routeParameters, true, false);
         }
         else
