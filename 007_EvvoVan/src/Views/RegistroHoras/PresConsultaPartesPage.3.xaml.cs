@@ -68,7 +68,7 @@ public partial class PresConsultaPartesPage : ContentPage, IQueryAttributable
     {
         // Sets the query date before the month refresh runs.
         ViewModel.FechaConsulta = AppWebPeldeZaMaui.AppGlobal.FechaActual;
-        await Task.Run(() => MyCurrentDataRefresh(null, null));
+        await Microsoft.Maui.ApplicationModel.MainThread.InvokeOnMainThreadAsync(() => MyCurrentDataRefresh(null, null));
     }
 
     #endregion
