@@ -136,6 +136,7 @@ public partial class PresValidacionPresenciasPage : ContentPage
         // Each card button routes its click to the shared handler. The record is identified
         // through CommandParameter, not through the sender's BindingContext.
         nBoton.Clicked += SimpleButton_Clicked;
+        nBoton.SetBinding(SimpleButton.CommandParameterProperty, new Binding("."));
 
         StackLayout nContenido = new()
         {
