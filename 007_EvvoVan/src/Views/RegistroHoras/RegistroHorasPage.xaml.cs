@@ -140,9 +140,9 @@ public partial class RegistroHorasPage : ContentPage, IQueryAttributable
 			IsBusy = false;
 			popUpCargando.IsOpen = false;
 
-            // With several contracts the user picks one on the selection page, and TIPO "2" marks
-            // that page as recording reports. With exactly one contract it goes straight to GPS
-            // capture.
+            // With several contracts the user picks one on the selection page, and TIPO "2" is that
+            // page's clocking mode (it opens GPS capture). With exactly one contract it goes
+            // straight to GPS capture.
             if (contratos.Count > 1)
 			{
 				//Lanzamos el fichar cogiendo el GPS en la página de selección de contratos
@@ -210,6 +210,8 @@ public partial class RegistroHorasPage : ContentPage, IQueryAttributable
 				// "KO" carries the error text after the first '-'.
 				if (contratos.Count == 1 && contratos[0].Mensaje != null && contratos[0].Mensaje.Contains("KO"))
 				{
+					App.miMainPage.popup?.CloseAsync();
+					App.miMainPage.popup = null;
 					await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar los contratos: " + contratos[0].Mensaje.Split('-')[1], "Ok");
 					return;
 				}
@@ -231,6 +233,8 @@ public partial class RegistroHorasPage : ContentPage, IQueryAttributable
 					}
 					else
 					{
+						App.miMainPage.popup?.CloseAsync();
+						App.miMainPage.popup = null;
 						await App.miMainPage.DisplayAlert("¡Atención!", "No puede grabar nuevos partes, porque no tiene ningún contrato activo", "Ok");
 						return;
 					}
@@ -246,6 +250,9 @@ public partial class RegistroHorasPage : ContentPage, IQueryAttributable
 
         catch (Exception ex)
         {
+            App.miMainPage.popup?.CloseAsync();
+            App.miMainPage.popup = null;
+            await DisplayAlert("Atención", "Se ha producido un imprevisto al acceder a partes: " + ex.Message, "Ok");
         }
     }
 
