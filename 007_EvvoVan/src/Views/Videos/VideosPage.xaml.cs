@@ -493,7 +493,7 @@ public partial class VideosPage : ContentPage
     {
         // The sheet's new state comes from the popup's state before the toggle: opening the
         // filters closes the sheet, and closing them reopens it.
-        bottomSheet.IsOpen = !popUpFiltros.IsOpen;
+        bottomSheet.IsOpen = popUpFiltros.IsOpen;
         popUpFiltros.IsOpen = !popUpFiltros.IsOpen;
     }
 
