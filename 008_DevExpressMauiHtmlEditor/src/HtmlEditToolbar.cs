@@ -48,6 +48,7 @@ namespace DevExpress.Maui.HtmlEditor {
                 // removed and rebuilt for the new one. The null entry for Hidden is passed to
                 // Remove as well.
                 foreach (var page in DefaultPages.Values) Items.Remove(page);
+                foreach (var item in new List<ToolbarElementBase>(Items)) if (!(item is ToolbarPage)) Items.Remove(item);
                 DefaultPages.Clear();
             }
             if (newHtmlEdit != null) {
