@@ -83,7 +83,7 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
 
         /// <summary>
         /// The script reports failures as HtmlEditClientException, sometimes wrapped. Either form
-        /// is mapped by CheckJSException, which always throws, so the init task stays incomplete
+        /// is mapped by CheckJSException, which always throws, so the init task faults
         /// and IsClientInitialized stays false.
         /// </summary>
         internal async Task InitClientSide(bool isReadOnly, bool isFocused, HtmlFontSize defaultFontSize) {
@@ -98,7 +98,11 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
                 });
             } catch(Exception e) when(e is HtmlEditClientException || e.InnerException is HtmlEditClientException) {
                 var jsException = e as HtmlEditClientException ?? e.InnerException as HtmlEditClientException;
+                WaitClientInitTaskCompletionSource.TrySetException(jsException);
                 CheckJSException(jsException, "init");
+            } catch(Exception e) {
+                WaitClientInitTaskCompletionSource.TrySetException(e);
+                throw;
             }
             WaitClientInitTaskCompletionSource.TrySetResult();
         }
@@ -193,13 +197,13 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
         }
 
         /// <summary>
-        /// After disposal this returns without doing anything. Before init completes it blocks, and
-        /// it blocks indefinitely if init failed.
+        /// After disposal this returns without doing anything. Before init completes it waits, and
+        /// it throws if init failed or the proxy was disposed.
         /// </summary>
         internal async Task InvokeVoidAsync(string identifier, CancellationToken cancellationToken, params object[] args) {
             if(isDisposed)
                 return;
-            await WaitClientInitTaskCompletionSource.Task;
+            await WaitClientInitTaskCompletionSource.Task.WaitAsync(cancellationToken);
 
             try {
                 await ClientRuntime.InvokeVoidAsync("Runtime.client", identifier, GetLinkedCancellationToken(cancellationToken), args);
@@ -216,7 +220,7 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
         async Task<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, params object[] args) {
             if(isDisposed)
                 return default;
-            await WaitClientInitTaskCompletionSource.Task;
+            await WaitClientInitTaskCompletionSource.Task.WaitAsync(cancellationToken);
 
             try {
                 return await ClientRuntime.InvokeAsync<TValue>("Runtime.client", identifier, GetLinkedCancellationToken(cancellationToken), args);
@@ -311,6 +315,7 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
         protected virtual void Dispose(bool disposing) {
             if(!isDisposed) {
                 if(disposing) {
+                    WaitClientInitTaskCompletionSource.TrySetCanceled();
                     CancellationTokenSource.Cancel();
                     CancellationTokenSource.Dispose();
                 }
