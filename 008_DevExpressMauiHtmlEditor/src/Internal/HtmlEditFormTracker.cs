@@ -83,6 +83,7 @@ internal class HtmlEditFormTracker {
         CurrentBottomSheet = new BottomSheet { AllowedState = BottomSheetAllowedState.Opened } ;
         CurrentFormContent = CreateFormContent(viewModel);
         if(CurrentFormContent == null) {
+            CurrentBottomSheet = null;
             return false;
         }
         CurrentBottomSheet.BackgroundColor = Owner.ActualAppearance.FormBackgroundColor;
@@ -114,6 +115,7 @@ internal class HtmlEditFormTracker {
         CurrentPage.ToolbarItems.Clear();
         CurrentFormContent = CreateFormContent(viewModel);
         if(CurrentFormContent == null) {
+            CurrentPage = null;
             return false;
         }
         var formInfo = GetCurrentFormInfo();
@@ -195,7 +197,7 @@ internal class HtmlEditFormTracker {
             return;
         }
         // Expects CurrentFormContent to still hold the form from the previous Show.
-        HtmlEditViewModelBase viewModel = CurrentFormContent.BindingContext as HtmlEditViewModelBase;
+        HtmlEditViewModelBase viewModel = CurrentFormContent?.BindingContext as HtmlEditViewModelBase;
         drawerView.KeyboardAreaContent = null;
         drawerView.IsOpened = false;
         drawerView = null;
@@ -214,7 +216,7 @@ internal class HtmlEditFormTracker {
                 InsertTableViewModel => new InsertTableView(),
                 _ => null
             };
-            if(!(view is ScrollView) && isWrapInScrollView) {
+            if(view != null && !(view is ScrollView) && isWrapInScrollView) {
                 view = new ScrollView { Content = view, BackgroundColor = Owner.ActualAppearance.FormBackgroundColor };
             }
             if(view != null) {
