@@ -183,8 +183,8 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
                 // The editor is read before the form is closed so the insert goes to the same
                 // editor even if the HtmlEdit property changes once the form is gone.
                 HtmlEdit edit = HtmlEdit;
-                await HtmlEdit?.FormTracker?.CloseAsync(null);
-                await edit?.InsertTableAsync(Rows, Columns);
+                if (HtmlEdit?.FormTracker != null) await HtmlEdit.FormTracker.CloseAsync(null);
+                if (edit != null) await edit.InsertTableAsync(Rows, Columns);
             });
             // Colors are read once from the current theme when the view model is built.
             TextColor = ThemeManager.Theme.Scheme.OnSurfaceVariant;
