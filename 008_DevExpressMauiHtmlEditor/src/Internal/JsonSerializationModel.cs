@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
@@ -60,8 +61,8 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
     }
 
     /// <summary>
-    /// Doubles are exchanged as strings. Writing uses the current culture, so in a comma-decimal
-    /// locale 1.5 becomes "1,5". A non-string token reads as 0.
+    /// Doubles are exchanged as strings. Writing uses the invariant culture, so 1.5 becomes
+    /// "1.5" in any locale. A non-string token reads as 0.
     /// </summary>
     public class JsonDoubleConverter : JsonConverter<double> {
         public override double Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options) {
@@ -69,13 +70,13 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
                 reader.Skip();
                 return 0;
             }
-            // Parsing also uses the current culture, so it mirrors Write only when both run under
-            // the same culture.
-            return double.Parse(reader.GetString());
+            // Parsing also uses the invariant culture, so it mirrors Write under any current
+            // culture.
+            return double.Parse(reader.GetString(), CultureInfo.InvariantCulture);
         }
 
         public override void Write(Utf8JsonWriter writer, double value, JsonSerializerOptions options) {
-            writer.WriteStringValue(value.ToString());
+            writer.WriteStringValue(value.ToString(CultureInfo.InvariantCulture));
         }
     }
 
