@@ -27,9 +27,9 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
                     valueString = stringValue.Substring(0, stringValue.Length - item.Value.Length);
                 }
             }
-            // Parsing uses the current culture, so the decimal separator follows the device
-            // settings.
-            bool parseSucceeded = double.TryParse(valueString, out double value);
+            // Parsing uses the invariant culture, so the decimal separator is always a dot as in
+            // CSS.
+            bool parseSucceeded = double.TryParse(valueString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double value);
             if (sourceUnitType != null && parseSucceeded)
                 return (value, sourceUnitType.Value);
             return null;
@@ -37,9 +37,9 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
 
         public static string ToString(double value, HtmlSizeUnit unit) {
             if (UnitPatternList.TryGetValue(unit, out var pattern)) {
-                // Formatting also uses the current culture, so the output round-trips through
-                // FromString on the same device.
-                return $"{value}{pattern}";
+                // Formatting also uses the invariant culture, so the output round-trips through
+                // FromString on any device.
+                return $"{value.ToString(System.Globalization.CultureInfo.InvariantCulture)}{pattern}";
             }
             return null;
         }
