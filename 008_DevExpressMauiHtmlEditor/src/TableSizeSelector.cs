@@ -251,13 +251,14 @@ namespace DevExpress.Maui.HtmlEditor {
 			// Ceiling turns a position into a 1-based count. Example: item 32 and spacing 6 give y
 			// = 40 → 40 / 38 = 1.05 → row 2. The point is clamped to the view height, and the
 			// result is at least 1, so a press at the top edge or above selects one row.
-			int res = (int)Math.Ceiling(y / (ItemHeight + ItemSpacing));
+			int res = Math.Min((int)Math.Ceiling(y / (ItemHeight + ItemSpacing)), MaxRowCount);
 			return res >= 1 ? res : 1;
 		}
 		int GetColumn(Microsoft.Maui.Graphics.Point point) {
 			// Same mapping as GetRow, along the X axis with ItemWidth.
 			double x = point.X > Bounds.Width ? Bounds.Width : point.X;
-			int res = (int)Math.Ceiling(x / (ItemWidth + ItemSpacing));
+			int visibleColumns = Math.Min((int)Math.Floor((Bounds.Width + ItemSpacing) / (ItemWidth + ItemSpacing)), MaxColumnCount);
+			int res = Math.Min((int)Math.Ceiling(x / (ItemWidth + ItemSpacing)), visibleColumns);
 			return res >= 1 ? res : 1;
 		}
 		/// <summary>
