@@ -18,7 +18,7 @@ public partial class PopupCambioBDEmpresa : CommunityToolkit.Maui.Views.Popup
 		try
 		{
 			InitializeComponent();
-			MainContentGrid.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+			MainContentGrid.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
 		}
 		catch (Exception)
 		{				

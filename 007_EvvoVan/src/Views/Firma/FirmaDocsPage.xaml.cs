@@ -24,10 +24,10 @@ public partial class FirmaDocsPage : ContentPage
 
             Title = RoutesHelper.PageFirmaDocs.PageTitle;
             BindingContext = viewModel;
-			popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
-			popUpRecMed.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
-            popUpAvisosGenericos.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
-			popupAceptaRechazaTodos.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+			popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
+			popUpRecMed.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
+            popUpAvisosGenericos.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
+			popupAceptaRechazaTodos.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
 
 			// When the signing method is "3" after a load, multi-selection is switched off and
 			// every document is unselected so no stale selection survives the new data.

@@ -33,7 +33,7 @@ namespace EvvoVan.Views.Inicio
                     imageLogo.HorizontalOptions = LayoutOptions.Center;
                     imageLogo.Margin = new Thickness(0, 180, 0, 0);
 
-                    popUpEmpresaBD.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+                    popUpEmpresaBD.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
                 }
                 else if (sParticularidades == "ATTITUDE")
                 {

@@ -18,7 +18,7 @@ public partial class PresConsultaMarcajesPage : ContentPage
             Title = RoutesHelper.PagePresConsultaMarcajes.PageTitle;
             _viewModel = viewModel;
             BindingContext = viewModel;
-            popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+            popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
             listMarcajesiOS.IsVisible = false;
             listMarcajesAndroid.IsVisible = true;
         }

@@ -34,8 +34,8 @@ public partial class PresConsultaPartesPage : ContentPage,IQueryAttributable
             collectionViewiOS.IsVisible = false;
             collectionViewAndroid.IsVisible = true;
 #endif
-            popUpFiltros.MinimumWidthRequest = DeviceDisplay.MainDisplayInfo.Width;
-            popUpIncidencia.MinimumWidthRequest = DeviceDisplay.MainDisplayInfo.Width;
+            popUpFiltros.MinimumWidthRequest = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
+            popUpIncidencia.MinimumWidthRequest = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
         }
         catch (Exception ex)
         {

@@ -25,7 +25,7 @@ public partial class PresValidacionPresenciasPage : ContentPage
             this.InitializeComponent();
             this.Title = RoutesHelper.PagePresValidacionPresencias.PageTitle;
             this.BindingContext = this.viewModel = presValidacionPresenciasViewModel;
-            this.popUpFiltros.MinimumWidthRequest = Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Width;
+            this.popUpFiltros.MinimumWidthRequest = Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Width / Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Density;
             this.collectionViewiOS.IsVisible = false;
             this.collectionViewAndroid.IsVisible = true;
         }

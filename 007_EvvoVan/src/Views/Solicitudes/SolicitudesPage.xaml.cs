@@ -43,7 +43,7 @@ public partial class SolicitudesPage : ContentPage
             dataMisDatos = DependencyService.Get<IDataMisDatos>() ?? new DataMisDatos();
             BindingContext = viewModel = new SolicitudesVacacionesViewModel();
             // The filter popup is given the full screen width.
-            popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+            popUpFiltros.MinimumWidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
 
             // The bottom menu is configured by whether the user is an employee.
             menuInferior.Personalizar(!App.miMainPage.SettingsService.EsTrabajador, -1);
