@@ -14,10 +14,10 @@ namespace DevExpress.Maui.HtmlEditor.Internal {
         public Command ShowPhotoPickerCommand => new Command(ShowPhotoPicker);
 
         async void ShowPhotoPicker(object obj) {
-            // The form closes before the camera opens, and the close is not awaited. If HtmlEdit
-            // is null, awaiting the null task throws NullReferenceException.
+            // The form closes before the camera opens, and the close is not awaited. With no
+            // HtmlEdit nothing is opened.
             HtmlEdit?.FormTracker?.CloseAsync(null);
-            await HtmlEdit?.ShowPhotoPickerAsync();
+            if (HtmlEdit != null) await HtmlEdit.ShowPhotoPickerAsync();
         }
 
         async void ShowImagePicker(object obj) {

@@ -113,6 +113,8 @@ public class KeyboardController : IDisposable {
     }
     int GetKeyboardHeightModernAPI() {
         var rootInsets = RootView.RootWindowInsets;
+        if(rootInsets == null)
+            return 0;
         // Subtracting the stable bottom inset leaves only the keyboard part, without the
         // navigation bar it overlaps.
         return rootInsets.GetInsets(WindowInsets.Type.Ime()).Bottom
