@@ -288,7 +288,7 @@ public partial class Endpoints
 		});
 		Post<List<Presencia>>(app, "api/Presencias/PostGenerarEnviarPIN", (c, lista) =>
 		{
-			var marcadas = (lista ?? new()).Where(p => p.PreparadoParaValidar).ToList();
+			var marcadas = (lista ?? new()).ToList();
 			if (marcadas.Count == 0)
 				return "KO-Es necesario seleccionar algún registro de jornada.";
 			if (marcadas.Any(m => S.Presencias.FirstOrDefault(p => p.Empresa == c.I("Empresa") && p.Contador == m.Contador)?.Visualizado != "S"))
@@ -304,7 +304,7 @@ public partial class Endpoints
 			var error = S.ComprobarPin(u, "PRESENCIAS", c.Q("PinValidacion"), c.Q("ContraseñaCertificado"));
 			if (error != "")
 				return error;
-			var marcadas = (lista ?? new()).Where(p => p.PreparadoParaValidar).Select(m => S.Presencias.FirstOrDefault(p => p.Empresa == c.I("Empresa") && p.Trabajador == u.Trabajador && p.Contador == m.Contador)).ToList();
+			var marcadas = (lista ?? new()).Select(m => S.Presencias.FirstOrDefault(p => p.Empresa == c.I("Empresa") && p.Trabajador == u.Trabajador && p.Contador == m.Contador)).ToList();
 			if (marcadas.Count == 0 || marcadas.Any(p => p == null))
 				return "KO-Es necesario seleccionar algún registro de jornada.";
 			marcadas.ForEach(p => p.Validado = "S");

@@ -1,3 +1,5 @@
+extern alias Backend;
+
 using EvvoVan.Models;
 using EvvoVan.ViewModels.RegistroHoras;
 using Stubs.Device;
@@ -180,6 +182,13 @@ public class TimeJobsTests
     public async Task MyAttendanceRecordIsOpenedSelectedAndSignedWithThePin()
     {
         await using var host = await RegistroHorasAsync();
+        // A second pending record of the same month, already seen and left unticked.
+        lock (host.Store.Lock)
+        {
+            var otra = Newtonsoft.Json.JsonConvert.DeserializeObject<Backend::EvvoVan.Backend.PresenciaSeed>(Newtonsoft.Json.JsonConvert.SerializeObject(host.Store.Presencias.Single(p => p.Contador == 101)));
+            (otra.Contador, otra.Visualizado) = (103, "S");
+            host.Store.Presencias.Add(otra);
+        }
         await host.TapAsync("button Validación de presencias");
         await host.TapAsync("button Período: " + DateTime.Today.AddMonths(-1).ToString("MM-yyyy"));
 
@@ -197,6 +206,7 @@ public class TimeJobsTests
 
         await host.Phone.WaitForAsync("¡Presencias validadas correctamente!");
         Assert.Equal("S", host.Store.Presencias.Single(p => p.Contador == 101).Validado);
+        Assert.Equal("N", host.Store.Presencias.Single(p => p.Contador == 103).Validado);
     }
 
     [Fact]
