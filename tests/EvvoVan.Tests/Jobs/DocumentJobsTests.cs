@@ -189,6 +189,24 @@ public class DocumentJobsTests
     }
 
     [Fact]
+    public async Task WaivingAnOptionalExamStillAcceptsAndSignsTheSelectedEnvios()
+    {
+        await using var host = await LogInAsync(before: h => h.Store.Usuarios.First(u => u.Usuario == "ana.garcia@correo.es").Modulos.MetodoFirma = "3");
+        await host.TapAsync("button Firmar");
+        await host.TapAsync("SELECCIÓN DESACTIVADA");
+        await host.TapAsync("Seleccionar todos");
+        await host.TapAsync("button Firmar");
+        await host.TapAsync("RENUNCIO al reconocimiento médico");
+        await host.TapAsync("Guardar selección");
+
+        await host.Phone.WaitForAsync("Claves de Firma");
+        host.Type("edit Código de firma", Pin(host));
+        await host.TapAsync("button Enviar y Firmar");
+        await host.Phone.WaitForAsync("¡Todos los Documentos firmados correctamente!");
+        Assert.All(host.Store.Envios.Where(e => e.IdDoc == "ENV-1" || e.IdDoc == "ENV-2"), e => Assert.True(e.EnvioFirmado));
+    }
+
+    [Fact]
     public async Task RejectADocumentOnlyWithItsCause()
     {
         await using var host = await LogInAsync();
