@@ -171,7 +171,7 @@ public partial class ActSubFirmaDocsViewModel : ViewModelBase, IQueryAttributabl
                 // the reason is shown to the user.
                 if (SelectedDocumentoPDF != null && SelectedDocumentoPDF.Mensaje != null)
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido obtener información del documento: " + SelectedDocumentoPDF.Mensaje.Replace("KO-", ""), "Aceptar");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido obtener información del documento: " + SelectedDocumentoPDF.Mensaje.Replace("KO-", ""), "Aceptar");
                     SelectedDocumentoPDF = null;
                     return;
                 }
@@ -181,7 +181,7 @@ public partial class ActSubFirmaDocsViewModel : ViewModelBase, IQueryAttributabl
                     // treated the same as no reply.
                     if (SelectedDocumentoPDF == null || string.IsNullOrEmpty(SelectedDocumentoPDF.Nombre))
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido obtener información del documento, inténtalo, de nuevo, más tarde", "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido obtener información del documento, inténtalo, de nuevo, más tarde", "Aceptar");
                         SelectedDocumentoPDF = null;
                         return;
                     }
@@ -265,7 +265,7 @@ public partial class ActSubFirmaDocsViewModel : ViewModelBase, IQueryAttributabl
 
             if (!SelectedAcepto && !SelectedRechazo)
             {
-                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "Debes indicar si aceptas o rechazas el documento", "Aceptar");
+                await App.miMainPage.DisplayAlert("¡Atención!", "Debes indicar si aceptas o rechazas el documento", "Aceptar");
                 return;
             }
 
@@ -312,12 +312,12 @@ public partial class ActSubFirmaDocsViewModel : ViewModelBase, IQueryAttributabl
             // neither marker hides the accept/reject controls.
             if (!string.IsNullOrEmpty(respuesta) && respuesta.Contains("KO"))
             {
-                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido actualizar el estado del documento: " + respuesta.Replace("KO-", ""), "Aceptar");
+                await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido actualizar el estado del documento: " + respuesta.Replace("KO-", ""), "Aceptar");
                 return;
             }
             else if (!string.IsNullOrEmpty(respuesta) && respuesta.Contains("OK-"))
             {
-                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "Se ha actualizado el estado del documento, pero no se ha podido notificarlo", "Aceptar");
+                await App.miMainPage.DisplayAlert("¡Atención!", "Se ha actualizado el estado del documento, pero no se ha podido notificarlo", "Aceptar");
             }
             else
                 MostrarAceptarRechazar = false;
@@ -390,7 +390,7 @@ public partial class ActSubFirmaDocsViewModel : ViewModelBase, IQueryAttributabl
 
                     if (SelectedDocumentoPDF != null && SelectedDocumentoPDF.Mensaje != null)
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido obtener información del documento: " + SelectedDocumentoPDF.Mensaje.Replace("KO-", ""), "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido obtener información del documento: " + SelectedDocumentoPDF.Mensaje.Replace("KO-", ""), "Aceptar");
                         // The failed reply is discarded so that later commands see no document
                         // instead of one that is only partly filled.
                         SelectedDocumentoPDF = null;
@@ -400,7 +400,7 @@ public partial class ActSubFirmaDocsViewModel : ViewModelBase, IQueryAttributabl
                     {
                         if (SelectedDocumentoPDF == null || string.IsNullOrEmpty(SelectedDocumentoPDF.Nombre))
                         {
-                            await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido obtener información del documento, inténtalo, de nuevo, más tarde", "Aceptar");
+                            await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido obtener información del documento, inténtalo, de nuevo, más tarde", "Aceptar");
                             SelectedDocumentoPDF = null;
                             return;
                         }

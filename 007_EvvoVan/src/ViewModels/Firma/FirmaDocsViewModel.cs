@@ -314,7 +314,7 @@ namespace EvvoVan.ViewModels.Firma
                     {
                         MainThread.InvokeOnMainThreadAsync(async () =>
                        {
-                           await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el envío, inténtalo de nuevo más tarde ", "Ok");
+                           await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el envío, inténtalo de nuevo más tarde ", "Ok");
                        });
                         return;
                     }
@@ -322,7 +322,7 @@ namespace EvvoVan.ViewModels.Firma
                     {
                         MainThread.InvokeOnMainThreadAsync(async () =>
                        {
-                           await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el reconocimiento médico: " + recMedico.Mensaje.Split('-')[1], "Ok");
+                           await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el reconocimiento médico: " + recMedico.Mensaje.Split('-')[1], "Ok");
                        });
                         return;
                     }
@@ -385,7 +385,7 @@ namespace EvvoVan.ViewModels.Firma
                 listDocumentosSeleccionados = this.FirmaDocumentosDataCollection.Where(h => h.Seleccionado == true).ToList();
                 if (listDocumentosSeleccionados.Count == 0)
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "¡Selecciona al menos un documento!", "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "¡Selecciona al menos un documento!", "Ok");
                     return;
                 }
                 foreach (FirmaDocumento envio in listDocumentosSeleccionados)
@@ -398,7 +398,7 @@ namespace EvvoVan.ViewModels.Firma
                 }
                 if(this.listDocumentosPermitidos.Count == 0)
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se permiten firmar los documentos seleccionados. Pulsa sobre cada uno para ver el motivo", "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "No se permiten firmar los documentos seleccionados. Pulsa sobre cada uno para ver el motivo", "Ok");
                     return;
                 }
                 foreach (FirmaDocumento envio in this.listDocumentosPermitidos)
@@ -406,12 +406,12 @@ namespace EvvoVan.ViewModels.Firma
                     FirmaDocumentoRecMedico recMedico = await _dataFirma.PostObtieneRecMed(App.miMainPage.SettingsService.BBDD.ToString(), envio);
                     if (recMedico == null)
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el envío, inténtalo de nuevo más tarde ", "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el envío, inténtalo de nuevo más tarde ", "Ok");
                         return;
                     }
                     else if (recMedico.Mensaje != null && recMedico.Mensaje.Contains("KO"))
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el reconocimiento médico: " + recMedico.Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el reconocimiento médico: " + recMedico.Mensaje.Split('-')[1], "Ok");
                         return;
                     }
                     // A single allowed send that needs the check-up question stops the batch here.
@@ -464,13 +464,13 @@ namespace EvvoVan.ViewModels.Firma
                     if (recMedico == null)
                     {
                         IsBusy = false;
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el envío, inténtalo de nuevo más tarde ", "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el envío, inténtalo de nuevo más tarde ", "Ok");
                         return;
                     }
                     else if (recMedico.Mensaje != null && recMedico.Mensaje.Contains("KO"))
                     {
                         IsBusy = false;
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el reconocimiento médico: " + recMedico.Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido recuperar información sobre el reconocimiento médico: " + recMedico.Mensaje.Split('-')[1], "Ok");
                         return;
                     }
                     if (recMedico.MostrarVentanaRecMedico)
@@ -479,7 +479,7 @@ namespace EvvoVan.ViewModels.Firma
                         if (!string.IsNullOrEmpty(sResultado) && sResultado.Contains("KO"))
                         {
                             IsBusy = false;
-                            await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido aceptar/rechazar el reconocimiento médico: " + sResultado.Replace("KO-", ""), "Aceptar");
+                            await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido aceptar/rechazar el reconocimiento médico: " + sResultado.Replace("KO-", ""), "Aceptar");
                             return;
                         }
                         else if (sResultado.Contains("NOREDIRECT")) // si el envío que estaba eligiendo, se ha firmado todos los documentos con el asistente de firma
@@ -494,7 +494,7 @@ namespace EvvoVan.ViewModels.Firma
                 {
                     this.MostrarVentanaReconocimientoMedico = false;
                     IsBusy = false;
-                    await ((Page)App.miMainPage).DisplayAlert("¡Proceso de firma cancelado!", "Se ha rechazado el reconocimiento médico en contratos en los que era obligatorio", "Ok");
+                    await App.miMainPage.DisplayAlert("¡Proceso de firma cancelado!", "Se ha rechazado el reconocimiento médico en contratos en los que era obligatorio", "Ok");
                     CargaDatos(true);
                     return;
                 }
@@ -545,7 +545,7 @@ namespace EvvoVan.ViewModels.Firma
                 // One of the two options is mandatory, and rejecting also needs a valid reason.
                 if (!this.SelectedAcepto && !this.SelectedRechazo)
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "Debes indicar si aceptas o rechazas todos los documentos, después de visualizar los documentos", "Aceptar");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "Debes indicar si aceptas o rechazas todos los documentos, después de visualizar los documentos", "Aceptar");
                     return;
                 }
                 if (this.SelectedRechazo)
@@ -631,7 +631,7 @@ namespace EvvoVan.ViewModels.Firma
                     // new state, and false is returned.
                     if (sResultado.Contains("KO-"))
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido actualizar el estado del documento: " + sResultado.Replace("KO-", ""), "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido actualizar el estado del documento: " + sResultado.Replace("KO-", ""), "Aceptar");
                         return false;
                     }
                     iContador = iContador + 1;
@@ -654,11 +654,11 @@ namespace EvvoVan.ViewModels.Firma
                 // answer that is not "OK" is treated as an error.
                 if (sResultado.StartsWith("KOK"))
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("Información", sResultado.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("Información", sResultado.Split('-')[1], "Ok");
                 }
                 else if (sResultado != "OK")
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", sResultado.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", sResultado.Split('-')[1], "Ok");
                     return;
                 }
                 // The advanced signature check is repeated here rather than reusing the cached
@@ -780,11 +780,11 @@ namespace EvvoVan.ViewModels.Firma
                 {
                     if (!bEsDescargar)
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido obtener el documento a visualizar: " + sretorno.Replace("KO-", ""), "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido obtener el documento a visualizar: " + sretorno.Replace("KO-", ""), "Aceptar");
                     }
                     else
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido obtener el documento a descargar: " + sretorno.Replace("KO-", ""), "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido obtener el documento a descargar: " + sretorno.Replace("KO-", ""), "Aceptar");
                     }
                     return false;
                 }

@@ -194,7 +194,7 @@ namespace EvvoVan.ViewModels.Firma
                 // no marcó una opción
                 if (!SelectedAcepto && !SelectedRechazo)
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "¡Debe seleccionar una opción!", "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "¡Debe seleccionar una opción!", "Ok");
                     return;
                 }
                 else
@@ -221,7 +221,7 @@ namespace EvvoVan.ViewModels.Firma
                     {
                         resultado = resultado.Replace("KO-", "");
 
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido aceptar/rechazar el reconocimiento médico: " + resultado, "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido aceptar/rechazar el reconocimiento médico: " + resultado, "Aceptar");
 
                         return;
                     }

@@ -275,7 +275,7 @@ namespace EvvoVan.ViewModels.Login
                     else
                     {
                         // A failed reply shows only the text after the first '-'.
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", respuesta.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", respuesta.Split('-')[1], "Ok");
                     }
                 }
             }

@@ -96,7 +96,7 @@ namespace EvvoVan.ViewModels.MisDatos
                     // returns and clears IsBusyInicial while the alert is still open.
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar los datos de la clasificación: " + Clasificacion.Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar los datos de la clasificación: " + Clasificacion.Mensaje.Split('-')[1], "Ok");
                     });
                     return;
                 }
@@ -108,7 +108,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar las áreas funcionales: " + AreaFuncionalCollection[0].Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar las áreas funcionales: " + AreaFuncionalCollection[0].Mensaje.Split('-')[1], "Ok");
                     });
                     return;
                 }
@@ -132,7 +132,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar los sectores: " + SectorCollection[0].Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar los sectores: " + SectorCollection[0].Mensaje.Split('-')[1], "Ok");
                     });
                     return;
                 }
@@ -153,7 +153,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar los puestos: " + PuestoCollection[0].Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar los puestos: " + PuestoCollection[0].Mensaje.Split('-')[1], "Ok");
                     });
                     return;
                 }
@@ -174,7 +174,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar los niveles de experiencia: " + NivelExperienciaCollection[0].Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar los niveles de experiencia: " + NivelExperienciaCollection[0].Mensaje.Split('-')[1], "Ok");
                     });
                     return;
                 }
@@ -252,7 +252,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 // marked the missing fields for the view.
                 if (!await Validar())
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Debes proporcionar, todos los campos de la clasificación!", "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Debes proporcionar, todos los campos de la clasificación!", "Ok");
                     return;
                 }
                 // Writes the chosen codes into the loaded Clasificacion, which is sent whole, so
@@ -271,7 +271,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     // Shows only the text between the first and second '-'. For example,
                     // "KO-Sector cerrado" shows "Sector cerrado".
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", sResult.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", sResult.Split('-')[1], "Ok");
                     // Any reply other than exactly "OK" is shown to the user first. Only a reply
                     // starting with "KO" counts as a failure; any other text still marks the
                     // request as sent.
@@ -283,7 +283,7 @@ namespace EvvoVan.ViewModels.MisDatos
             }
             catch (Exception)
             {
-                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido guardar la clasificación.", "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido guardar la clasificación.", "Ok");
             }
             finally
             {

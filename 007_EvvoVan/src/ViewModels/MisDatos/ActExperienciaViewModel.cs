@@ -105,7 +105,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
             {
                 // The alert is not awaited. The return skips the remaining lists, and finally
                 // still clears IsBusyInicial.
-                MainThread.InvokeOnMainThreadAsync(async () => { await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar las ETTs: " + ETTsCollection[0].Mensaje.Split('-')[1], "Ok"); });
+                MainThread.InvokeOnMainThreadAsync(async () => { await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar las ETTs: " + ETTsCollection[0].Mensaje.Split('-')[1], "Ok"); });
                 return;
             }
 
@@ -127,7 +127,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
             SectoresCollection = await _dataMisDatos.GetSectores(App.miMainPage.SettingsService.BBDD.ToString());
             if (SectoresCollection.Count == 1 && SectoresCollection[0].Mensaje != null && SectoresCollection[0].Mensaje.Contains("KO"))
             {
-                MainThread.InvokeOnMainThreadAsync(async () => { await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar los sectores: " + SectoresCollection[0].Mensaje.Split('-')[1], "Ok"); });
+                MainThread.InvokeOnMainThreadAsync(async () => { await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar los sectores: " + SectoresCollection[0].Mensaje.Split('-')[1], "Ok"); });
                 return;
             }
 
@@ -145,7 +145,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
             AreasFuncionalesCollection = await _dataMisDatos.GetAreasFuncionales(App.miMainPage.SettingsService.BBDD.ToString());
             if (AreasFuncionalesCollection.Count == 1 && AreasFuncionalesCollection[0].Mensaje != null && AreasFuncionalesCollection[0].Mensaje.Contains("KO"))
             {
-                MainThread.InvokeOnMainThreadAsync(async () => { await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar las áreas funcionales: " + AreasFuncionalesCollection[0].Mensaje.Split('-')[1], "Ok"); });
+                MainThread.InvokeOnMainThreadAsync(async () => { await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar las áreas funcionales: " + AreasFuncionalesCollection[0].Mensaje.Split('-')[1], "Ok"); });
                 return;
             }
 
@@ -163,7 +163,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
             PuestosCollection = await _dataMisDatos.GetPuestos(App.miMainPage.SettingsService.BBDD.ToString());
             if (PuestosCollection.Count == 1 && PuestosCollection[0].Mensaje != null && PuestosCollection[0].Mensaje.Contains("KO"))
             {
-                MainThread.InvokeOnMainThreadAsync(async () => { await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar los puestos: " + PuestosCollection[0].Mensaje.Split('-')[1], "Ok"); });
+                MainThread.InvokeOnMainThreadAsync(async () => { await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar los puestos: " + PuestosCollection[0].Mensaje.Split('-')[1], "Ok"); });
                 return;
             }
 
@@ -405,7 +405,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
 
             if (!AllValidations)
             {
-                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
                 return;
             }
 
@@ -443,7 +443,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
                 SolicitudEnviada = true;
             else
             {
-                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", sResult.Split('-')[1], "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", sResult.Split('-')[1], "Ok");
                 if (!sResult.StartsWith("KO"))
                     SolicitudEnviada = true;
             }
@@ -469,7 +469,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
             // Only saved entries can be deleted. For a new one the page is simply closed.
             if (!EsInsercion)
             {
-                bool resp = await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "Se eliminará la experiencia, ¿estás seguro?", "Sí", "No");
+                bool resp = await App.miMainPage.DisplayAlert("¡Atención!", "Se eliminará la experiencia, ¿estás seguro?", "Sí", "No");
                 if (resp)
                 {
                     // Deletion uses only Id, so the entry must come from the server through the
@@ -484,7 +484,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
                     }
                     else
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido, eliminar la experiencia: " + sResult.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido, eliminar la experiencia: " + sResult.Split('-')[1], "Ok");
                         if (!sResult.StartsWith("KO"))
                             SolicitudEnviada = true;
                     }

@@ -136,7 +136,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
             if (IdiomasCollection.Count == 1 && !string.IsNullOrWhiteSpace(IdiomasCollection[0].Mensaje) &&
                IdiomasCollection[0].Mensaje.Contains("KO"))
             {
-                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se han podido recuperar los datos generales: " + IdiomasCollection[0].Mensaje.Split("-")[1], "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido recuperar los datos generales: " + IdiomasCollection[0].Mensaje.Split("-")[1], "Ok");
                 return;
             }
 
@@ -358,7 +358,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
         {
             if (!await Validar())
             {
-                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
                 return;
             }
 
@@ -393,7 +393,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
             }
             else
             {
-                await ((Page)App.miMainPage).DisplayAlert("¡Atención!", sResult.Split("-")[1], "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", sResult.Split("-")[1], "Ok");
                 // A reply other than "OK" that does not start with "KO" is shown as a message, but
                 // the request still counts as sent.
                 if (!sResult.StartsWith("KO"))
@@ -405,7 +405,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
         }
         catch (Exception ex)
         {
-            await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido guardar: " + ex.Message, "Ok");
+            await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido guardar: " + ex.Message, "Ok");
         }
         finally
         {
@@ -432,7 +432,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
                 // message.
                 MensajeAccion = "¡Idioma eliminado correctamente!";
 
-                if (await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "Se eliminará el idioma, ¿estás seguro?", "Sí", "No"))
+                if (await App.miMainPage.DisplayAlert("¡Atención!", "Se eliminará el idioma, ¿estás seguro?", "Sí", "No"))
                 {
                     sResult = await DataMisDatos.DeleteIdioma(App.miMainPage.SettingsService.BBDD.ToString(), IdiomaSelected.ID);
                     if (sResult == "OK")
@@ -442,7 +442,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
                     }
                     else
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", sResult.Split("-")[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", sResult.Split("-")[1], "Ok");
                         if (!sResult.StartsWith("KO"))
                         {
                             SolicitudEnviada = true;

@@ -138,7 +138,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                        await App.miMainPage.DisplayAlert("¡Atención!",
                             $"No se han podido recuperar los datos generales: {Candidato.Mensaje.Split('-')[1]}",
                             "Ok");
                     });
@@ -150,7 +150,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                        await App.miMainPage.DisplayAlert("¡Atención!",
                             "No se han podido recuperar los datos generales, inténtalo de nuevo más tarde ",
                             "Ok");
                     });
@@ -205,7 +205,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                        await App.miMainPage.DisplayAlert("¡Atención!",
                             $"No se han podido recuperar los tipos de identificador: {this.TipoIdentificadorCollection[0].Mensaje.Split('-')[1]}",
                             "Ok");
                     });
@@ -237,7 +237,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                        await App.miMainPage.DisplayAlert("¡Atención!",
                             $"No se han podido recuperar los nacionalidades: {this.NacionalidadCollection[0].Mensaje.Split('-')[1]}",
                             "Ok");
                     });
@@ -300,7 +300,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                        await App.miMainPage.DisplayAlert("¡Atención!",
                             $"No se han podido recuperar los niveles formativos: {this.NivelFormativoCollection[0].Mensaje.Split('-')[1]}",
                             "Ok");
                     });
@@ -328,7 +328,7 @@ namespace EvvoVan.ViewModels.MisDatos
                     {
                         MainThread.InvokeOnMainThreadAsync(async () =>
                         {
-                            await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                            await App.miMainPage.DisplayAlert("¡Atención!",
                                 $"No se han podido recuperar las siglas: {this.SiglasCollection[0].Mensaje.Split('-')[1]}",
                                 "Ok");
                         });
@@ -358,7 +358,7 @@ namespace EvvoVan.ViewModels.MisDatos
                     {
                         MainThread.InvokeOnMainThreadAsync(async () =>
                         {
-                            await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                            await App.miMainPage.DisplayAlert("¡Atención!",
                                 $"No se han podido recuperar los municipios: {this.MunicipioCollection[0].Mensaje.Split('-')[1]}",
                                 "Ok");
                         });
@@ -395,7 +395,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                        await App.miMainPage.DisplayAlert("¡Atención!",
                             $"No se han podido recuperar las provincias: {this.ProvinciaCollection[0].Mensaje.Split('-')[1]}",
                             "Ok");
                     });
@@ -421,7 +421,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                        await App.miMainPage.DisplayAlert("¡Atención!",
                             $"No se han podido recuperar los países: {this.PaisCollection[0].Mensaje.Split('-')[1]}",
                             "Ok");
                     });
@@ -481,7 +481,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                        await App.miMainPage.DisplayAlert("¡Atención!",
                             $"No se han podido recuperar las sucursales: {this.SucursalProximaCollection[0].Mensaje.Split('-')[1]}",
                             "Ok");
                     });
@@ -546,7 +546,7 @@ namespace EvvoVan.ViewModels.MisDatos
                     this.MunicipioCollection = dataCollection;
                     if (this.MunicipioCollection.Count == 1 && this.MunicipioCollection[0].Mensaje != null && this.MunicipioCollection[0].Mensaje.Contains("KO"))
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", 
+                        await App.miMainPage.DisplayAlert("¡Atención!", 
                             $"No se han podido recuperar los municipios: {this.MunicipioCollection[0].Mensaje.Split('-')[1]}", 
                             "Ok");
                         return;
@@ -906,7 +906,7 @@ namespace EvvoVan.ViewModels.MisDatos
                     {
                         if (NumSS.Value == "999999999999")
                         {
-                            if (!await ((Page)App.miMainPage).DisplayAlert
+                            if (!await App.miMainPage.DisplayAlert
                                     ("¡Atención!",
                                      "Número Seguridad Social solo válido para Profesionales Independientes. ¿Deseas continuar?",
                                      "Si", "No"))
@@ -919,7 +919,7 @@ namespace EvvoVan.ViewModels.MisDatos
                         }
                         if (App.miMainPage.SettingsService.EsTrabajador)
                         {
-                            bool resultado = await ((Page)App.miMainPage).DisplayAlert
+                            bool resultado = await App.miMainPage.DisplayAlert
                                                    ("¡Atención!",
                                                     "¿Propagar cambios del Número Seg. Social a las nóminas pendientes de conciliar con el SLD y a los movimentos de Afiliación pentientes de comunicar a la Seg. Social?",
                                                     "Si", "No");
@@ -1052,7 +1052,7 @@ namespace EvvoVan.ViewModels.MisDatos
                     {
                         if (NumSS.Value == "999999999999")
                         {
-                            if (!await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                            if (!await App.miMainPage.DisplayAlert("¡Atención!",
                                                                 "Número Seguridad Social solo válido para Profesionales Independientes. ¿Deseas continuar?",
                                                                 "Si", "No"))
                             {
@@ -1064,7 +1064,7 @@ namespace EvvoVan.ViewModels.MisDatos
                         }
                         if (App.miMainPage.SettingsService.EsTrabajador)
                         {
-                            bool resultado = await ((Page)App.miMainPage).DisplayAlert("¡Atención!",
+                            bool resultado = await App.miMainPage.DisplayAlert("¡Atención!",
                                                                     "¿Propagar cambios del Número Seg. Social a las nóminas pendientes de conciliar con el SLD y a los movimentos de Afiliación pentientes de comunicar a la Seg. Social?",
                                                                     "Si", "No");
                             // The answer is sent with UpdateDatosGenerales. Only workers are
@@ -1413,7 +1413,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 // Comprobar si los datos que me han metido son correctos
                 if (!await Validar())
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", 
+                    await App.miMainPage.DisplayAlert("¡Atención!", 
                                                               "No se ha podido guardar. ¡Revisa los datos!", 
                                                               "Ok");
                     return;
@@ -1465,7 +1465,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 }
                 else
                 {
-                    await ((Page)App.miMainPage).DisplayAlert("¡Atención!", sResult.Split('-')[1], "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", sResult.Split('-')[1], "Ok");
                     // A reply starting with "KOK" also starts with "KO", so its message is shown
                     // above. It still counts as sent because the request was partly registered.
                     if (sResult.StartsWith("KOK")) // Se ha registrado parcialmente la solicitud

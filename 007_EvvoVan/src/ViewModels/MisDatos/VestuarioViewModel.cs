@@ -115,7 +115,7 @@ namespace EvvoVan.ViewModels.MisDatos
                         {
                             MainThread.InvokeOnMainThreadAsync(async () =>
                             {
-                                await ((Page)App.miMainPage).DisplayAlert("Información", "No se ha podido guardar la talla de " + vestuario.NombrePrenda + ". " + result.Replace("KO-", ""), "Aceptar");
+                                await App.miMainPage.DisplayAlert("Información", "No se ha podido guardar la talla de " + vestuario.NombrePrenda + ". " + result.Replace("KO-", ""), "Aceptar");
                             });
                             return result;
                         }

@@ -131,7 +131,7 @@ public partial class FirmaIRPFViewModel : ViewModelBase
 			// Both validators run, so errors show on both fields in one pass.
 			if (await Validar() == false)
 			{
-				await ((Page) App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido firmar. ¡Rellena todos los campos!", "Ok");
+				await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido firmar. ¡Rellena todos los campos!", "Ok");
 				return;
 			}
 
@@ -145,7 +145,7 @@ public partial class FirmaIRPFViewModel : ViewModelBase
 			// so only the server's reason is shown to the worker.
 			if (enviadoIRPF.Contains("KO"))
 			{
-				await ((Page) App.miMainPage).DisplayAlert("Información", "No se ha podido firmar el modelo 145. " + enviadoIRPF.Replace("KO-", ""), "Aceptar");
+				await App.miMainPage.DisplayAlert("Información", "No se ha podido firmar el modelo 145. " + enviadoIRPF.Replace("KO-", ""), "Aceptar");
 				await App.miMainPage.NavigationService.PopAsync();
 
 				return;
@@ -162,7 +162,7 @@ public partial class FirmaIRPFViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			await ((Page) App.miMainPage).DisplayAlert("Información", "No se ha podido firmar el modelo 145.", "Aceptar");
+			await App.miMainPage.DisplayAlert("Información", "No se ha podido firmar el modelo 145.", "Aceptar");
 		}
 		finally
 		{
@@ -185,7 +185,7 @@ public partial class FirmaIRPFViewModel : ViewModelBase
 					// Set before the pages are removed, so the next page can tell that leaving was
 					// allowed.
 					App.miMainPage.SettingsService.DejarSalirRedirectPage = true;
-					((Page) App.miMainPage).Navigation.RemovePage(((Page) App.miMainPage).Navigation.NavigationStack[((Page) App.miMainPage).Navigation.NavigationStack.Count - 2]);
+					App.miMainPage.Navigation.RemovePage(App.miMainPage.Navigation.NavigationStack[App.miMainPage.Navigation.NavigationStack.Count - 2]);
 					await App.miMainPage.NavigationService.PopAsync();
 				}
 				else
@@ -204,7 +204,7 @@ public partial class FirmaIRPFViewModel : ViewModelBase
 				string mensaje = "Es obligatorio confirmar los datos para el cálculo del IRPF.";
 
 				mensaje += " ¿Estás seguro de que quieres salir?";
-				if (await ((Page) App.miMainPage).DisplayAlert("¡Atención!", mensaje, "Si", "No") == true)
+				if (await App.miMainPage.DisplayAlert("¡Atención!", mensaje, "Si", "No") == true)
 				{
 					App.miMainPage.CerrarSesion(true);
 					return;

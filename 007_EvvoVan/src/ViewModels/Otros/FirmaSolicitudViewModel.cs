@@ -103,11 +103,11 @@ public abstract partial class FirmaSolicitudViewModel : ViewModelBase
 			string retorno = await _dataRedirect.GenerarEnviarPIN(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato, settings.Trabajador, TipoPIN, settings.Usuario, await fg.GetIP());
 			if (retorno.StartsWith("KOK"))
 			{
-				await ((Page)App.miMainPage).DisplayAlert("Información", retorno.Replace("KOK-", ""), "Aceptar");
+				await App.miMainPage.DisplayAlert("Información", retorno.Replace("KOK-", ""), "Aceptar");
 			}
 			else if (retorno != "OK")
 			{
-				await ((Page)App.miMainPage).DisplayAlert("¡Atención!", retorno.Replace("KO-", ""), "Ok");
+				await App.miMainPage.DisplayAlert("¡Atención!", retorno.Replace("KO-", ""), "Ok");
 			}
 			FirmaAvanzada = await _dataMisDatos.GetTrabajadorConFirmaDigitalAvanzada(settings.BBDD.ToString(), settings.Empresa, settings.CodigoCandidato);
 			bool enviarPINviaEmail = await _dataMisDatos.GetEnvioPINFirmaViaEmail(settings.BBDD.ToString(), settings.Empresa);
@@ -152,7 +152,7 @@ public abstract partial class FirmaSolicitudViewModel : ViewModelBase
 
 			if (Validar() == false)
 			{
-				await ((Page)App.miMainPage).DisplayAlert("¡Atención!", "No se ha podido firmar. ¡Rellena todos los campos!", "Ok");
+				await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido firmar. ¡Rellena todos los campos!", "Ok");
 				return;
 			}
 
@@ -161,7 +161,7 @@ public abstract partial class FirmaSolicitudViewModel : ViewModelBase
 			string sResult = await _dataSolicitud.InsertSolicitud(Solicitud);
 			if (sResult.StartsWith("KO"))
 			{
-				await ((Page)App.miMainPage).DisplayAlert("¡Atención!", sResult.Replace("KO-", ""), "Aceptar");
+				await App.miMainPage.DisplayAlert("¡Atención!", sResult.Replace("KO-", ""), "Aceptar");
 				return;
 			}
 			Solicitud.NumSolicitud = Convert.ToInt32(sResult.Split('-')[1]);
@@ -173,7 +173,7 @@ public abstract partial class FirmaSolicitudViewModel : ViewModelBase
 			if (sResult != "OK")
 			{
 				await _dataSolicitud.DeleteSolicitud(Solicitud);
-				await ((Page)App.miMainPage).DisplayAlert("Información", "No se ha podido firmar " + Asunto + ". " + sResult.Replace("KO-", ""), "Aceptar");
+				await App.miMainPage.DisplayAlert("Información", "No se ha podido firmar " + Asunto + ". " + sResult.Replace("KO-", ""), "Aceptar");
 				await App.miMainPage.NavigationService.PopAsync();
 				return;
 			}
@@ -203,7 +203,7 @@ public abstract partial class FirmaSolicitudViewModel : ViewModelBase
 			// lands on the list that now holds the request.
 			if (SolicitudEnviada == true)
 			{
-				((Page)App.miMainPage).Navigation.RemovePage(((Page)App.miMainPage).Navigation.NavigationStack[((Page)App.miMainPage).Navigation.NavigationStack.Count - 2]);
+				App.miMainPage.Navigation.RemovePage(App.miMainPage.Navigation.NavigationStack[App.miMainPage.Navigation.NavigationStack.Count - 2]);
 			}
 			await App.miMainPage.NavigationService.PopAsync();
 		}

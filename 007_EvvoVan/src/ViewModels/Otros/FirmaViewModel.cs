@@ -169,8 +169,7 @@ public partial class FirmaViewModel : ViewModelBase, IQueryAttributable
                     sResult = await DataSolicitud.InsertSolicitud(Solicitud);
                     if (sResult.StartsWith("KO"))
                     {
-                        var mainPage = (Page)App.miMainPage;
-                        await mainPage.DisplayAlert("¡Atención!", sResult.Replace("KO-", ""), "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", sResult.Replace("KO-", ""), "Aceptar");
                     }
                     else
                     {

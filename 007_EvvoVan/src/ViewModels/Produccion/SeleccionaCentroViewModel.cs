@@ -59,7 +59,7 @@ namespace EvvoVan.ViewModels.Produccion
                     // centre; the "KO-" prefix is removed before the message is shown to the user.
                     if (!string.IsNullOrWhiteSpace(CentroCollection[0].Mensaje))
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", CentroCollection[0].Mensaje.Replace("KO-", ""), "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", CentroCollection[0].Mensaje.Replace("KO-", ""), "Aceptar");
                         return;
                     }
 

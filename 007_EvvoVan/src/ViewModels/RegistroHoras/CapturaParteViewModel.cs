@@ -121,7 +121,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
                     String sFechaMin = await _dataPresencias.GetFechaMinimaPartes(App.miMainPage.SettingsService.BBDD.ToString(),Contrato.Empresa, Contrato.CentroxContra, Contrato.Cliente,Contrato.CentroCliente, Contrato.Contrato);
                     if (sFechaMin.Contains("KO"))
                     {
-                        await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "Se ha producido un imprevisto: " + sFechaMin.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "Se ha producido un imprevisto: " + sFechaMin.Split('-')[1], "Ok");
                         return;                   
                     }
                     // Entry dates can go from the minimum date set by the service up to today.
@@ -193,7 +193,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
             }
             catch (Exception Ex)
             {
-                await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "Se ha producido un imprevisto al obtener el parte: " + Ex.Message, "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", "Se ha producido un imprevisto al obtener el parte: " + Ex.Message, "Ok");
             }
             finally
             {
@@ -222,7 +222,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
                     // "KO-text".
                     if (conceptos[0].Mensaje != null && conceptos[0].Mensaje.Contains("KO"))
                     {
-                        await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "No se han podido obtener los conceptos: " + conceptos[0].Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido obtener los conceptos: " + conceptos[0].Mensaje.Split('-')[1], "Ok");
                         // Clears the local result only. Conceptos was already emptied above, so it
                         // stays empty.
                         if (conceptos != null)
@@ -257,7 +257,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
                 {
                     if (conceptos[0].Mensaje != null && conceptos[0].Mensaje.Contains("KO"))
                     {
-                        await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "No se han podido obtener los conceptos: " + conceptos[0].Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "No se han podido obtener los conceptos: " + conceptos[0].Mensaje.Split('-')[1], "Ok");
                         if (conceptos != null)
                             conceptos.Clear();
                     }
@@ -295,7 +295,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
                     Discrepancia discrepancia = await _dataPresencias.GetDiscrepanciaPartePorConceptos(BBDD, Empresa, Centro, Cliente, CentroCliente, Trabajador, Contrato, CPD, Fecha);
                     if (discrepancia.Mensaje != null && discrepancia.Mensaje.Contains("KO"))
                     {
-                        await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "Se ha producido un impreviso al cargar las discrepancias: " + discrepancia.Mensaje.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "Se ha producido un impreviso al cargar las discrepancias: " + discrepancia.Mensaje.Split('-')[1], "Ok");
                         discrepancia = null;
                     }
 
@@ -303,7 +303,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
                 }
             }
             catch (Exception EX) {
-                await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "Se ha producido un impreviso al cargar las discrepancias: " + EX.Message, "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", "Se ha producido un impreviso al cargar las discrepancias: " + EX.Message, "Ok");
             }
         }
         /// <summary>
@@ -494,7 +494,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
                 bNoValides = true;
                 if (bResult == false)
                 {
-                    await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
+                    await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido guardar. ¡Revisa los datos introducidos!", "Ok");
                     return bResult;
                 }
 
@@ -525,13 +525,13 @@ namespace EvvoVan.ViewModels.RegistroHoras
                     String PartePorConcepto = await _dataPresencias.PostPartePorConcepto(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Usuario.ToString(), "I", Parte);
                     if (PartePorConcepto != "OK")
                     {
-                        await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "¡No se ha podido guardar el parte! " + PartePorConcepto.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "¡No se ha podido guardar el parte! " + PartePorConcepto.Split('-')[1], "Ok");
                         bResult = false;
                     }
                     else {
                         // After a successful insert the user chooses between entering another
                         // report here or going back.
-                        bResult = await ((Page)(App.miMainPage)).DisplayAlert("Información", "¡Parte guardado correctamente! ¿Quieres introducir un nuevo parte?", "Sí", "No");
+                        bResult = await App.miMainPage.DisplayAlert("Información", "¡Parte guardado correctamente! ¿Quieres introducir un nuevo parte?", "Sí", "No");
                         if (bResult == true)
                         {
                             // IsBusy is released first so the reload isn't taken as work in
@@ -560,7 +560,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
                     Parte.Conceptos = Conceptos;
                     String PartePorConcepto = await _dataPresencias.PostPartePorConcepto(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Usuario, "M", Parte);
                     if (PartePorConcepto != "OK") {
-                        await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "¡No se ha podido modificar el parte! " + PartePorConcepto.Split('-')[1], "Ok");
+                        await App.miMainPage.DisplayAlert("¡Atención!", "¡No se ha podido modificar el parte! " + PartePorConcepto.Split('-')[1], "Ok");
                         bResult = false;
                     } else {
                         // The page is only left when the service confirms the change.
@@ -571,7 +571,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
             }
             catch (Exception Ex)
             {
-                await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "¡No se ha podido guardar el parte! " + Ex.Message, "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", "¡No se ha podido guardar el parte! " + Ex.Message, "Ok");
                 bResult = false;
             }
             finally {
@@ -592,7 +592,7 @@ namespace EvvoVan.ViewModels.RegistroHoras
                 return;
 
             try {
-                if (await ((Page)(App.miMainPage)).DisplayAlert("¡Atención! Eliminar parte", "¿Seguro que quieres borrar este parte?", "Sí", "No")) { 
+                if (await App.miMainPage.DisplayAlert("¡Atención! Eliminar parte", "¿Seguro que quieres borrar este parte?", "Sí", "No")) { 
                     // The busy flag is set only after confirmation, so declining the dialog leaves
                     // the page free.
                     IsBusy = true;
@@ -600,14 +600,14 @@ namespace EvvoVan.ViewModels.RegistroHoras
                     App.miMainPage.Login.TextoUltimoRegistro = null;
                     String PartePorConcepto = await _dataPresencias.PostPartePorConcepto(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Usuario, "E", Parte);
                     if (PartePorConcepto != "OK") {
-                        await ((Page)(App.miMainPage)).DisplayAlert("Atención", PartePorConcepto.Split('-')[1], "Aceptar");
+                        await App.miMainPage.DisplayAlert("Atención", PartePorConcepto.Split('-')[1], "Aceptar");
                     } else
                         SolicitudEnviada = true;
                 }
             }
             catch (Exception Ex)
             {
-                await ((Page)(App.miMainPage)).DisplayAlert("¡Atención!", "¡No se ha podido eliminar el parte! " + Ex.Message, "Ok");
+                await App.miMainPage.DisplayAlert("¡Atención!", "¡No se ha podido eliminar el parte! " + Ex.Message, "Ok");
             }
             finally
             {

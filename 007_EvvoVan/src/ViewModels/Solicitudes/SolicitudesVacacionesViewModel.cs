@@ -127,7 +127,7 @@ namespace EvvoVan.ViewModels.Solicitudes
                     // left empty.
                     if (SolicitudDataCollection.Count == 1 && !string.IsNullOrWhiteSpace(SolicitudDataCollection[0].Mensaje))
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", SolicitudDataCollection[0].Mensaje.Replace("KO-", ""), "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", SolicitudDataCollection[0].Mensaje.Replace("KO-", ""), "Aceptar");
                         SolicitudDataCollection.Clear();
                         NoHayDatos = true;
                         return;
@@ -191,7 +191,7 @@ namespace EvvoVan.ViewModels.Solicitudes
                 {
                     if (SolicitudAutorizarDataCollection.Count == 1 && !string.IsNullOrWhiteSpace(SolicitudAutorizarDataCollection[0].Mensaje))
                     {
-                        await ((Page)App.miMainPage).DisplayAlert("¡Atención!", SolicitudAutorizarDataCollection[0].Mensaje.Replace("KO-", ""), "Aceptar");
+                        await App.miMainPage.DisplayAlert("¡Atención!", SolicitudAutorizarDataCollection[0].Mensaje.Replace("KO-", ""), "Aceptar");
                         SolicitudAutorizarDataCollection.Clear();
                         NoHayDatos = true;
                         return;
