@@ -58,11 +58,11 @@ namespace EvvoVan
                         .AddJsonStream(stream)
                         .Build();
                 builder.Configuration.AddConfiguration(config);
-                CultureInfo su = CultureInfo.GetCultureInfo("es-ES");
-                Thread.CurrentThread.CurrentCulture = su;
-                Thread.CurrentThread.CurrentUICulture = su;
-                CultureInfo.DefaultThreadCurrentCulture = su;
-                CultureInfo.DefaultThreadCurrentUICulture = su;
+                CultureInfo culturaEs = CultureInfo.GetCultureInfo("es-ES");
+                Thread.CurrentThread.CurrentCulture = culturaEs;
+                Thread.CurrentThread.CurrentUICulture = culturaEs;
+                CultureInfo.DefaultThreadCurrentCulture = culturaEs;
+                CultureInfo.DefaultThreadCurrentUICulture = culturaEs;
 
                 AllowMultiLineTruncation();
                 AllowNoBorder();

@@ -2,7 +2,7 @@ namespace DevExpress.Maui.HtmlEditor {
 	public partial class TableSizeSelector {
 		protected partial class Appearance {
 			public Appearance(TableSizeSelector owner) : base(owner) {
-				vb = owner;
+				this.owner = owner;
 			}
 		}
 	}

@@ -383,7 +383,7 @@ namespace DevExpress.Maui.HtmlEditor {
 			ActualAppearance.DefaultSelectionBorderColor = ThemeManager.Theme.Scheme.Primary;
 		}
 		protected partial class Appearance : DXViewBaseCore.Appearance {
-			TableSizeSelector vb;
+			TableSizeSelector owner;
 
 			public Color DefaultCellColor { get; set; }
 			public Color DefaultCellBorderColor { get; set; }
@@ -398,7 +398,7 @@ namespace DevExpress.Maui.HtmlEditor {
 			public Color CellBorderColor { get { return Owner.ItemBorderColor ?? DefaultCellBorderColor; } }
 			public Color SelectedCellColor { get { return Owner.SelectedItemBackgroundColor ?? DefaultSelectedCellColor; } }
 			public Color SelectedCellBorderColor { get { return Owner.SelectedItemBorderColor ?? DefaultSelectionBorderColor; } }
-			protected TableSizeSelector Owner { get { return this.vb; } }
+			protected TableSizeSelector Owner { get { return this.owner; } }
 		}
 	}
 }

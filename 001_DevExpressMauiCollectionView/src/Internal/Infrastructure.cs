@@ -72,10 +72,10 @@ namespace DevExpress.Maui.CollectionView.Internal {
 				// swipe hiding alone.
 				beforeUpdating?.Invoke();
 			}
-			ap(ref rebuild, () => view.Rebuild());
-			ap(ref updateItems, () => view.UpdateItems());
-			ap(ref scrollTo, () => view.ScrollTo(scrollToValue));
-			ap(ref hideSwipeItems, () => view.HideSwipeItems(animateSwipeClosing));
+			RunIfSet(ref rebuild, () => view.Rebuild());
+			RunIfSet(ref updateItems, () => view.UpdateItems());
+			RunIfSet(ref scrollTo, () => view.ScrollTo(scrollToValue));
+			RunIfSet(ref hideSwipeItems, () => view.HideSwipeItems(animateSwipeClosing));
 		}
 
 		void Invalidate(ref bool flag) {
@@ -117,7 +117,7 @@ namespace DevExpress.Maui.CollectionView.Internal {
 		/// Runs action only if flag was set and always clears flag; if action throws, flag stays
 		/// set.
 		/// </summary>
-		static internal void ap(ref bool flag, Action action) {
+		static internal void RunIfSet(ref bool flag, Action action) {
 			if(flag)
 				action();
 			flag = false;

@@ -83,7 +83,7 @@ public partial class CalendarioPage : ContentPage
             e.Cancel = true;
     }
 
-    private sealed partial class iu
+    private sealed partial class PlantillaCita
     {
         internal CalendarioPage root;
         internal object[] parentValues;

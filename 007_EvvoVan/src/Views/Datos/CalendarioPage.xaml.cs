@@ -272,7 +272,7 @@ public partial class CalendarioPage : global::Microsoft.Maui.Controls.ContentPag
         zenbedor1.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.IsScrollBarVisibleProperty, true);
         zenbedor1.SetValue(global::Microsoft.Maui.Controls.View.HorizontalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.StartAndExpand);
         zenbedor1.SetValue(global::Microsoft.Maui.Controls.View.VerticalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Fill);
-        datatemplate1.LoadTemplate = new global::System.Func<object>(new iu { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+        datatemplate1.LoadTemplate = new global::System.Func<object>(new PlantillaCita { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
         zenbedor1.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, datatemplate1);
         mCCSbinding9.Path = "Appointments.Count";
         datatrigger2.Binding = mCCSbinding9;

@@ -7,7 +7,7 @@ namespace EvvoVan.Views.Datos
 {
     public partial class EstudiosPage : ContentPage
     {
-        private sealed partial class jf
+        private sealed partial class PlantillaEstudio
         {
             internal EstudiosPage root;
 

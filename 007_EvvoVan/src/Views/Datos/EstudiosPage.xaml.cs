@@ -165,7 +165,7 @@ public partial class EstudiosPage : ContentPage
             Margin = new Thickness(10, -40, 10, 20),
             HorizontalOptions = LayoutOptions.FillAndExpand,
             VerticalOptions = LayoutOptions.Fill,
-            ItemTemplate = new DataTemplate(new jf { root = this }.LoadDataTemplate)
+            ItemTemplate = new DataTemplate(new PlantillaEstudio { root = this }.LoadDataTemplate)
         };
         listEstudiosiOS.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
         listEstudiosiOS.SetBinding(ItemsView.ItemsSourceProperty, new Binding("EstudiosDataCollection"));
@@ -182,7 +182,7 @@ public partial class EstudiosPage : ContentPage
         listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.IsScrollBarVisibleProperty, false);
         listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.IsPullToRefreshEnabledProperty, false);
         listEstudiosAndroid.SetBinding(DevExpress.Maui.CollectionView.ZenbeDor.ItemsSourceProperty, new Binding("EstudiosDataCollection"));
-        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, new DataTemplate(new jf { root = this }.LoadDataTemplate));
+        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, new DataTemplate(new PlantillaEstudio { root = this }.LoadDataTemplate));
         contenido.Children.Add(listEstudiosAndroid);
 
         scroll.Content = contenido;

@@ -20,7 +20,7 @@ namespace EvvoVan.Views.Login
         private Button btnCancelar;
         private StackLayout layout;
         private TextEdit Usuario;
-        private StackLayout layout1;
+        private StackLayout layoutPassword;
         private PasswordEdit Password;
         private DXControls.DXPopup popUpEmpresaBD;
         private Label lblTituloPopUp;
@@ -177,13 +177,13 @@ namespace EvvoVan.Views.Login
             layoutUsuario.Children.Add(Usuario);
             layout.Children.Add(layoutUsuario);
 
-            layout1 = new StackLayout
+            layoutPassword = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
-            layout1.SetBinding(VisualElement.IsVisibleProperty, NoOcupado());
-            layout1.Children.Add(new Image
+            layoutPassword.SetBinding(VisualElement.IsVisibleProperty, NoOcupado());
+            layoutPassword.Children.Add(new Image
             {
                 Source = ImageSource.FromFile("password.png"),
                 HeightRequest = 35,
@@ -213,8 +213,8 @@ namespace EvvoVan.Views.Login
                 Binding = new Binding("Password.IsValid"),
                 Value = "False"
             });
-            layout1.Children.Add(Password);
-            layout.Children.Add(layout1);
+            layoutPassword.Children.Add(Password);
+            layout.Children.Add(layoutPassword);
 
             var lblOlvido = new Label
             {

@@ -24,7 +24,7 @@ public partial class AutorizarSolicitudesPage : ContentPage
         {
             InitializeComponent();
             // Each card is built by the loader below, with this page handling its taps.
-            collectionView.ItemTemplate = new DataTemplate(() => new dw { root = this }.LoadDataTemplate());
+            collectionView.ItemTemplate = new DataTemplate(() => new PlantillaSolicitud { root = this }.LoadDataTemplate());
             Title = RoutesHelper.PageAutorizarSolicitudes.PageTitle;
             BindingContext = viewModel = new SolicitudesVacacionesViewModel();
         }
@@ -82,7 +82,7 @@ public partial class AutorizarSolicitudesPage : ContentPage
         }
     }
 
-    private sealed partial class dw
+    private sealed partial class PlantillaSolicitud
     {
         internal AutorizarSolicitudesPage root;
 
