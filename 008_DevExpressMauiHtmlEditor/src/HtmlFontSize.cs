@@ -3,7 +3,7 @@ using DevExpress.Maui.HtmlEditor.Internal;
 namespace DevExpress.Maui.HtmlEditor;
 
 [TypeConverter(typeof(HtmlFontSizeConverter))]
-public readonly record struct HtmlFontSize(double Value = -1, HtmlSizeUnit Unit = HtmlSizeUnit.Points) {
+public readonly record struct HtmlFontSize(double Value = HtmlFontSize.Const.Medium, HtmlSizeUnit Unit = HtmlSizeUnit.Points) {
     public static readonly HtmlFontSize Medium = new HtmlFontSize(Const.Medium, HtmlSizeUnit.Points);
     public static readonly HtmlFontSize Small = new HtmlFontSize(Const.Small, HtmlSizeUnit.Points);
     public static readonly HtmlFontSize XSmall = new HtmlFontSize(Const.XSmall, HtmlSizeUnit.Points);
@@ -18,7 +18,7 @@ public readonly record struct HtmlFontSize(double Value = -1, HtmlSizeUnit Unit 
     /// A parameterless construction yields Medium (-1), not Empty; use Empty explicitly for "no
     /// value".
     /// </summary>
-    public HtmlFontSize() : this(-1, HtmlSizeUnit.Points) {
+    public HtmlFontSize() : this(Const.Medium, HtmlSizeUnit.Points) {
     }
     /// <summary>
     /// True for every preset and for Empty, since all sentinels are negative.
