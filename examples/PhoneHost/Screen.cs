@@ -115,7 +115,7 @@ sealed class Screen
             case TimePicker timePicker:
                 Add("time", $"{timePicker.Time}{off}", type: x => timePicker.Time = TimeSpan.Parse(x));
                 return;
-            case ZenbeDor list:
+            case DXCollectionView list:
                 var rows = ((IVisualTreeElement)list).GetVisualChildren();
                 for (int i = 0; i < rows.Count; i++)
                 {
@@ -199,7 +199,7 @@ sealed class Screen
     /// <summary>Whether a button or tappable element holds something else to act on, to be shown on its own.</summary>
     static bool HasInteractive(IVisualTreeElement node) =>
         node.GetVisualChildren().Any(child => child is not VisualElement { IsVisible: false }
-            && (child is IButton or EditBase or InputView or CheckEdit or CheckBox or Switch or Picker or ZenbeDor or ItemsView
+            && (child is IButton or EditBase or InputView or CheckEdit or CheckBox or Switch or Picker or DXCollectionView or ItemsView
                 || child is View v && HasTap(v) || HasInteractive(child)));
 
     static bool HasTap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();

@@ -13,7 +13,7 @@ namespace DevExpress.Maui.CollectionView.Internal {
 					IterateOverVisualElements(vChild, action);
 		}
 	}
-	static class ZenbeDorInitializer {
+	static class DXCollectionViewInitializer {
 		internal static bool AllowCascadeUpdateDefaultValue = true;
 	}
 	/// <summary>

@@ -21,13 +21,13 @@ public class FontFamilySettingsForm : Grid, IHtmlEditForm {
     ICommand IHtmlEditForm.ApplyCommand { get => ViewModel.ApplyCommand; }
     void CreateForm() {
         this.Padding = new Thickness(0, 10, 0, 10);
-        var collectionView = new ZenbeDor {
+        var collectionView = new DXCollectionView {
             SelectionMode = SelectionMode.Single,
             ItemTemplate = new DataTemplate(() => GetCollectionViewItemView(false)),
             SelectedItemTemplate = new DataTemplate(() => GetCollectionViewItemView(true))
         };
-        collectionView.SetBinding(ZenbeDor.ItemsSourceProperty, "FontFamilies");
-        collectionView.SetBinding(ZenbeDor.SelectedItemProperty, new Binding("FontFamily", BindingMode.TwoWay));
+        collectionView.SetBinding(DXCollectionView.ItemsSourceProperty, "FontFamilies");
+        collectionView.SetBinding(DXCollectionView.SelectedItemProperty, new Binding("FontFamily", BindingMode.TwoWay));
         Add(collectionView);
     }
     /// <summary>

@@ -17,7 +17,7 @@ namespace DevExpress.Maui.CollectionView.Android.Internal {
 	/// hands out is a DXViewContainer, which the casts below rely on.
 	/// </summary>
 	public class ViewProvider : Java.Lang.Object, IDXListItemViewProvider, IDXSwipeItemsViewProvider {
-		readonly IZenbeDor collectionView;
+		readonly IDXCollectionView collectionView;
 		/// <summary>
 		/// Free containers are kept per template so a reused view always matches the template it
 		/// was built from.
@@ -32,7 +32,7 @@ namespace DevExpress.Maui.CollectionView.Android.Internal {
 		public int ItemCount => collectionView.ItemCount;
 		public bool IsItemsSourceGrouped => collectionView.IsItemsSourceGrouped;
 	
-		public ViewProvider(Context context, IZenbeDor collectionView) {
+		public ViewProvider(Context context, IDXCollectionView collectionView) {
 			this.context = context;
 			this.collectionView = collectionView;
 		}

@@ -9,7 +9,7 @@ public partial class CalendarioPage : ContentPage
     private DevExpress.Maui.Editors.DXCalendar calendar;
     private StackLayout stackLayout;
     private Label lblEventos;
-    private DevExpress.Maui.CollectionView.ZenbeDor collectionView;
+    private DevExpress.Maui.CollectionView.DXCollectionView collectionView;
     private EvvoVan.Controls.MenuInferiorContentView menuInferior;
 
     private CalendarioViewModel viewModel;

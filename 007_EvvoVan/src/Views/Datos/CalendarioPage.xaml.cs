@@ -60,8 +60,8 @@ public partial class CalendarioPage : global::Microsoft.Maui.Controls.ContentPag
         var mCCSbinding8 = new global::Microsoft.Maui.Controls.Binding();
         var mCCSbinding9 = new global::Microsoft.Maui.Controls.Binding();
         global::Microsoft.Maui.Controls.Setter setter2 = new global::Microsoft.Maui.Controls.Setter();
-        global::Microsoft.Maui.Controls.DataTrigger datatrigger2 = new global::Microsoft.Maui.Controls.DataTrigger(typeof(global::DevExpress.Maui.CollectionView.ZenbeDor));
-        global::DevExpress.Maui.CollectionView.ZenbeDor zenbedor1 = new global::DevExpress.Maui.CollectionView.ZenbeDor();
+        global::Microsoft.Maui.Controls.DataTrigger datatrigger2 = new global::Microsoft.Maui.Controls.DataTrigger(typeof(global::DevExpress.Maui.CollectionView.DXCollectionView));
+        global::DevExpress.Maui.CollectionView.DXCollectionView dxcollectionview1 = new global::DevExpress.Maui.CollectionView.DXCollectionView();
         var mCCSbinding10 = new global::Microsoft.Maui.Controls.Binding();
         global::Microsoft.Maui.Controls.Setter setter3 = new global::Microsoft.Maui.Controls.Setter();
         global::Microsoft.Maui.Controls.DataTrigger datatrigger3 = new global::Microsoft.Maui.Controls.DataTrigger(typeof(global::EvvoVan.Controls.MenuInferiorContentView));
@@ -73,7 +73,7 @@ public partial class CalendarioPage : global::Microsoft.Maui.Controls.ContentPag
         calendar = dxcalendar1;
         stackLayout = stacklayout2;
         lblEventos = label4;
-        collectionView = zenbedor1;
+        collectionView = dxcollectionview1;
         menuInferior = menuinferiorcontentview1;
 
         resourcedictionary1.Add("InvertedBoolConverter", invertedboolconverter1);
@@ -265,23 +265,23 @@ public partial class CalendarioPage : global::Microsoft.Maui.Controls.ContentPag
         stacklayout2.Children.Add(boxview1);
         grid1.Children.Add(stacklayout2);
 
-        zenbedor1.SetValue(global::Microsoft.Maui.Controls.Grid.RowProperty, 3);
-        zenbedor1.SetValue(global::Microsoft.Maui.Controls.View.MarginProperty, new global::Microsoft.Maui.Thickness(15, 0, 15, 15));
+        dxcollectionview1.SetValue(global::Microsoft.Maui.Controls.Grid.RowProperty, 3);
+        dxcollectionview1.SetValue(global::Microsoft.Maui.Controls.View.MarginProperty, new global::Microsoft.Maui.Thickness(15, 0, 15, 15));
         mCCSbinding8.Path = "Appointments";
-        zenbedor1.SetBinding(global::DevExpress.Maui.CollectionView.ZenbeDor.ItemsSourceProperty, mCCSbinding8);
-        zenbedor1.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.IsScrollBarVisibleProperty, true);
-        zenbedor1.SetValue(global::Microsoft.Maui.Controls.View.HorizontalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.StartAndExpand);
-        zenbedor1.SetValue(global::Microsoft.Maui.Controls.View.VerticalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Fill);
+        dxcollectionview1.SetBinding(global::DevExpress.Maui.CollectionView.DXCollectionView.ItemsSourceProperty, mCCSbinding8);
+        dxcollectionview1.SetValue(global::DevExpress.Maui.CollectionView.DXCollectionView.IsScrollBarVisibleProperty, true);
+        dxcollectionview1.SetValue(global::Microsoft.Maui.Controls.View.HorizontalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.StartAndExpand);
+        dxcollectionview1.SetValue(global::Microsoft.Maui.Controls.View.VerticalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Fill);
         datatemplate1.LoadTemplate = new global::System.Func<object>(new PlantillaCita { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
-        zenbedor1.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, datatemplate1);
+        dxcollectionview1.SetValue(global::DevExpress.Maui.CollectionView.DXCollectionView.ItemTemplateProperty, datatemplate1);
         mCCSbinding9.Path = "Appointments.Count";
         datatrigger2.Binding = mCCSbinding9;
         datatrigger2.Value = "0";
         setter2.Property = global::Microsoft.Maui.Controls.VisualElement.IsVisibleProperty;
         setter2.Value = false;
         datatrigger2.Setters.Add(setter2);
-        zenbedor1.Triggers.Add(datatrigger2);
-        grid1.Children.Add(zenbedor1);
+        dxcollectionview1.Triggers.Add(datatrigger2);
+        grid1.Children.Add(dxcollectionview1);
 
         menuinferiorcontentview1.SetValue(global::Microsoft.Maui.Controls.Grid.RowProperty, 4);
         menuinferiorcontentview1.SetValue(global::Microsoft.Maui.Controls.VisualElement.ZIndexProperty, 4);

@@ -12,7 +12,7 @@ public partial class EstudiosPage : ContentPage
 
     EstudiosPage myContent;
     CollectionView listEstudiosiOS;
-    DevExpress.Maui.CollectionView.ZenbeDor listEstudiosAndroid;
+    DevExpress.Maui.CollectionView.DXCollectionView listEstudiosAndroid;
     DevExpress.Maui.Controls.SimpleButton btnFlotante;
     Label btnNuevoEstudio;
 
@@ -171,7 +171,7 @@ public partial class EstudiosPage : ContentPage
         listEstudiosiOS.SetBinding(ItemsView.ItemsSourceProperty, new Binding("EstudiosDataCollection"));
         contenido.Children.Add(listEstudiosiOS);
 
-        listEstudiosAndroid = new DevExpress.Maui.CollectionView.ZenbeDor
+        listEstudiosAndroid = new DevExpress.Maui.CollectionView.DXCollectionView
         {
             ZIndex = 2,
             Margin = new Thickness(10, -40, 10, 20),
@@ -179,10 +179,10 @@ public partial class EstudiosPage : ContentPage
             VerticalOptions = LayoutOptions.Fill
         };
         listEstudiosAndroid.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
-        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.IsScrollBarVisibleProperty, false);
-        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.IsPullToRefreshEnabledProperty, false);
-        listEstudiosAndroid.SetBinding(DevExpress.Maui.CollectionView.ZenbeDor.ItemsSourceProperty, new Binding("EstudiosDataCollection"));
-        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, new DataTemplate(new PlantillaEstudio { root = this }.LoadDataTemplate));
+        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.DXCollectionView.IsScrollBarVisibleProperty, false);
+        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.DXCollectionView.IsPullToRefreshEnabledProperty, false);
+        listEstudiosAndroid.SetBinding(DevExpress.Maui.CollectionView.DXCollectionView.ItemsSourceProperty, new Binding("EstudiosDataCollection"));
+        listEstudiosAndroid.SetValue(DevExpress.Maui.CollectionView.DXCollectionView.ItemTemplateProperty, new DataTemplate(new PlantillaEstudio { root = this }.LoadDataTemplate));
         contenido.Children.Add(listEstudiosAndroid);
 
         scroll.Content = contenido;

@@ -37,7 +37,7 @@ namespace EvvoVan.Views.Datos;
 public partial class ExperienciaPage : ContentPage
 {
     private CollectionView listExperienciasiOS;
-    private ZenbeDor listExperienciasAndroid;
+    private DXCollectionView listExperienciasAndroid;
     private SimpleButton btnFlotante;
     private Label lblNuevaExperiencia;
     private ExperienciaViewModel viewModel;
@@ -186,7 +186,7 @@ public partial class ExperienciaPage : ContentPage
         listContainer.Children.Add(listExperienciasiOS);
 
         // List used on Android
-        listExperienciasAndroid = new ZenbeDor
+        listExperienciasAndroid = new DXCollectionView
         {
             StyleId = "listExperienciasAndroid",
             ZIndex = 2,
@@ -198,7 +198,7 @@ public partial class ExperienciaPage : ContentPage
             ItemTemplate = CrearPlantillaExperiencia()
         };
         listExperienciasAndroid.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
-        listExperienciasAndroid.SetBinding(ZenbeDor.ItemsSourceProperty, new Binding("ExperienciaDataCollection"));
+        listExperienciasAndroid.SetBinding(DXCollectionView.ItemsSourceProperty, new Binding("ExperienciaDataCollection"));
         listContainer.Children.Add(listExperienciasAndroid);
 
         content.Children.Add(listContainer);

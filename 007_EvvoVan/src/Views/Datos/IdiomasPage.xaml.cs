@@ -14,7 +14,7 @@ public partial class IdiomasPage : ContentPage
 {
     IdiomasViewModel viewModel;
     CollectionView listIdiomasiOS;
-    DevExpress.Maui.CollectionView.ZenbeDor listIdiomasAndroid;
+    DevExpress.Maui.CollectionView.DXCollectionView listIdiomasAndroid;
     SimpleButton btnNuevoIdioma;
 
     public IdiomasPage(IdiomasViewModel viewModel){

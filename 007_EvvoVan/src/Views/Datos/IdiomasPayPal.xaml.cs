@@ -108,7 +108,7 @@ public partial class IdiomasPage : ContentPage
         listIdiomasiOS.SetValue(ItemsView.ItemTemplateProperty, CrearPlantillaIdioma());
         listLayout.Children.Add(listIdiomasiOS);
 
-        listIdiomasAndroid = new global::DevExpress.Maui.CollectionView.ZenbeDor
+        listIdiomasAndroid = new global::DevExpress.Maui.CollectionView.DXCollectionView
         {
             StyleId = "listIdiomasAndroid",
             ZIndex = 2,
@@ -118,10 +118,10 @@ public partial class IdiomasPage : ContentPage
         };
         nameScope.RegisterName("listIdiomasAndroid", listIdiomasAndroid);
         listIdiomasAndroid.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new global::CommunityToolkit.Maui.Converters.InvertedBoolConverter()));
-        listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.IsScrollBarVisibleProperty, false);
-        listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.IsPullToRefreshEnabledProperty, false);
-        listIdiomasAndroid.SetBinding(global::DevExpress.Maui.CollectionView.ZenbeDor.ItemsSourceProperty, new Binding("IdiomasDataCollection"));
-        listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.ZenbeDor.ItemTemplateProperty, CrearPlantillaIdioma());
+        listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.DXCollectionView.IsScrollBarVisibleProperty, false);
+        listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.DXCollectionView.IsPullToRefreshEnabledProperty, false);
+        listIdiomasAndroid.SetBinding(global::DevExpress.Maui.CollectionView.DXCollectionView.ItemsSourceProperty, new Binding("IdiomasDataCollection"));
+        listIdiomasAndroid.SetValue(global::DevExpress.Maui.CollectionView.DXCollectionView.ItemTemplateProperty, CrearPlantillaIdioma());
         listLayout.Children.Add(listIdiomasAndroid);
 
         pageContent.Children.Add(listLayout);

@@ -102,7 +102,7 @@ public partial class NotificacionesPage : ContentPage
         catch { }
     }
 
-    private void ZenbeDor_Loaded(object sender, EventArgs e)
+    private void DXCollectionView_Loaded(object sender, EventArgs e)
     {
         try
         {

@@ -21,7 +21,7 @@ namespace EvvoVan.Views.Otros
         /// <summary>
         /// Both lists bind to ContratosCollection and stay hidden while NoHayDatos is true.
         /// </summary>
-        private ZenbeDor collectionViewAndroid;
+        private DXCollectionView collectionViewAndroid;
 
         private void InitializeComponent()
         {
@@ -142,7 +142,7 @@ namespace EvvoVan.Views.Otros
             collectionViewiOS.ItemTemplate = CreateContratoTemplate();
             cuerpo.Children.Add(collectionViewiOS);
 
-            collectionViewAndroid = new ZenbeDor
+            collectionViewAndroid = new DXCollectionView
             {
                 IsPullToRefreshEnabled = false,
                 Margin = new Thickness(5, 5, 5, 0),
@@ -151,7 +151,7 @@ namespace EvvoVan.Views.Otros
                 IsScrollBarVisible = false
             };
             collectionViewAndroid.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
-            collectionViewAndroid.SetBinding(ZenbeDor.ItemsSourceProperty, "ContratosCollection");
+            collectionViewAndroid.SetBinding(DXCollectionView.ItemsSourceProperty, "ContratosCollection");
             collectionViewAndroid.ItemTemplate = CreateContratoTemplate();
             cuerpo.Children.Add(collectionViewAndroid);
 

@@ -18,7 +18,7 @@ public partial class CapturaSeleccionePage : ContentPage, IQueryAttributable
 {
     private DXPopup popUpCargando;
     private CollectionView collectionViewiOS;
-    private ZenbeDor collectionViewAndroid;
+    private DXCollectionView collectionViewAndroid;
 
     public CapturaSeleccionePage()
     {
@@ -116,15 +116,15 @@ public partial class CapturaSeleccionePage : ContentPage, IQueryAttributable
         collectionViewiOS.SetBinding(ItemsView.ItemsSourceProperty, "ContratoCollection");
         collectionViewiOS.ItemTemplate = new DataTemplate(CrearPlantillaContrato);
 
-        collectionViewAndroid = new ZenbeDor();
+        collectionViewAndroid = new DXCollectionView();
         collectionViewAndroid.SetBinding(VisualElement.IsVisibleProperty, new Binding("NoHayDatos", converter: new InvertedBoolConverter()));
-        collectionViewAndroid.Loaded += ZenbeDor_Loaded;
+        collectionViewAndroid.Loaded += DXCollectionView_Loaded;
         collectionViewAndroid.IsScrollBarVisible = false;
         collectionViewAndroid.IsPullToRefreshEnabled = false;
         collectionViewAndroid.Margin = new Thickness(5, 5, 5, 0);
         collectionViewAndroid.HorizontalOptions = LayoutOptions.StartAndExpand;
         collectionViewAndroid.VerticalOptions = LayoutOptions.Fill;
-        collectionViewAndroid.SetBinding(ZenbeDor.ItemsSourceProperty, "ContratoCollection");
+        collectionViewAndroid.SetBinding(DXCollectionView.ItemsSourceProperty, "ContratoCollection");
         collectionViewAndroid.ItemTemplate = new DataTemplate(CrearPlantillaContrato);
 
         var frameSinDatos = new Frame();
@@ -190,7 +190,7 @@ public partial class CapturaSeleccionePage : ContentPage, IQueryAttributable
         ((CapturaSeleccioneViewModel)BindingContext).ApplyQueryAttributes(query);
     }
 
-    public void ZenbeDor_Loaded(object sender, EventArgs e)
+    public void DXCollectionView_Loaded(object sender, EventArgs e)
     {
         MainThread.BeginInvokeOnMainThread(async () =>
         {

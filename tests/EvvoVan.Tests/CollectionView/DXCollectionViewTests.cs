@@ -6,13 +6,13 @@ using Microsoft.Maui.Controls;
 
 namespace EvvoVan.Tests.CollectionView;
 
-public class ZenbeDorTests {
-	static IReadOnlyList<IVisualTreeElement> Rows(ZenbeDor view) => ((IVisualTreeElement)view).GetVisualChildren();
+public class DXCollectionViewTests {
+	static IReadOnlyList<IVisualTreeElement> Rows(DXCollectionView view) => ((IVisualTreeElement)view).GetVisualChildren();
 
 	[Fact]
 	public void RowsFollowTheSourceWithTheItemAsBindingContext() {
 		var items = new ObservableCollection<string> { "a", "b" };
-		var view = new ZenbeDor { ItemTemplate = new DataTemplate(() => new Label()), ItemsSource = items };
+		var view = new DXCollectionView { ItemTemplate = new DataTemplate(() => new Label()), ItemsSource = items };
 		items.Insert(0, "z");
 		items.Remove("b");
 		Assert.Equal(new[] { "z", "a" }, Rows(view).Select(x => ((Label)x).BindingContext));
@@ -21,7 +21,7 @@ public class ZenbeDorTests {
 
 	[Fact]
 	public void TapSelectsByTheSelectionMode() {
-		var view = new ZenbeDor { ItemsSource = new[] { "a", "b", "c" } };
+		var view = new DXCollectionView { ItemsSource = new[] { "a", "b", "c" } };
 		var changes = new List<string>();
 		view.SelectionChanged += (s, e) => changes.Add(string.Join(",", e.AddedItems) + "/" + string.Join(",", e.RemovedItems));
 		view.ItemTap(0);
@@ -41,7 +41,7 @@ public class ZenbeDorTests {
 
 	[Fact]
 	public void ASelectedItemUsesTheSelectedItemTemplate() {
-		var view = new ZenbeDor {
+		var view = new DXCollectionView {
 			ItemsSource = new[] { "a", "b" },
 			ItemTemplate = new DataTemplate(() => new Label()),
 			SelectedItemTemplate = new DataTemplate(() => new Button())
@@ -55,7 +55,7 @@ public class ZenbeDorTests {
 	public void AGroupedSourceShowsAHeaderBeforeEachGroupAndATapOnItCollapsesIt() {
 		// The header's arrow takes its colour from the theme, which needs an application.
 		_ = Application.Current ?? new Application();
-		var view = new ZenbeDor { SelectionMode = SelectionMode.Single, IsItemsSourceGrouped = true, ItemsSource = new[] { "ab", "ac", "bd" }.GroupBy(x => x[0]).ToList() };
+		var view = new DXCollectionView { SelectionMode = SelectionMode.Single, IsItemsSourceGrouped = true, ItemsSource = new[] { "ab", "ac", "bd" }.GroupBy(x => x[0]).ToList() };
 		string Shown() => string.Join(" ", Rows(view).Select(x => x is GroupItemView header ? "[" + header.Content + "]" : ((Label)x).Text));
 		Assert.Equal("[a] ab ac [b] bd", Shown());
 

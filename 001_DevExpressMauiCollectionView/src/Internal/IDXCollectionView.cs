@@ -14,7 +14,7 @@ namespace DevExpress.Maui.CollectionView.Internal {
     /// Settings and callbacks the native list reads from the cross-platform control, all indexed by
     /// visible index.
     /// </summary>
-    public interface IZenbeDor  {
+    public interface IDXCollectionView  {
         Color BackgroundColor { get; }
         bool IsEnabled { get; }
 

@@ -35,8 +35,8 @@ namespace DevExpress.Maui.CollectionView {
     /// header row (a GroupItemView) comes before the group's items, and tapping it collapses or
     /// expands the group.
     /// </summary>
-    public class ZenbeDor : View, IVisualTreeElement {
-        static readonly BPRegistrar<ZenbeDor> BP = new BPRegistrar<ZenbeDor>();
+    public class DXCollectionView : View, IVisualTreeElement {
+        static readonly BPRegistrar<DXCollectionView> BP = new BPRegistrar<DXCollectionView>();
 
         public static readonly BindableProperty ItemsSourceProperty = BP.Create<IEnumerable>(nameof(ItemsSource), changed: (x, ov, nv) => x.OnItemsSourceChanged(ov, nv));
         public static readonly BindableProperty ItemTemplateProperty = BP.Create<DataTemplate>(nameof(ItemTemplate), changed: (x, ov, nv) => x.UpdateRows());

@@ -19,17 +19,17 @@ namespace DevExpress.Maui.CollectionView.Internal {
     using System.Reflection;
 
     /// <summary>
-    /// Android handler that copies ZenbeDor settings to DXListViewNative and routes
+    /// Android handler that copies DXCollectionView settings to DXListViewNative and routes
     /// native callbacks back to the virtual view.
     /// </summary>
-    public class ZenbeDorHandler : DXViewHandler<ZenbeDor, DXListViewNative>, INativeCollectionView {
+    public class DXCollectionViewHandler : DXViewHandler<DXCollectionView, DXListViewNative>, INativeCollectionView {
         internal ViewProvider viewProvider;
 
         protected override DXListViewNative CreateNativeView() {
             return new DXListViewNative(Context);
         }
 
-        public IZenbeDor VirtualView => (IZenbeDor)base.VirtualView;
+        public IDXCollectionView VirtualView => (IDXCollectionView)base.VirtualView;
 
         protected override void ConnectHandler(DXListViewNative nativeView) {
             base.ConnectHandler(nativeView);
@@ -39,12 +39,12 @@ namespace DevExpress.Maui.CollectionView.Internal {
             viewProvider = new ViewProvider(Context, VirtualView);
             nativeView.ItemsViewProvider = viewProvider;
             nativeView.SwipeItemsViewProvider = viewProvider;
-            ((ZenbeDor)VirtualView).SetNativeView(this);
+            ((DXCollectionView)VirtualView).SetNativeView(this);
             nativeView.NativeListener = new ListViewDelegate(Context, VirtualView);
             nativeView.SwipeViewListener = new SwipeViewDelegate(VirtualView, viewProvider);
         }
         protected override void DisconnectHandler(DXListViewNative nativeView) {
-            ((ZenbeDor)VirtualView).SetNativeView(null);
+            ((DXCollectionView)VirtualView).SetNativeView(null);
             nativeView.NativeListener = null;
             nativeView.SwipeViewListener = null;
             viewProvider.Dispose();
@@ -64,9 +64,9 @@ namespace DevExpress.Maui.CollectionView.Internal {
         }
         void AssignProperties() {
             if(PlatformView.IsDisposed()) return;
-            // Every public instance property name of ZenbeDor is replayed through the
+            // Every public instance property name of DXCollectionView is replayed through the
             // switch; names without a case are ignored.
-            var properties = typeof(ZenbeDor).GetProperties(BindingFlags.Public | BindingFlags.Instance);
+            var properties = typeof(DXCollectionView).GetProperties(BindingFlags.Public | BindingFlags.Instance);
             foreach(var propertyInfo in properties) ApplyPropertyChange(propertyInfo.Name);
         }
 
