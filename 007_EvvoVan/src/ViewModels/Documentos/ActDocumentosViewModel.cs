@@ -190,8 +190,7 @@ namespace EvvoVan.ViewModels.Documentos
                     if(TiposDocumentosDataCollection.Count==0)
                     {
                         TiposDocumentosDataCollection.Clear();
-                        var  TipoDocumentoscol = await DataDocumentos.GetTipoDocumentos(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa,sTipoDocumento, false,TokenSource);
-                        TiposDocumentosDataCollection = TipoDocumentoscol;
+                        TiposDocumentosDataCollection = await DataDocumentos.GetTipoDocumentos(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa,sTipoDocumento, false,TokenSource);
                     }
                     // Without a folder name this is the top-level view. A type is preselected only
                     // when none has been chosen yet, and payslips prefer code "N" when it exists.

@@ -111,8 +111,7 @@ namespace EvvoVan.ViewModels.Documentos
                 }
                 else
                 {
-                    var MisDocumentos = await _DataDocumentos.GetTipoDocumentos(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, "", true);
-                    TiposDocumentosCollection = MisDocumentos;
+                    TiposDocumentosCollection = await _DataDocumentos.GetTipoDocumentos(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, "", true);
                 }                
 
                 if (TiposDocumentosCollection.Count == 1 && !string.IsNullOrWhiteSpace(TiposDocumentosCollection[0].Mensaje))

@@ -135,8 +135,7 @@ namespace EvvoVan.ViewModels.Firma
                 //Se comprueba si el parámetro RenuncioPorDefecto está activo o no para saber si por defecto el switch se deja activo o no en Pendiente de firma
                 if(this.sRenunciaPorDefecto == "")
                 {
-                    string sPorDefecto = await fg.GetParamWebConfig(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, "APPSETTINGS", "RenuncioPorDefecto");
-                    sRenunciaPorDefecto = sPorDefecto;
+                    sRenunciaPorDefecto = await fg.GetParamWebConfig(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, "APPSETTINGS", "RenuncioPorDefecto");
                 }
                 if (sRenunciaPorDefecto.ToUpper() == "S")
                 {

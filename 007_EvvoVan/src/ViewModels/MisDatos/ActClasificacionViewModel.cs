@@ -88,8 +88,7 @@ namespace EvvoVan.ViewModels.MisDatos
                 SelectedSector.Value = null;
                 SelectedPuesto.Value = null;
                 SelectedNivelExperiencia.Value = null;
-                Clasificacion clasificacion= await _dataMisDatos.GetClasificacion(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.CodigoCandidato);
-                Clasificacion = clasificacion;
+                Clasificacion = await _dataMisDatos.GetClasificacion(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.CodigoCandidato);
                 if (Clasificacion.Mensaje!=null && Clasificacion.Mensaje.Contains("KO"))
                 {
                     // The alert is posted to the main thread without being awaited, so the method
@@ -100,8 +99,7 @@ namespace EvvoVan.ViewModels.MisDatos
                     });
                     return;
                 }
-                ObservableCollection<ClaseGenerica> sTmpColAreasFun = await _dataMisDatos.GetAreasFuncionales(App.miMainPage.SettingsService.BBDD.ToString());
-                AreaFuncionalCollection = sTmpColAreasFun;
+                AreaFuncionalCollection = await _dataMisDatos.GetAreasFuncionales(App.miMainPage.SettingsService.BBDD.ToString());
                 // A one-item list whose only item carries a "KO" message is a server error report,
                 // not a real option. The load stops here and the later lists are not fetched.
                 if (AreaFuncionalCollection.Count == 1 && AreaFuncionalCollection[0].Mensaje!=null && AreaFuncionalCollection[0].Mensaje.Contains("KO"))
@@ -126,8 +124,7 @@ namespace EvvoVan.ViewModels.MisDatos
                         SelectedArea.Value = AreaFuncionalCollection.FirstOrDefault(nf => nf.Valor == Clasificacion.AreaFun);
                     }
                 }
-                ObservableCollection<ClaseGenerica> sTmpColSectores = await _dataMisDatos.GetSectores(App.miMainPage.SettingsService.BBDD.ToString());
-                SectorCollection = sTmpColSectores;
+                SectorCollection = await _dataMisDatos.GetSectores(App.miMainPage.SettingsService.BBDD.ToString());
                 if (SectorCollection.Count == 1 && SectorCollection[0].Mensaje != null && SectorCollection[0].Mensaje.Contains("KO"))
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
@@ -147,8 +144,7 @@ namespace EvvoVan.ViewModels.MisDatos
                         SelectedSector.Value = SectorCollection.FirstOrDefault(nf => nf.Valor == Clasificacion.Sector);
                     }
                 }
-                ObservableCollection<ClaseGenerica> sTmpColPuestos = await _dataMisDatos.GetPuestos(App.miMainPage.SettingsService.BBDD.ToString());
-                PuestoCollection = sTmpColPuestos;
+                PuestoCollection = await _dataMisDatos.GetPuestos(App.miMainPage.SettingsService.BBDD.ToString());
                 if (PuestoCollection.Count == 1 && PuestoCollection[0].Mensaje != null && PuestoCollection[0].Mensaje.Contains("KO"))
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>
@@ -168,8 +164,7 @@ namespace EvvoVan.ViewModels.MisDatos
                         SelectedPuesto.Value = PuestoCollection.FirstOrDefault(nf => nf.Valor == Clasificacion.Puesto);
                     }
                 }
-                ObservableCollection<ClaseGenerica> sTmpColNivelesExeriencia = await _dataMisDatos.GetNivelesExperiencia(App.miMainPage.SettingsService.BBDD.ToString());
-                NivelExperienciaCollection = sTmpColNivelesExeriencia;
+                NivelExperienciaCollection = await _dataMisDatos.GetNivelesExperiencia(App.miMainPage.SettingsService.BBDD.ToString());
                 if (NivelExperienciaCollection.Count == 1 && NivelExperienciaCollection[0].Mensaje != null && NivelExperienciaCollection[0].Mensaje.Contains("KO"))
                 {
                     MainThread.InvokeOnMainThreadAsync(async () =>

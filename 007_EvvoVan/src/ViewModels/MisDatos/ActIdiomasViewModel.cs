@@ -127,8 +127,7 @@ public partial class ActIdiomasViewModel : ViewModelBase, IQueryAttributable
         try
         {
             bCargaDatos = true;
-            ObservableCollection<ClaseGenerica> temp = await DataMisDatos.GetIdiomas(App.miMainPage.SettingsService.BBDD.ToString());
-            IdiomasCollection = temp;
+            IdiomasCollection = await DataMisDatos.GetIdiomas(App.miMainPage.SettingsService.BBDD.ToString());
 
             // A single item whose Mensaje contains "KO" is an error from the service, not a
             // language. The text after the first hyphen is shown, so "KO-Sin conexión" displays

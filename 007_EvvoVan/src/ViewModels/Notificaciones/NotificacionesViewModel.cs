@@ -71,8 +71,7 @@ public partial class NotificacionesViewModel : Base.ViewModelBase, IQueryAttribu
             }
             SMSCollection = null;
             EstadoNotificaciones = App.miMainPage.SettingsService.RecibeNotificaciones ? "¡Notificaciones activadas!" : "¡Notificaciones desactivadas!";
-            ObservableCollection<Models.CustomModels.SMS> pCollection = await _dataSMS.GetMisChats(sTipo, FechaDesde.ToString("dd/MM/yyyy"), FechaHasta.ToString("dd/MM/yyyy"), TokenSource);
-            SMSCollection = pCollection;
+            SMSCollection = await _dataSMS.GetMisChats(sTipo, FechaDesde.ToString("dd/MM/yyyy"), FechaHasta.ToString("dd/MM/yyyy"), TokenSource);
             if (SMSCollection.Count <= 0)
             {
                 NoHayDatos = true;

@@ -42,8 +42,7 @@ namespace EvvoVan.ViewModels.Otros
             try
             {
                 IsBusy = true;
-                ObservableCollection<ContratoActivo> observableCollection = await dataMisDatos.GetContratosActivos(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.Trabajador);
-                ContratosCollection = observableCollection;
+                ContratosCollection = await dataMisDatos.GetContratosActivos(App.miMainPage.SettingsService.BBDD.ToString(), App.miMainPage.SettingsService.Empresa, App.miMainPage.SettingsService.Trabajador);
                 // NoHayDatos also covers a null result, so the empty-state view shows instead of a
                 // blank list.
                 NoHayDatos = (ContratosCollection is null || ContratosCollection.Count == 0);
