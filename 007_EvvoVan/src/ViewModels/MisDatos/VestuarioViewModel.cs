@@ -51,7 +51,7 @@ namespace EvvoVan.ViewModels.MisDatos
 
                 // Empties the instance the view is bound to before it is replaced by the one the
                 // service returns.
-                VestuarioDataCollection.Clear();
+                VestuarioDataCollection?.Clear();
 
                 VestuarioDataCollection = await _dataMisDatos.GetVestuario();
 

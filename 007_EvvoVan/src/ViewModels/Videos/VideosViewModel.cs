@@ -84,7 +84,7 @@ namespace EvvoVan.ViewModels.Videos
             {
                 IsBusy = true;
 
-                VideosDataCollection.Clear();
+                VideosDataCollection?.Clear();
 
                 // The service returns a new collection instance. Assigning it through the
                 // generated property raises change notification, so bindings pick up the new list.
