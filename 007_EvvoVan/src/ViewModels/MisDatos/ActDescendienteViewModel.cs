@@ -77,6 +77,7 @@ namespace EvvoVan.ViewModels.MisDatos
             }
             catch (Exception ex)
             {
+                await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido guardar: " + ex.Message, "Ok");
             }
         }
 

@@ -451,6 +451,7 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
         }
         catch (Exception ex)
         {
+            await App.miMainPage.DisplayAlert("¡Atención!", "No se ha podido guardar: " + ex.Message, "Ok");
             return;
         }
         finally
