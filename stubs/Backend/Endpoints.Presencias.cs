@@ -288,7 +288,7 @@ public partial class Endpoints
 		});
 		Post<List<Presencia>>(app, "api/Presencias/PostGenerarEnviarPIN", (c, lista) =>
 		{
-			var marcadas = (lista ?? new()).ToList();
+			var marcadas = lista ?? new();
 			if (marcadas.Count == 0)
 				return "KO-Es necesario seleccionar algún registro de jornada.";
 			if (marcadas.Any(m => S.Presencias.FirstOrDefault(p => p.Empresa == c.I("Empresa") && p.Contador == m.Contador)?.Visualizado != "S"))
