@@ -79,7 +79,7 @@ sealed class Screen
                 Add("edit", Edit(numeric, numeric.DisplayText) + off, EndIcon(numeric), x => numeric.Value = decimal.Parse(x));
                 return;
             case DateEdit date:
-                Add("date", Edit(date, date.DisplayText) + off, EndIcon(date), x => date.Date = DateTime.Parse(x));
+                Add("date", Edit(date, date.DisplayText) + off, EndIcon(date), x => date.Date = x == "" ? null : DateTime.Parse(x));
                 return;
             case TimeEdit time:
                 Add("time", Edit(time, time.DisplayText) + off, EndIcon(time), x => time.TimeSpan = TimeSpan.Parse(x));

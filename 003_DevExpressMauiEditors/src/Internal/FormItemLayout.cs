@@ -34,6 +34,7 @@ namespace DevExpress.Maui.Editors.Internal {
         /// attaches or detaches it, so its color, thickness and margin survive being hidden.
         /// </summary>
         public FormItemLayout() {
+            DisableLayout = true;
             RegisterViewProperty(ImageContentProperty);
             RegisterViewProperty(TextLabelProperty);
             RegisterViewProperty(DetailLabelProperty);
@@ -46,9 +47,9 @@ namespace DevExpress.Maui.Editors.Internal {
             UpdateBottomLineThickness();
             UpdateBottomLineColor();
             UpdateView("Separator", this.separator);
-            // Set only after every view is registered, so registering them does not trigger layout
-            // passes.
-            DisableLayout = true;
+            // Cleared once every view is registered: it was set so that registering them does not
+            // trigger layout passes, and a part put in later lays the item out again.
+            DisableLayout = false;
         }
 
         readonly DXSeparator separator;

@@ -1,4 +1,5 @@
 using DevExpress.Maui.Core;
+using DevExpress.Maui.Editors.Internal;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -42,6 +43,15 @@ public class LayoutTests {
 		Assert.Equal(new Rect(80, 0, 20, 10), right.Bounds);
 		Assert.Equal(new Rect(0, 0, 10, 15), top.Bounds);
 		Assert.Equal(new Rect(0, 15, 80, 35), fill.Bounds);
+	}
+
+	[Fact]
+	public void AFormItemPartPutInAfterConstructionLaysTheItemOutAgain() {
+		var layout = new FormItemLayout();
+		int invalidated = 0;
+		layout.MeasureInvalidated += (s, e) => invalidated++;
+		layout.Content = new Label { Text = "text" };
+		Assert.Equal(1, invalidated);
 	}
 
 	[Fact]

@@ -24,6 +24,16 @@ public class DocumentJobsTests
     /// <summary>The code of the last signing PIN the backend sent.</summary>
     static string Pin(JobHost host) => host.Store.Enviados.Last(e => e.Texto.Contains("código de firma")).Texto[^6..];
 
+    /// <summary>Opens the envío starting in three days from the signing list and views all its documents.</summary>
+    static async Task OpenTheEnvioAndViewItsDocumentsAsync(JobHost host)
+    {
+        await host.TapAsync("button Firmar");
+        await host.TapAsync("button PIN | Contrato: 007001 | Mozo de almacén | Almacén Zaragoza | Fecha inicio: |  " + Envio(3));
+        int opened = PhoneDevice.Opened.Count;
+        await host.TapAsync("Visualizar todos los documentos");
+        await WaitAsync(() => PhoneDevice.Opened.Count > opened);
+    }
+
     static async Task AnswerAsync(JobHost host, string dialog, string answer)
     {
         await host.Phone.WaitForAsync(dialog);
@@ -126,11 +136,7 @@ public class DocumentJobsTests
     public async Task SignAnEnvioWithThePinFromTheOutboxAfterTheCodeChecks()
     {
         await using var host = await LogInAsync();
-        await host.TapAsync("button Firmar");
-        await host.TapAsync("button PIN | Contrato: 007001 | Mozo de almacén | Almacén Zaragoza | Fecha inicio: |  " + Envio(3));
-        int opened = PhoneDevice.Opened.Count;
-        await host.TapAsync("Visualizar todos los documentos");
-        await WaitAsync(() => PhoneDevice.Opened.Count > opened);
+        await OpenTheEnvioAndViewItsDocumentsAsync(host);
         await host.TapAsync("Aceptar o rechazar todos");
         await host.TapAsync("He leído, he entendido y acepto");
         await host.TapAsync("Aceptar Todos Docs");
@@ -149,6 +155,19 @@ public class DocumentJobsTests
 
         await host.TapAsync("button Continuar");
         Assert.DoesNotContain(Envio(3), await host.WaitForAsync(Envio(30), gone: Envio(3)));
+    }
+
+    [Fact]
+    public async Task WithTheSigningAssistantAcceptingAllAsksForTheCodeOnceItIsStored()
+    {
+        await using var host = await LogInAsync(before: h => h.Store.Usuarios.First(u => u.Usuario == "ana.garcia@correo.es").Modulos.AsistenteFirma.Activo = true);
+        await OpenTheEnvioAndViewItsDocumentsAsync(host);
+        await host.TapAsync("Aceptar o rechazar todos");
+        // Ticking the acceptance stores it and then asks for the code, once.
+        await host.TapAsync("He leído, he entendido y acepto");
+        await host.Phone.WaitForAsync("Claves de Firma");
+        host.Phone.Settle();
+        Assert.Single(host.Store.Enviados, e => e.Texto.Contains("código de firma"));
     }
 
     [Fact]

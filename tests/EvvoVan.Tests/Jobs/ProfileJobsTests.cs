@@ -250,6 +250,16 @@ public class ProfileJobsTests
         await host.TapAsync("button Transportes Aragón");
         await host.Phone.WaitForAsync("edit Funciones *: \"Carga y descarga con carretilla\"");
 
+        // Still working there: the end date is cleared and saved as none.
+        await host.Phone.WaitForAsync("combo Puesto *: \"Carretillero\"");
+        host.Type("date Fecha hasta", "");
+        await host.TapAsync("button Guardar");
+        await host.Phone.WaitForAsync("¡Experiencia guardada correctamente!");
+        Assert.Null(host.Store.Experiencias.Single(e => e.NombreEmpresa == "Transportes Aragón").FechaFin);
+        await host.TapAsync("Continuar");
+        await host.TapAsync("button Transportes Aragón");
+        await host.Phone.WaitForAsync("edit Funciones *: \"Carga y descarga con carretilla\"");
+
         await host.TapAsync("button Eliminar");
         await AnswerAsync(host, "Se eliminará la experiencia, ¿estás seguro?", "Sí");
         await host.Phone.WaitForAsync("¡Experiencia eliminada correctamente!");
@@ -320,6 +330,9 @@ public class ProfileJobsTests
     {
         await using var host = await OpenProfileAsync();
         await host.TapAsync("tap Datos IRPF");
+        // The data load ends in read mode, so Modificar waits for it.
+        await host.Phone.WaitForAsync("edit Año de nacimiento: \"1990\"");
+        host.Phone.Settle();
         await host.TapAsync("button Modificar");
 
         await host.TapAsync("Nuevo descendiente");
@@ -351,6 +364,8 @@ public class ProfileJobsTests
         var firmado = host.Store.DatosIRPF.Single(d => d.Candidato == 1001);
         Assert.Equal((short?)2015, Assert.Single(firmado.Descencientes).FechaNacimiento);
         Assert.Equal((short?)1950, Assert.Single(firmado.Ascencientes).FechaNacimiento);
+        // Signed from the phone's own address.
+        Assert.Contains("Modelo 145 firmado por ana.garcia@correo.es desde " + await new EvvoVan.Helpers.FuncionesGlobales().GetIP(), host.Store.Registro);
 
         await host.TapAsync("Continuar");
         host.Phone.Back();

@@ -343,6 +343,7 @@ namespace EvvoVan.ViewModels.Documentos
             }
             catch (Exception ex)
             {
+                NoHayDatos = true;
             }
             finally
             {

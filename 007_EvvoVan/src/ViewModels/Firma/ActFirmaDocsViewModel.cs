@@ -575,9 +575,9 @@ namespace EvvoVan.ViewModels.Firma
 					if ((AsistenteDeFirma != null) && (AsistenteDeFirma.Activo))
 					{
 						MostrarAceptoRechazoPopUp = false;
-						// Accept-all is started without being awaited, so the PIN request below
-						// can run before the server has stored the acceptance.
-						GuardarAceptarRechazar(true, true);
+						// Accept-all is awaited, so the PIN is requested once the server has
+						// stored the acceptance.
+						await GuardarAceptarRechazar(true, true);
 						sResult = await GenerarEnviarPIN(SelectedFirmaDocumento.Empresa, SelectedFirmaDocumento.Centro);
 						if (sResult != "OK")
 						{
@@ -633,7 +633,7 @@ namespace EvvoVan.ViewModels.Firma
 		/// With bSigueCargando true, a second call while busy is ignored, and IsBusy is left set on
 		/// exit so a following PIN request keeps the busy state.
 		/// </summary>
-		private async void GuardarAceptarRechazar(bool bCargarTodosOtraVez = true, bool bSigueCargando = false)
+		private async Task GuardarAceptarRechazar(bool bCargarTodosOtraVez = true, bool bSigueCargando = false)
 		{
 			if ((bSigueCargando) && (IsBusy))
 				return;

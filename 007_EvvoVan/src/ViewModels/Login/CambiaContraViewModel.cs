@@ -132,7 +132,7 @@ namespace EvvoVan.ViewModels.Login
             }
             catch (Exception ex)
             {
-
+                Password.Error = "Ha ocurrido un problema inesperado intentando comprobar tu contraseña.";
             }
             finally
             {
@@ -281,7 +281,7 @@ namespace EvvoVan.ViewModels.Login
             }
             catch (Exception ex)
             {
-                
+                await App.miMainPage.DisplayAlert("¡Atención!", "Ha ocurrido un problema inesperado intentando actualizar tu contraseña.", "Ok");
             }
             finally
             {

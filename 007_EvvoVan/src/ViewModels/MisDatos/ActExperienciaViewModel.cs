@@ -415,6 +415,8 @@ public partial class ActExperienciaViewModel : ViewModelBase, IQueryAttributable
             Experiencia.FechaIni = SelectedFechaDesde.Value;
             if (SelectedFechaHasta.Value != null)
                 Experiencia.FechaFin = SelectedFechaHasta.Value.Value.ToString("dd/MM/yyyy");
+            else
+                Experiencia.FechaFin = null;
             Experiencia.NombreEmpresa = SelectedNombreEmpresa.Value;
             Experiencia.Actividad = Experiencia.Actividad;
             // ETT is optional and may be null. The other three pickers must already hold a value

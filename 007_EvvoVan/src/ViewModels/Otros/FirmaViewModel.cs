@@ -117,10 +117,9 @@ public partial class FirmaViewModel : ViewModelBase, IQueryAttributable
                     if (sResult != "OK")
                     {
                         Texto1 = "Ha ocurrido un problema durante el proceso de firma.";
-                        // This split throws for a reply without a dash, which sends control to the
-                        // catch with the texts still unset; the prefix-stripped values below then
-                        // replace this one.
-                        Texto2 = sResult.Split('-').ToArray()[1];
+                        // A reply without a dash gives no second part here; the prefix-stripped
+                        // values below replace this one.
+                        Texto2 = sResult.Split('-').ToArray().ElementAtOrDefault(1);
                         // "KOK-" is checked first because "KO-" also matches inside it; replacing
                         // "KO-" in "KOK-x" would leave "KOK-x" unchanged.
                         if (sResult.StartsWith("KOK"))
@@ -147,7 +146,7 @@ public partial class FirmaViewModel : ViewModelBase, IQueryAttributable
                     if (sResult != "OK")
                     {
                         Texto1 = "Ha ocurrido un imprevisto durante el proceso de firma.";
-                        Texto2 = sResult.Split('-').ToArray()[1];
+                        Texto2 = sResult.Split('-').ToArray().ElementAtOrDefault(1);
                         if (sResult.StartsWith("KOK"))
                         {
                             Texto2 = sResult.Replace("KOK-", "");
@@ -186,7 +185,7 @@ public partial class FirmaViewModel : ViewModelBase, IQueryAttributable
                             await DataSolicitud.DeleteSolicitud(Solicitud);
 
                             Texto1 = "Ha ocurrido un imprevisto durante el proceso de firma.";
-                            Texto2 = sResult.Split('-').ToArray()[1];
+                            Texto2 = sResult.Split('-').ToArray().ElementAtOrDefault(1);
                             if (sResult.StartsWith("KOK"))
                             {
                                 Texto2 = sResult.Replace("KOK-", "");
@@ -424,12 +423,14 @@ public partial class FirmaViewModel : ViewModelBase, IQueryAttributable
         }
         catch (Exception ex)
         {
-
+            Texto1 = "Ha ocurrido un imprevisto durante el proceso de firma.";
+            Texto2 = ex.Message;
+            HayError = true;
         }
         finally
         {
-            // The animation source is chosen in finally so an exception still ends on an error or
-            // sent animation; with HayError still false after an exception it shows "sent.json".
+            // The animation source is chosen in finally so an exception still ends on the error
+            // animation.
             IsBusy = false;
             if (HayError == true)
             {

@@ -450,8 +450,8 @@ public partial class CapturaPartePage : ContentPage, IQueryAttributable
                     if (_viewModel.Entrada2Inicial != null)
                     {
                         stackLayoutHorario2.IsVisible = true;
+                        btnMostrarMas.IsVisible = false;
                     }
-                    btnMostrarMas.IsVisible = false;
                 }
                 else
                 {

@@ -11,11 +11,10 @@ public partial class CapturaSeleccionePage : ContentPage, IQueryAttributable
     }
 
     /// <summary>
-    /// Navigation to this page must supply a "centro" query parameter; the indexer below throws
-    /// KeyNotFoundException when it is missing.
+    /// Shell calls the interface's method, so the query is handed on to the page's public one.
     /// </summary>
     void IQueryAttributable.ApplyQueryAttributes(IDictionary<string, object> query)
     {
-        query.TryAdd("centro", query["centro"]);
+        ApplyQueryAttributes(query);
     }
 }
