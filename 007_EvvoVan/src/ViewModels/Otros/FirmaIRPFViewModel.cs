@@ -135,7 +135,7 @@ public partial class FirmaIRPFViewModel : ViewModelBase
 				return;
 			}
 
-			string ipRemoto = await new FuncionesGlobales().GetIP();
+			string ipRemoto = await App.miMainPage.fg.GetIP();
 
 			string enviadoIRPF = await _dataMisDatos.UpdateDatosIRPF(settingsService.BBDD.ToString(), settingsService.Empresa,
 				settingsService.CodigoCandidato, settingsService.Trabajador,
