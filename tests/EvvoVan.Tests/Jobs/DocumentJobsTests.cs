@@ -160,7 +160,13 @@ public class DocumentJobsTests
     [Fact]
     public async Task WithTheSigningAssistantAcceptingAllAsksForTheCodeOnceItIsStored()
     {
-        await using var host = await LogInAsync(before: h => h.Store.Usuarios.First(u => u.Usuario == "ana.garcia@correo.es").Modulos.AsistenteFirma.Activo = true);
+        await using var host = await LogInAsync(before: h =>
+        {
+            var ana = h.Store.Usuarios.First(u => u.Usuario == "ana.garcia@correo.es");
+            ana.Modulos.AsistenteFirma.Activo = true;
+            // A code was sent a moment ago, for signing her other envío.
+            h.Store.Pins[ana.Clave + "|FIRMADOCS"] = ("123456", DateTime.Now);
+        });
         await OpenTheEnvioAndViewItsDocumentsAsync(host);
         await host.TapAsync("Aceptar o rechazar todos");
         // Ticking the acceptance stores it and then asks for the code, once.

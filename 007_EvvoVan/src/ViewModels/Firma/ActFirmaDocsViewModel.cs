@@ -576,8 +576,9 @@ namespace EvvoVan.ViewModels.Firma
 					{
 						MostrarAceptoRechazoPopUp = false;
 						// Accept-all is awaited, so the PIN is requested once the server has
-						// stored the acceptance.
-						await GuardarAceptarRechazar(true, true);
+						// stored the acceptance. The list is not reloaded here: with a PIN sent in
+						// the last 30 minutes the reload would ask for another code.
+						await GuardarAceptarRechazar(false, true);
 						sResult = await GenerarEnviarPIN(SelectedFirmaDocumento.Empresa, SelectedFirmaDocumento.Centro);
 						if (sResult != "OK")
 						{
