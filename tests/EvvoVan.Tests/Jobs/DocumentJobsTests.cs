@@ -165,15 +165,15 @@ public class DocumentJobsTests
             var ana = h.Store.Usuarios.First(u => u.Usuario == "ana.garcia@correo.es");
             ana.Modulos.AsistenteFirma.Activo = true;
             // A code was sent a moment ago, for signing her other envío.
-            h.Store.Pins[ana.Clave + "|FIRMADOCS"] = ("123456", DateTime.Now);
+            h.Store.GenerarPin(ana, "FIRMADOCS");
         });
         await OpenTheEnvioAndViewItsDocumentsAsync(host);
         await host.TapAsync("Aceptar o rechazar todos");
-        // Ticking the acceptance stores it and then asks for the code, once.
+        // Ticking the acceptance stores it and then asks for the code once: one code beside the earlier one.
         await host.TapAsync("He leído, he entendido y acepto");
         await host.Phone.WaitForAsync("Claves de Firma");
         host.Phone.Settle();
-        Assert.Single(host.Store.Enviados, e => e.Texto.Contains("código de firma"));
+        Assert.Equal(2, host.Store.Enviados.Count(e => e.Texto.Contains("código de firma")));
     }
 
     [Fact]
